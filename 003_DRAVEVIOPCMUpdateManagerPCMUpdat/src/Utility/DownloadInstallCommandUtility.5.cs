@@ -1,0 +1,343 @@
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
+using Exceptions;
+using PCMUpdateManagerBL.Utility;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
+{
+    public partial class DownloadInstallCommandUtility
+    {
+        /// <summary>
+        /// Get the IED Documentation Download Commands
+        /// </summary>
+        /// <param name="iedDocuments">IED Documents</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
+        /// <param name="isCopyFileRequired">whether the downloaded file is to be copied</param>
+        /// <param name="commands">Queue of Join BITS Commands</param>
+        private void GetIEDDocumentationDownloadCommands(IEDDocumentation[]
+            iedDocuments, string basePath, bool isDownloadUpdatesOnly, bool
+            isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand>
+            commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            // A null iedDocuments array throws NullReferenceException at the foreach. An empty
+            // array leaves commands unchanged.
+            foreach (IEDDocumentation document in iedDocuments)
+            {
+                // When no documentation languages are selected, this method queues nothing at all,
+                // even for items flagged for download.
+                if (air.SelectedDocumentationLanguages != null)
+                    if (Helper.CheckIfDocumentationLanguageIsSelected
+                        (air.SelectedDocumentationLanguages,
+                        document))
+
+                        if ((!document.IsInstalled))
+                            if ((isDownloadUpdatesOnly == true && document.IsSelectedInRecommendedUpdates) || (isDownloadUpdatesOnly == false && document.IsSelectedInConnPack))
+                            {
+                                // This download path has no hardware-version folder, unlike the
+                                // uninstall path built below. For example, if basePath is
+                                // "C:\Data" and the helper returns "en", the result is
+                                // "C:\Data\en".
+                                path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(document.Language));
+
+                                // isCopyFileRequired is passed through unchanged and decides
+                                // whether the downloaded file is also copied.
+                                cmd = CreateDownloadCommand(document.Documentation, path, isCopyFileRequired);
+
+                                // Keys are the command's CommandID, so an item whose command ID is
+                                // already queued is skipped and the first command added for that
+                                // ID is kept. Calling Dictionary.Add without this check would
+                                // throw ArgumentException on a repeated key.
+                                if (!commands.ContainsKey(cmd.CommandID))
+                                    commands.Add(cmd.CommandID, cmd);
+                            }
+            }
+        }
+
+        /// <summary>
+        /// Get the IED Documentation UnInstall Commands
+        /// </summary>
+        /// <param name="iedDocuments">IED Documents</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="commands">Queue of Join BITS Commands</param>
+        private void GetIEDDocumentationUnInstallCommands(IEDDocumentation[] iedDocuments, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDDocumentation document in iedDocuments)
+            {
+                // Only installed items explicitly chosen for removal produce an uninstall command.
+                // No language filter applies to uninstalls.
+                if ((document.IsInstalled))
+                    if (document.IsSelectedInUnInstall)
+                    {
+                        // The path includes HardwareVersion. For example, "C:\Data" with hardware
+                        // version "2.0" and a helper folder of "en" gives "C:\Data\2.0\en".
+                        // Path.Combine throws ArgumentNullException if HardwareVersion is null.
+                        path = Path.Combine(basePath, document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
+
+                        cmd = CreateUnInstallCommand(document.Documentation, path);
+
+                        if (!commands.ContainsKey(cmd.CommandID))
+                            commands.Add(cmd.CommandID, cmd);
+                    }
+            }
+        }
+
+        /// <summary>
+        /// Get the All Third Party Addon Documentation Downloads and Copy Commands
+        /// </summary>
+        /// <param name="iedDocuments">IED Documents</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
+        /// <param name="isCopyFileRequired">true for downloads/false for no downloads</param>
+        /// <param name="commands">Queue of commands to join</param>
+        private void GetThirdPartyAddOnDocumentationDownloadCommands(IEDDocumentation[]
+            iedDocuments, string basePath, bool isDownloadUpdatesOnly, bool
+            isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand>
+            commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDDocumentation document in iedDocuments)
+            {
+                if (air.SelectedDocumentationLanguages != null)
+                    if (Helper.CheckIfDocumentationLanguageIsSelected
+                        (air.SelectedDocumentationLanguages,
+                        document))
+                        if ((!document.IsInstalled))
+                            if ((isDownloadUpdatesOnly == true && document.IsSelectedInRecommendedUpdates) ||
+                                (isDownloadUpdatesOnly == false && document.IsSelectedInConnPack))
+                            {
+                                // Same filters as the IED documentation download, but the target
+                                // folder also includes the hardware version, giving
+                                // basePath\HardwareVersion\languageFolder.
+                                path = Path.Combine(basePath, document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
+
+                                cmd = CreateDownloadCommand(document.Documentation, path, isCopyFileRequired);
+
+                                if (!commands.ContainsKey(cmd.CommandID))
+                                    commands.Add(cmd.CommandID, cmd);
+                            }
+            }
+        }
+
+        /// <summary>
+        /// Get the IED Pre-Configurations Download and Copy Commands
+        /// with folder language direcotries
+        /// </summary>
+        /// <param name="iedPreconfigurations">IED Preconfigurations</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
+        /// <param name="isCopyFileRequired">true for downloads/false for no downloads</param>
+        /// <param name="commands">Queue of commands to join</param>
+        private void GetIEDPreConfigurationDownloadAllCommands(IEDPreConfiguration[] iedPreconfigurations, string basePath, bool isDownloadUpdatesOnly, bool isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDPreConfiguration config in iedPreconfigurations)
+            {
+                // A null preconfiguration selection means nothing is queued by this method.
+                if (air.SelectedPreConfigurations != null)
+                    if (Helper.CheckIfPreConfigLanguageIsSelected(air.SelectedPreConfigurations, config))
+                        if ((!config.IsInstalled))
+                            if ((isDownloadUpdatesOnly == true && config.IsSelectedInRecommendedUpdates) ||
+                                (isDownloadUpdatesOnly == false && config.IsSelectedInConnPack))
+                            {
+                                path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(config.Language));
+
+                                cmd = CreateDownloadCommand(config.PreConfiguration, path, isCopyFileRequired);
+
+                                if (!commands.ContainsKey(cmd.CommandID))
+                                    commands.Add(cmd.CommandID, cmd);
+                            }
+            }
+        }
+
+        /// <summary>
+        /// Same rules as GetIEDPreConfigurationDownloadAllCommands, except the target folder adds
+        /// the hardware version between basePath and the language folder.
+        /// </summary>
+        private void GetIEDPreConfigurationDownloadCommands
+            (IEDPreConfiguration[]
+            iedPreconfigurations, string
+            basePath, bool isDownloadUpdatesOnly, bool
+            isCopyFileRequired, Dictionary<Guid,
+            MultiFileInstallManagerCommand>
+            commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDPreConfiguration config in iedPreconfigurations)
+            {
+                if (air.
+                    SelectedPreConfigurations != null)
+                    if (Helper.
+                        CheckIfPreConfigLanguageIsSelected
+                        (air.
+                        SelectedPreConfigurations,
+                        config))
+                        if ((!config.IsInstalled))
+                            if ((isDownloadUpdatesOnly == true && config.IsSelectedInRecommendedUpdates) || (isDownloadUpdatesOnly == false && config.IsSelectedInConnPack))
+                            {
+                                path = Path.Combine(basePath, config.HardwareVersion, Helper.GetDirectoryNameForAddOn(config.Language));
+
+                                cmd = CreateDownloadCommand(config.PreConfiguration, path, isCopyFileRequired);
+
+                                if (!commands.ContainsKey(cmd.CommandID))
+                                    commands.Add(cmd.CommandID, cmd);
+                            }
+            }
+        }
+
+        /// <summary>
+        /// Get the All Third Party Addon Pre-Configurations UnInstall Commands
+        /// </summary>
+        /// <param name="iedPreconfigurations">IED Preconfigurations</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="commands">Queue of commands to join</param>
+        private void GetIEDPreConfigurationUnInstallAllCommands(IEDPreConfiguration[] iedPreconfigurations, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDPreConfiguration config in iedPreconfigurations)
+            {
+                if ((config.IsInstalled))
+                    if (config.IsSelectedInUnInstall)
+                    {
+                        // The path has no hardware-version folder, matching
+                        // GetIEDPreConfigurationDownloadAllCommands.
+                        path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(config.Language));
+
+                        cmd = CreateUnInstallCommand(config.PreConfiguration, path);
+
+                        if (!commands.ContainsKey(cmd.CommandID))
+                            commands.Add(cmd.CommandID, cmd);
+                    }
+            }
+        }
+
+        private void GetIEDPreConfigurationUnInstallCommands(IEDPreConfiguration[] iedPreconfigurations, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDPreConfiguration config in iedPreconfigurations)
+            {
+                if ((config.IsInstalled))
+                    if (config.IsSelectedInUnInstall)
+                    {
+                        // The path includes the hardware-version folder, matching
+                        // GetIEDPreConfigurationDownloadCommands.
+                        path = Path.Combine(basePath, config.HardwareVersion, Helper.GetDirectoryNameForAddOn(config.Language));
+
+                        cmd = CreateUnInstallCommand(config.PreConfiguration, path);
+
+                        if (!commands.ContainsKey(cmd.CommandID))
+                            commands.Add(cmd.CommandID, cmd);
+                    }
+            }
+        }
+
+        /// <summary>
+        /// Get the IED ACT Template Download Commands
+        /// </summary>
+        /// <param name="iedACTTemplates">IED ACT Templates</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
+        /// <param name="isCopyFileRequired">true for downloads/false for no downloads</param>
+        /// <param name="commands">Queue of commands to join</param>
+        private void GetIEDACTTemplateDownloadCommands(IEDACTTemplate[] iedACTTemplates, string basePath, bool isDownloadUpdatesOnly, bool isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            // When ACTTemplateDownload is not true, the loop is skipped and no template download
+            // is queued, whatever the selection flags say. No language-selection filter applies to
+            // templates here.
+            if (air.ACTTemplateDownload == true)
+
+                foreach (IEDACTTemplate iedACTTemplate in iedACTTemplates)
+                {
+                    if (!(iedACTTemplate.IsInstalled))
+                        if ((isDownloadUpdatesOnly && iedACTTemplate.IsSelectedInRecommendedUpdates) || (!(isDownloadUpdatesOnly) && iedACTTemplate.IsSelectedInConnPack))
+                        {
+                            // Language is combined as-is rather than mapped through
+                            // GetDirectoryNameForAddOn, so the folder is named after the raw
+                            // language value. The uninstall overloads for templates build their
+                            // paths the same way.
+                            path = Path.Combine(basePath, iedACTTemplate.Language);
+
+                            cmd = CreateDownloadCommand(iedACTTemplate.ACTTemplate, path, isCopyFileRequired);
+
+                            if (!commands.ContainsKey(cmd.CommandID))
+                                commands.Add(cmd.CommandID, cmd);
+                        }
+                }
+        }
+
+        /// <summary>
+        /// Get the IED ACT Template UnInstall Commands
+        /// </summary>
+        /// <param name="iedPreconfigurations">IED ACT Templates</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="commands">Queue of commands to join</param>
+        private void GetIEDPreConfigurationUnInstallAllCommands(IEDACTTemplate[] iedPreconfigurations, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDACTTemplate config in iedPreconfigurations)
+            {
+                if ((config.IsInstalled))
+                    if (config.IsSelectedInUnInstall)
+                    {
+                        path = Path.Combine(basePath, config.Language);
+
+                        cmd = CreateUnInstallCommand(config.ACTTemplate, path);
+
+                        if (!commands.ContainsKey(cmd.CommandID))
+                            commands.Add(cmd.CommandID, cmd);
+                    }
+            }
+        }
+
+        /// <summary>
+        /// Get the IED ACT Template UnInstall Commands with hardware version directories
+        /// </summary>
+        /// <param name="iedPreconfigurations">IED ACT Templates</param>
+        /// <param name="basePath">basepath</param>
+        /// <param name="commands">Queue of commands to join</param>
+        private void GetIEDPreConfigurationUnInstallCommands(IEDACTTemplate[] iedPreconfigurations, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            string path = null;
+            MultiFileInstallManagerCommand cmd;
+
+            foreach (IEDACTTemplate config in iedPreconfigurations)
+            {
+                if ((config.IsInstalled))
+                    if (config.IsSelectedInUnInstall)
+                    {
+                        path = Path.Combine(basePath, config.HardwareVersion,
+                            config.Language);
+
+                        cmd = CreateUnInstallCommand(config.ACTTemplate, path);
+
+                        if (!commands.ContainsKey(cmd.CommandID))
+                            commands.Add(cmd.CommandID, cmd);
+                    }
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
+{
+    public class TreeViewColumnBase : GridViewColumn
+    {
+        public static readonly DependencyProperty MinWidthProperty =
+             DependencyProperty.Register("MinWidth", typeof(double), typeof(TreeViewColumnBase), new PropertyMetadata(0.0));
+        
+        //This method used for the Content Template 
+        protected void SetUpCellTemplate(string xaml)
+        {
+            var parserContext = new ParserContext();
+            parserContext.XmlnsDictionary.Add("", "http://schemas.microsoft.com/winfx/2006/xaml/presentation");//Adding default Namespace to the parser
+            parserContext.XamlTypeMapper = new XamlTypeMapper(new string[0]);
+            parserContext.XmlnsDictionary.Add("hyperlink", "hyperlink");
+
+
+            parserContext.XmlnsDictionary.Add("md", "clr-namespace:DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI");
+            var type = typeof(HyperLinkTextBlock);
+            parserContext.XamlTypeMapper.AddMappingProcessingInstruction("hyperlink", type.Namespace, type.Assembly.FullName);
+
+            // The XAML string must have a DataTemplate as its root, or the cast throws.
+            CellTemplate = (DataTemplate)XamlReader.Parse(xaml, parserContext);
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+
+            // Widths below MinWidth snap back to it. Example: with MinWidth 80, dragging to 50
+            // sets Width to 80, which triggers this check once more and stops.
+            if (e.Property.Name == "Width")
+            {
+                if ((double)e.NewValue < MinWidth)
+                {
+                    this.Width = MinWidth;
+                }
+            }
+        }
+
+        public double MinWidth
+        {
+            get { return (double)this.GetValue(MinWidthProperty); }
+            set { this.SetValue(MinWidthProperty, value); }
+        }
+    }
+}
