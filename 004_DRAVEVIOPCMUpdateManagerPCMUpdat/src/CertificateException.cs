@@ -19,4 +19,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces
             get { return this.m_exceptionType; }
         }
     }
+
+    /// <summary>
+    /// Why a certificate was not accepted.
+    /// </summary>
+    public enum CertificateExceptionType
+    {
+        NotSigned,
+        InvalidSignature,
+        UntrustedSigner
+    }
 }

@@ -1,4 +1,3 @@
-using COM.DRAVEVIO.BCU.UpdateManagers.UpdateManagerConfigTool.UpdateManagerInterface.Types;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 
-namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
+namespace DRAVEVIO.PCM.UpdateManager.ExceptionHandler
 {
     public class FileLogger
     {

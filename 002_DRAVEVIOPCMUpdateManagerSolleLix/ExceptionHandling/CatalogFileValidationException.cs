@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
+namespace DRAVEVIO.PCM.UpdateManager.ExceptionHandler
 {
     /// <summary>
     /// Thrown when a catalog file fails validation before it is read.

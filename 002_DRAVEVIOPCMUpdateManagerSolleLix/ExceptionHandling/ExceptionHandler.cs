@@ -1,9 +1,9 @@
 using System;
 using System.Resources;
 using System.Text;
-using System.Windows;
+using System.Windows.Forms;
 
-namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
+namespace DRAVEVIO.PCM.UpdateManager.ExceptionHandler
 {
     /// <summary>
     /// Handles exception messages and display it in UI, log file.
@@ -27,11 +27,11 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
         /// </summary>
         public void ShowMessage(string error, string cause, string consequences, string action, ErrorSeverity severity)
         {
-            MessageBoxImage image = GetImageIcon(severity);
+            MessageBoxIcon image = GetImageIcon(severity);
 
             // Only the action text is shown, under the error as title; the cause and consequences
             // are not displayed.
-            MessageBox.Show(Environment.NewLine + action, error, MessageBoxButton.OK, image);
+            MessageBox.Show(Environment.NewLine + action, error, MessageBoxButtons.OK, image);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
             // Show messages, if user requests
             if (showToUser)
             {
-                MessageBoxImage image = GetImageIcon(severity);
+                MessageBoxIcon image = GetImageIcon(severity);
 
                 // The log-location note is added only when logging was asked for and the write was
                 // not denied.
@@ -125,7 +125,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
                 }
 
                 // The dialog title is looked up in resources by the severity name.
-                MessageBox.Show(message, _resourceManager.GetString(severity.ToString()), MessageBoxButton.OK, image);
+                MessageBox.Show(message, _resourceManager.GetString(severity.ToString()), MessageBoxButtons.OK, image);
             }
         }
 
@@ -154,25 +154,25 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling
         /// <summary>
         /// Returns the Message box image icons to be displayed based on error severity
         /// </summary>
-        private MessageBoxImage GetImageIcon(ErrorSeverity errorSeverity)
+        private MessageBoxIcon GetImageIcon(ErrorSeverity errorSeverity)
         {
-            MessageBoxImage image;
+            MessageBoxIcon image;
 
             switch (errorSeverity)
             {
                 case ErrorSeverity.Info:
-                    image = MessageBoxImage.Information;
+                    image = MessageBoxIcon.Information;
                     break;
                 case ErrorSeverity.Warning:
-                    image = MessageBoxImage.Warning;
+                    image = MessageBoxIcon.Warning;
                     break;
                 // Fatal and Error show the same icon; Debug and any other value show none.
                 case ErrorSeverity.Fatal:
                 case ErrorSeverity.Error:
-                    image = MessageBoxImage.Error;
+                    image = MessageBoxIcon.Error;
                     break;
                 default:
-                    image = MessageBoxImage.None;
+                    image = MessageBoxIcon.None;
                     break;
             }
 
