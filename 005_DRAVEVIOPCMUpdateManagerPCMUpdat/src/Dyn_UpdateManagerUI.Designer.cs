@@ -69,11 +69,29 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ACT Template {0}.
+        /// </summary>
+        public static string ACTName {
+            get {
+                return ResourceManager.GetString("ACTName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Administrator.
         /// </summary>
         public static string AdminModeText {
             get {
                 return ResourceManager.GetString("AdminModeText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to AppConnpackPackageForIED.
+        /// </summary>
+        public static string AppConnpackPackageForIED {
+            get {
+                return ResourceManager.GetString("AppConnpackPackageForIED", resourceCulture);
             }
         }
         
@@ -179,6 +197,24 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Error.
+        /// </summary>
+        public static string CC_ErrorTitle {
+            get {
+                return ResourceManager.GetString("CC_ErrorTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Yes.
+        /// </summary>
+        public static string CC_YesLabel {
+            get {
+                return ResourceManager.GetString("CC_YesLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Certification file is missing or Corrupt..
         /// </summary>
         public static string CERFILEMISSING {
@@ -211,6 +247,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         public static string ClosingUMWithInvalidPath {
             get {
                 return ResourceManager.GetString("ClosingUMWithInvalidPath", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error in Manage Connectivity Packages:.
+        /// </summary>
+        public static string CommonLogMessageStart {
+            get {
+                return ResourceManager.GetString("CommonLogMessageStart", resourceCulture);
             }
         }
         
@@ -265,6 +310,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         public static string ConnpacksActivated {
             get {
                 return ResourceManager.GetString("ConnpacksActivated", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ConnpackToSAB.
+        /// </summary>
+        public static string ConnpackToSAB {
+            get {
+                return ResourceManager.GetString("ConnpackToSAB", resourceCulture);
             }
         }
         
@@ -388,7 +442,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Downloaded {0}  ({1}+{2}) at {3}Mb/s.
+        ///   Looks up a localized string similar to Downloaded {0} MB of {1} MB at{2}.
         /// </summary>
         public static string downloadedSizeAndSpeed {
             get {
@@ -1348,6 +1402,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to IsExpanded.
+        /// </summary>
+        public static string IsExpandedProperty {
+            get {
+                return ResourceManager.GetString("IsExpandedProperty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Connectivity Packages.
         /// </summary>
         public static string LblConnectivityPackages {
@@ -1393,11 +1456,38 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to {0} {1}.
+        /// </summary>
+        public static string LblOtherVersion {
+            get {
+                return ResourceManager.GetString("LblOtherVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PCM600 {0}.
+        /// </summary>
+        public static string LblPCMVersion {
+            get {
+                return ResourceManager.GetString("LblPCMVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Recommended software updates.
         /// </summary>
         public static string LblRecommendedUpdates {
             get {
                 return ResourceManager.GetString("LblRecommendedUpdates", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SAB600 {0}.
+        /// </summary>
+        public static string LblSABVersionMgr {
+            get {
+                return ResourceManager.GetString("LblSABVersionMgr", resourceCulture);
             }
         }
         
@@ -1443,6 +1533,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         public static string LlblReleaseNotes {
             get {
                 return ResourceManager.GetString("LlblReleaseNotes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LoadConnpackPackage.
+        /// </summary>
+        public static string LoadConnpackPackage {
+            get {
+                return ResourceManager.GetString("LoadConnpackPackage", resourceCulture);
             }
         }
         
@@ -1828,6 +1927,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to OtherVersion.
+        /// </summary>
+        public static string OtherVersion {
+            get {
+                return ResourceManager.GetString("OtherVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to %.
         /// </summary>
         public static string Percentage {
@@ -1837,7 +1945,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to %.
+        ///   Looks up a localized string similar to {0}%.
         /// </summary>
         public static string percentDownload {
             get {
@@ -1851,6 +1959,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         public static string pkgSTSPartlyInstalled {
             get {
                 return ResourceManager.GetString("pkgSTSPartlyInstalled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to populateActiveConnPacks.
+        /// </summary>
+        public static string populateActiveConnPacks {
+            get {
+                return ResourceManager.GetString("populateActiveConnPacks", resourceCulture);
             }
         }
         
@@ -1964,11 +2081,29 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to restoreConnPackConfiguration.
+        /// </summary>
+        public static string restoreConnPackConfiguration {
+            get {
+                return ResourceManager.GetString("restoreConnPackConfiguration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Restore to Previous.
         /// </summary>
         public static string RestoreToPrevious {
             get {
                 return ResourceManager.GetString("RestoreToPrevious", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SAB600.
+        /// </summary>
+        public static string SAB {
+            get {
+                return ResourceManager.GetString("SAB", resourceCulture);
             }
         }
         
@@ -2459,6 +2594,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to tvComboBox_UpdateChangeDataValue.
+        /// </summary>
+        public static string tvComboBox_UpdateChangeDataValue {
+            get {
+                return ResourceManager.GetString("tvComboBox_UpdateChangeDataValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Version.
         /// </summary>
         public static string tVersion {
@@ -2619,6 +2763,42 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         public static string ValidatePathMessage {
             get {
                 return ResourceManager.GetString("ValidatePathMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} variants.
+        /// </summary>
+        public static string VariantTitle {
+            get {
+                return ResourceManager.GetString("VariantTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Welcome to Update Manager.
+        /// </summary>
+        public static string Welcome {
+            get {
+                return ResourceManager.GetString("Welcome", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} ({1}).
+        /// </summary>
+        public static string WithLanguageSuffix {
+            get {
+                return ResourceManager.GetString("WithLanguageSuffix", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to XmlElementsPropagate.
+        /// </summary>
+        public static string XmlElementsPropagate {
+            get {
+                return ResourceManager.GetString("XmlElementsPropagate", resourceCulture);
             }
         }
         
