@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Properties;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
@@ -88,7 +89,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             {
                 UpdateManagerXMLSerializer updateManagerXMLSerializer = new UpdateManagerXMLSerializer();
 
-                string UpdateManagerConfigFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Definitions.UPDATEMANAGERCONFIGFILENAME);
+                string UpdateManagerConfigFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Definitions.UPDATEMANAGERCONFIGFILENAME);
                 if (File.Exists(UpdateManagerConfigFile))
                 {
                     updateManagerSettingConfig = updateManagerXMLSerializer.DeserializeUpdateManagerSettingsConfig(UpdateManagerConfigFile);
@@ -641,12 +642,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // The name is checked only after the registry scans above have run.
                 if (string.IsNullOrEmpty(toolName))
                 {
-                    throw new ArgumentNullException(Dyn_PCMUpdateManagerBL.mInvalidToolName);
+                    throw new ArgumentNullException(Resources.mInvalidToolName);
                 }
                 installedToolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.serialRegistryKeyPath, toolName));
                 if (installedToolRegKey == null)
                 {
-                    throw new ArgumentException(toolName, Dyn_PCMUpdateManagerBL.mInvalidToolName);
+                    throw new ArgumentException(toolName, Resources.mInvalidToolName);
                 }
                 // When the tool is no longer activated, its stored list is removed and saved so
                 // stale versions do not remain.
@@ -709,13 +710,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     }
                                 }
 
+                                // Helper.CheckForOldVersions is true for a version the tool can use.
                                 // A version that maps to an older version is removed if the check
-                                // succeeds for the mapped value, and the direct check below is
-                                // then skipped for it.
+                                // fails for the mapped value, and the direct check below is then
+                                // skipped for it.
                                 Dictionary<string, string> cpMappingsOnOlderVersions = Helper.GetConnpackMappings(cpContents.Name);
                                 if (cpMappingsOnOlderVersions.ContainsKey(keyValue))
                                 {
-                                    if (Helper.CheckForOldVersions(toolName, cpContents.Name, cpMappingsOnOlderVersions[keyValue]))
+                                    if (!Helper.CheckForOldVersions(toolName, cpContents.Name, cpMappingsOnOlderVersions[keyValue]))
                                     {
                                         if (keyValueNames.Contains(keyValue))
                                         {
@@ -725,7 +727,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     }
                                 }
 
-                                if (Helper.CheckForOldVersions(toolName, cpContents.Name, keyValue))
+                                if (!Helper.CheckForOldVersions(toolName, cpContents.Name, keyValue))
                                 {
                                     if (keyValueNames.Contains(keyValue))
                                     {
@@ -854,7 +856,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             RegistryKey installedToolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.serialRegistryKeyPath, toolName));
             if (installedToolRegKey == null)
             {
-                throw new ArgumentException(toolName, Dyn_PCMUpdateManagerBL.mInvalidToolName);
+                throw new ArgumentException(toolName, Resources.mInvalidToolName);
             }
 
             if (!installedToolRegKey.GetValue(Definitions.isActivated, Definitions.nullValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
@@ -953,7 +955,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             Dictionary<string, string> cpMappingsOnOlderVersions = Helper.GetConnpackMappings(packageName);
                             if (cpMappingsOnOlderVersions.ContainsKey(keyValue))
                             {
-                                if (Helper.CheckForOldVersions(toolName, packageName, cpMappingsOnOlderVersions[keyValue]))
+                                if (!Helper.CheckForOldVersions(toolName, packageName, cpMappingsOnOlderVersions[keyValue]))
                                 {
                                     if (keyValueNames.Contains(keyValue))
                                     {
@@ -963,7 +965,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 }
                             }
 
-                            if (Helper.CheckForOldVersions(toolName, packageName, keyValue))
+                            if (!Helper.CheckForOldVersions(toolName, packageName, keyValue))
                             {
                                 if (keyValueNames.Contains(keyValue))
                                 {

@@ -5,7 +5,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         Offline,
         Online,
         CurrentSessionOffline,
-        ConnectedToOfflineSource
+        ConnectedToOfflineSource,
+        NotConnected = Offline,
+        ConnectedLatest = Online,
+        DownLoadComplete = Online,
+        NoUpdateFilesInSource = CurrentSessionOffline
     }
 
     public enum UpdateManagerOfflineStatus
@@ -13,7 +17,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         OnlineOperation,
         OfflineFileLoaded,
         OfflineUpdatesOutdated,
-        OfflineFileSourceInvalid
+        OfflineFileSourceInvalid,
+        NoLocalUpdateFiles = OnlineOperation,
+        WorkingLatestOfflineSource = OfflineFileLoaded,
+        WorkingOutDateOfflineSource = OfflineUpdatesOutdated,
+        InvalidOfflineSource = OfflineFileSourceInvalid
     }
 
     public enum SelectedScreen
@@ -23,7 +31,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         GetConnPacks,           // Download ConnPacks
         ManageConnPacks,        // Install / Uninstall ConnPacks
         ExportPackages,
-        Settings
+        Settings,
+        Recommended = Home,
+        RecommendedUpdates = Home,
+        Expert = SoftwareUpdates,
+        CP = GetConnPacks
     }
 
     public enum ProgressMode
@@ -32,7 +44,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         Installing,
         Exporting,
         Importing,
-        Uninstalling
+        Uninstalling,
+        Download = Downloading,
+        Install = Installing,
+        Export = Exporting,
+        Import = Importing,
+        Uninstall = Uninstalling
     }
 
     /// <summary>

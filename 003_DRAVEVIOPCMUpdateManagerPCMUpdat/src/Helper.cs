@@ -762,7 +762,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public static string GetOfflineDirectoryPath()
         {
-            string offlineDirPath = ConfigurationManager.AppSettings.Get("OfflineDirectoryPath");
+            string offlineDirPath = System.Configuration.ConfigurationManager.AppSettings.Get("OfflineDirectoryPath");
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRAVEVIO", false);
             if (rk == null)
             {

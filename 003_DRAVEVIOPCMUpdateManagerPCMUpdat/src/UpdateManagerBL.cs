@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
@@ -55,7 +56,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
           // file can disagree until the next successful save.
           _UMSettingsConfig = newUpdateManagerSettingsCofiguration;
 
-          string configFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"DRAVEVIO\UpdateManager\UpdateManager.xml");
+          string configFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Definitions.UPDATEMANAGERCONFIGFILENAME);
 
           try
           {
@@ -67,7 +68,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             // The log folder is switched to the new settings first, so the write failure is logged
             // where the new settings point.
             _exceptionHandler.LogFolder = newUpdateManagerSettingsCofiguration.LogFilesLocation;
-            _exceptionHandler.NewMessage(e, "Common Error Message", Resources.Message.mWriteUpdateManagerConfigurationFailed, ErrorSeverity.Critical, true, true);
+            _exceptionHandler.NewMessage(e, "Common Error Message", Dyn_PCMUpdateManagerBL.mWriteUpdateManagerConfigurationFailed, ErrorSeverity.Critical, true, true);
           }
         }
       }
@@ -95,7 +96,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
       // Settings live per user under local application data; the setter of Configuration writes to
       // this same path, so the two must stay in step.
-      string configFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"DRAVEVIO\UpdateManager\UpdateManager.xml");
+      string configFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Definitions.UPDATEMANAGERCONFIGFILENAME);
 
       try
       {
@@ -210,7 +211,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             if (isDataCorrectable)
             {
               xMLSerializer.SerializeUpdateManagerSettingsConfig(UMSettingsConfig, configFilePath);
-              _exceptionHandler.NewMessage(null, "Common Error Message", Resources.Message.mReadDamagedUMConfiguration, ErrorSeverity.Critical, true, true);
+              _exceptionHandler.NewMessage(null, "Common Error Message", Dyn_PCMUpdateManagerBL.mReadDamagedUMConfiguration, ErrorSeverity.Critical, true, true);
             }
 
             // Null selection lists become empty arrays so that callers can loop over them without
@@ -219,7 +220,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
           }
           catch (Exception e)
           {
-            _exceptionHandler.NewMessage(e, "Common Error Message", Resources.Message.mReadUMConfiguration, ErrorSeverity.Critical, true, true);
+            _exceptionHandler.NewMessage(e, "Common Error Message", Dyn_PCMUpdateManagerBL.mReadUMConfiguration, ErrorSeverity.Critical, true, true);
             // Any read or repair failure rewrites the file with defaults, so the user's earlier
             // settings are lost.
             SetDefaultUpdateManagerSettingsConfiguration(UMSettingsConfig);
@@ -231,7 +232,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
       {
         // Reached when the folder cannot be created or the defaults cannot be written; the
         // returned object may then be only partly filled.
-        _exceptionHandler.NewMessage(e, "Common Error Message", Resources.Message.mReadWriteUpdateManagerConfiguration, ErrorSeverity.Critical, true, true);
+        _exceptionHandler.NewMessage(e, "Common Error Message", Dyn_PCMUpdateManagerBL.mReadWriteUpdateManagerConfiguration, ErrorSeverity.Critical, true, true);
       }
 
       return UMSettingsConfig;

@@ -1,8 +1,6 @@
 using System;
 
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerFramework;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerFramework.DataObjects;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
@@ -14,9 +12,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
     public enum UpdateManagerItemType
     {
         None,
-        ConnpackItem,
-        HardwareItem,
-        VariantVersionItem,
-        AddOn
+        /// <summary>
+        /// The names the manifest's writers set (ArgumentsManager, CommandSelectionManager) come
+        /// first, so they are the ones written back; the older names read the same.
+        /// </summary>
+        ConnectivityPackageDependency,
+        ConnpackItem = ConnectivityPackageDependency,
+        Hardware,
+        HardwareItem = Hardware,
+        HardwareDependency,
+        VariantVersionItem = HardwareDependency,
+        ActTemplate,
+        AddOn = ActTemplate
     }
 }

@@ -84,5 +84,75 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces
         /// </summary>
         public static readonly List<string> connPacksRegistryKeyPaths = new List<string>{@"Software\DRAVEVIO\Products\SA Connectivity Packages" };
 
+        #region Connectivity package configuration
+        /// <summary>
+        /// The connpack list (a ProductList) under the machine-wide application data folder. The
+        /// connectivity package manager reads and writes the same file.
+        /// </summary>
+        public const string CONFIGFILENAME = @"DRAVEVIO\Power_Systems\ConnectivityPackages\PCM\ConnectivityPackageManagerLists.xml";
+        /// <summary>
+        /// The update manager settings file under the user's local application data folder; the
+        /// one file UpdateManagerBL loads and saves.
+        /// </summary>
+        public const string UPDATEMANAGERCONFIGFILENAME = Definitions.AppDataPath + "UpdateManager.xml";
+        public const string CONNPACK_IED_TYPE_MAPPING_FILE_PATH_RELATIVE = Definitions.ConnPackVersionIEDTypeFileName;
+        public const string CATALOG_FILE_PATH_RELATIVE = Definitions.UpdateCatalogFileName;
+        /// <summary>
+        /// Installed tools are the subkeys of this key that hold an Installed value of "1"; web
+        /// tools sit one level deeper, under webConfigurationToolReg.
+        /// </summary>
+        public const string serialRegistryKeyPath = Definitions.ProductsPath;
+        public const string webConfigurationToolReg = "WebConfigurationTools";
+        public const string CimToolUpdateDirectory = @"DRAVEVIO\Power_Systems\ConnectivityPackages\CIMTool";
+        public const string backSlash = Definitions.PathDelimiter;
+        public const string UpdateManagerName = Definitions.ApplicationName;
+
+        /// <summary> Value names of a tool key. </summary>
+        public const string isActivated = "Activated";
+        public const string isAutoActivation = "SetLatestConnectivityPackages";
+        public const string toolHardActivationOverride = "HardActivationOverride";
+
+        /// <summary> Key and value names under a connectivity package version key. </summary>
+        public const string details = "Details";
+        public const string toBeActivated = "ToBeActivated";
+        public const string alreadyActivated = "AlreadyActivated";
+        public const string ProductVersion = "ProductVersion";
+        public const string Description = "Description";
+        public const string Status = "Status";
+        public const string BuildNumber = "BuildNumber";
+        public const string IsInvisible = "IsInvisible";
+        public const string ConnPackString = "ConnPackString";
+        public const string connPackTypeValue = Definitions.ConnPackString;
+        public const string WebToolVersion = "WebToolVersion";
+        public const string Is64BitComp = "Is64BitComp";
+        public const string Is64BitCompatibleValueName = "Is64BitCompatible";
+        public const string IsDigitalSigned = "IsDigitallySigned";
+        public const string ComponentName = "ComponentName";
+        public const string IED_REL_VERSION_REGKEY = "ReleaseVersion";
+        public const string IED_DISPLAY_NAME_REGKEY = "DisplayName";
+
+        /// <summary> Packages whose versions carry the mapped library versions. </summary>
+        public const string IEC_LIBRARY = "IEC61850_Library";
+        public const string ARCH = "ARCH";
+        public const string None = "None";
+        /// <summary> Appended to a variant name that groups several variants. </summary>
+        public const string treeViewGroupingExtension = "*";
+
+        /// <summary>
+        /// Registry values compared with these: the "on" value is also the default of the
+        /// auto-activation value; yesValue is compared with an upper-cased value and zeroValue
+        /// with a lower-cased one.
+        /// </summary>
+        public const string setLatestConnectivityPackagesValue = "1";
+        public const string isInvisibleValue = "1";
+        public const string nullValue = "";
+        public const string yesValue = "YES";
+        public const string zeroValue = "0";
+
+        /// <summary> Keys of the activation status lists its caller hands in. </summary>
+        public const string NOTDEPLOYED = "not-installed-list";
+        public const string DPLOYED = "active-list";
+        #endregion
+
     }
 }

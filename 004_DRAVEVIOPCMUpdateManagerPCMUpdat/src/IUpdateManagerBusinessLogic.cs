@@ -73,8 +73,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces
         /// </summary>
         NotSpecified,
         NoProxy,
-        DetectAutomatically,
-        SetManually
+        /// <summary>
+        /// The settings file stores the names the settings screen writes (NoProxy, DetectOurProxy,
+        /// UseManual); the other names are aliases that read the same.
+        /// </summary>
+        DetectOurProxy,
+        UseManual,
+        DetectAutomatically = DetectOurProxy,
+        SetManually = UseManual,
+        None = NotSpecified,
+        Default = NoProxy,
+        AutoDetect = DetectOurProxy,
+        Automatic = DetectOurProxy,
+        Manual = UseManual,
+        ManualProxyConfiguration = UseManual
     }
 
     public enum UpdateItemType
@@ -90,6 +102,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces
         ConnectivityPackage,
         ConnectivityPackageModule,
         ToolComponent,
-        Category
+        Category,
+        CATEGORY = Category,
+        CONFIGURATION = ConnectivityPackage,
+        CONFIGURATION_ENTITY = ConnectivityPackageModule,
+        Tool = Product,
+        Framework = ToolComponent,
+        ServiceTool = ToolComponent
     }
 }

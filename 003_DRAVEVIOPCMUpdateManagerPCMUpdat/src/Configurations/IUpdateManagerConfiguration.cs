@@ -1,25 +1,40 @@
 using System;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerFramework;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
 {
     public enum UpdateManagerConfigurationType
     {
         None,
-        PCMProducts,
-        SABProducts,
-        IEDProducts,
-        PCMConnDependencyMatrix,
-        GeneralProducts,
-        UpdateManagerUpdates,
-        UpdateManagerSettings,
-        UpdateFilesConfiguration,
-        ConnPackGroupVersionMap,
-        ConnPackIEDTypeMap,
         /// <summary>
-        /// Each value names one kind of configuration file the update manager loads or saves.
+        /// Each value names one kind of configuration file the update manager loads or saves. The
+        /// name a configuration class sets for itself comes first, so it is the one written to
+        /// its file; the names the master list uses are aliases of the same value.
         /// </summary>
-        NewsUpdates
+        PCMProductConfigurationType,
+        PCMProducts = PCMProductConfigurationType,
+        PCMProduct = PCMProductConfigurationType,
+        SABProductConfigurationType,
+        SABProducts = SABProductConfigurationType,
+        SABProduct = SABProductConfigurationType,
+        IEDProducts,
+        PCMConnPackDependencyMatrix,
+        PCMConnDependencyMatrix = PCMConnPackDependencyMatrix,
+        GeneralProductUpdates,
+        GeneralProducts = GeneralProductUpdates,
+        GeneralProduct = GeneralProductUpdates,
+        UpdateManagerUpdates,
+        UpdateManagerFile = UpdateManagerUpdates,
+        UpdateSettings,
+        UpdateManagerSettings = UpdateSettings,
+        UpdateFiles,
+        UpdateFilesConfiguration = UpdateFiles,
+        ConnPackGroupVersionMapping,
+        ConnPackGroupVersionMap = ConnPackGroupVersionMapping,
+        ConnPackIEDTypeMap,
+        ConnPackGroupIEDMap = ConnPackIEDTypeMap,
+        NewsUpdates,
+        NewsUpdateFile = NewsUpdates,
+        PCMConnPackManagerConfigurationType
     }
 
     public enum InstalledStatus
@@ -63,7 +78,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         /// It indicates that the product needs to be installed freshly or upgraded-to.
         /// Existing versions will not be uninstalled.
         /// </summary>
-        MsiUpdate
+        MsiUpdate,
+
+        SoftwarePackageDownload = DownloadOnly
     }
 
     /// <summary>
@@ -77,13 +94,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
 
         Seperate,
 
-        Mixed
+        Mixed,
+
+        ConnectivityPackge = Tightly,
+
+        IEDVariant = Seperate
     }
 
     public enum NewsFeedType
     {
         Text,
-        Link
+        Link,
+        Standard = Text,
+        Links = Link
     }
 
     public enum NewsMediaType
@@ -94,7 +117,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         Image,
         Gif,
         YoutubeVideo,
-        WebBrowser
+        WebBrowser,
+        /// <summary>
+        /// The text-only view of a news item.
+        /// </summary>
+        Text,
+        Neutral = None,
+        VIDEO = Video,
+        PHOTO = Image,
+        ImageFromPath = Image,
+        Images = WebBrowser,
+        ImageAndText = WebBrowser
     }
 
 }

@@ -1,4 +1,3 @@
-using DRAVEVIO.PCM.UpdateManager.Entities;
 using System;
 using System.Collections.Generic;
 using System.Xml.Schema;

@@ -1050,14 +1050,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
             if (catalogInfo == null)
             {
                 // A missing catalog counts as a failed check rather than as "skip verification".
-                throw new CatalogFileValidationException(string.Format(Resources.InvalidCatalogFileValidation, filepath));
+                throw new CatalogFileValidationException(string.Format(Dyn_PCMUpdateManagerBL.InvalidCatalogFileValidation, filepath));
             }
 
             // IsValidXml decides whether the file matches the catalog. Any false result stops the
             // caller before the file is parsed.
             if (!catalogInfo.IsValidXml(filepath))
             {
-                throw new CatalogFileValidationException(string.Format(Resources.FileHasInvalidHashValidation, filepath));
+                throw new CatalogFileValidationException(string.Format(Dyn_PCMUpdateManagerBL.FileHasInvalidHashValidation, filepath));
             }
         }
     }

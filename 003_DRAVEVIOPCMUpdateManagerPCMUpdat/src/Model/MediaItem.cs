@@ -40,7 +40,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
 
         
         ///To Control the visibility based on IE11 requirements
-        public Visibility MediaVisiblity { get; set; }
+        public Visibility MediaVisiblity
+        {
+            get { return (Visibility)mMediaVisibility; }
+            set { mMediaVisibility = (int)value; }
+        }
+
+        /// <summary>
+        /// Holds MediaVisiblity as a number (0, the default, is Visibility.Visible), so that a
+        /// MediaItem can be made where WPF is absent; only the property itself touches the WPF type.
+        /// </summary>
+        private int mMediaVisibility;
 
         /// <summary>
         /// When no internet connection is available but a downloaded image exists, this is set to

@@ -160,13 +160,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
                 {
                     MediaLink = newsElement.MediaItemsList.FirstOrDefault().MediaLink,
                     MediaType = newsElement.MediaItemsList.FirstOrDefault().MediaType,
-                    MediaVisiblity = Visibility.Visible,
                     Height = newsElement.MediaItemsList.FirstOrDefault().Height,
                     Width = newsElement.MediaItemsList.FirstOrDefault().Width,                    
                     NewsCounter = newsElement.NewsCounter,
                     NetworkStatus = Helper.GetInternetConnectionStatus()
 
                 };
+                // The media of a new MediaItem is visible (Visibility.Visible is its default).
                 // Falls back to the cached image only for path-based images while offline.
                 if(mediaItemModel.MediaType == NewsMediaType.ImageFromPath && mediaItemModel.NetworkStatus == NewtworkStatus.InternetNotConnected)
                 {
@@ -181,7 +181,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
 
                 if (mediaItemModel.MediaType == NewsMediaType.Images || mediaItemModel.MediaType == NewsMediaType.Video)
                 {
-                    mediaItemModel.MediaVisiblity = Helper.IsIEVersionSupported() ? mediaItemModel.MediaVisiblity : Visibility.Collapsed;
+                    if (!Helper.IsIEVersionSupported())
+                    {
+                        CollapseMedia(mediaItemModel);
+                    }
                     string mediaTag = newsElement.MediaItemsList.FirstOrDefault().MediaTag;
                     if (!(string.IsNullOrWhiteSpace(mediaTag)))
                     {
@@ -192,6 +195,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
                 }
                 mediaItemCollection.Add(mediaItemModel);
             } 
+        }
+
+        /// <summary>
+        /// Hides the media. The only member here that touches the WPF type, so the rest of the
+        /// collection runs where WPF is absent.
+        /// </summary>
+        private static void CollapseMedia(Model.MediaItem mediaItem)
+        {
+            mediaItem.MediaVisiblity = Visibility.Collapsed;
         }
     }
 }

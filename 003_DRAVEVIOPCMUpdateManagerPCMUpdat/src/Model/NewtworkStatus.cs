@@ -8,6 +8,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
 
         Disconnected,        // No network connection to the web URL
 
-        Offline              // User set the application to offline from the main dialog earlier
+        Offline,             // User set the application to offline from the main dialog earlier
+
+        Available = Connected,
+        InternetConnected = Connected,
+        NotConnected = Disconnected,
+        InternetNotConnected = Disconnected
     }
 }

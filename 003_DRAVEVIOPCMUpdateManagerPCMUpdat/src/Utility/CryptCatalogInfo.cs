@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Properties;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 {
@@ -27,7 +28,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             CryptThumPrints = CryptCatalog.GetCryptMembers(catalogFilePath) as List<CryptThumbPrintInfo>;
 
-            IsCatalogValid = File.ReadLines(CatalogPath).Any(x => x.Trim().StartsWith(Dyn_PCMUpdateManagerBL.SHA256));
+            IsCatalogValid = File.ReadLines(CatalogPath).Any(x => x.Trim().StartsWith(Resources.SHA256));
         }
 
         /// <summary>
