@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace DRAVEVIO.PCM.UpdateManager.Tests
+{
+    /// <summary>
+    /// Closes every Windows Forms window (message boxes included) that opens while it lives, so a
+    /// job that shows a message does not wait for a user; records each window's text.
+    /// </summary>
+    public sealed class DialogCloser : IDisposable
+    {
+        private readonly List<string> mShown = new List<string>();
+        private volatile bool mStop;
+        private readonly Thread mThread;
+
+        public DialogCloser()
+        {
+            mThread = new Thread(CloseLoop) { IsBackground = true };
+            mThread.Start();
+        }
+
+        /// <summary>Caption and text of each window closed, as "caption: text".</summary>
+        public IList<string> Shown
+        {
+            get { lock (mShown) { return mShown.ToList(); } }
+        }
+
+        private void CloseLoop()
+        {
+            while (!mStop)
+            {
+                Thread.Sleep(100);
+                try
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        // Mono's message box keeps its text in a private field.
+                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        lock (mShown)
+                        {
+                            mShown.Add(form.Text + ": " + (text == null ? string.Empty : text.GetValue(form)));
+                        }
+                        form.BeginInvoke((Action)form.Close);
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The form list changed while it was read, or a form was not ready; next round.
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            mStop = true;
+            mThread.Join();
+        }
+    }
+}
