@@ -34,6 +34,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
                 // Any failure shows the message and falls through to the -1 exit code.
                 MessageBox.Show(Dyn_UpdateManagerResource.InstallAndActiveConnPacks, ex.Message ,MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+            finally
+            {
+                // Its download and install threads keep the process alive until it is disposed.
+                installConnpacksFromPCM?.Dispose();
+            }
             return -1;
         }
 
