@@ -17,5 +17,24 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public const string ImageSourceParameter = "{source}";
         #endregion
+
+        #region Download and install
+        /// <summary>
+        /// Windows Installer property that names a package's response file.
+        /// </summary>
+        public const string ResponseFile = "RESPONSEFILE";
+        /// <summary>
+        /// Format of one byte of a package's SHA-256 hash as the update files write it.
+        /// </summary>
+        public const string Hex_Format_String = "x2";
+        /// <summary>
+        /// Extension of the installer log written beside a package.
+        /// </summary>
+        public const string PackageLogExtension = ".log";
+        /// <summary>
+        /// Disk space an installed package takes, as a multiple of its download size.
+        /// </summary>
+        public const double Uncompressed_Size_Ratio = 3;
+        #endregion
     }
 }

@@ -75,7 +75,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <summary>
         /// Displays Full UI to users
         /// </summary>
-        FullUI
+        FullUI,
+
+        Basic = BasicUI,
+        SilentWithInstallationProcess = BasicUI
     }
 
     /// <summary>
@@ -92,7 +95,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <summary>
         /// Displays Full UI to users
         /// </summary>
-        Full = 0
+        Full = 0,
+
+        Silent = NoUI,
+        Basic = Full
     }
 
     public enum ExeInstallOption
@@ -120,7 +126,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         VerboseOutput,
         ExtraDebugInfo,
         AppendToLogFile,
-        LogAll
+        LogAll,
+        Verbose = VerboseOutput
     }
     /// <summary>
     /// Same numbering as ExeDisplayOptions, with Full as 0 and the default.
@@ -135,13 +142,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <summary>
         /// Displays Full UI to users
         /// </summary>
-        Full = 0
+        Full = 0,
+
+        Quiet = NoUI,
+        Unattended = Full
     }
 
     public enum HotFixInstallOption
     {
         Install,
-        UnInstall
+        UnInstall,
+        Uninstall = UnInstall
     }
 
     public enum ExeLoggingOptions
@@ -159,7 +170,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         VerboseOutput,
         ExtraDebugInfo,
         AppendToLogFile,
-        LogAll
+        LogAll,
+        Verbose = VerboseOutput
     }
 
     /// <summary>
@@ -188,7 +200,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         AdvertiseAll,
         InstallUpdate,
         UninstallUpdate,
-        Repair
+        Repair,
+        Reinstall = Repair,
+        Update = InstallUpdate
     }
 
     /// <summary>
@@ -206,14 +220,31 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         InstallEXE, //-> Fresh Installation
         UninstallEXE, //-> Already Installed
         InstallMsiUpdate,   //-> Fresh Installation
-        UninstallMsiUpdate  //-> Already Installed
+        UninstallMsiUpdate,  //-> Already Installed
+
+        // Names the command builders, the install manager's caller and the UI use.
+        MsiInstall = Install,
+        HotfixInstall = InstallHotFix,
+        ExeInstall = InstallEXE,
+        MsiPatch = InstallMsiUpdate,
+        NoInstall = DownloadOnly,
+        None = DownloadOnly,
+        install = Install,
+        reinstall = Repair,
+        /// <summary>
+        /// MultiFileInstallManager settles these commands itself (deletes or keeps the file and
+        /// counts them done) and never queues them for the installer: the download-only kind.
+        /// </summary>
+        uninstall = DownloadOnly
     }
 
     public enum MsiProductAdvertise
     {
         None,
         Transform,
-        LanguageID
+        LanguageID,
+        Advertised = Transform,
+        Language = LanguageID
     }
 
     public enum MsiRestartOptions
@@ -221,7 +252,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         None,
         NoRestart,
         PromptRestart,
-        ForceRestart
+        ForceRestart,
+        Suppress = NoRestart,
+        Prompt = PromptRestart,
+        Force = ForceRestart
     }
 
     /// <summary>
@@ -238,28 +272,76 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         Failed,
         FailedToDownload,
         SignatureVerificationFailed,
-        FailedToInstallRetiredConnpack
+        FailedToInstallRetiredConnpack,
+        /// <summary>
+        /// The package file is not there to install (MultiFileInstallManager).
+        /// </summary>
+        alreadyReplaced,
+
+        // Names the install manager, MultiFileInstallManager and the UI use for the same states.
+        DownloadPending = NotStarted,
+        ItemToDownload = NotStarted,
+        Pending = Ready,
+        InProgress = OnGoing,
+        success = Success,
+        Completed = Success,
+        Failure = Failed,
+        InstallFailure = Failed,
+        criticalError = Failed,
+        GenericFileNotFoundError = FailedToDownload,
+        InstallFailureSinceDownloadFailed = FailedToDownload,
+        GenericFilesNotSignedAndDenied = SignatureVerificationFailed,
+        invalidCommand = FailedToInstallRetiredConnpack,
+        ConnpackRetiredSinceDownloadFailed = FailedToInstallRetiredConnpack
     }
 
+    /// <summary>
+    /// MultiFileDownloadManager starts only commands in NotStarted (its Null); MultiFileInstallManager
+    /// marks an item it wants downloaded "success" and one already on disk "alreadyDownloaded", and
+    /// installs only items in that state, which is also what a finished download (Done) leaves.
+    /// </summary>
     public enum MultiFileDownloadResult
     {
         NotStarted,
         Downloading,
         Success,
         Failed,
-        Cancelled
+        Cancelled,
+        InterruptedByUser,
+        inadequateDiskSpace,
+        invalidCommand,
+
+        Null = NotStarted,
+        DownloadPending = NotStarted,
+        Idle = NotStarted,
+        success = NotStarted,
+        downloading = Downloading,
+        Done = Success,
+        alreadyDownloaded = Success,
+        Error = Failed,
+        DownloadCancelled = Cancelled,
+        DownloadCancelledManually = InterruptedByUser
     }
 
     public enum MultiFileInstallStatus
     {
         Success,
-        Failed
+        Failed,
+        success = Success,
+        criticalError = Failed
     }
 
+    /// <summary>
+    /// Download progress reports leave the operation unset, so Download is 0.
+    /// </summary>
     public enum OperationType
     {
         Download,
         Install,
-        Uninstall
+        Uninstall,
+        downloadOnly = Download,
+        downloadAndInstall = Install,
+        uninstallOnly = Uninstall,
+        Uninstallation = Uninstall
     }
 }

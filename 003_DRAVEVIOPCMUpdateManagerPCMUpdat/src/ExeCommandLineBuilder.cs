@@ -47,12 +47,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         public string GetExeCommandLine()
         {
             StringBuilder lCommandLine = new StringBuilder();
-            // Full display adds " /qn ". Basic and any other value add no display switch.
+            // No UI (Silent) adds " /qn ". Basic (Full) and any other value add no display switch.
             switch (mDisplayOption)
             {
                 case ExeDisplayOptions.Basic:
                     break;
-                case ExeDisplayOptions.Full:
+                case ExeDisplayOptions.NoUI:
                     lCommandLine.Append(" /qn ");
                     break;
                 default:

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using System.Xml.Linq;
-using DRAVEVIOEngg.Common;
-using DRAVEVIOEngg.Configuration;
-using DRAVEVIOEngg.Diagnostics;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 {
@@ -159,8 +156,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             // The getter throws KeyNotFoundException until a value has been set, and it throws
             // NullReferenceException if OptionalPrameters was replaced with null.
-            get { return OptionalPrameters[PCMConstants.ResponseFile]; }
-            set { OptionalPrameters[PCMConstants.ResponseFile] = value; }
+            get { return OptionalPrameters[Constants.ResponseFile]; }
+            set { OptionalPrameters[Constants.ResponseFile] = value; }
         }
 
         #endregion Parameters
@@ -177,8 +174,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             //INITIALISING DEFAULT OPTIONS
             ProductAdvertise = default(MsiProductAdvertise);
-            // Only NoUI, BasicUI, ReducedUI and FullUI add a letter after "/q". Basic is not one
-            // of those cases, so with this default the UI switch is just "/q".
+            // Basic is BasicUI, so with this default the UI switch is "/qb".
             DisplayOptions = MsiDisplayOptions.Basic;
             RestartOptions = MsiRestartOptions.None;
 
@@ -205,7 +201,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     UpdateFiles = new List<string>();
                     break;
                 case MsiInstallOptions.Repair:
-                    // These four flags are written as the letters o, u, m and s after "/fva". A
+                    // These four flags are written as the letters o, u, m and s after "/f". A
                     // HashSet keeps each flag once, but its enumeration order, and so the order of
                     // the letters, is not guaranteed.
                     RepairOptions.Add(MsiRepairOptions.OlderVersionInstalled);
@@ -374,9 +370,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         private void PopulateParametersForRepair(StringBuilder commandLine)
         {
-            // The letters appended after this switch are the chosen repair flags. Enum values
-            // without a case add no letter, and an empty set leaves "/fva" alone.
-            commandLine.Append("/fva ");
+            // The letters appended to this switch are the chosen repair flags. Enum values
+            // without a case add no letter, and an empty set leaves "/f" alone.
+            commandLine.Append("/f");
             foreach (MsiRepairOptions option in RepairOptions)
             {
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Net.BITS;
 using System.Threading;
-using DRAVEVIO.PCM.UpdateManager.BaseData;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 
@@ -388,7 +387,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             JobProxySettings jobProxySettings = null;
 
-            string jobNamespacePrefix = "DownloadActivity-";
+            string jobNamespacePrefix = DOWNLOAD_JOB_NAME;
             Job currentDownloadJob = new Job(jobNamespacePrefix + downLoadCommand.UpdateItem.DownloadID,
                 JobType.Download);
 
@@ -409,12 +408,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             currentDownloadJob.Priority = downLoadCommand.DownloadPriority;
 
             // Check default Proxy setting
-            if (currentConfiguration.CurrentProxySetting == ProxySetting.AutoDetect)
+            if (currentConfiguration.CurrentProxySetting == ProxySettings.AutoDetect)
             {
                 jobProxySettings = new JobProxySettings(ProxyUsage.AutoDetect, null, null);
                 currentDownloadJob.ProxySettings = jobProxySettings;
             }
-            else if (currentConfiguration.CurrentProxySetting == ProxySetting.ConfiguredProxy)
+            else if (currentConfiguration.CurrentProxySetting == ProxySettings.SetManually)
             {
                 jobProxySettings = new JobProxySettings(ProxyUsage.Override, currentConfiguration.ProxyAddress, null);
                 currentDownloadJob.ProxySettings = jobProxySettings;
@@ -543,7 +542,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     ErrorSeverity.Debug);
             }
         }
-        private void ManagerOnError(object sender, JobErrorEventArgs e)
+        private void ManagerOnJobError(object sender, JobErrorEventArgs e)
         {
             // On the first error, the job is retried at Foreground priority. An error on a job
             // that is already at Foreground priority cancels the download.
