@@ -35,6 +35,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// Disk space an installed package takes, as a multiple of its download size.
         /// </summary>
         public const double Uncompressed_Size_Ratio = 3;
+        /// <summary>
+        /// A variant's folder is its VariantType with ApplicationPathSeparator replaced by
+        /// OverallPathSeparator, for install as for uninstall ("BaseVariant" gives "Base_").
+        /// </summary>
+        public const string ApplicationPathSeparator = "Variant";
+        public const string OverallPathSeparator = "_";
         #endregion
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Properties;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 {
@@ -343,7 +344,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 						{
 							//If install doesnt complete within given timeframe, kill the process and Notify User
 							p.Kill();
-							throw new ApplicationException(FailureMessages.InstallTimeout);
+							throw new ApplicationException(Resources.InstallTimeout);
 						}		
 
 						msiCommand.InstallStatus = InstallResult.Success;
@@ -391,14 +392,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 						return true;
 					}
 
-					var validationFailedMsg = string.Format(CultureInfo.InvariantCulture, Resource.CertificateValidationFailed, Path.GetFileName(filePath));
+					var validationFailedMsg = string.Format(CultureInfo.InvariantCulture, Dyn_PCMUpdateManagerBL.CertificateValidationFailed, Path.GetFileName(filePath));
 					var logger = new ExceptionHandler.FileLogger();
 					logger.LogValidateServerFileMessage(validationFailedMsg);
 				}
 			}
 			catch (Exception ex)
 			{
-				this.exceptionHandler.LogMessage(ex, Resource.CommonInstallManagerEvent, CommonInstallManagerEvent, PCMUpdateManagerInterfaces.ErrorSeverity.High);
+				this.exceptionHandler.LogMessage(ex, Resources.CommonInstallManagerEvent, CommonInstallManagerEvent, ExceptionHandler.ErrorSeverity.High);
 			}
 
 			return false;

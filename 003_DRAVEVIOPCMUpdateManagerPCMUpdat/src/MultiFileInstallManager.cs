@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Security.Cryptography;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Properties;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 {
@@ -128,7 +129,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     this.RegisterEvents(true);
                     this.m_dicAllCommands = commands;
                     this.m_eOperationType = OperationType.uninstallOnly;
-                    NotifyProgress(PCMUpdateManagerBL.VerifyAvailablePackages);
+                    NotifyProgress(Dyn_PCMUpdateManagerBL.VerifyAvailablePackages);
                     this.m_eDownloadState = DownloadState.Uninstall;
                     this.StartUninstallation();
                 }
@@ -136,7 +137,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             catch (Exception objE)
             {
                 this.RegisterEvents(false);
-                NotifyProgress(PCMUpdateManagerBL.MulFFailed);
+                NotifyProgress(Dyn_PCMUpdateManagerBL.MulFFailed);
                 if (this.MultiFileCompleteEvent != null)
                 {
                     MultiFileInstallManagerCompletedEventArg objArgs = new MultiFileInstallManagerCompletedEventArg();
@@ -147,7 +148,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 this.LogSessionHistory();
                 this.m_eDownloadState = DownloadState.Ready;
-                this.m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiUninstallItems, PCMUpdateManagerBL.MulFFailed, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                this.m_objExceptionHandler.LogMessage(objE, Resources.MultiUninstallItems, Dyn_PCMUpdateManagerBL.MulFFailed, ErrorSeverity.CriticalError);
             }
         }
         /// <summary>
@@ -175,7 +176,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         this.m_iDownloadCompletedCount = 0;
                     }
                     m_ulTotalDownloadSize = 0;
-                    NotifyProgress(PCMUpdateManagerBL.VerifyAvailablePackages);
+                    NotifyProgress(Dyn_PCMUpdateManagerBL.VerifyAvailablePackages);
                     // CheckDownloadedFiles sets each command's status. Here, success means a
                     // download is still needed; those commands are collected, and their sizes in
                     // MB are summed for the space checks and progress.
@@ -192,7 +193,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     if (this.m_dicDownloadCommands.Count > 0)
                     {
                         IsInstallonSelectionAvailable = true;
-                        NotifyProgress(PCMUpdateManagerBL.MulFCheckDownloadSpace);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCheckDownloadSpace);
                         // On failure this method has already reset the state, detached the
                         // handlers, raised the offline completion event and logged, so a plain
                         // return is enough.
@@ -203,7 +204,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         bool isDownloadSpaceAvailable = this.IsDownloadSpaceAvailable(m_ulTotalDownloadSize, m_currentConfiguration.SparedFilesLocation);
                         if (isDownloadSpaceAvailable)
                         {
-                            NotifyProgress(PCMUpdateManagerBL.MulFCheckInstallDiskSpace);
+                            NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCheckInstallDiskSpace);
                             // Install space is checked only when something will be installed. For
                             // download only, the flag keeps its initial true.
                             if (this.m_eOperationType != OperationType.downloadOnly)
@@ -217,14 +218,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             // thread and the completion handling see Download as soon as the first
                             // job reports.
                             this.m_eDownloadState = DownloadState.Download;
-                            string strStatusMsg = String.Format(PCMUpdateManagerBL.MulFDownloading, 0);
+                            string strStatusMsg = String.Format(Dyn_PCMUpdateManagerBL.MulFDownloading, 0);
                             NotifyProgress(strStatusMsg);
                             if (this.MultiFileJobProgressEvent != null)
                             {
                                 if (!this.m_IsAbortDownloadInstall)
                                 {
                                     MultiFileInstallManagerProgressEventArg objArgs = new MultiFileInstallManagerProgressEventArg();
-                                    objArgs.CurrentDownloadSpeed = PCMUpdateManagerBL.MsgSpeedUnknown;
+                                    objArgs.CurrentDownloadSpeed = Dyn_PCMUpdateManagerBL.MsgSpeedUnknown;
                                     objArgs.TotalDownloadSizeInMB = m_ulTotalDownloadSize;
                                     objArgs.DownloadCompletedCount = this.m_iDownloadCompletedCount;
                                     objArgs.TotalTransferredInMB = 0;
@@ -239,7 +240,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                     else if (this.m_eOperationType != OperationType.downloadOnly)
                     {
-                        NotifyProgress(PCMUpdateManagerBL.MulFCheckInstallDiskSpace);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCheckInstallDiskSpace);
                         if (IsInstallSpaceAvailable(this.m_dicAllCommands, m_ulTotalDownloadSize, m_currentConfiguration.SparedFilesLocation) == true)
                         {
                             this.m_eDownloadState = DownloadState.Install;
@@ -249,7 +250,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     else
                     {
                         this.RegisterEvents(false);
-                        NotifyProgress(PCMUpdateManagerBL.MulFCompleted);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
                             MultiFileInstallManagerCompletedEventArg objArgs = new MultiFileInstallManagerCompletedEventArg();
@@ -266,7 +267,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             catch (Exception objE)
             {
                 this.RegisterEvents(false);
-                NotifyProgress(PCMUpdateManagerBL.MulFFailed);
+                NotifyProgress(Dyn_PCMUpdateManagerBL.MulFFailed);
                 if (this.MultiFileCompleteEvent != null)
                 {
                     MultiFileInstallManagerCompletedEventArg objArgs = new MultiFileInstallManagerCompletedEventArg();
@@ -277,7 +278,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 this.LogSessionHistory();
                 this.m_eDownloadState = DownloadState.Ready;
-                m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiDownloadInstallItems, PCMUpdateManagerBL.MulFFailed, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, Resources.MultiDownloadInstallItems, Dyn_PCMUpdateManagerBL.MulFFailed, ErrorSeverity.CriticalError);
             }
 
         }
@@ -350,12 +351,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             {
                 this.m_iInstallCompletedCount = 0;
                 this.MarkUninstallCommands();
-                strStatusMsg = PCMUpdateManagerBL.UninstallationPreparation;
+                strStatusMsg = Dyn_PCMUpdateManagerBL.UninstallationPreparation;
                 if (this.m_dicAllCommands.Count > 0)
                 {
                     // The number shown is the next item, one based. For example, 1 of 4 already
                     // done shows 2 of 4.
-                    strStatusMsg = String.Format(PCMUpdateManagerBL.MulFUninstall,
+                    strStatusMsg = String.Format(Dyn_PCMUpdateManagerBL.MulFUninstall,
                         this.m_iInstallCompletedCount + 1, this.m_dicAllCommands.Count);
                     NotifyProgress(strStatusMsg);
                 }
@@ -383,7 +384,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     if (this.m_dicAllCommands.Count != 0)
                     {
-                        NotifyProgress(PCMUpdateManagerBL.MulFCompleted);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
                             if (!this.m_IsAbortDownloadInstall)
@@ -408,20 +409,21 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         /// <summary>
         /// Works out which commands can be installed and reports the starting progress. It finishes
-        /// at once when nothing remains, otherwise it queues the rest. Commands with download
-        /// status inadequateDiskSpace or invalidCommand are left out of the installable total.
+        /// at once when nothing remains, otherwise it queues the rest. Commands whose package is not
+        /// on disk (retired, failed, cancelled or rejected downloads) are left out of the
+        /// installable total.
         /// </summary>
         private void StartInstallation()
         {
             if (this.m_eDownloadState == DownloadState.Install)
             {
                 this.m_iInstallCompletedCount = 0;
-                int iSkippedCommandsCount = (from x in this.m_dicAllCommands where ((x.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.inadequateDiskSpace) || (x.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.invalidCommand)) select x).Count();
+                int iSkippedCommandsCount = (from x in this.m_dicAllCommands where x.Value.DownloadCommand.DownloadStatus != MultiFileDownloadResult.alreadyDownloaded select x).Count();
 
                 // Update-type items whose package file already exists are taken as already applied
                 // and used as the starting position. For example, 1 such item of 4 installable
                 // ones shows "2 of 4" and 25 percent.
-                int iReplacedCommandsCount = (from x in this.m_dicAllCommands where ((x.Value.DownloadCommand.UpdateItem.Type == UpdateType.Update) && (System.IO.File.Exists(x.Value.MsiFilePath))) select x).Count();
+                int iReplacedCommandsCount = (from x in this.m_dicAllCommands where ((x.Value.DownloadCommand.UpdateItem.Type == Configurations.UpdateType.MsiUpdate) && (System.IO.File.Exists(x.Value.MsiFilePath))) select x).Count();
 
                 int iCurrentInstallableCommandsCount = this.m_dicAllCommands.Count - iSkippedCommandsCount;
 
@@ -429,11 +431,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // raises m_iInstallCompletedCount for the items it settles here.
                 PrepareInstallCommands();
 
-                string strStatusMsg = PCMUpdateManagerBL.InstallationPreparation;
+                string strStatusMsg = Dyn_PCMUpdateManagerBL.InstallationPreparation;
 
                 if (iCurrentInstallableCommandsCount > 0)
                 {
-                    strStatusMsg = String.Format(PCMUpdateManagerBL.MulFInstall,
+                    strStatusMsg = String.Format(Dyn_PCMUpdateManagerBL.MulFInstall,
                                                      iReplacedCommandsCount + 1, iCurrentInstallableCommandsCount);
                     NotifyProgress(strStatusMsg);
                 }
@@ -456,7 +458,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     if (this.m_dicAllCommands.Count != 0)
                     {
-                        NotifyProgress(PCMUpdateManagerBL.MulFCompleted);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
                             if (!this.m_IsAbortDownloadInstall)
@@ -478,7 +480,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // skipped, the run ends as a critical error instead of queuing an empty set.
                 if (iSkippedCommandsCount > 0 && this.m_dicAllCommands.Count == iSkippedCommandsCount + this.m_iInstallCompletedCount)
                 {
-                    NotifyProgress(PCMUpdateManagerBL.MulFFailed);
+                    NotifyProgress(Dyn_PCMUpdateManagerBL.MulFFailed);
                     if (this.MultiFileCompleteEvent != null)
                     {
                         if (!this.m_IsAbortDownloadInstall)
@@ -500,8 +502,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         }
 
         /// <summary>
-        /// Only Cumulative, Enhanced, Main and SecurityCU items that do not need the Update Manager
-        /// to restart itself are passed to the install manager. A failure on one item is logged,
+        /// Only commands with something to run (not download-only) that do not need the Update
+        /// Manager to restart itself are passed to the install manager. A failure on one item is logged,
         /// and the loop moves on to the next.
         /// </summary>
         private void QueueUninstallCommands()
@@ -515,10 +517,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         MultiFileInstallManagerCommand objCmd = m_dicAllCommands[objKey];
 
 
-                        if ((objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.Cumulative) ||
-                           (objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.Enhanced) ||
-                           (objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.Main) ||
-                           (objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.SecurityCU))
+                        if (objCmd.InstallCommand != InstallCommands.DownloadOnly)
                         {
                             if (!objCmd.DownloadCommand.UpdateItem.IsAutoRestartOfUMRequired)
                             {
@@ -530,14 +529,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 catch (Exception objE)
                 {
-                    this.m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiInstallingThread, PCMUpdateManagerBL.MulInstMsg, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                    this.m_objExceptionHandler.LogMessage(objE, Resources.MultiInstallingThread, Resources.MulInstMsg, ErrorSeverity.CriticalError);
                 }
             }
         }
 
         /// <summary>
         /// Only items that are already on disk or explicitly marked install or reinstall are
-        /// considered. Among those, the same four types are queued, and items needing an Update
+        /// considered. Among those, the same commands as for uninstall are queued, and items needing an Update
         /// Manager restart are not. Anything else is marked alreadyReplaced and never queued.
         /// </summary>
         private void QueueInstallCommands()
@@ -551,13 +550,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         MultiFileInstallManagerCommand objCmd = this.m_dicAllCommands[objKey];
 
                         if (objCmd.DownloadCommand.DownloadStatus == MultiFileDownloadResult.alreadyDownloaded ||
-                            objCmd.InstallCommand == InstallCommandType.install ||
-                            objCmd.InstallCommand == InstallCommandType.reinstall)
+                            objCmd.InstallCommand == InstallCommands.install ||
+                            objCmd.InstallCommand == InstallCommands.reinstall)
                         {
-                            if ((objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.Cumulative) ||
-                               (objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.Enhanced) ||
-                               (objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.Main) ||
-                               (objCmd.DownloadCommand.UpdateItem.Type == DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.UpdateType.SecurityCU))
+                            if (objCmd.InstallCommand != InstallCommands.DownloadOnly)
                             {
                                 if (!objCmd.DownloadCommand.UpdateItem.IsAutoRestartOfUMRequired)
                                 {
@@ -575,7 +571,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 catch (Exception objE)
                 {
-                    this.m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiInstallingThread, PCMUpdateManagerBL.MulInstMsg, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                    this.m_objExceptionHandler.LogMessage(objE, Resources.MultiInstallingThread, Resources.MulInstMsg, ErrorSeverity.CriticalError);
                 }
             }
         }
@@ -592,7 +588,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     MultiFileInstallManagerCommand objCmd = this.m_dicAllCommands[objKey];
 
-                    if (objCmd.InstallCommand == InstallCommandType.uninstall)
+                    if (objCmd.InstallCommand == InstallCommands.uninstall)
                     {
                         if (System.IO.File.Exists(objCmd.MsiFilePath))
                         {
@@ -623,7 +619,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 if (!this.m_IsAbortDownloadInstall)
                 {
                     MultiFileInstallManagerCommand objCmd = this.m_dicAllCommands[objKey];
-                    if (objCmd.InstallCommand == InstallCommandType.uninstall)
+                    if (objCmd.InstallCommand == InstallCommands.uninstall)
                     {
                         if (System.IO.File.Exists(objCmd.MsiFilePath))
                         {
@@ -682,7 +678,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     if (System.IO.File.Exists(objCmd.DownloadFilesMap[strKey]))
                     {
                         strFilePath = objCmd.DownloadFilesMap[strKey];
-                        isDownloadRequired = IsDownloadRequired(objCmd, strFilePath);
+                        isDownloadRequired = IsHashMismatch(objCmd, strFilePath);
                     }
                     else
                     {
@@ -770,7 +766,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         private void SetUninstallLogFile(MultiFileInstallManagerCommand objCmd)
         {
-            string logFileName = String.Format(PCMUpdateManagerBL.UninstallLogFileName, Path.GetFileNameWithoutExtension(objCmd.MsiFilePath));
+            string logFileName = String.Format(Dyn_PCMUpdateManagerBL.UninstallLogFileName, Path.GetFileNameWithoutExtension(objCmd.MsiFilePath));
             string strLogFilePath = System.IO.Path.Combine(m_currentConfiguration.LogFilesLocation, logFileName);
             if (System.IO.File.Exists(strLogFilePath))
             {
@@ -814,7 +810,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
             catch (Exception objE)
             {
-                m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiFileInstallManager_CommandCompleted, PCMUpdateManagerBL.MulIsmMsg + objCmd.UpdateItem.DownloadID.ToString(), DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, Resources.MultiFileInstallManager_CommandCompleted, Resources.MulIsmMsg + objCmd.UpdateItem.DownloadID.ToString(), ErrorSeverity.CriticalError);
             }
         }
 
@@ -834,7 +830,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
             catch (Exception objE)
             {
-                m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.InstallManager_CommandCompleted, PCMUpdateManagerBL.IsmMsg + objCmd.DownloadCommand.UpdateItem.DownloadID.ToString(), DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, Resources.InstallManager_CommandCompleted, Resources.IsmMsg + objCmd.DownloadCommand.UpdateItem.DownloadID.ToString(), ErrorSeverity.CriticalError);
             }
         }
 
@@ -850,9 +846,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             try
             {
-                // These two are declared outside the loop, so each keeps the last item dequeued
-                // until a newer one replaces it. Each pass takes at most one item from each queue,
-                // and only the one that matches m_eDownloadState is handled.
+                // Each pass takes at most one item from each queue, and only the one that matches
+                // m_eDownloadState is handled.
                 MultiFileDownloadCommand objDwnldCommand = null;
                 MultiFileInstallManagerCommand objInstCommand = null;
 
@@ -860,6 +855,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     try
                     {
+                        objDwnldCommand = null;
+                        objInstCommand = null;
                         lock (m_lockObj)
                         {
                             // This is the other half of the handshake in AbortDownloadInstall.
@@ -909,14 +906,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     catch (Exception objE)
                     {
                         this.m_eDownloadState = DownloadState.Ready;
-                        m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiFileInstallManager_BackgroundThreadWorker, PCMUpdateManagerBL.MsgComError, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                        m_objExceptionHandler.LogMessage(objE, Resources.MultiFileInstallManager_BackgroundThreadWorker, Resources.MsgComError, ErrorSeverity.CriticalError);
                     }
                 }
             }
             catch (Exception objE)
             {
                 this.m_eDownloadState = DownloadState.Ready;
-                m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiFileInstallManager_BackgroundThreadWorker, PCMUpdateManagerBL.MsgComError, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, Resources.MultiFileInstallManager_BackgroundThreadWorker, Resources.MsgComError, ErrorSeverity.CriticalError);
             }
         }
 
@@ -948,6 +945,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         private void OnDownloadCommandCompleted(MultiFileDownloadCommand objCommand)
         {
+            // A downloaded package is checked like one found on disk: when its SHA-256 differs from
+            // the update file's, it is deleted and not installed.
+            if (objCommand.DownloadStatus == MultiFileDownloadResult.Done && this.IsHashMismatch(objCommand, objCommand.DownloadFilesMap.Values.First()))
+            {
+                objCommand.DownloadStatus = MultiFileDownloadResult.Error;
+                System.IO.File.Delete(objCommand.DownloadFilesMap.Values.First());
+            }
             if (this.m_dicDownloadCommands.Keys.Contains(objCommand.UpdateItem.DownloadID))
             {
                 lock (this.m_countLock)
@@ -969,7 +973,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                     bool isEventHandlerAvailable = false;
                     this.RegisterEvents(false);
-                    NotifyProgress(PCMUpdateManagerBL.MulFCompleted);
+                    NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                     // The handler is copied to a local so that the null check and the call use the
                     // same delegate, even if a subscriber detaches in between.
                     MultiFileInstallCompleteEventHandler objHandler = this.MultiFileCompleteEvent;
@@ -1017,7 +1021,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                     // The status text is empty once the last item is done, so no "n of m" label
                     // shows past the end.
-                    string strStatusMsg = this.m_iInstallCompletedCount == this.m_dicAllCommands.Count ? string.Empty : String.Format(PCMUpdateManagerBL.MulFUninstall, this.m_iInstallCompletedCount + 1, this.m_dicAllCommands.Count);
+                    string strStatusMsg = this.m_iInstallCompletedCount == this.m_dicAllCommands.Count ? string.Empty : String.Format(Dyn_PCMUpdateManagerBL.MulFUninstall, this.m_iInstallCompletedCount + 1, this.m_dicAllCommands.Count);
                     NotifyProgress(strStatusMsg);
                     if (this.MultiFileJobProgressEvent != null)
                     {
@@ -1054,7 +1058,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     if (this.m_dicAllCommands.Count != 0)
                     {
-                        NotifyProgress(PCMUpdateManagerBL.MulFCompleted);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
                             if (!this.m_IsAbortDownloadInstall)
@@ -1073,7 +1077,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                 }
 
-                NotifyProgress(PCMUpdateManagerBL.MulFFailed);
+                NotifyProgress(Dyn_PCMUpdateManagerBL.MulFFailed);
                 if (this.MultiFileCompleteEvent != null)
                 {
                     if (!this.m_IsAbortDownloadInstall)
@@ -1139,7 +1143,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
             catch (Exception objE)
             {
-                m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.DeleteDownloadedFile, PCMUpdateManagerBL.MsgDelMsi, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, Resources.DeleteDownloadedFile, Resources.MsgDelMsi, ErrorSeverity.CriticalError);
             }
         }
         /// <summary>
@@ -1163,7 +1167,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         private void OnInstallCommandCompleted(MultiFileInstallManagerCommand objCmdCompleted)
         {
-            int iSkippedCommandsCount = (from x in this.m_dicAllCommands where ((x.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.inadequateDiskSpace) || (x.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.invalidCommand)) select x).Count();
+            int iSkippedCommandsCount = (from x in this.m_dicAllCommands where x.Value.DownloadCommand.DownloadStatus != MultiFileDownloadResult.alreadyDownloaded select x).Count();
             int iCurrentInstallableCommandsCount = this.m_dicAllCommands.Count - iSkippedCommandsCount;
             string strStatusMsg = string.Empty;
             if (objCmdCompleted != null)
@@ -1176,7 +1180,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         this.m_iInstallCompletedCount++;
                     }
                     // The status text is empty once the last installable item is done.
-                    strStatusMsg = this.m_iInstallCompletedCount == iCurrentInstallableCommandsCount ? string.Empty : String.Format(PCMUpdateManagerBL.MulFInstall, this.m_iInstallCompletedCount + 1, iCurrentInstallableCommandsCount);
+                    strStatusMsg = this.m_iInstallCompletedCount == iCurrentInstallableCommandsCount ? string.Empty : String.Format(Dyn_PCMUpdateManagerBL.MulFInstall, this.m_iInstallCompletedCount + 1, iCurrentInstallableCommandsCount);
                     NotifyProgress(strStatusMsg);
                     if (this.MultiFileJobProgressEvent != null)
                     {
@@ -1202,7 +1206,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 foreach (var objKey in this.m_dicAllCommands.Keys)
                 {
                     var objCmd = this.m_dicAllCommands[objKey];
-                    if ((objCmd.InstallStatus == InstallResult.success) || ((objCmd.InstallCommand == InstallCommandType.uninstall) && (objCmd.DownloadCommand.DownloadStatus == MultiFileDownloadResult.alreadyDownloaded)))
+                    if ((objCmd.InstallStatus == InstallResult.success) || ((objCmd.InstallCommand == InstallCommands.uninstall) && (objCmd.DownloadCommand.DownloadStatus == MultiFileDownloadResult.alreadyDownloaded)))
                     {
                         iSuccessCount++;
                     }
@@ -1215,7 +1219,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     if (iCurrentInstallableCommandsCount != 0)
                     {
-                        NotifyProgress(PCMUpdateManagerBL.MulFCompleted);
+                        NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
                             if (!this.m_IsAbortDownloadInstall)
@@ -1235,7 +1239,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                 }
 
-                NotifyProgress(PCMUpdateManagerBL.MulFFailed);
+                NotifyProgress(Dyn_PCMUpdateManagerBL.MulFFailed);
                 if (this.MultiFileCompleteEvent != null)
                 {
                     if (!this.m_IsAbortDownloadInstall)
@@ -1366,7 +1370,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     }
                                     catch (Exception objE)
                                     {
-                                        m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.ErrorInDeleting, PCMUpdateManagerBL.ErrorDownloadpath + strDownloadFilePath, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                                        m_objExceptionHandler.LogMessage(objE, Resources.ErrorInDeleting, Resources.ErrorDownloadpath + strDownloadFilePath, ErrorSeverity.CriticalError);
 
                                     }
                                 }//end of foreach
@@ -1379,7 +1383,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
             catch (Exception objE)
             {
-                m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.ErrorInDeleting, PCMUpdateManagerBL.MsgCmdMsg, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, Resources.ErrorInDeleting, Resources.MsgCmdMsg, ErrorSeverity.CriticalError);
             }
         }
         /// <summary>
@@ -1398,12 +1402,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
             catch (Exception objE)
             {
-                m_objExceptionHandler.LogMessage(objE, "MultiFileInstallManager.validateUpdateCatalog", "Exception occurred while validating UpdateCatalog.", DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                m_objExceptionHandler.LogMessage(objE, "MultiFileInstallManager.validateUpdateCatalog", "Exception occurred while validating UpdateCatalog.", ErrorSeverity.CriticalError);
             }
 
             this.m_eDownloadState = DownloadState.Ready;
             this.RegisterEvents(false);
-            NotifyProgress(PCMUpdateManagerBL.MulFOffline);
+            NotifyProgress(Dyn_PCMUpdateManagerBL.MulFOffline);
 
             if (this.MultiFileCompleteEvent != null)
             {
@@ -1440,7 +1444,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 else
                 {
-                    NotifyProgress(PCMUpdateManagerBL.MulFDownloadSpaceUnAvailable);
+                    NotifyProgress(Dyn_PCMUpdateManagerBL.MulFDownloadSpaceUnAvailable);
 
                     RegisterEvents(false);
                     if (this.MultiFileCompleteEvent != null)
@@ -1471,7 +1475,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         /// <summary>
         /// The packages are measured on the drive holding ApplicationData. The need is the size of
-        /// the installable types times Constants.Uncompressed_Size_Ratio. When the downloads land
+        /// the commands that install times Constants.Uncompressed_Size_Ratio. When the downloads land
         /// on that same drive, the download size is added as well. An exception returns false
         /// without any event.
         /// </summary>
@@ -1485,7 +1489,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 long lInstallSpaceRequired = 0;
                 foreach (Guid objKey in objAllCommands.Keys)
                 {
-                    if ((objAllCommands[objKey].DownloadCommand.UpdateItem.Type == UpdateType.Main) || (objAllCommands[objKey].DownloadCommand.UpdateItem.Type == UpdateType.Enhanced) || (objAllCommands[objKey].DownloadCommand.UpdateItem.Type == UpdateType.Cumulative) || (objAllCommands[objKey].DownloadCommand.UpdateItem.Type == UpdateType.SecurityCU))
+                    if (objAllCommands[objKey].InstallCommand != InstallCommands.DownloadOnly)
                     {
                         lInstallSpaceRequired += objAllCommands[objKey].DownloadCommand.UpdateItem.Size;
                     }
@@ -1505,7 +1509,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 else
                 {
-                    NotifyProgress(PCMUpdateManagerBL.MulFInstallSpaceUnAvailable);
+                    NotifyProgress(Dyn_PCMUpdateManagerBL.MulFInstallSpaceUnAvailable);
 
                     RegisterEvents(false);
                     if (this.MultiFileCompleteEvent != null)
@@ -1608,7 +1612,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         {
                                             ulCompletedMB += (ulong)objCommand.UpdateItem.Size;
                                         }
-                                        else if (objCommand.DownloadStatus == MultiFileDownloadResult.downloading && objCommand.DownloadJob.State == BackgroundJobState.Transferring)
+                                        else if (objCommand.DownloadStatus == MultiFileDownloadResult.downloading && objCommand.DownloadJob.State == System.Net.BITS.JobState.Transferring)
                                         {
                                             // LastBytesTransferred holds this job's byte count
                                             // from the previous tick. The difference is this
@@ -1624,7 +1628,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             // 3,145,728 bytes of 12,582,912 gives 25.
                                             objCommand.Progress = (int)((ulong)(ulJobBytesTransferred * 100) / objCommand.DownloadJob.Progress.BytesTotal);
                                             ulCompletedMB = ulCompletedMB + ulJobTransferredMB;
-                                        }//end of else BackgroundJobState.Transferring
+                                        }//end of else System.Net.BITS.JobState.Transferring
                                     }//end of foreach in m_dicDownloadCommands
                                     // Nothing is reported on a tick where no bytes moved. That
                                     // keeps the divisions below from dividing by zero speed, and
@@ -1635,7 +1639,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         // into TotalDownloadSizeInMB. For example, 150 MB
                                         // completed of 600 MB gives 25.
                                         int iProgress = (int)((ulong)(ulCompletedMB * 100) / m_ulTotalDownloadSize);
-                                        string strType = PCMUpdateManagerBL.MsgSpeedBytes;
+                                        string strType = Dyn_PCMUpdateManagerBL.MsgSpeedBytes;
                                         double dSpeed = Convert.ToDouble(ulTransferredBytes);
 
 
@@ -1649,11 +1653,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         else
                                         {
                                             dSpeed = ulTransferredBytes / 1024.0;
-                                            strType = PCMUpdateManagerBL.MsgSpeedKBytes;
+                                            strType = Dyn_PCMUpdateManagerBL.MsgSpeedKBytes;
                                             if (dSpeed > 1024)
                                             {
                                                 dSpeed = dSpeed / 1024;
-                                                strType = PCMUpdateManagerBL.MsgSpeedMBytes;
+                                                strType = Dyn_PCMUpdateManagerBL.MsgSpeedMBytes;
                                             }
                                         }
                                         // Remaining time is remaining MB converted to KB, divided
@@ -1664,15 +1668,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         double dTimeRemain = (ulong)(ulRemainingMB * 1024) / dSpeedInKB;
                                         objTime = new TimeSpan(0, 0, (int)dTimeRemain);
                                         strSpeed = string.Format(" {0} {1}/s ", dSpeed, strType);
-                                        if (strType == PCMUpdateManagerBL.MsgSpeedKBytes)
+                                        if (strType == Dyn_PCMUpdateManagerBL.MsgSpeedKBytes)
                                         {
                                             strSpeed = string.Format(" {0} {1}/s ", dSpeed, strType);
                                         }
-                                        else if (strType == PCMUpdateManagerBL.MsgSpeedMBytes)
+                                        else if (strType == Dyn_PCMUpdateManagerBL.MsgSpeedMBytes)
                                         {
                                             strSpeed = string.Format(" {0} {1}/s ", dSpeed, strType);
                                         }
-                                        string StrDowningMsg = string.Format(PCMUpdateManagerBL.MulFDownloading, iProgress);
+                                        string StrDowningMsg = string.Format(Dyn_PCMUpdateManagerBL.MulFDownloading, iProgress);
                                         NotifyProgress(StrDowningMsg);
 
 
@@ -1698,13 +1702,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                     catch (Exception objE)
                     {
-                        this.m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiFileInstallManager_ProgTimerCallback, PCMUpdateManagerBL.MulIsmPme, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                        this.m_objExceptionHandler.LogMessage(objE, Resources.MultiFileInstallManager_ProgTimerCallback, Resources.MulIsmPme, ErrorSeverity.CriticalError);
                     }
                 }//end of while(!this.m_bStopBackgroundThread)
             }
             catch (Exception objE)
             {
-                this.m_objExceptionHandler.LogMessage(objE, PCMUpdateManagerBL.MultiFileInstallManager_ProgTimerCallback, PCMUpdateManagerBL.MulIsmPme, DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.ErrorSeverity.CriticalError);
+                this.m_objExceptionHandler.LogMessage(objE, Resources.MultiFileInstallManager_ProgTimerCallback, Resources.MulIsmPme, ErrorSeverity.CriticalError);
 
             }
         }

@@ -4,9 +4,9 @@ using System.IO;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Properties;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Masterlog.Classes;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 {
@@ -184,9 +184,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // The warning is shown only when there is something to uninstall. Cancel returns
                 // before the screen is locked or any handler is attached, so nothing needs
                 // undoing. OK goes on while the main tool is still open.
-                if (Helper.IsProcessOpen(Dyn_Common.PCMExecutableFile))
+                if (Helper.IsProcessOpen(Resources.PCMExecutableFile))
                 {
-                    if (DialogResult.Cancel == MessageBox.Show(Dyn_PCMUpdateManagerBL.PCMOpenDuringUninstallMessage, Dyn_PCMUpdateManagerBL.PCMOpenDuringUninstallCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Error))
+                    if (DialogResult.Cancel == MessageBox.Show(Dyn_PCMUpdateManagerBL.PCMOpenDuringUninstallMessage, Resources.PCMOpenDuringUninstallCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Error))
                         return;
                 }
                 // An uninstall always locks the screen, whatever the mode.

@@ -102,7 +102,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 var enumerable =
                     multiFileInstallCommands.OrderBy(e => e.Value.InstallOrder).ToDictionary(e => e.Key, e => e.Value);
 
-                var changeType = isDownloadOnly;
+                var changeType = !isDownloadOnly;
                 // The freeze flag carries isDownloadOnly, so the main UI is frozen only for a run
                 // that also installs. A download-only run sends false and leaves the UI usable.
                 RecommendedUpdatesManagerFreezeMainUIEvent?.Invoke(changeType);

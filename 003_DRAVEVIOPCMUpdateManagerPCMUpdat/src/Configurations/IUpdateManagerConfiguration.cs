@@ -98,7 +98,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
 
         ConnectivityPackge = Tightly,
 
-        IEDVariant = Seperate
+        IEDVariant = Seperate,
+
+        // Names the download and install commands use: Type1 packs connpacks with the product,
+        // Type2 keeps them per variant.
+        Type1 = Tightly,
+        Type2 = Seperate,
+        ConnPack = Tightly
     }
 
     public enum NewsFeedType

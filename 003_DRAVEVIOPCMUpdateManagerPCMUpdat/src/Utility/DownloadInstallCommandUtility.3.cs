@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.Interface;
 using System.IO;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 
@@ -28,15 +27,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 {
                     // Any documentation, pre-configuration or ACT template item selected in TD
                     // makes the first TD download run alone; null lists count as nothing selected.
-                    if (ied.DocumentationItems != null && ied.DocumentationItems.Where(e => e.IsSelectedInTD).Count() > 0) return true;
-                    if (ied.PreConfigurationItems != null && ied.PreConfigurationItems.Where(e => e.IsSelectedInTD).Count() > 0) return true;
-                    if (ied.ACTTemplateItems != null && ied.ACTTemplateItems.Where(e => e.IsSelectedInTD).Count() > 0) return true;
+                    if (ied.DocumentationItems != null && ied.DocumentationItems.Where(e => e.IsSelectedInConnPack).Count() > 0) return true;
+                    if (ied.PreConfigurationItems != null && ied.PreConfigurationItems.Where(e => e.IsSelectedInConnPack).Count() > 0) return true;
+                    if (ied.ACTTemplateItems != null && ied.ACTTemplateItems.Where(e => e.IsSelectedInConnPack).Count() > 0) return true;
                 }
                 else
                 {
-                    if (ied.DocumentationItems != null && ied.DocumentationItems.Where(e => e.IsSelectedInTD).Count() > 0) return true;
-                    if (ied.PreConfigurationItems != null && ied.PreConfigurationItems.Where(e => e.IsSelectedInTD).Count() > 0) return true;
-                    if (ied.ACTTemplateItems != null && ied.ACTTemplateItems.Where(e => e.IsSelectedInTD).Count() > 0) return true;
+                    if (ied.DocumentationItems != null && ied.DocumentationItems.Where(e => e.IsSelectedInConnPack).Count() > 0) return true;
+                    if (ied.PreConfigurationItems != null && ied.PreConfigurationItems.Where(e => e.IsSelectedInConnPack).Count() > 0) return true;
+                    if (ied.ACTTemplateItems != null && ied.ACTTemplateItems.Where(e => e.IsSelectedInConnPack).Count() > 0) return true;
                 }
             }
             return false;
@@ -123,7 +122,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if (pack.IsInstalled && pack.IsLatestConnpack)
                         {
                             string localInstallDirectory = Path.Combine(directory, pack.Version);
-                            MultiFileInstallManagerCommand ifmCommand = PrepareInstallConnPackCommand(pack.ConnPack, localInstallDirectory);
+                            MultiFileInstallManagerCommand ifmCommand = GetInstallCommand(pack.ConnPack, localInstallDirectory);
                             // Only installed packs flagged as latest produce an uninstall command;
                             // the key check keeps one command per CommandID across all IEDs.
                             if (!isUninstallSelectedCount.ContainsKey(ifmCommand.CommandID)) isUninstallSelectedCount.Add(ifmCommand.CommandID, ifmCommand);
@@ -131,7 +130,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     }
                     // Languages are scanned whether or not the pack itself is selected for
                     // uninstall, so a language can be removed on its own.
-                    if (pack.Languages != null) GetIFMCommandForIEDLanguages(pack.Languages, directory, isUninstallSelectedCount);
+                    if (pack.Languages != null) UpdateCommandIDLanguage(pack.Languages, directory, isUninstallSelectedCount);
                 }
             }
         }
@@ -152,7 +151,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             // the caller passes true it is not re-evaluated.
             if (!isTdOnlyOneDownload)
             {
-                UpdateTDOnlyOneDownload(connpacks, e, ref isTdOnlyOneDownload, isUpdatePersonalised);
+                SetIEDProductSelectedStatus(connpacks, e, ref isTdOnlyOneDownload, isUpdatePersonalised);
             }
             bool isFirstConnPack = true;
             // Packs are visited from the highest InstallOrder down, so the highest one is the one
@@ -168,7 +167,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         string localInstallDirectory = Path.Combine(directory, pack.Version);
                         // The first connpack gets false for the third argument and later ones
                         // true, so the first selected pack is prepared differently from the rest.
-                        MultiFileInstallManagerCommand manager = PrepareInstallConnPackCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
+                        MultiFileInstallManagerCommand manager = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
                         // Mandatory only when the caller asks for it and the TD is not limited to
                         // one download; with isTdOnlyOneDownload set, every connpack download
                         // stays optional.
@@ -182,13 +181,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // in the loop is prepared as a first pack.
                             if (!isTdOnlyOneDownload) isFirstConnPack = false;
                         }
-                        if (pack.Languages != null) GetIFMCommandForIEDLanguages(pack.Languages, directory, isUpdatePersonalised, isTdOnlyOneDownload, ifmCommand);
+                        if (pack.Languages != null) UpdateCommandIDLanguages(pack.Languages, directory, isUpdatePersonalised, isTdOnlyOneDownload, ifmCommand);
                     }
                 }
                 // This call runs for every pack, including unsupported or already installed ones,
                 // so language commands can be prepared even when the pack itself gets none;
                 // repeats are dropped by the CommandID check.
-                if (pack.Languages != null) GetIFMCommandForIEDLanguages(pack.Languages, directory, isUpdatePersonalised, isTdOnlyOneDownload, ifmCommand);
+                if (pack.Languages != null) UpdateCommandIDLanguages(pack.Languages, directory, isUpdatePersonalised, isTdOnlyOneDownload, ifmCommand);
             }
         }
 
@@ -210,12 +209,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     IEDVariants variant = variants[varIndex];
                     // The nested if applies only to variants integrated as ConnPack with a
                     // non-null pack array; other variants add nothing.
-                    if (variant.TypeDataIntegration == Enum.VariantTypeDataIntegration.ConnPack)
+                    if (variant.TypeDataIntegration == IEDTypeDataIntegrationType.ConnPack)
                     if (variant.ConnPack != null)
                     {
                         if (!isConnPackOnlyOneDownload)
                         {
-                            UpdateConnPackOnlyOneDownload(variant.ConnPack, variant, ref isConnPackOnlyOneDownload, isUpdatePersonalised);
+                            SetIEDProductHWSelectedStatus(variant.ConnPack, variant, ref isConnPackOnlyOneDownload, isUpdatePersonalised);
                         }
 
                         List<IEDConnPack> connpacks = new List<IEDConnPack>();
@@ -237,7 +236,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                 if ((isUpdatePersonalised && pack.IsSelectedInRecommended) || (!isUpdatePersonalised && pack.IsSelectedInConnPack && !pack.IsInstalled))
                                 {
                                     string localInstallDirectory = Path.Combine(directory, pack.Version);
-                                    MultiFileInstallManagerCommand manager = PrepareInstallConnPackCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
+                                    MultiFileInstallManagerCommand manager = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
                                     if (!ifmCommand.ContainsKey(manager.CommandID)) ifmCommand.Add(manager.CommandID, manager);
                                     if (isFirstConnPack)
                                     {
@@ -246,12 +245,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                     // The fourth argument is true once a first pack has been
                                     // handled in multi-download mode, so languages of later packs
                                     // are treated as follow-ups.
-                                    if (pack.Languages != null) GetIFMCommandForIEDLanguages(pack.Languages, directory, isUpdatePersonalised, isFirstConnPack == false, ifmCommand);
+                                    if (pack.Languages != null) UpdateCommandIDLanguages(pack.Languages, directory, isUpdatePersonalised, isFirstConnPack == false, ifmCommand);
                                 }
                                 // In personalised mode the language call can repeat the one above
                                 // for the same pack; the CommandID check keeps the list free of
                                 // duplicates.
-                                if (pack.Languages != null && isUpdatePersonalised) GetIFMCommandForIEDLanguages(pack.Languages, directory, isUpdatePersonalised, isFirstConnPack == false, ifmCommand);
+                                if (pack.Languages != null && isUpdatePersonalised) UpdateCommandIDLanguages(pack.Languages, directory, isUpdatePersonalised, isFirstConnPack == false, ifmCommand);
                             }
                         }
                     }

@@ -1,6 +1,5 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
-using SystemComponents;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,19 +16,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             bool isDocumentation = false;
             if (connpacks != null)
             {
-                if (connpacks.Where(i => i.ConnPack.GetValueOrDefault() == true).Count() > 0)
+                if (connpacks.Where(i => i.IsRecommended == true).Count() > 0)
                 {
                     // Only the first connectivity package flagged with ConnPack is examined. If
                     // that one is already installed, nothing is marked, even when later flagged
                     // packages are not installed.
-                    if (connpacks.Where(i => i.ConnPack.GetValueOrDefault() == true).ElementAt(0).IsInstalled == false)
+                    if (connpacks.Where(i => i.IsRecommended == true).ElementAt(0).IsInstalled == false)
                     {
                         // Outside recommended-variant mode, the first flagged package is marked
                         // for the connectivity-pack selection unconditionally, without checking
                         // hardware, language or documentation choices.
-                        if ((busingRecommedVariant == false) && (connpacks.Where(i => i.ConnPack.GetValueOrDefault() == true).Count() > 0))
+                        if ((busingRecommedVariant == false) && (connpacks.Where(i => i.IsRecommended == true).Count() > 0))
                         {
-                            connpacks.Where(i => i.ConnPack.GetValueOrDefault() == true).ElementAt(0).IsSelectedInConnPack = true;
+                            connpacks.Where(i => i.IsRecommended == true).ElementAt(0).IsSelectedInConnPack = true;
                         }
                         else
                         {
@@ -45,9 +44,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // The package is marked as recommended only when at least one of
                             // hardware, language or documentation is chosen. Otherwise it stays
                             // unmarked and yields no install command later.
-                            if ((connpacks.Where(i => i.ConnPack.GetValueOrDefault() == true).Count() > 0) && (isHardware || isLanguage || isDocumentation))
+                            if ((connpacks.Where(i => i.IsRecommended == true).Count() > 0) && (isHardware || isLanguage || isDocumentation))
                             {
-                                connpacks.Where(i => i.ConnPack.GetValueOrDefault() == true).ElementAt(0).IsSelectedInRecommended = true;
+                                connpacks.Where(i => i.IsRecommended == true).ElementAt(0).IsSelectedInRecommended = true;
                             }
                         }
                     }
@@ -121,12 +120,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
                             if (hardware.PreConfigurationItems != null)
                             {
-                                UpdateCommandIDListIEDPreConfigFile(hardware.PreConfigurationItems, hardwarePath, commands);
+                                GetIEDPreConfigurationUnInstallAllCommands(hardware.PreConfigurationItems, hardwarePath, commands);
                             }
 
                             if (hardware.ACTTemplateItems != null)
                             {
-                                UpdateCommandIDListIEDACTTemplates(hardware.ACTTemplateItems, hardwarePath, commands);
+                                GetIEDPreConfigurationUnInstallAllCommands(hardware.ACTTemplateItems, hardwarePath, commands);
                             }
                         }
                     }
@@ -141,10 +140,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 foreach (var variant in connpacks.Variants)
                 {
-                    // The install path maps separators with the shared constants instead of the
-                    // literal replacement used for removals. The same VariantType can therefore
-                    // map to a different folder name in each path.
-                    variantPath = variant.VariantType.Replace(CommonConstants.ApplicationPathSeparator, CommonConstants.OverallPathSeparator);
+                    // The shared constants give the same folder the removal path builds.
+                    variantPath = variant.VariantType.Replace(Constants.ApplicationPathSeparator, Constants.OverallPathSeparator);
                     basePath = Path.Combine(basePathNotUsed, variantPath);
 
                     if (variant.HardwareVersion != null)
@@ -168,17 +165,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
                             if (hardware.DocumentationItems != null)
                             {
-                                UpdateCommandIDListIEDDocumentations(hardware.DocumentationItems, hardwarePath, IsAdvancedUpdate, isSimpleMode, commands);
+                                GetIEDDocumentationDownloadCommands(hardware.DocumentationItems, hardwarePath, IsAdvancedUpdate, isSimpleMode, commands);
                             }
 
                             if (hardware.PreConfigurationItems != null)
                             {
-                                UpdateCommandIDListIEDPreConfigFiles(hardware.PreConfigurationItems, hardwarePath, IsAdvancedUpdate, isSimpleMode, commands);
+                                GetIEDPreConfigurationDownloadAllCommands(hardware.PreConfigurationItems, hardwarePath, IsAdvancedUpdate, isSimpleMode, commands);
                             }
 
                             if (hardware.ACTTemplateItems != null)
                             {
-                                UpdateCommandIDListIEDACTTemplate(hardware.ACTTemplateItems, hardwarePath, IsAdvancedUpdate, isSimpleMode, commands);
+                                GetIEDACTTemplateDownloadCommands(hardware.ACTTemplateItems, hardwarePath, IsAdvancedUpdate, isSimpleMode, commands);
                             }
                         }
                     }
@@ -195,7 +192,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (connpack.IsUninstallVariantSelected == true)
                 {
-                    MultiFileInstallManagerCommand multicommandVariant = GetMultiFileInstallManagerCommand(connpack.IEDModule, basePathNotUSed);
+                    MultiFileInstallManagerCommand multicommandVariant = GetInstallCommand(connpack.IEDModule, basePathNotUSed);
 
                     // A command without a download command is dropped silently.
                     if (multicommandVariant.DownloadCommand != null)
@@ -214,12 +211,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             if (connpack.PreConfigurationItems != null)
             {
-                UpdateCommandIDListIEDPreConfigFile(connpack.PreConfigurationItems, basePathNotUSed, commands);
+                GetIEDPreConfigurationUnInstallAllCommands(connpack.PreConfigurationItems, basePathNotUSed, commands);
             }
 
             if (connpack.ACTTemplateItems != null)
             {
-                UpdateCommandIDListIEDACTTemplates(connpack.ACTTemplateItems, basePathNotUSed, commands);
+                GetIEDPreConfigurationUnInstallAllCommands(connpack.ACTTemplateItems, basePathNotUSed, commands);
             }
         }
 
@@ -231,7 +228,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             if (connpack.IsInstalled == false &&
                 ((IsAdvancedUpdate == true && connpack.IsSelectedInRecommended == true) || (IsAdvancedUpdate == false && connpack.IsSelectedInConnPack == true)))
             {
-                MultiFileInstallManagerCommand multicommand = GetMultiFileInstallManagerCommand(connpack.ConnPack, basePath, isSimpleMode);
+                MultiFileInstallManagerCommand multicommand = GetInstallCommand(connpack.ConnPack, basePath, isSimpleMode);
 
                 if (multicommand.DownloadCommand != null)
                 {
@@ -260,7 +257,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         // Each language add-on gets its own subfolder named from its language,
                         // below the variant-version path.
                         langPath = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(lang.Language));
-                        multicommand = GetMultiFileInstallManagerCommand(lang.LanguageAddOn, langPath);
+                        multicommand = GetInstallCommand(lang.LanguageAddOn, langPath);
 
                         // Several variant versions can refer to the same add-on. Skipping a known
                         // CommandID keeps the first command and avoids the exception Add would
@@ -286,11 +283,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 {
                     string langPath = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(lang.Language));
                     // Passing the flag check is not enough. The language must also appear in
-                    // air.SelectedLanguages, or no command is built.
-                    bool checkInSellectedLang = Helper.CheckIfIEDVersionLanguageIsSelected(air.SelectedLanguages, lang);
+                    // currentConfiguration.SelectedLanguages, or no command is built.
+                    bool checkInSellectedLang = Helper.CheckIfIEDVersionLanguageIsSelected(currentConfiguration.SelectedLanguages, lang);
                     if (checkInSellectedLang == true)
                     {
-                        MultiFileInstallManagerCommand multicommand = GetMultiFileInstallManagerCommand(lang.LanguageAddOn, langPath, isSimpleMode);
+                        MultiFileInstallManagerCommand multicommand = GetInstallCommand(lang.LanguageAddOn, langPath, isSimpleMode);
 
                         // The first command wins for a repeated CommandID. A later duplicate with
                         // a different path is ignored.
@@ -316,7 +313,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     if (documentation.IsSelectedInUnInstall == true)
                     {
                         documentationPath = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(documentation.Language));
-                        multicommand = GetMultiFileInstallManagerCommand(documentation.Documentation, documentationPath);
+                        multicommand = GetInstallCommand(documentation.Documentation, documentationPath);
 
                         if (commands.ContainsKey(multicommand.CommandID) == false)
                         {

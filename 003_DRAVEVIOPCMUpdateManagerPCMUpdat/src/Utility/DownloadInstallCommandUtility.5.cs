@@ -1,7 +1,5 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
-using Exceptions;
-using PCMUpdateManagerBL.Utility;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,9 +30,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 // When no documentation languages are selected, this method queues nothing at all,
                 // even for items flagged for download.
-                if (air.SelectedDocumentationLanguages != null)
+                if (currentConfiguration.SelectedDocumentationLanguages != null)
                     if (Helper.CheckIfDocumentationLanguageIsSelected
-                        (air.SelectedDocumentationLanguages,
+                        (currentConfiguration.SelectedDocumentationLanguages,
                         document))
 
                         if ((!document.IsInstalled))
@@ -48,7 +46,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
                                 // isCopyFileRequired is passed through unchanged and decides
                                 // whether the downloaded file is also copied.
-                                cmd = CreateDownloadCommand(document.Documentation, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(document.Documentation, path, isCopyFileRequired);
 
                                 // Keys are the command's CommandID, so an item whose command ID is
                                 // already queued is skipped and the first command added for that
@@ -83,7 +81,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         // Path.Combine throws ArgumentNullException if HardwareVersion is null.
                         path = Path.Combine(basePath, document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                        cmd = CreateUnInstallCommand(document.Documentation, path);
+                        cmd = GetInstallCommand(document.Documentation, path);
 
                         if (!commands.ContainsKey(cmd.CommandID))
                             commands.Add(cmd.CommandID, cmd);
@@ -109,9 +107,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             foreach (IEDDocumentation document in iedDocuments)
             {
-                if (air.SelectedDocumentationLanguages != null)
+                if (currentConfiguration.SelectedDocumentationLanguages != null)
                     if (Helper.CheckIfDocumentationLanguageIsSelected
-                        (air.SelectedDocumentationLanguages,
+                        (currentConfiguration.SelectedDocumentationLanguages,
                         document))
                         if ((!document.IsInstalled))
                             if ((isDownloadUpdatesOnly == true && document.IsSelectedInRecommendedUpdates) ||
@@ -122,7 +120,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                 // basePath\HardwareVersion\languageFolder.
                                 path = Path.Combine(basePath, document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                cmd = CreateDownloadCommand(document.Documentation, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(document.Documentation, path, isCopyFileRequired);
 
                                 if (!commands.ContainsKey(cmd.CommandID))
                                     commands.Add(cmd.CommandID, cmd);
@@ -147,15 +145,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             foreach (IEDPreConfiguration config in iedPreconfigurations)
             {
                 // A null preconfiguration selection means nothing is queued by this method.
-                if (air.SelectedPreConfigurations != null)
-                    if (Helper.CheckIfPreConfigLanguageIsSelected(air.SelectedPreConfigurations, config))
+                if (currentConfiguration.SelectedPreConfigurations != null)
+                    if (Helper.CheckIfPreConfigLanguageIsSelected(currentConfiguration.SelectedPreConfigurations, config))
                         if ((!config.IsInstalled))
                             if ((isDownloadUpdatesOnly == true && config.IsSelectedInRecommendedUpdates) ||
                                 (isDownloadUpdatesOnly == false && config.IsSelectedInConnPack))
                             {
                                 path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(config.Language));
 
-                                cmd = CreateDownloadCommand(config.PreConfiguration, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(config.PreConfiguration, path, isCopyFileRequired);
 
                                 if (!commands.ContainsKey(cmd.CommandID))
                                     commands.Add(cmd.CommandID, cmd);
@@ -180,11 +178,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             foreach (IEDPreConfiguration config in iedPreconfigurations)
             {
-                if (air.
+                if (currentConfiguration.
                     SelectedPreConfigurations != null)
                     if (Helper.
                         CheckIfPreConfigLanguageIsSelected
-                        (air.
+                        (currentConfiguration.
                         SelectedPreConfigurations,
                         config))
                         if ((!config.IsInstalled))
@@ -192,7 +190,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             {
                                 path = Path.Combine(basePath, config.HardwareVersion, Helper.GetDirectoryNameForAddOn(config.Language));
 
-                                cmd = CreateDownloadCommand(config.PreConfiguration, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(config.PreConfiguration, path, isCopyFileRequired);
 
                                 if (!commands.ContainsKey(cmd.CommandID))
                                     commands.Add(cmd.CommandID, cmd);
@@ -220,7 +218,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         // GetIEDPreConfigurationDownloadAllCommands.
                         path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(config.Language));
 
-                        cmd = CreateUnInstallCommand(config.PreConfiguration, path);
+                        cmd = GetInstallCommand(config.PreConfiguration, path);
 
                         if (!commands.ContainsKey(cmd.CommandID))
                             commands.Add(cmd.CommandID, cmd);
@@ -242,7 +240,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         // GetIEDPreConfigurationDownloadCommands.
                         path = Path.Combine(basePath, config.HardwareVersion, Helper.GetDirectoryNameForAddOn(config.Language));
 
-                        cmd = CreateUnInstallCommand(config.PreConfiguration, path);
+                        cmd = GetInstallCommand(config.PreConfiguration, path);
 
                         if (!commands.ContainsKey(cmd.CommandID))
                             commands.Add(cmd.CommandID, cmd);
@@ -266,7 +264,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             // When ACTTemplateDownload is not true, the loop is skipped and no template download
             // is queued, whatever the selection flags say. No language-selection filter applies to
             // templates here.
-            if (air.ACTTemplateDownload == true)
+            if (currentConfiguration.ACTTemplateDownload == true)
 
                 foreach (IEDACTTemplate iedACTTemplate in iedACTTemplates)
                 {
@@ -279,7 +277,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // paths the same way.
                             path = Path.Combine(basePath, iedACTTemplate.Language);
 
-                            cmd = CreateDownloadCommand(iedACTTemplate.ACTTemplate, path, isCopyFileRequired);
+                            cmd = GetInstallCommand(iedACTTemplate.ACTTemplate, path, isCopyFileRequired);
 
                             if (!commands.ContainsKey(cmd.CommandID))
                                 commands.Add(cmd.CommandID, cmd);
@@ -305,7 +303,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     {
                         path = Path.Combine(basePath, config.Language);
 
-                        cmd = CreateUnInstallCommand(config.ACTTemplate, path);
+                        cmd = GetInstallCommand(config.ACTTemplate, path);
 
                         if (!commands.ContainsKey(cmd.CommandID))
                             commands.Add(cmd.CommandID, cmd);
@@ -332,7 +330,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         path = Path.Combine(basePath, config.HardwareVersion,
                             config.Language);
 
-                        cmd = CreateUnInstallCommand(config.ACTTemplate, path);
+                        cmd = GetInstallCommand(config.ACTTemplate, path);
 
                         if (!commands.ContainsKey(cmd.CommandID))
                             commands.Add(cmd.CommandID, cmd);

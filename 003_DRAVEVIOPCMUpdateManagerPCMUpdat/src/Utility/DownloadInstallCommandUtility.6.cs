@@ -21,7 +21,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {              // only install when the ed act template is downloaded
                 // No template command is built at all unless template download is enabled,
                 // whatever each template's own flags say.
-                if (air.ACTTemplateDownload)
+                if (currentConfiguration.ACTTemplateDownload)
                 {
                     if (!item.IsInstalled) //already Installed or not
                     {
@@ -38,7 +38,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // two templates that differ only in language get separate folders.
                             path = Path.Combine(parentpath, item.HardwareVersion, item.Language);
 
-                            command = CreateMultiFileInstallCommand(item.ACTTemplate, path, isConnectivity);
+                            command = GetInstallCommand(item.ACTTemplate, path, isConnectivity);
 
                             // Device template commands are skipped when their command id is
                             // already collected, so a duplicate id here is ignored rather than
@@ -93,7 +93,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if (hotfix.IsSelected)
                         {
                             var hotfixpath = Path.Combine(path, hotfix.PCMProductHotFix);
-                            command = CreateMultiFileInstallCommand(hotfix.PCMHotFix, hotfixpath, isConnectivity);
+                            command = GetInstallCommand(hotfix.PCMHotFix, hotfixpath, isConnectivity);
                             command.IsRollUp = hotfix.IsRollUp;
                             command.ContainsUMUpdate = hotfix.ContainsUMUpdate;
                             // A hotfix that carries an update-manager update takes the product's
@@ -127,9 +127,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 // again on every pass of the language loop.
                 var hotfixes = pcmProduct.PCMProductHotFixes.OrderBy(hf => hf.InstallOrder);
                 // With no selected languages no language add-on hotfix command is built at all.
-                if (air.SelectedLanguages.Count() > 0)
+                if (currentConfiguration.SelectedLanguages.Count() > 0)
                 {
-                    foreach (var selectedLang in air.SelectedLanguages)
+                    foreach (var selectedLang in currentConfiguration.SelectedLanguages)
                     {
                         foreach (var hotfix in hotfixes)
                         {
@@ -142,7 +142,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                 // ProductLanguageAddOn is not, so a name stored with any
                                 // upper-case letter never matches.
                                 var languageitems = hotfix.LangAddonHotFixes.Where(l =>
-                                    l.ProductLanguageAddOn.Equals(selectedLang.ToLower()));
+                                    l.PCMProductHotFixLanguageAddOn.Equals(selectedLang.ToLower()));
                                 if (languageitems.Count() > 0)
                                 {
                                     // Only the first matching language entry of each hotfix is
@@ -153,7 +153,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                     {
                                         if (item.IsSelected)
                                         {
-                                            var command = CreateMultiFileInstallCommand(item.LanguageAddOnHotFixItem, path1, isConnectivity);
+                                            var command = GetInstallCommand(item.LanguageAddOnHotFixItem, path1, isConnectivity);
                                             command.IsRollUp = item.IsRollUp;
                                             command.RollUpHotFixIDs = item.RollUpHotFixIDs;
                                             command.HotFixID = item.HotFixID;
@@ -190,10 +190,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         {
                             // This Contains check uses the name as stored, with no lower-casing,
                             // unlike the language add-on hotfix match.
-                            if (air.SelectedLanguages.Contains(pcmaddon.PCMProductLanguageAddOn))
+                            if (currentConfiguration.SelectedLanguages.Contains(pcmaddon.PCMProductLanguageAddOn))
                             {
                                 var path = Path.Combine(parentpath, pcmaddon.PCMProductLanguageAddOn);
-                                var commandAddOnLanguage = CreateMultiFileInstallCommand(
+                                var commandAddOnLanguage = GetInstallCommand(
                                     pcmaddon.LanguageAddOn,
                                     path, isConnectivity);
                                 disctioanry.Add(
@@ -224,7 +224,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // Add-on folders are named after ProductName, so two add-ons with the
                             // same product name share one folder.
                             var path = Path.Combine(parentpath, pcmaddon.ProductName);
-                            var commandAddOn = CreateMultiFileInstallCommand(pcmaddon.AddOn,
+                            var commandAddOn = GetInstallCommand(pcmaddon.AddOn,
                                 path, isConnectivity);
                             // A repeated command id here throws, just as for hotfixes and language
                             // add-ons.
@@ -249,8 +249,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 {
                     var path = Path.Combine(parrentpath, product.Version);
                     CreateSABProductHotFixCommand(product, path, disctioanry, isConnectivity);
-                    CreateSABLanguageAddonCommand(product, path, disctioanry, isConnectivity);
-                    CreateSABLanguageCommand(product, path, disctioanry, isConnectivity);
+                    GetProdLangAddOnsCommands(product, path, disctioanry, isConnectivity);
+                    GetOKTProductCommands(product, path, disctioanry, isConnectivity);
                 }
             }
         }
@@ -274,10 +274,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if (hotfix.IsSelected)
                         {
                             var hotfixpath = Path.Combine(path, hotfix.ProductHotFix);
-                            command = CreateMultiFileInstallCommand(hotfix.SABHotFix, hotfixpath, isConnectivity);
+                            command = GetInstallCommand(hotfix.SABHotFix, hotfixpath, isConnectivity);
                             command.HotFixRegistryPath = sabProduct.HotFixRegistryPath;
                             command.HotFixID = hotfix.HotFixID;
-                            command.IsRollUp = hotfix.IsRollUp;
+                            command.IsRollUp = hotfix.RollUpHotFixIDs != null;
                             // A repeated command id for a SAB hotfix also makes this Add throw.
                             disctioanry.Add(command.CommandID, command);
                         }

@@ -18,25 +18,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             if(product.SABProductHotFixes!=null)
             {
-                // OrderBy is stable and sorts false before true, so hotfixes with IsUpg false are
-                // handled first and ties keep their configured order.
-                var productHotFixes = product.SABProductHotFixes.OrderBy(x => x.IsUpg);
+                // OrderBy is stable, so hotfixes are handled in InstallOrder and ties keep their
+                // configured order.
+                var productHotFixes = product.SABProductHotFixes.OrderBy(x => x.InstallOrder);
 
                 // If no language is selected, no language add-on hotfix is produced for this
                 // product.
-                if (this.updateManagerConfiguration.SelectedLanguages.Count() > 0)
+                if (this.currentConfiguration.SelectedLanguages.Count() > 0)
                 {
-                    foreach (string language in this.updateManagerConfiguration.SelectedLanguages)
+                    foreach (string language in this.currentConfiguration.SelectedLanguages)
                     {
                         foreach (SABProductHotFix item in productHotFixes)
                         {
                             string hotFixDir = Path.Combine(productInstallDir, item.ProductHotFix);
                             if (item.LangAddonHotFixes != null)
                             {
-                                // Add-ons flagged IsAllLanguages are never picked here, whichever
-                                // language is selected. Only add-ons tied to one specific language
-                                // pass this filter.
-                                var languageAddOnHotFix = item.LangAddonHotFixes.Where(x => x.IsAllLanguages == false && x.LanguageSelect == language);
+                                // Only add-ons tied to the selected language pass this filter.
+                                var languageAddOnHotFix = item.LangAddonHotFixes.Where(x => x.SABProductHotFixLanguageAddOn == language);
                                 if (languageAddOnHotFix.Count() > 0)
                                 {
                                     // Only the first add-on that matches this language is taken.
@@ -85,7 +83,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     {
                         // The add-on name must match a selected language exactly, using the
                         // default string comparison.
-                        if (this.updateManagerConfiguration.SelectedLanguages.Contains((String)prodLanguageAddOn.ProductLanguageAddOn))
+                        if (this.currentConfiguration.SelectedLanguages.Contains((String)prodLanguageAddOn.ProductLanguageAddOn))
                         {
                             string hotFixDir = Path.Combine(productInstallDir, prodLanguageAddOn.ProductLanguageAddOn);
                             MultiFileInstallManagerCommand languageAddOnCommand = this.GetInstallCommand(prodLanguageAddOn.LanguageAddOn, hotFixDir, isComplete);
@@ -233,8 +231,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         }
 
         /// <summary>
-        /// This overload leaves the download map empty and sets no DownloadDirectory. It maps
-        /// Hotfix to NoInstall, unlike the three-argument overload. It also copies the class-level
+        /// The uninstall builder: MSI and EXE packages get Uninstall and UninstallEXE (msiexec /x
+        /// with the product code). This overload leaves the download map empty and sets no
+        /// DownloadDirectory. It maps Hotfix to NoInstall, unlike the three-argument overload. It also copies the class-level
         /// isUninstallOnly flag. Unlike the other overload, it does not check product for null, so
         /// a null product throws here.
         /// </summary>
@@ -255,7 +254,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             UpdateType type = multiFileInstallManagerCommand.DownloadCommand.UpdateItem.Type;
             if (type == Configurations.UpdateType.Msi)
             {
-                multiFileInstallManagerCommand.InstallCommand = InstallCommands.MsiInstall;
+                multiFileInstallManagerCommand.InstallCommand = InstallCommands.Uninstall;
                 multiFileInstallManagerCommand.MsiProductCode = string.Format("{{{0}}}", product.MsiPackageID);
             }
             else if (type == Configurations.UpdateType.Hotfix)
@@ -264,7 +263,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             }
             else if (type == Configurations.UpdateType.EXE)
             {
-                multiFileInstallManagerCommand.InstallCommand = InstallCommands.ExeInstall;
+                multiFileInstallManagerCommand.InstallCommand = InstallCommands.UninstallEXE;
                 // EXE packages also get a braced product code here, which the other overload does
                 // not set.
                 multiFileInstallManagerCommand.MsiProductCode = string.Format("{{{0}}}", product.MsiPackageID);
@@ -293,7 +292,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (version.IsSelectedInConnPack)
                 {
-                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.updateManagerConfiguration.SelectedLanguages, version);
+                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.currentConfiguration.SelectedLanguages, version);
                 }
                 return false;
             }
@@ -311,7 +310,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (version.IsSelectedInConnPack)
                 {
-                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.updateManagerConfiguration.SelectedLanguages, version);
+                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.currentConfiguration.SelectedLanguages, version);
                 }
                 return false;
             }
@@ -326,7 +325,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedDocItem.IsSelectedInConnPack)
                 {
-                    return Helper.CheckIfDocumentationLanguageIsSelected(this.updateManagerConfiguration.SelectedDocumentationLanguages, iedDocItem);
+                    return Helper.CheckIfDocumentationLanguageIsSelected(this.currentConfiguration.SelectedDocumentationLanguages, iedDocItem);
                 }
                 return false;
             }
@@ -341,7 +340,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedPreConfigItem.IsSelectedInConnPack)
                 {
-                    return Helper.CheckIfPreConfigLanguageIsSelected(this.updateManagerConfiguration.SelectedPreConfigurations, iedPreConfigItem);
+                    return Helper.CheckIfPreConfigLanguageIsSelected(this.currentConfiguration.SelectedPreConfigurations, iedPreConfigItem);
                 }
                 return false;
             }
@@ -360,7 +359,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedACTTItem.IsSelectedInConnPack)
                 {
-                    return this.updateManagerConfiguration.ACTTemplateDownload;
+                    return this.currentConfiguration.ACTTemplateDownload;
                 }
                 return false;
             }
@@ -375,7 +374,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (version.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.updateManagerConfiguration.SelectedLanguages, version);
+                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.currentConfiguration.SelectedLanguages, version);
                 }
                 return false;
             }
@@ -390,7 +389,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedDocItem.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfDocumentationLanguageIsSelected(this.updateManagerConfiguration.SelectedDocumentationLanguages, iedDocItem);
+                    return Helper.CheckIfDocumentationLanguageIsSelected(this.currentConfiguration.SelectedDocumentationLanguages, iedDocItem);
                 }
                 return false;
             }
@@ -405,7 +404,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedPreConfigItem.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfPreConfigLanguageIsSelected(this.updateManagerConfiguration.SelectedPreConfigurations, iedPreConfigItem);
+                    return Helper.CheckIfPreConfigLanguageIsSelected(this.currentConfiguration.SelectedPreConfigurations, iedPreConfigItem);
                 }
                 return false;
             }
@@ -420,7 +419,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedACTTItem.IsSelectedInRecommendedUpdates)
                 {
-                    return this.updateManagerConfiguration.ACTTemplateDownload;
+                    return this.currentConfiguration.ACTTemplateDownload;
                 }
                 return false;
             }
@@ -438,7 +437,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (version.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.updateManagerConfiguration.SelectedLanguages, version);
+                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.currentConfiguration.SelectedLanguages, version);
                 }
                 return false;
             }
@@ -456,7 +455,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (version.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.updateManagerConfiguration.SelectedLanguages, version);
+                    return Helper.CheckIfIEDVersionLanguageIsSelected(this.currentConfiguration.SelectedLanguages, version);
                 }
                 return false;
             }
@@ -471,7 +470,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedDocItem.IsSelectedInConnPack)
                 {
-                    return Helper.CheckIfDocumentationLanguageIsSelected(this.updateManagerConfiguration.SelectedDocumentationLanguages, iedDocItem);
+                    return Helper.CheckIfDocumentationLanguageIsSelected(this.currentConfiguration.SelectedDocumentationLanguages, iedDocItem);
                 }
                 return false;
             }
@@ -486,7 +485,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedPreConfigItem.IsSelectedInConnPack)
                 {
-                    return Helper.CheckIfPreConfigLanguageIsSelected(this.updateManagerConfiguration.SelectedPreConfigurations, iedPreConfigItem);
+                    return Helper.CheckIfPreConfigLanguageIsSelected(this.currentConfiguration.SelectedPreConfigurations, iedPreConfigItem);
                 }
                 return false;
             }
@@ -501,7 +500,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedACTTItem.IsSelectedInConnPack)
                 {
-                    return this.updateManagerConfiguration.ACTTemplateDownload;
+                    return this.currentConfiguration.ACTTemplateDownload;
                 }
                 return false;
             }
@@ -519,7 +518,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedDocItem.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfDocumentationLanguageIsSelected(this.updateManagerConfiguration.SelectedDocumentationLanguages, iedDocItem);
+                    return Helper.CheckIfDocumentationLanguageIsSelected(this.currentConfiguration.SelectedDocumentationLanguages, iedDocItem);
                 }
                 return false;
             }
@@ -537,7 +536,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (iedPreConfigItem.IsSelectedInRecommendedUpdates)
                 {
-                    return Helper.CheckIfPreConfigLanguageIsSelected(this.updateManagerConfiguration.SelectedPreConfigurations, iedPreConfigItem);
+                    return Helper.CheckIfPreConfigLanguageIsSelected(this.currentConfiguration.SelectedPreConfigurations, iedPreConfigItem);
                 }
                 return false;
             }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Integration = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.IEDTypeDataIntegrationType;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 {
@@ -71,16 +72,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     GeneralDownloadlocation = Path.Combine(currentConfiguration.OfflineServerPath, "PCM_IEDResources");
                 }
                
-                GetPCMDownloadInstallCommands(pcmProducts, Pcmdownloadlocation,
+                CreatePCMCommand(pcmProducts, Pcmdownloadlocation,
                     allCommands, isDownloadOnly);
-                GetSABDownloadInstallCommands(sabProducts, Swddownloadlocation,
+                CreateSABCommand(sabProducts, Swddownloadlocation,
                     allCommands, isDownloadOnly);
-                GetGeneralUpdatesDownloadInstallCommands(generalUpdates, UMDownloadlocation,
+                GetOtherProductsCommands(generalUpdates, UMDownloadlocation,
                     allCommands, isDownloadOnly);
                 // Connectivity packages take no folder argument here; they work out their own
                 // per-IEDType location under PCM_IEDTempDwnld.
                 GetConnPackDownloadInstallCommands(iedProducts, isRecommededInstallationMode, isDownloadOnly, allCommands);
-                GetUMDownloadInstallCommands(umUpdates, GeneralDownloadlocation,
+                GetUMCommands(umUpdates, GeneralDownloadlocation,
                     allCommands, isDownloadOnly);
             }
             catch (Exception)
@@ -102,7 +103,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 // Each device type gets its own subfolder, e.g. PCM_IEDTempDwnld\<IEDType>.
                 string downloadlocation = Path.Combine(tempDwnldLocation, iedProduct.IEDType);
                 bool isjavaDisplayVariantSelected = iedProduct.Variants.Where(e => e.IsUninstallVariantSelected).Any();
-                bool isResourcesSelected = isResourceSelectedInUninstall(iedProduct);
+                bool isResourcesSelected = getAllResourcesSelected(iedProduct);
                 bool isIedConnPacksSelected = false;
                 if (iedProduct.IEDConnPack != null)
                     isIedConnPacksSelected = iedProduct.IEDConnPack.Where(e => e.IsSelectedInUninstall).Any();
@@ -110,23 +111,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 // variant tree or a connectivity pack is marked for removal.
                 if (isjavaDisplayVariantSelected || isResourcesSelected || isIedConnPacksSelected)
                 {
-                    GetVariantUninstallCommands(iedProduct,downloadlocation, allCommands);
-                    GetLanguageUninstallCommands(iedProduct, downloadlocation, allCommands);
+                    UpdateCommandIDListIEDVariant(iedProduct,downloadlocation, allCommands);
+                    GetIFMCommandForIED(iedProduct, downloadlocation, allCommands);
                 }
                 // Languages, documents, preconfigurations and templates are checked outside that
                 // selection test, so they can be uninstalled even when no variant is selected.
                 // Each list is skipped when it is null.
                 if (iedProduct.Languages != null)
-                    GetIedLangaugeUninstallCommands(iedProduct.Languages, downloadlocation, allCommands);
+                    UpdateCommandIDLanguage(iedProduct.Languages, downloadlocation, allCommands);
 
                 if (iedProduct.DocumentationItems != null)
-                    GetIedDocumentUninstallCommands(iedProduct.DocumentationItems, downloadlocation, allCommands);
+                    UpdateCommandIDListIEDDocumentation(iedProduct.DocumentationItems, downloadlocation, allCommands);
 
                 if (iedProduct.PreConfigurationItems != null)
-                    GetIedPreconfigUninstallCommands(iedProduct.PreConfigurationItems, downloadlocation, allCommands);
+                    GetIEDPreConfigurationUnInstallAllCommands(iedProduct.PreConfigurationItems, downloadlocation, allCommands);
 
                 if (iedProduct.ACTTemplateItems != null)
-                    GetIedTemplateUninstallCommands(iedProduct.ACTTemplateItems, downloadlocation, allCommands);
+                    GetIEDPreConfigurationUnInstallAllCommands(iedProduct.ACTTemplateItems, downloadlocation, allCommands);
 
             }
         }
@@ -169,26 +170,26 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     // Only Type1 and Type2 produce variant commands. Any other integration type
                     // still gets its language commands in the next step.
                     if(iedProduct.TypeDataIntegrationType == Integration.Type1)
-                        GetVariantDownloadInstallCommands(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, langaugeAndDocumentSelected, allCommands);
+                        GetIFMCommandForIEDInTD(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, langaugeAndDocumentSelected, allCommands);
                     else if(iedProduct.TypeDataIntegrationType == Integration.Type2)
-                        GetVariantDownloadInstallCommandsType2(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
+                        UpdateCommandIDListIEDProduct(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
 
-                    GetLanguageDownloadInstallCommands(iedProduct, downloadlocation,
+                    GetIFMCommandForIED(iedProduct, downloadlocation,
                                    isRecommededInstallationMode, isdownloadOnly, allCommands);
                 }
                 // These item lists are handled for every product, outside the selection gate
                 // above. A null list adds nothing.
                 if (iedProduct.Languages != null)
-                    GetIedLangaugeDownloadInstallCommands(iedProduct.Languages, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
+                    UpdateCommandIDLanguages(iedProduct.Languages, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
                 
                 if (iedProduct.DocumentationItems != null)
-                    GetIedDocumentDownloadInstallCommands(iedProduct.DocumentationItems, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
+                    GetIEDDocumentationDownloadCommands(iedProduct.DocumentationItems, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
                 
                 if (iedProduct.PreConfigurationItems != null)
-                    GetIedPreconfigDownloadInstallCommands(iedProduct.PreConfigurationItems, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
+                    GetIEDPreConfigurationDownloadAllCommands(iedProduct.PreConfigurationItems, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
                 
                 if (iedProduct.ACTTemplateItems != null)
-                    GetIedTemplateDownloadInstallCommands(iedProduct.ACTTemplateItems, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
+                    GetIEDACTTemplateDownloadCommands(iedProduct.ACTTemplateItems, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
             }
         }
 
@@ -288,6 +289,110 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 return iedDocuments.Any(se => se.IsSelectedInUnInstall);
             }
             return false;
+        }
+
+        #region Selection checks
+
+        /// <summary>
+        /// True when a product-level language, documentation, preconfiguration or ACT template
+        /// item is chosen under recommended updates and matches the selected languages.
+        /// </summary>
+        private bool isRecommendedItemSelected(IEDProducts iedProduct, bool isRecommededInstallationMode)
+        {
+            return CheckIfLanguageIsSelected(iedProduct, true) || CheckIfDocumentationIsSelected(iedProduct, true);
+        }
+
+        /// <summary>
+        /// Same as isRecommendedItemSelected, for the items chosen on the connectivity package screen.
+        /// </summary>
+        private bool isCustomItemSelected(IEDProducts iedProduct, bool isRecommededInstallationMode)
+        {
+            return CheckIfLanguageIsSelected(iedProduct, false) || CheckIfDocumentationIsSelected(iedProduct, false);
+        }
+
+        private bool CheckIfLanguageIsSelected(IEDProducts iedProduct, bool isRecommended)
+        {
+            return iedProduct.Languages != null && iedProduct.Languages.Any(e => isRecommended ? ChkIEDVersnRecUpdates(e) : ChkIEDVersnsConnPack(e));
+        }
+
+        /// <summary>
+        /// Documentation here covers the product's documents, preconfigurations and ACT templates.
+        /// </summary>
+        private bool CheckIfDocumentationIsSelected(IEDProducts iedProduct, bool isRecommended)
+        {
+            return (iedProduct.DocumentationItems != null && iedProduct.DocumentationItems.Any(e => isRecommended ? ChkIEDDocRecUpdates(e) : ChkIEDDocConnPack(e)))
+                || (iedProduct.PreConfigurationItems != null && iedProduct.PreConfigurationItems.Any(e => isRecommended ? ChkIEDPreConfigRecUpdates(e) : ChkIEDPreConfigConnPack(e)))
+                || (iedProduct.ACTTemplateItems != null && iedProduct.ACTTemplateItems.Any(e => isRecommended ? ChkIEDACTTRecUpdates(e) : ChkIEDACTTConnPack(e)));
+        }
+
+        /// <summary>
+        /// A hardware version counts as selected when it is ticked in the current mode, or when an
+        /// item under it is chosen for a product whose connectivity packages come with it (TD).
+        /// </summary>
+        private bool CheckIfHardwareIsSelected(IEDHardware hardware, bool isAdvancedUpdate, bool isTD)
+        {
+            return (isAdvancedUpdate ? hardware.IsSelectedInRecommended : hardware.IsSelectedInConnPack)
+                || CanRestrictFirstTDDownloadAlone(hardware, true, isTD);
+        }
+
+        private bool IsAnyConnPackSelected(IEDVersionLanguages[] items)
+        {
+            return items != null && items.Any(e => e.IsSelectedInConnPack);
+        }
+
+        private bool IsAnyConnPackSelected(IEDPreConfiguration[] items)
+        {
+            return items != null && items.Any(e => e.IsSelectedInConnPack);
+        }
+
+        private bool IsAnyConnPackSelected(IEDACTTemplate[] items)
+        {
+            return items != null && items.Any(e => e.IsSelectedInConnPack);
+        }
+
+        private bool isHardwareSelectedInUninstall(IEDHardware iedHardware)
+        {
+            return iedHardware.IsSelectedInUninstall;
+        }
+
+        private bool isVariantSelectedInUninstall(IEDVariantsVersion variantVersion)
+        {
+            return variantVersion.IsUninstallVariantSelected;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The install counterpart of UpdateCommandIDInstallerTypeVariant: a variant version that
+        /// is not installed gets a command when its hardware or itself is selected in the current
+        /// mode; its languages, preconfigurations and templates follow their own flags.
+        /// </summary>
+        private void UpdateCommandIDInstallerType(IEDVariantsVersion variantVersion, bool isHardwareSelected, string basePath, bool isAdvancedUpdate, bool isSimpleMode, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        {
+            bool isSelected = isAdvancedUpdate ? variantVersion.IsRecommendedVariantVersionSelected : variantVersion.IsCPVariantSelected;
+            if (!variantVersion.IsInstalled && variantVersion.IEDModule != null && (isHardwareSelected || isSelected))
+            {
+                MultiFileInstallManagerCommand command = GetInstallCommand(variantVersion.IEDModule, basePath, isSimpleMode);
+                if (!commands.ContainsKey(command.CommandID))
+                {
+                    commands.Add(command.CommandID, command);
+                }
+            }
+
+            if (variantVersion.Languages != null)
+            {
+                UpdateCommandIDLanguages(variantVersion.Languages, basePath, isAdvancedUpdate, isSimpleMode, commands);
+            }
+
+            if (variantVersion.PreConfigurationItems != null)
+            {
+                GetIEDPreConfigurationDownloadAllCommands(variantVersion.PreConfigurationItems, basePath, isAdvancedUpdate, isSimpleMode, commands);
+            }
+
+            if (variantVersion.ACTTemplateItems != null)
+            {
+                GetIEDACTTemplateDownloadCommands(variantVersion.ACTTemplateItems, basePath, isAdvancedUpdate, isSimpleMode, commands);
+            }
         }
     }
 }

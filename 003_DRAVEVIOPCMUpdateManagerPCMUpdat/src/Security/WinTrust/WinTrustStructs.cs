@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 
 namespace Security.WinTrust
@@ -80,5 +81,38 @@ namespace Security.WinTrust
         SubjectCertExpired = 0x800B0101,
         SubjectCertificateRevoked = 0x800B010C,
         UntrustedRoot = 0x800B0109
+    }
+
+    /// <summary>
+    /// WINTRUST_FILE_INFO: the file WinVerifyTrust checks. FilePath points to a UTF-16 string.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct WinTrustFileInfo
+    {
+        public uint StructSize;
+        public IntPtr FilePath;
+        public IntPtr FileHandle;
+        public IntPtr KnownSubject;
+    }
+
+    /// <summary>
+    /// WINTRUST_DATA: what WinVerifyTrust checks and how. With StateAction Verify, StateData holds
+    /// the result until a call with Close.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct WinTrustData
+    {
+        public uint StructSize;
+        public IntPtr PolicyCallbackData;
+        public IntPtr SIPClientData;
+        public WinTrustDataUIChoice UIChoice;
+        public WinTrustDataRevocationChecks RevocationChecks;
+        public WinTrustDataChoice UnionChoice;
+        public IntPtr FileInfoPtr;
+        public WinTrustDataStateAction StateAction;
+        public IntPtr StateData;
+        public IntPtr URLReference;
+        public WinTrustDataProvFlags ProvFlags;
+        public WinTrustDataUIContext UIContext;
     }
 }
