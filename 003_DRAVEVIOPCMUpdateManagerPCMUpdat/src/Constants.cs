@@ -17,5 +17,30 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public const string ImageSourceParameter = "{source}";
         #endregion
+
+        #region Download and install
+        /// <summary>
+        /// Windows Installer property that names a package's response file.
+        /// </summary>
+        public const string ResponseFile = "RESPONSEFILE";
+        /// <summary>
+        /// Format of one byte of a package's SHA-256 hash as the update files write it.
+        /// </summary>
+        public const string Hex_Format_String = "x2";
+        /// <summary>
+        /// Extension of the installer log written beside a package.
+        /// </summary>
+        public const string PackageLogExtension = ".log";
+        /// <summary>
+        /// Disk space an installed package takes, as a multiple of its download size.
+        /// </summary>
+        public const double Uncompressed_Size_Ratio = 3;
+        /// <summary>
+        /// A variant's folder is its VariantType with ApplicationPathSeparator replaced by
+        /// OverallPathSeparator, for install as for uninstall ("BaseVariant" gives "Base_").
+        /// </summary>
+        public const string ApplicationPathSeparator = "Variant";
+        public const string OverallPathSeparator = "_";
+        #endregion
     }
 }
