@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using System.Windows;
 
 namespace DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders

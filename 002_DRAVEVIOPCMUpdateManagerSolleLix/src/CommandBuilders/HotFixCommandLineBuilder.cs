@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 
 
 namespace DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders

@@ -12,6 +12,10 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders
         Failed,
         FailedDueToTimeOut,
         FailedDueToException,
-        SignatureVerificationFailed
+        SignatureVerificationFailed,
+        Queued = Ready,
+        Successful = Success,
+        Failure = Failed,
+        TransactionFailed = FailedDueToTimeOut
     }
 }

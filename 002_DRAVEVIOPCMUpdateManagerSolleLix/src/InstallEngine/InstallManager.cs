@@ -5,9 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders;
-using DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling;
-using DRAVEVIO.PCM.UpdateManager.SolleLix.ProductDownloader;
+using HotFixCommandLineBuilder = DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders.HotFixCommandLineBuilder;
+using InstallResult = DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders.InstallResult;
 
 namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 {
@@ -60,7 +62,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
         /// </summary>
         private bool disposed = false;
 
-        private ExceptionHandling.ExceptionHandler errorHandler;
+        private ExceptionHandler.ExceptionHandler errorHandler;
 
         private ExeDisplayOptions exeDisplayOption;
         private HotFixDisplayOptions hotFixDisplayOption;
@@ -166,7 +168,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
             LogOption = new HashSet<MsiLoggingOptions>();
             installQueue=new Queue<InstallCommand>();
             ExeLogOption = new HashSet<ExeLoggingOptions>();
-            errorHandler = new ExceptionHandling.ExceptionHandler();
+            errorHandler = new ExceptionHandler.ExceptionHandler();
             displayOption = MsiDisplayOptions.Full_UI;
             exeDisplayOption = ExeDisplayOptions.Full_UI;
             hotFixDisplayOption = HotFixDisplayOptions.Full_UI;
@@ -273,6 +275,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                         ReportInstallStatus?.Invoke(currentInstall, Dyn_UMEngineResource.UMPackageVerification);
                         MsiCommandLineBuilder mcb = null;
                         ExeCommandLineBuilder ecb = null;
+                        HotFixCommandLineBuilder hcb = null;
                         bool VerifyResult = true;
                         // Only Install, InstallHotFix, InstallEXE and InstallMsiUpdate check the
                         // package signature. Uninstall, Repair, UninstallHotFix, DownloadOnly and
@@ -296,11 +299,11 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                                 mcb = new MsiCommandLineBuilder(MsiInstallOptions.RepairFiles, (this.LogOption.Count > 0));
                                 break;
                             case InstallCommands.InstallHotFix:                                    
-                                new HotFixCommandLineBuilder(HotFixInstallOption.Install, this.HotFixDisplayOption);
+                                hcb = new HotFixCommandLineBuilder(HotFixInstallOption.Install, this.HotFixDisplayOption);
                                 VerifyResult = VerifyDigitalSignature(currentInstall);
                                 break;
                             case InstallCommands.UninstallHotFix:                                    
-                                new HotFixCommandLineBuilder(HotFixInstallOption.Uninstall, this.HotFixDisplayOption);
+                                hcb = new HotFixCommandLineBuilder(HotFixInstallOption.Uninstall, this.HotFixDisplayOption);
                                 break;
                             case InstallCommands.DownloadOnly:
                                 break;
@@ -323,8 +326,8 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                                 break;
                         }
                         
-                        // A process is started whenever verification passes. If neither builder
-                        // was created, it starts with an empty ProcessStartInfo.
+                        // A process is started whenever verification passes. If no builder was
+                        // created (DownloadOnly), it starts with an empty ProcessStartInfo.
                         if(VerifyResult)
                         {
                             ProcessStartInfo procStartInfo = new ProcessStartInfo();
@@ -347,6 +350,13 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                                 ecb.LogFile = currentInstall.MsiLogFile;
                                 procStartInfo.FileName = currentInstall.MsiFilePath;
                                 procStartInfo.Arguments = ecb.GetExeCommandLine();
+                                procStartInfo.UseShellExecute = false;
+                            }
+                            // A hotfix package is run itself, with the builder's switches.
+                            if (hcb != null)
+                            {
+                                procStartInfo.FileName = currentInstall.MsiFilePath;
+                                procStartInfo.Arguments = hcb.GetHotFixCommandLine();
                                 procStartInfo.UseShellExecute = false;
                             }
                             Process p = new Process();
@@ -401,17 +411,6 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                     this.InstallCompleted?.Invoke(currentInstall);
                 }
             }
-            finally
-            {
-                // This runs after the catch block too, so listeners can receive a failure report
-                // followed by a success report for the same command.
-                if (currentInstall != null)
-                {
-                    currentInstall.InstallStatus = InstallResult.Successful;
-                    ReportInstallStatus?.Invoke(currentInstall, Dyn_UMEngineResource.UMInstalled);
-                    this.InstallCompleted?.Invoke(currentInstall);
-                }
-            }
         }     
         
         /// <summary>
@@ -439,7 +438,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
             catch (Exception exc)
             {
                 // The exception is logged and not rethrown, so the caller sees only false.
-                errorHandler.LogMessage(exc, Dyn_UMEngineResource.UMGenericDigitalSignatureExceptionMSG, Dyn_UMEngineResource.UMGenericDigitalSignatureException, DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling.ErrorSeverity.High);
+                errorHandler.LogMessage(exc, Dyn_UMEngineResource.UMGenericDigitalSignatureExceptionMSG, Dyn_UMEngineResource.UMGenericDigitalSignatureException, ErrorSeverity.High);
             }
             return false;
         }

@@ -1,6 +1,8 @@
+using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders;
-using DRAVEVIO.PCM.UpdateManager.SolleLix.ExceptionHandling;
-using DRAVEVIO.PCM.UpdateManager.SolleLix.UMSettings;
 using DRAVEVIO.PCM.UpdateManager.SolleLix.Utility;
 using System;
 using System.Collections.Generic;
@@ -40,8 +42,8 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		Task monitorTask;
 		Task progressTask;
 		UMUpdateProgressVM progressViewModel;
-		ExceptionHandler exceptionHandler;
-		UpdateManagerConfiguration updateManagerConfiguration;
+		ExceptionHandler.ExceptionHandler exceptionHandler;
+		UpdateManagerSettingConfiguration updateManagerConfiguration;
 
 
 		/// <summary>
@@ -68,18 +70,18 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		/// </summary>
 		/// <param name="umProgressViewModel"></param>
 		/// <param name="configuration"></param>
-		public MultiFileInstallManager(UMUpdateProgressVM umProgressViewModel, UpdateManagerConfiguration configuration)
+		public MultiFileInstallManager(UMUpdateProgressVM umProgressViewModel, UpdateManagerSettingConfiguration configuration)
 		{
 			m_lock = new object();
 			m_lock_status = new object();
 			m_lock_task = new object();
 			installEventArgs = new MultiFileInstallCommandEventArgs();
 			progressEvent = new AutoResetEvent(false);
-			exceptionHandler = new ExceptionHandler();
+			exceptionHandler = new ExceptionHandler.ExceptionHandler();
 
 			updateManagerConfiguration = configuration;
 			exceptionHandler.LogFolder = configuration.LogFilesLocation;
-			new XMLSerializer();
+			new UpdateManagerXMLSerializer();
 			updatesConfiguration = RetriveUpdateFilesDetails();
 			progressViewModel = umProgressViewModel;
 			installManager = InstallManager.GetInstance();
@@ -110,7 +112,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 
 					if (System.IO.File.Exists(updatesConfigurationFile))
 					{
-						XMLSerializer xMLSerializer = new XMLSerializer();
+						UpdateManagerXMLSerializer xMLSerializer = new UpdateManagerXMLSerializer();
 						updateManagerUpdatesConfiguration = xMLSerializer.DeserializeUMUpdatesConfig(updatesConfigurationFile, catalogInfo);
 					}
 				}
@@ -208,6 +210,12 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                         {
                             download = args[i];
                             setting = PrepareInstallSeetings(download);
+                            // A path with no entry in the updates file is reported there and
+                            // not installed.
+                            if (setting == null)
+                            {
+                                continue;
+                            }
                             installCommands.Add(setting);
                             // Each command is queued on the install manager in argument order, so
                             // packages install in the order given.
@@ -349,10 +357,12 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 						}
 					}
 					// The batch counts as finished when every queued command has come back through
-					// Handle_UpdateInstallComplete.
-					if (installCommands.Count == completedCommands.Count)
+					// Handle_UpdateInstallComplete; the total is set once all are queued. The
+					// event is raised once.
+					if (installEventArgs.TotalUpdatesCount == completedCommands.Count)
 					{
 						OnInstallationComplete(installEventArgs);
+						break;
 					}
 				}
 			}
@@ -432,7 +442,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 					installCommand.FileName = System.IO.Path.GetFileNameWithoutExtension(update);
 					installCommand.InstallDirectory = System.IO.Path.GetDirectoryName(update);
 					installCommand.Version = resultVal.Version;
-					installCommand.CommandID = downloadItem.MsiPackageID;
+					installCommand.CommandID = downloadItem.DownloadID;
 					type = resultVal.Product.Type;
 					installCommand.DownloadItem = downloadItem;
 
@@ -461,16 +471,19 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 							installCommand.InstallCommandType = InstallCommands.DownloadOnly;
 							break;
 					}
+					CreateInstallLogFileForUpdate(installCommand);
 				}
-
-				CreateInstallLogFileForUpdate(installCommand);
+				else
+				{
+					exceptionHandler.LogMessage(null, "MultiFileInstallManager.PrepareInstallSeetings", "No entry in the update manager updates file for " + filePath, ErrorSeverity.Medium);
+				}
 			}
 			catch (Exception ex)
 			{
 				exceptionHandler.LogMessage(ex, "MultiFileInstallManager.PrepareInstallSeetings", "Failed to prepare the install command", ErrorSeverity.Medium);
 			}
-			// Returns null when no catalogue entry matches the file or preparation throws. The
-			// exception is logged, not rethrown.
+			// Returns null when no catalogue entry matches the file (logged) or preparation
+			// throws. The exception is logged, not rethrown.
 			return installCommand;
 		}
 		/// <summary>

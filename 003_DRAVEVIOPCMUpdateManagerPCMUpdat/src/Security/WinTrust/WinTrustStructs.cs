@@ -6,7 +6,7 @@ namespace Security.WinTrust
     /// <summary>
     /// Structures to hold the WinTrust memory block.
     /// </summary>
-    internal enum WinTrustDataChoice : uint
+    public enum WinTrustDataChoice : uint
     {
         /// <summary>
         /// The numbers are native constants used by WinVerifyTrust, so they must keep these exact
@@ -19,19 +19,19 @@ namespace Security.WinTrust
         Certificate = 5,
     }
 
-    internal enum WinTrustDataUIChoice : uint { All = 1, None = 2, NoBad = 3, NoGood = 4 };
+    public enum WinTrustDataUIChoice : uint { All = 1, None = 2, NoBad = 3, NoGood = 4 };
 
     /// <summary>
     /// WholeChain checks revocation for every certificate in the chain; None skips the check.
     /// </summary>
-    internal enum WinTrustDataRevocationChecks : uint { None = 0, WholeChain = 1 };
+    public enum WinTrustDataRevocationChecks : uint { None = 0, WholeChain = 1 };
 
     /// <summary>
     /// These are bit flags and can be combined with OR, for example RevocationCheckChain with
     /// DisableMD2andMD4 gives 0x2040.
     /// </summary>
     [Flags]
-    internal enum WinTrustDataProvFlags : uint
+    public enum WinTrustDataProvFlags : uint
     {
         UseIe4TrustFlag = 0x00000001,
         NoIe4ChainFlag = 0x00000002,
@@ -48,12 +48,12 @@ namespace Security.WinTrust
         DisableMD2andMD4 = 0x00002000
     }
 
-    internal enum WinTrustDataUIContext : uint { Execute = 0, Install = 1 };
+    public enum WinTrustDataUIContext : uint { Execute = 0, Install = 1 };
 
     /// <summary>
     /// Verify keeps state open after the call; a later call with Close must release it.
     /// </summary>
-    internal enum WinTrustDataStateAction : uint
+    public enum WinTrustDataStateAction : uint
     {
         Ignore = 0,
         Verify = 1,
@@ -66,7 +66,7 @@ namespace Security.WinTrust
     /// Unsigned because the failure codes are HRESULTs with the high bit set; any value other than
     /// Success means the file is not trusted.
     /// </summary>
-    internal enum WinVerifyTrustResult : uint
+    public enum WinVerifyTrustResult : uint
     {
         Success = 0,
         ProviderUnknown = 0x800B0001,

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 
-namespace DRAVEVIO.EVLAVO.UpdateManager.SolleLix.CommandBuilders
+namespace DRAVEVIO.PCM.UpdateManager.SolleLix.CommandBuilders
 {
     /// <summary>
     /// A plain holder with no checks. Every setter accepts any value, including null, so consumers
