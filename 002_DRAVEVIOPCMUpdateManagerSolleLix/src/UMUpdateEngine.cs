@@ -19,7 +19,6 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix
 
         private readonly ExceptionHandler.ExceptionHandler mExceptionHandler = new ExceptionHandler.ExceptionHandler();
         private MultiFileInstallManager mMultiFileInstallManager;
-        private UMUpdateShowProgress mProgressWindow;
 
         #endregion
 
@@ -85,13 +84,13 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix
 
         /// <summary>
         /// Shows the progress window bound to the view model; the application lives as long as the
-        /// window.
+        /// window. The window's types stay in this member, so the install runs without WPF.
         /// </summary>
         private void ShowProgressWindow(UMUpdateProgressVM progressViewModel)
         {
-            mProgressWindow = new UMUpdateShowProgress();
-            mProgressWindow.DataContext = progressViewModel;
-            mProgressWindow.Show();
+            UMUpdateShowProgress progressWindow = new UMUpdateShowProgress();
+            progressWindow.DataContext = progressViewModel;
+            progressWindow.Show();
         }
 
         #endregion

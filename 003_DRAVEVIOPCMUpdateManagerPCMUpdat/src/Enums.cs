@@ -78,7 +78,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         FullUI,
 
         Basic = BasicUI,
-        SilentWithInstallationProcess = BasicUI
+        SilentWithInstallationProcess = BasicUI,
+        Full_UI = FullUI
     }
 
     /// <summary>
@@ -98,7 +99,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         Full = 0,
 
         Silent = NoUI,
-        Basic = Full
+        Basic = Full,
+        Full_UI = Full
     }
 
     public enum ExeInstallOption
@@ -127,7 +129,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         ExtraDebugInfo,
         AppendToLogFile,
         LogAll,
-        Verbose = VerboseOutput
+        Verbose = VerboseOutput,
+        Verbose_Output_Logging = VerboseOutput
     }
     /// <summary>
     /// Same numbering as ExeDisplayOptions, with Full as 0 and the default.
@@ -145,7 +148,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         Full = 0,
 
         Quiet = NoUI,
-        Unattended = Full
+        Unattended = Full,
+        Silent = NoUI,
+        Full_UI = Full
     }
 
     public enum HotFixInstallOption
@@ -171,7 +176,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         ExtraDebugInfo,
         AppendToLogFile,
         LogAll,
-        Verbose = VerboseOutput
+        Verbose = VerboseOutput,
+        VerboseLoggingForInstallerAndUpgrades = VerboseOutput
     }
 
     /// <summary>
@@ -202,7 +208,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         UninstallUpdate,
         Repair,
         Reinstall = Repair,
-        Update = InstallUpdate
+        Update = InstallUpdate,
+        RepairFiles = Repair,
+        InstallUpdatePackage = InstallUpdate
     }
 
     /// <summary>
@@ -235,7 +243,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// MultiFileInstallManager settles these commands itself (deletes or keeps the file and
         /// counts them done) and never queues them for the installer: the download-only kind.
         /// </summary>
-        uninstall = DownloadOnly
+        uninstall = DownloadOnly,
+        // Names 002's (SolleLix) MultiFileInstallManager uses.
+        InstallMsi = Install,
+        InstallHotfix = InstallHotFix,
+        InstallExe = InstallEXE
     }
 
     public enum MsiProductAdvertise

@@ -27,8 +27,10 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		readonly object m_lock_task;
 		const int MaxProgress = 100;
 		const int ProgressInterval = 1000;
-		private const string MetaData_Folder = "Update Files\\UpdateManagerSelfUpdates.xml";
-		private const string ConfigurationCatFile = "Update Files\\UpdateManagerXML.cat";
+		// Joined with the system's separator: the catalog is opened by native code and its members
+		// are matched by file name.
+		private static readonly string MetaData_Folder = System.IO.Path.Combine("Update Files", "UpdateManagerSelfUpdates.xml");
+		private static readonly string ConfigurationCatFile = System.IO.Path.Combine("Update Files", "UpdateManagerXML.cat");
 
 		bool  IsStopEventProcessingTask;
 
