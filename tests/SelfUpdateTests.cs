@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Resources;
@@ -12,8 +11,8 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 {
     /// <summary>
     /// SolleLix.exe's engine without its window: installers matched with the update manager updates
-    /// file in Data/SelfUpdate (its catalog in the wintrust stand-in format; UMUpdateA/B.msi signed
-    /// with the test certificate; UMUpdateC.msi is listed but written unsigned by the test) and
+    /// file in tests/data/SelfUpdate (its catalog in the wintrust stand-in format; it lists the
+    /// sample packages PackageA/B.msi, signed with the test certificate, and Unsigned.msi) and
     /// installed through the msiexec stand-in.
     /// </summary>
     [Collection(TestMachine.Collection)]
@@ -22,25 +21,23 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         private static readonly ResourceManager Texts = new ResourceManager("DRAVEVIO.PCM.UpdateManager.SolleLix.Dyn_UMEngineResource", typeof(UMUpdateEngine).Assembly);
 
         /// <summary>
-        /// Writes the user's settings (spared files at Data/SelfUpdate), copies the packages into a
-        /// folder, runs the engine on them and waits until the batch is done.
+        /// Writes the user's settings (spared files at tests/data/SelfUpdate), copies the packages
+        /// into a folder, runs the engine on them with the msiexec stand-in first on PATH and waits
+        /// until the batch is done.
         /// </summary>
         private static UMUpdateProgressVM Install(TestMachine machine, params string[] packages)
         {
-            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "SelfUpdate");
+            string repository = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(repository, "stubs", "msiexec")))
+            {
+                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            string data = Path.Combine(repository, "tests", "data");
             string settingsFile = Path.Combine(machine.Folder, "DRAVEVIO", "UpdateManager", "UpdateManager.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
             Directory.CreateDirectory(Path.Combine(machine.Folder, "log"));
             new UpdateManagerXMLSerializer().SerializeUpdateManagerSettingsConfig(
-                new UpdateManagerSettingConfiguration { SparedFilesLocation = data, LogFilesLocation = Path.Combine(machine.Folder, "log") }, settingsFile);
-
-            // The msiexec stand-in: writes the log named by its /l* switch and exits 0.
-            string bin = Path.Combine(machine.Folder, "bin");
-            Directory.CreateDirectory(bin);
-            File.WriteAllText(Path.Combine(bin, "msiexec"), "#!/bin/sh\nwhile [ $# -gt 0 ]; do case \"$1\" in /l*) shift; echo installed > \"$1\";; esac; shift; done\n");
-            Process.Start("chmod", "+x " + Path.Combine(bin, "msiexec")).WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+                new UpdateManagerSettingConfiguration { SparedFilesLocation = Path.Combine(data, "SelfUpdate"), LogFilesLocation = Path.Combine(machine.Folder, "log") }, settingsFile);
 
             string packageFolder = Path.Combine(machine.Folder, "packages");
             Directory.CreateDirectory(packageFolder);
@@ -48,9 +45,11 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             foreach (string package in paths)
             {
                 string source = Path.Combine(data, Path.GetFileName(package));
-                if (File.Exists(source)) File.Copy(source, package); else File.WriteAllText(package, "not a signed package");
+                if (File.Exists(source)) File.Copy(source, package); else File.WriteAllText(package, "not listed");
             }
 
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(repository, "stubs", "msiexec") + Path.PathSeparator + path);
             var progress = new UMUpdateProgressVM();
             var done = new ManualResetEventSlim();
             progress.PropertyChanged += (sender, e) => { if (progress.ProgressValue == 100) done.Set(); };
@@ -71,13 +70,13 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         {
             using (var machine = new TestMachine())
             {
-                UMUpdateProgressVM progress = Install(machine, "UMUpdateA.msi", "UMUpdateB.msi", "Unlisted.msi");
+                UMUpdateProgressVM progress = Install(machine, "PackageA.msi", "PackageB.msi", "Unlisted.msi");
 
-                Assert.Equal(new[] { "UMUpdateA", "UMUpdateB" }, progress.UpdateManagerUpdates.Select(row => row.Name));
+                Assert.Equal(new[] { "PackageA", "PackageB" }, progress.UpdateManagerUpdates.Select(row => row.Name));
                 Assert.All(progress.UpdateManagerUpdates, row => Assert.Equal(Texts.GetString("UMInstalled"), row.Status));
                 string packages = Path.Combine(machine.Folder, "packages");
-                Assert.True(File.Exists(Path.Combine(packages, "UMUpdateA.log")));
-                Assert.True(File.Exists(Path.Combine(packages, "UMUpdateB.log")));
+                Assert.True(File.Exists(Path.Combine(packages, "PackageA.log")));
+                Assert.True(File.Exists(Path.Combine(packages, "PackageB.log")));
                 Assert.False(File.Exists(Path.Combine(packages, "Unlisted.log")));
                 string log = File.ReadAllText(Directory.GetFiles(Path.Combine(machine.Folder, "log"), "PCMUMCM_*.log").Single());
                 Assert.Contains("No entry in the update manager updates file for " + Path.Combine(packages, "Unlisted.msi"), log);
@@ -89,10 +88,10 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         {
             using (var machine = new TestMachine())
             {
-                UMUpdateProgressVM progress = Install(machine, "UMUpdateC.msi");
+                UMUpdateProgressVM progress = Install(machine, "Unsigned.msi");
 
                 Assert.Equal(Texts.GetString("UMSignatureVerificationFailed"), progress.UpdateManagerUpdates.Single().Status);
-                Assert.False(File.Exists(Path.Combine(machine.Folder, "packages", "UMUpdateC.log")));
+                Assert.False(File.Exists(Path.Combine(machine.Folder, "packages", "Unsigned.log")));
             }
         }
     }

@@ -14,32 +14,6 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
     {
         #region WinTrust interop
 
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WinTrustFileInfo
-        {
-            public uint StructSize;
-            public IntPtr FilePath;
-            public IntPtr FileHandle;
-            public IntPtr KnownSubject;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WinTrustData
-        {
-            public uint StructSize;
-            public IntPtr PolicyCallbackData;
-            public IntPtr SIPClientData;
-            public WinTrustDataUIChoice UIChoice;
-            public WinTrustDataRevocationChecks RevocationChecks;
-            public WinTrustDataChoice UnionChoice;
-            public IntPtr FileInfoPtr;
-            public WinTrustDataStateAction StateAction;
-            public IntPtr StateData;
-            public IntPtr URLReference;
-            public WinTrustDataProvFlags ProvFlags;
-            public WinTrustDataUIContext UIContext;
-        }
-
         private static readonly Guid WintrustActionGenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
 
         [DllImport("wintrust.dll", ExactSpelling = true)]

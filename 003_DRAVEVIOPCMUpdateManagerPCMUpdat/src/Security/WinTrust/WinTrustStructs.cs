@@ -87,7 +87,7 @@ namespace Security.WinTrust
     /// WINTRUST_FILE_INFO: the file WinVerifyTrust checks. FilePath points to a UTF-16 string.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct WinTrustFileInfo
+    public struct WinTrustFileInfo
     {
         public uint StructSize;
         public IntPtr FilePath;
@@ -100,7 +100,7 @@ namespace Security.WinTrust
     /// the result until a call with Close.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct WinTrustData
+    public struct WinTrustData
     {
         public uint StructSize;
         public IntPtr PolicyCallbackData;
