@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.AccessControl;
@@ -110,5 +111,74 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// </summary>
         public int cbData;
         public IntPtr pbData;
+    }
+
+    /// <summary>
+    /// Reads the signer of a package whose Authenticode signature WinVerifyTrust trusts.
+    /// </summary>
+    public static class SignatureVerifier
+    {
+        private static readonly Guid WintrustActionGenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+        /// <summary>
+        /// The parts of the signer's subject (e.g. "CN=...", "L=..."), or null when the file's
+        /// signature is missing or not trusted.
+        /// </summary>
+        public static string[] GetTrustedSignerSubject(string filePath)
+        {
+            IntPtr path = Marshal.StringToHGlobalUni(filePath);
+            WinTrustFileInfo fileInfo = new WinTrustFileInfo { StructSize = (uint)Marshal.SizeOf(typeof(WinTrustFileInfo)), FilePath = path };
+            IntPtr fileInfoPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WinTrustFileInfo)));
+            Marshal.StructureToPtr(fileInfo, fileInfoPtr, false);
+            WinTrustData data = new WinTrustData
+            {
+                StructSize = (uint)Marshal.SizeOf(typeof(WinTrustData)),
+                UIChoice = WinTrustDataUIChoice.None,
+                RevocationChecks = WinTrustDataRevocationChecks.None,
+                UnionChoice = WinTrustDataChoice.File,
+                FileInfoPtr = fileInfoPtr,
+                StateAction = WinTrustDataStateAction.Verify,
+                ProvFlags = WinTrustDataProvFlags.RevocationCheckNone
+            };
+            try
+            {
+                if (WinVerifyTrust(IntPtr.Zero, WintrustActionGenericVerifyV2, ref data) != WinVerifyTrustResult.Success)
+                {
+                    return null;
+                }
+
+                IntPtr signer = WTHelperGetProvSignerFromChain(WTHelperProvDataFromStateData(data.StateData), 0, false, 0);
+                IntPtr providerCert = signer == IntPtr.Zero ? IntPtr.Zero : WTHelperGetProvCertFromChain(signer, 0);
+                if (providerCert == IntPtr.Zero)
+                {
+                    return null;
+                }
+
+                // CRYPT_PROVIDER_CERT.pCert is a CERT_CONTEXT: encoding type, DER bytes, their length.
+                IntPtr certContext = Marshal.ReadIntPtr(providerCert, IntPtr.Size);
+                byte[] der = new byte[Marshal.ReadInt32(certContext, 2 * IntPtr.Size)];
+                Marshal.Copy(Marshal.ReadIntPtr(certContext, IntPtr.Size), der, 0, der.Length);
+                return new X509Certificate2(der).Subject.Split(',').Select(part => part.Trim()).ToArray();
+            }
+            finally
+            {
+                data.StateAction = WinTrustDataStateAction.Close;
+                WinVerifyTrust(IntPtr.Zero, WintrustActionGenericVerifyV2, ref data);
+                Marshal.FreeHGlobal(fileInfoPtr);
+                Marshal.FreeHGlobal(path);
+            }
+        }
+
+        [DllImport("wintrust.dll", ExactSpelling = true)]
+        private static extern WinVerifyTrustResult WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, ref WinTrustData pWVTData);
+
+        [DllImport("wintrust.dll", ExactSpelling = true)]
+        private static extern IntPtr WTHelperProvDataFromStateData(IntPtr hStateData);
+
+        [DllImport("wintrust.dll", ExactSpelling = true)]
+        private static extern IntPtr WTHelperGetProvSignerFromChain(IntPtr pProvData, uint idxSigner, bool fCounterSigner, uint idxCounterSigner);
+
+        [DllImport("wintrust.dll", ExactSpelling = true)]
+        private static extern IntPtr WTHelperGetProvCertFromChain(IntPtr pSgnr, uint idxCert);
     }
 }

@@ -7,7 +7,7 @@ namespace Security.WinTrust
     /// <summary>
     /// Structures to hold the WinTrust memory block.
     /// </summary>
-    public enum WinTrustDataChoice : uint
+    internal enum WinTrustDataChoice : uint
     {
         /// <summary>
         /// The numbers are native constants used by WinVerifyTrust, so they must keep these exact
@@ -20,19 +20,19 @@ namespace Security.WinTrust
         Certificate = 5,
     }
 
-    public enum WinTrustDataUIChoice : uint { All = 1, None = 2, NoBad = 3, NoGood = 4 };
+    internal enum WinTrustDataUIChoice : uint { All = 1, None = 2, NoBad = 3, NoGood = 4 };
 
     /// <summary>
     /// WholeChain checks revocation for every certificate in the chain; None skips the check.
     /// </summary>
-    public enum WinTrustDataRevocationChecks : uint { None = 0, WholeChain = 1 };
+    internal enum WinTrustDataRevocationChecks : uint { None = 0, WholeChain = 1 };
 
     /// <summary>
     /// These are bit flags and can be combined with OR, for example RevocationCheckChain with
     /// DisableMD2andMD4 gives 0x2040.
     /// </summary>
     [Flags]
-    public enum WinTrustDataProvFlags : uint
+    internal enum WinTrustDataProvFlags : uint
     {
         UseIe4TrustFlag = 0x00000001,
         NoIe4ChainFlag = 0x00000002,
@@ -49,12 +49,12 @@ namespace Security.WinTrust
         DisableMD2andMD4 = 0x00002000
     }
 
-    public enum WinTrustDataUIContext : uint { Execute = 0, Install = 1 };
+    internal enum WinTrustDataUIContext : uint { Execute = 0, Install = 1 };
 
     /// <summary>
     /// Verify keeps state open after the call; a later call with Close must release it.
     /// </summary>
-    public enum WinTrustDataStateAction : uint
+    internal enum WinTrustDataStateAction : uint
     {
         Ignore = 0,
         Verify = 1,
@@ -67,7 +67,7 @@ namespace Security.WinTrust
     /// Unsigned because the failure codes are HRESULTs with the high bit set; any value other than
     /// Success means the file is not trusted.
     /// </summary>
-    public enum WinVerifyTrustResult : uint
+    internal enum WinVerifyTrustResult : uint
     {
         Success = 0,
         ProviderUnknown = 0x800B0001,
@@ -87,7 +87,7 @@ namespace Security.WinTrust
     /// WINTRUST_FILE_INFO: the file WinVerifyTrust checks. FilePath points to a UTF-16 string.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct WinTrustFileInfo
+    internal struct WinTrustFileInfo
     {
         public uint StructSize;
         public IntPtr FilePath;
@@ -100,7 +100,7 @@ namespace Security.WinTrust
     /// the result until a call with Close.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct WinTrustData
+    internal struct WinTrustData
     {
         public uint StructSize;
         public IntPtr PolicyCallbackData;
