@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Properties;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using Microsoft.Win32;
@@ -48,8 +49,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             exceptionHandler = new ExceptionHandler.ExceptionHandler();
             regEntryMappings = Helper.Get650670RegEntryMappings();
             // The list file lives under the all-users application data folder, so every user on
-            // the machine reads and rewrites the same active-package list.
-            ConnPackListFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DRAVEVIO\\Power_Systems\\ConnectivityPackages\\PCM\\ConnectivityPackageManagerLists.xml");
+            // the machine reads and rewrites the same active-package list, the one the
+            // ConfigurationManager keeps.
+            ConnPackListFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Definitions.CONFIGFILENAME);
         }
 
         /// <summary>

@@ -17,5 +17,27 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public const string ImageSourceParameter = "{source}";
         #endregion
+
+        #region Export and import
+        /// <summary>
+        /// Folders under SparedFilesLocation that hold the download-only commands of an export:
+        /// PCM products, SAB products, general products and update manager updates.
+        /// </summary>
+        public const string ExportPackageCacheFile = "ExportPackageCache";
+        public const string UMPackageFolder = "UMPackages";
+        public const string UMCommandsFolder = "UMCommands";
+        public const string ExportPackageCacheFolder = "ExportPackageCacheUMUpdates";
+        /// <summary>
+        /// The catalog and the update file list in a package's ExportPackage folder: the same files
+        /// as in the local "Update Files" folder, under the same names.
+        /// </summary>
+        public const string UpdateCheckSumFile = PCMUpdateManagerInterfaces.Definitions.UpdateCatalogFileName;
+        public const string DownloadUpdateFile = "UpdateManagerFileVersion.xml";
+        /// <summary>
+        /// Separators of remote paths: a remote file path is written with backward slashes.
+        /// </summary>
+        public const string ForewardSlash = "/";
+        public const string BackwardSlash = @"\";
+        #endregion
     }
 }

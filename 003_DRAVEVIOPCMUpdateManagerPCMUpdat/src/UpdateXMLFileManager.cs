@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net.BITS;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
+using File = System.IO.File;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 {
@@ -299,6 +300,78 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
         }
 
+        /// <summary>
+        /// Checks the update server for new update files and loads them. The catalog and the update
+        /// file list are downloaded first; the list replaces the local one, the local files that no
+        /// longer match the new catalog are removed, and the files missing or changed are
+        /// downloaded and loaded. When the server cannot be reached, or its list cannot be read,
+        /// the shipped update files are loaded instead. Runs on the caller's thread; the status
+        /// events are raised on it.
+        /// </summary>
+        public void CheckServerForUpdates()
+        {
+            try
+            {
+                if (this.UpdateXMlFileFreezeMainUIEvent != null)
+                {
+                    this.UpdateXMlFileFreezeMainUIEvent(true);
+                }
+                if (this.UpdateXMlFileStatusReportEvent != null)
+                {
+                    this.UpdateXMlFileStatusReportEvent(Dyn_PCMUpdateManagerBL.XMLSerCheckingForUpdates);
+                }
+
+                string localConfigFile = Path.Combine(localDirectory, sFileVersionXMLName);
+                string serverConfigFile = Path.Combine(localDirectory, Resources.sUPdateFileName);
+                bool isCorrupt = false;
+                if (this.IsUpdateServerReachable() && this.IsupdateConfigFilesFromServer())
+                {
+                    CryptCatalogInfo catalog = this.GetCatalog(Path.Combine(localDirectory, Resources.cat_UpdateFileName));
+                    if (File.Exists(localConfigFile))
+                    {
+                        // The files of the last check that still match the new catalog are kept
+                        // and loaded; FileCopy moves the new list into place.
+                        bool isLoaded = false;
+                        this.FileCopy(serverConfigFile, localConfigFile, catalog, ref isLoaded, ref isCorrupt);
+                    }
+                    else
+                    {
+                        this.IsConection(true, serverConfigFile, localConfigFile);
+                    }
+
+                    if (!isCorrupt)
+                    {
+                        this.SerializeConfigFileAndCopyLocally(serverConfigFile, localConfigFile, false, catalog);
+                        return;
+                    }
+                }
+
+                // No server or no readable list from it: the shipped files are loaded, and copied
+                // to the local folder where it lacks them.
+                this.IsConection(false, null, null);
+                if (this.UpdateFilesConfig != null)
+                {
+                    this.CopyConfigFilesInteral();
+                }
+            }
+            catch (Exception localE)
+            {
+                if (this.UpdateXMlFileUpdateManagerStatusEvent != null)
+                {
+                    UpdateXMLFileManagerStatusEventArgs args = new UpdateXMLFileManagerStatusEventArgs(true, UpdateManagerOnlineStatus.NoUpdateFilesInSource, UpdateManagerOfflineStatus.NoLocalUpdateFiles);
+                    this.UpdateXMlFileUpdateManagerStatusEvent(args);
+                }
+                this.eh.LogMessage(localE, Resources.UEUpdateXMLFileManager, Resources.UEUpdateXMLFileManagerForCheckServerForUpdates, ErrorSeverity.ShowStopper);
+            }
+            finally
+            {
+                if (this.UpdateXMlFileFreezeMainUIEvent != null)
+                {
+                    this.UpdateXMlFileFreezeMainUIEvent(false);
+                }
+            }
+        }
+
         private void CheckServerForUpdatesCallBack(IAsyncResult ar)
         {
             AsyncResult result = (AsyncResult)ar;
@@ -389,7 +462,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             if (this.UpdateXMlFileStatusReportEvent != null)
             {
-                this.UpdateXMlFileStatusReportEvent(Resources.XMLSerUpdateComplete);
+                this.UpdateXMlFileStatusReportEvent(Dyn_PCMUpdateManagerBL.XMLSerUpdateComplete);
             }
 
             if (this.UpdateXMlFileUpdateManagerStatusEvent != null)
@@ -526,7 +599,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
             if (this.UpdateXMlFileStatusReportEvent != null)
             {
-                this.UpdateXMlFileStatusReportEvent(Resources.XMLSerWorkOffline); // Indicates that work offline click
+                this.UpdateXMlFileStatusReportEvent(Dyn_PCMUpdateManagerBL.XMLSerWorkOffline); // Indicates that work offline click
             }
             if (this.UpdateXMlFileUpdateManagerStatusEvent != null)
             {
@@ -595,7 +668,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 if (this.UpdateXMlFileStatusReportEvent != null)
                 {
-                    this.UpdateXMlFileStatusReportEvent(Resources.XMLSerCheckingForUpdates);
+                    this.UpdateXMlFileStatusReportEvent(Dyn_PCMUpdateManagerBL.XMLSerCheckingForUpdates);
                 }
 
                 string offlineSourceDirectory = Path.Combine(this.currentConfigurationValue.OfflineServerPath, sUpdateFilesDirectory);
@@ -614,7 +687,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         bool deleteInvalidFiles = false;
                         this.UpdateFilesConfig = offlineConfig;
                         this.IsupdateConfigFile(offlineSourceDirectory, offlineConfig, offlineCatalog, deleteInvalidFiles);
-                        this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Resources.XMLSerUpdateCompleteOffline);
+                        this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Dyn_PCMUpdateManagerBL.XMLSerUpdateCompleteOffline);
                         return;
                     }
 
@@ -646,16 +719,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     else
                     {
                         string shippedConfigFile = Path.Combine(offlineDirectory, sFileVersionXMLName);
-                        // The catalog is looked up in localDirectory even though the shipped
-                        // configuration is read from offlineDirectory.
-                        CryptCatalogInfo shippedCatalog = GetCatalog(localCatalogFile);
+                        CryptCatalogInfo shippedCatalog = GetCatalog(Path.Combine(offlineDirectory, Resources.cat_UpdateFileName));
                         UpdateManagerUpdateFilesConfiguration_v2 shippedConfig = this.xmlSerializer.DeserializeUpdateFile_v2InformationConfig(shippedConfigFile, shippedCatalog);
                         bool deleteInvalidFiles = false;
                         this.UpdateFilesConfig = shippedConfig;
                         this.IsupdateConfigFile(offlineDirectory, shippedConfig, shippedCatalog, deleteInvalidFiles);
                     }
 
-                    this.IsWorkOffline(UpdateManagerOfflineStatus.InvalidOfflineSource, null, Resources.XMLSerInvalidOffline);
+                    this.IsWorkOffline(UpdateManagerOfflineStatus.InvalidOfflineSource, null, Dyn_PCMUpdateManagerBL.XMLSerInvalidOffline);
                     this.eh.NewMessage(null, Resources.UEUpdateXMLFileManagerOffSync, Resources.UEUpdateXMLFileManagerOffSyncNoOfflineFiles, ErrorSeverity.ShowStopper, false, true);
                 }
             }
@@ -774,14 +845,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 this.UpdateFilesConfig = offlineConfig;
                 this.IsupdateConfigFile(offlineSourceDirectory, offlineConfig, offlineCatalog, deleteInvalidFiles);
                 this.WorkInternalUpdateFiles(offlineSourceDirectory);
-                this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Resources.XMLSerUpdateCompleteOffline);
+                this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Dyn_PCMUpdateManagerBL.XMLSerUpdateCompleteOffline);
             }
             else
             {
                 bool deleteInvalidFiles = false;
                 this.UpdateFilesConfig = localConfig;
                 this.IsupdateConfigFile(localConfigDirectory, localConfig, localCatalog, deleteInvalidFiles);
-                this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingOutDateOfflineSource, this.currentConfigurationValue.SparedFilesLocation, Resources.XMLSerOutdatedOfflineSource);
+                this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingOutDateOfflineSource, this.currentConfigurationValue.SparedFilesLocation, Dyn_PCMUpdateManagerBL.XMLSerOutdatedOfflineSource);
             }
         }
 
@@ -1223,7 +1294,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             try
             {
                 // Index 0 is the catalog and index 1 is the update file list. Both are downloaded
-                // in one BITS job, so JobState.Transferred means both arrived.
+                // in one BITS job, so a finished download means both arrived.
                 String[] remoteNames = new String[2];
                 String[] localNames = new String[2];
 
@@ -1244,7 +1315,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // completion for every job in jobMap, which is one job here.
                 ResetEvent.WaitOne();
 
-                if (multiFileCommand.DownloadStatus == JobState.Transferred)
+                if (multiFileCommand.DownloadStatus == MultiFileDownloadResult.Done)
                 {
                     isUpdateFilesAvailable = true;
                 }
@@ -1325,7 +1396,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     return false;
                 }
 
-                if (multiFileCommand.DownloadStatus == JobState.Transferred)
+                if (multiFileCommand.DownloadStatus == MultiFileDownloadResult.Done)
                 {
                     if (File.Exists(localFileName))
                     {
@@ -1334,7 +1405,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         File.Delete(localFileName);
                         if (this.UpdateXMlFileStatusReportEvent != null)
                         {
-                            this.UpdateXMlFileStatusReportEvent(Resources.XMLSerCheckingForUpdates);
+                            this.UpdateXMlFileStatusReportEvent(Dyn_PCMUpdateManagerBL.XMLSerCheckingForUpdates);
                         }
                         return true;
                     }

@@ -28,7 +28,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
             // present. Every UpdateFile needs Name, Version and ProductType attributes, and every
             // ConnpackVersionMapping needs Name, Version and IEDType. An empty container element
             // gives an empty array.
-            var updateMgrEntries = System.Xml.Linq.XDocument.Load(filePath).Descendants("UpdateManagerUpdateFilesConfiguration")
+            var updateMgrEntries = System.Xml.Linq.XDocument.Load(filePath).Descendants("UpdateManagerFiles")
                 .Select(e => new UpdateManagerUpdateFilesConfiguration_v2
                 {
                     ProductType = ConvertStringToStudioProductConfigure(e.Element("ProductType").Value),
@@ -69,7 +69,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
                 XNamespace xsd = XNamespace.Get("http://www.w3.org/2001/XMLSchema");
 
 
-                XElement root = new XElement("UpdateManagerUpdateFilesConfiguration", new XAttribute(XNamespace.Xmlns + "xsi", xsi), new XAttribute(XNamespace.Xmlns + "xsd", xsd));
+                XElement root = new XElement("UpdateManagerFiles", new XAttribute(XNamespace.Xmlns + "xsi", xsi), new XAttribute(XNamespace.Xmlns + "xsd", xsd));
                 doc.Add(root);
 
                 // Casting to the nullable enum makes XElement write the member name, which

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
@@ -14,7 +15,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
     /// </summary>
     public class ExportOrImportUtility
     {
-        private const string ImagesDirNature = @"\NewsUpdates\Images";
+        private const string ImagesDirNature = @"NewsUpdates\Images";
 
         #region Private Variables
 
@@ -46,7 +47,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         public string DestinationFolderPath
         {
             get { return destinationFolderPath; }
-            private set { destinationFolderPath = value; }
+            set { destinationFolderPath = value; }
         }
 
         /// <summary>
@@ -56,7 +57,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         public string SourceFolderPath
         {
             get { return sourceFolderPath; }
-            private set { sourceFolderPath = value; }
+            set { sourceFolderPath = value; }
         }
 
         /// <summary>
@@ -148,9 +149,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             try
             {
                 // Every file in ProductInstallers is added directly and is not counted in the size
-                // or item count. If that folder is missing, GetFiles throws, the error is logged,
-                // and the list is returned partly filled.
-                updateFilesList.AddRange(Directory.GetFiles(SourceFolderPath + @"\ProductInstallers", @"*", System.IO.SearchOption.AllDirectories));
+                // or item count.
+                if (Directory.Exists(SourceFolderPath + @"\ProductInstallers")) updateFilesList.AddRange(Directory.GetFiles(SourceFolderPath + @"\ProductInstallers", @"*", System.IO.SearchOption.AllDirectories));
                 // The SAB installers folder is optional, so it is added only when it is present.
                 if (Directory.Exists(SourceFolderPath + @"\SABProductInstallers")) updateFilesList.AddRange(Directory.GetFiles(SourceFolderPath + @"\SABProductInstallers", @"*", System.IO.SearchOption.AllDirectories));
                 // Each helper adds only files that exist and are not already in the list. Because
@@ -194,7 +194,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 productUpdatesInformation = generalUpdates;
                 // Installers are taken from ProductInstallers under the source, and images from
                 // ExportPackage\Images when that folder exists.
-                updateFilesList.AddRange(Directory.GetFiles(SourceFolderPath + @"\ProductInstallers", @"*.*", System.IO.SearchOption.AllDirectories));
+                if (Directory.Exists(SourceFolderPath + @"\ProductInstallers")) updateFilesList.AddRange(Directory.GetFiles(SourceFolderPath + @"\ProductInstallers", @"*.*", System.IO.SearchOption.AllDirectories));
                 if (Directory.Exists(SourceFolderPath + @"\ExportPackage\Images"))
                 {
                     updateFilesList.AddRange(Directory.GetFiles(SourceFolderPath + @"\ExportPackage\Images", @"*.*", System.IO.SearchOption.AllDirectories));
@@ -283,10 +283,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     // integrity failure message is shown below.
                     if (File.Exists(downloadFile))
                     {
-                        // The existence check above looks under downloadSourcePath, but the file
-                        // that is read comes from SparedFilesLocation. The two are the same file
-                        // only when the package is under that location.
-                        updatesInformation = xmlSerializar.DeserializeUpdateFile_v2InformationConfig(updateManagerConfiguration.SparedFilesLocation + @"\ExportPackage\" + Constants.DownloadUpdateFile, catalogHandler);
+                        updatesInformation = xmlSerializar.DeserializeUpdateFile_v2InformationConfig(downloadFile, catalogHandler);
                         // Both lists must pass: every conn pack file and every update file named
                         // in the update file must exist in ExportPackage and be valid against the
                         // catalog.
@@ -333,10 +330,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             // missing XML file.
             if (updateManagerConfiguration.IsOfflineInstalltionMode)
             {
-                MessageBox.Show(Resource.XMLMISSINGOFFLINEPATH, Resource.EXPORTTITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Dyn_PCMUpdateManagerBL.XMLMISSINGOFFLINEPATH, Dyn_PCMUpdateManagerBL.EXPORTTITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            MessageBox.Show(Resource.XMLMISSING, Resource.EXPORTTITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(Dyn_PCMUpdateManagerBL.XMLMISSING, Dyn_PCMUpdateManagerBL.EXPORTTITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         /// <summary>
@@ -503,9 +500,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (!updateManagerConfiguration.SelectedLanguages.Contains(productHotFixLang.SABProductHotFixLanguageAddOn))
                     continue;
-                // Both branches test the Expert screen, so on the Recommended screen SAB language
-                // hotfixes are not added.
-                if (((selectedScreenInUM == SelectedScreen.Expert) && productHotFixLang.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Expert) && productHotFixLang.IsSelected))
+                if (((selectedScreenInUM == SelectedScreen.Expert) && productHotFixLang.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && productHotFixLang.IsSelected))
                 {
                     AddFilesToExportFilesList(productHotFixLang.DownloadPath, productHotFixLang.IsDownloaded);
                 }
@@ -520,9 +515,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             if (sabProductItem.SABProductAddOns == null) return;
             foreach (SABProductAddOn pcmAddOnItem in sabProductItem.SABProductAddOns)
             {
-                // Both branches test the Expert screen, so SAB add-ons are added only on the
-                // Expert screen.
-                if (((selectedScreenInUM == SelectedScreen.Expert) && pcmAddOnItem.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Expert) && pcmAddOnItem.IsSelected))
+                if (((selectedScreenInUM == SelectedScreen.Expert) && pcmAddOnItem.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && pcmAddOnItem.IsSelected))
                 {
                     AddFilesToExportFilesList(pcmAddOnItem.DownloadPath, pcmAddOnItem.IsDownloaded);
                 }
@@ -540,9 +533,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (!updateManagerConfiguration.SelectedLanguages.Contains(pcmLanguage.ProductLanguageAddOn))
                     continue;
-                // Both branches test the Expert screen, so SAB language add-ons are added only on
-                // the Expert screen.
-                if (((selectedScreenInUM == SelectedScreen.Expert) && pcmLanguage.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Expert) && pcmLanguage.IsSelected))
+                if (((selectedScreenInUM == SelectedScreen.Expert) && pcmLanguage.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && pcmLanguage.IsSelected))
                 {
                     AddFilesToExportFilesList(pcmLanguage.DownloadPath, pcmLanguage.IsDownloaded);
                 }
@@ -1804,5 +1795,173 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 if (ConnPackData.ACTTemplateItems != null) GetProductActTemplateForCommand(ConnPackData.ACTTemplateItems, destinationFolderPath, allCommands);
             }
         }
+
+        #region Export and import
+
+        /// <summary>
+        /// Folder of a package (and of the download folder) holding the update files and their
+        /// catalog; the local update files are kept in "Update Files".
+        /// </summary>
+        private const string ExportPackageFolder = "ExportPackage";
+        private const string UpdateFilesFolder = "Update Files";
+
+        private RecommendedUpdatesManager recommendedUpdatesManager;
+
+        /// <summary>
+        /// Raised on the worker thread when the copying starts, with the files to copy, the number
+        /// of installables among them and the destination folder.
+        /// </summary>
+        public event Action<List<string>, int, string> ExportOrImportStartedEvent;
+
+        /// <summary>
+        /// Raised on the worker thread after each file copied.
+        /// </summary>
+        public event Action<ExportImportManagerEventArgs> ExportOrImportProgressEvent;
+
+        /// <summary>
+        /// Raised on the worker thread once an export or import has ended, also when the package
+        /// was refused.
+        /// </summary>
+        public event Action<ExportOrImportEventArgs> ExportOrImportCompletedEvent;
+
+        /// <summary>
+        /// Initializes a new instance that installs what it imports through the given manager.
+        /// </summary>
+        /// <param name="currentConfiguration">The current configuration.</param>
+        /// <param name="recommendedUpdatesManager">Downloads and installs the imported updates.</param>
+        public ExportOrImportUtility(IUpdateManagerConfiguration currentConfiguration, RecommendedUpdatesManager recommendedUpdatesManager)
+            : this(currentConfiguration)
+        {
+            this.recommendedUpdatesManager = recommendedUpdatesManager;
+        }
+
+        /// <summary>
+        /// Exports the selected downloads of SparedFilesLocation to DestinationFolderPath on a
+        /// background thread. The local update files and their catalog are put in the package's
+        /// ExportPackage folder first, and the export is refused when they do not match the
+        /// catalog; the files keep their place relative to SparedFilesLocation.
+        /// </summary>
+        public void Export(PCMProductConfiguration pcmProducts, SABProductConfiguration sabProducts, PCMConnPackDependencyMatrixConfiguration iedProducts, GeneralProductUpdatesConfiguration generalUpdates, UpdateManagerUpdatesConfiguration umUpdates)
+        {
+            string sourcePath = updateManagerConfiguration.SparedFilesLocation;
+            string destinationPath = DestinationFolderPath;
+            RunExportOrImport(ProgressMode.Export, destinationPath, () =>
+            {
+                string packagePath = Path.Combine(sourcePath, ExportPackageFolder);
+                string updateFilesPath = Path.Combine(sourcePath, UpdateFilesFolder);
+                foreach (string updateFile in Directory.GetFiles(updateFilesPath, "*.xml").Concat(new[] { Path.Combine(updateFilesPath, Constants.UpdateCheckSumFile) }))
+                {
+                    File.Copy(updateFile, Path.Combine(packagePath, Path.GetFileName(updateFile)), true);
+                }
+                if (!ValidateExportAndImportPath(destinationPath, sourcePath)) return null;
+
+                List<string> files = GetSelectedItemsToExport(pcmProducts, sabProducts, iedProducts, generalUpdates, umUpdates);
+                files.AddRange(Directory.GetFiles(packagePath, "*", SearchOption.AllDirectories));
+                return files;
+            });
+        }
+
+        /// <summary>
+        /// Imports the selected updates of the package in SourceFolderPath into
+        /// DestinationFolderPath on a background thread and, when the package passes the integrity
+        /// check, installs them through the recommended updates manager (its events tell the
+        /// progress of the installation).
+        /// </summary>
+        public void ImportAndInstall(PCMProductConfiguration pcmProducts, SABProductConfiguration sabProducts, PCMConnPackDependencyMatrixConfiguration iedProducts, GeneralProductUpdatesConfiguration generalUpdates, UpdateManagerUpdatesConfiguration umUpdates)
+        {
+            string sourcePath = SourceFolderPath;
+            string destinationPath = DestinationFolderPath;
+            RunExportOrImport(ProgressMode.Import, destinationPath, () =>
+            {
+                if (!ValidateExportAndImportPath(destinationPath, sourcePath)) return null;
+                return GetSelectedItemsToImport(pcmProducts, sabProducts, iedProducts, generalUpdates);
+            }, () => recommendedUpdatesManager.DownloadAndInstall(false, pcmProducts, sabProducts, iedProducts, generalUpdates, umUpdates));
+        }
+
+        /// <summary>
+        /// Runs one export or import on a background thread: lists the files (null when the
+        /// package is refused), copies them below the destination in the place they have below the
+        /// source, raises the events, and runs afterSuccess when every file was copied.
+        /// </summary>
+        private void RunExportOrImport(ProgressMode mode, string destinationPath, Func<List<string>> listFiles, Action afterSuccess = null)
+        {
+            Thread worker = new Thread(() =>
+            {
+                ExportOrImportEventArgs result = new ExportOrImportEventArgs();
+                result.ProgressType = mode;
+                result.FailedItems = new List<ExportManagerSelectedItem>();
+                result.IsValidExportPath = Directory.Exists(destinationPath);
+                result.ExportOrImportDrive = result.IsValidExportPath ? Path.GetPathRoot(Path.GetFullPath(destinationPath)) : destinationPath;
+                result.IsDiscSpaceAvailableForExport = result.IsDiscSpaceAvailableForImport = true;
+                try
+                {
+                    List<string> files = listFiles();
+                    if (files != null)
+                    {
+                        result.SelectedFilesSize = files.Sum(file => GetFileSize(file));
+                        result.NumberOfInstallables = numberOfItemsToBeImportedOrExported;
+                        result.IsDiscSpaceAvailableForExport = result.IsDiscSpaceAvailableForImport = new DriveInfo(result.ExportOrImportDrive).AvailableFreeSpace > result.SelectedFilesSize;
+                        if (result.IsDiscSpaceAvailableForExport)
+                        {
+                            CopyFiles(files, mode, destinationPath, result);
+                            result.IsExportOrImportSuccessful = true;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    exceptionHandler.LogMessage(ex, mode + " Error", "Failed to copy the update files", ErrorSeverity.High);
+                }
+
+                ExportOrImportCompletedEvent?.Invoke(result);
+                if (result.IsExportOrImportSuccessful && result.FailedItems.Count == 0 && afterSuccess != null)
+                {
+                    afterSuccess();
+                }
+            });
+            worker.IsBackground = true;
+            worker.Start();
+        }
+
+        /// <summary>
+        /// Copies the files below destinationPath, each in the place it has below SourceFolderPath
+        /// (a file from elsewhere goes to destinationPath itself), and reports the progress. A file
+        /// that cannot be copied is added to the failed items.
+        /// </summary>
+        private void CopyFiles(List<string> files, ProgressMode mode, string destinationPath, ExportOrImportEventArgs result)
+        {
+            string sourcePath = SourceFolderPath.TrimEnd('\\', '/');
+            ExportOrImportStartedEvent?.Invoke(files, result.NumberOfInstallables, destinationPath);
+            DateTime start = DateTime.Now;
+            long copiedSize = 0;
+            for (int index = 0; index < files.Count; index++)
+            {
+                string file = files[index];
+                string relativePath = file.StartsWith(sourcePath, StringComparison.OrdinalIgnoreCase) ? file.Substring(sourcePath.Length).TrimStart('\\', '/') : Path.GetFileName(file);
+                string target = Path.Combine(destinationPath, relativePath);
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
+                }
+                catch (Exception ex)
+                {
+                    result.FailedItems.Add(new ExportManagerSelectedItem { IsExportSuccess = false, Error = ex.Message, ExportedPath = target });
+                }
+                copiedSize += GetFileSize(file);
+
+                ExportImportManagerEventArgs progress = new ExportImportManagerEventArgs();
+                progress.ProgressMode = mode;
+                progress.Progress = index + 1;
+                progress.TotalFilesCount = files.Count;
+                progress.TotalExportedFilesSize = FormatFileSize(result.SelectedFilesSize);
+                progress.DestinationFolderPath = destinationPath;
+                TimeSpan elapsed = DateTime.Now - start;
+                progress.TimeRemaining = TimeSpan.FromTicks(copiedSize == 0 ? 0 : (long)(elapsed.Ticks * ((double)(result.SelectedFilesSize - copiedSize) / copiedSize))).ToString(@"hh\:mm\:ss");
+                ExportOrImportProgressEvent?.Invoke(progress);
+            }
+        }
+
+        #endregion
     }
 }
