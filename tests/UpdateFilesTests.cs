@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using Xunit;
+
+namespace DRAVEVIO.PCM.UpdateManager.Tests
+{
+    /// <summary>
+    /// The update-file check against the update server stand-in (stubs/UpdateServer, copied beside
+    /// the tests), reached through BITS with the settings' ServerAddress.
+    /// </summary>
+    [Collection(TestMachine.Collection)]
+    public class UpdateFilesTests
+    {
+        public static readonly string Server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServer");
+
+        /// <summary>Settings of a machine whose downloads go to machine.Folder/spared and whose tool has an empty shipped folder.</summary>
+        public static UpdateManagerSettingConfiguration Settings(TestMachine machine)
+        {
+            Directory.CreateDirectory(Path.Combine(machine.Folder, "tool", "bin"));
+            Directory.CreateDirectory(Path.Combine(machine.Folder, "log"));
+            machine.Seed(@"SOFTWARE\DRAVEVIO", "Path", Path.Combine(machine.Folder, "tool"));
+            return new UpdateManagerSettingConfiguration
+            {
+                ServerAddress = new Uri(Server).AbsoluteUri,
+                SparedFilesLocation = Path.Combine(machine.Folder, "spared"),
+                LogFilesLocation = Path.Combine(machine.Folder, "log"),
+                SelectedLanguages = new string[0],
+                SelectedDocumentationLanguages = new string[0],
+                SelectedPreConfigurations = new string[0],
+            };
+        }
+
+        /// <summary>Runs an online check and returns the loader (disposed by the caller) and the status events seen.</summary>
+        public static UpdateXMLFileManager Check(UpdateManagerSettingConfiguration settings, List<UpdateXMLFileManagerStatusEventArgs> statuses)
+        {
+            var files = new UpdateXMLFileManager(settings, MultiFileDownloadManager.GetInstance(settings));
+            files.UpdateXMlFileUpdateManagerStatusEvent += statuses.Add;
+            files.CheckServerForUpdates();
+            return files;
+        }
+
+        [Fact]
+        public void CheckingTheServerLoadsTheMatrixAndTheProductConfiguration()
+        {
+            using (var machine = new TestMachine())
+            {
+                var statuses = new List<UpdateXMLFileManagerStatusEventArgs>();
+                using (UpdateXMLFileManager files = Check(Settings(machine), statuses))
+                {
+                    Assert.Equal(new[] { "IEDA", "IEDB" }, files.PCMConnPackDependecyMatrix.Products.Select(p => p.IEDType));
+                    Assert.Equal("2.12", files.PCMProduct.Products.Single().Version);
+                    Assert.Equal(UpdateManagerOnlineStatus.DownLoadComplete, statuses.Last().OnlineStatus);
+                    Assert.True(File.Exists(Path.Combine(machine.Folder, "spared", "Update Files", "UpdateManagerFileVersion.xml")));
+                }
+            }
+        }
+        [Fact]
+        public void AFileThatDoesNotMatchTheCatalogIsRejected()
+        {
+            using (var machine = new TestMachine())
+            {
+                UpdateManagerSettingConfiguration settings = Settings(machine);
+                var statuses = new List<UpdateXMLFileManagerStatusEventArgs>();
+                string updateFiles = Path.Combine(settings.SparedFilesLocation, "Update Files");
+                string local = Path.Combine(updateFiles, "PCMProductUpdates.xml");
+                Check(settings, statuses).Dispose();
+                File.AppendAllText(local, " ");
+                string offline = Path.Combine(machine.Folder, "offline", "Update Files");
+                Directory.CreateDirectory(offline);
+                foreach (string file in Directory.GetFiles(updateFiles))
+                {
+                    File.Copy(file, Path.Combine(offline, Path.GetFileName(file)));
+                }
+
+                // A later check replaces the changed local file with the server's.
+                using (UpdateXMLFileManager files = Check(settings, statuses))
+                {
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(Server, "PCMProductUpdates.xml")), File.ReadAllBytes(local));
+                    Assert.NotNull(files.PCMProduct);
+                }
+
+                // An offline source with the changed file loads the other files only.
+                settings.OfflineServerPath = Path.GetDirectoryName(offline);
+                using (var files = new UpdateXMLFileManager(settings, MultiFileDownloadManager.GetInstance(settings)))
+                {
+                    var done = new ManualResetEvent(false);
+                    files.UpdateXMlFileUpdateManagerStatusEvent += status => done.Set();
+                    files.CheckOfflineUpdates(true);
+                    Assert.True(done.WaitOne(30000));
+                    Assert.Null(files.PCMProduct);
+                    Assert.Equal(2, files.PCMConnPackDependecyMatrix.Products.Count);
+                }
+            }
+        }
+    }
+}
