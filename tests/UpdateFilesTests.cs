@@ -11,22 +11,39 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 {
     /// <summary>
     /// The update-file check against the update server stand-in (stubs/UpdateServer, copied beside
-    /// the tests), reached through BITS with the settings' ServerAddress.
+    /// the tests and served from the engine tests' server folder), reached through BITS.
     /// </summary>
-    [Collection(TestMachine.Collection)]
+    [Collection(UpdateServer.Collection)]
     public class UpdateFilesTests
     {
-        public static readonly string Server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServer");
+        public static readonly string StandIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServer");
 
-        /// <summary>Settings of a machine whose downloads go to machine.Folder/spared and whose tool has an empty shipped folder.</summary>
-        public static UpdateManagerSettingConfiguration Settings(TestMachine machine)
+        private readonly UpdateServer mServer;
+
+        public UpdateFilesTests(UpdateServer server)
         {
+            mServer = server;
+        }
+
+        /// <summary>
+        /// Puts the stand-in on the server and returns the settings of a machine whose downloads go
+        /// to machine.Folder/spared and whose tool has an empty shipped folder.
+        /// </summary>
+        public static UpdateManagerSettingConfiguration Settings(TestMachine machine, UpdateServer server)
+        {
+            string serverFolder = new Uri(server.Configuration.ServerAddress).LocalPath;
+            foreach (string file in Directory.GetFiles(StandIn, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(serverFolder, file.Substring(StandIn.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
             Directory.CreateDirectory(Path.Combine(machine.Folder, "tool", "bin"));
             Directory.CreateDirectory(Path.Combine(machine.Folder, "log"));
             machine.Seed(@"SOFTWARE\DRAVEVIO", "Path", Path.Combine(machine.Folder, "tool"));
             return new UpdateManagerSettingConfiguration
             {
-                ServerAddress = new Uri(Server).AbsoluteUri,
+                ServerAddress = server.Configuration.ServerAddress,
                 SparedFilesLocation = Path.Combine(machine.Folder, "spared"),
                 LogFilesLocation = Path.Combine(machine.Folder, "log"),
                 SelectedLanguages = new string[0],
@@ -35,10 +52,10 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             };
         }
 
-        /// <summary>Runs an online check and returns the loader (disposed by the caller) and the status events seen.</summary>
-        public static UpdateXMLFileManager Check(UpdateManagerSettingConfiguration settings, List<UpdateXMLFileManagerStatusEventArgs> statuses)
+        /// <summary>Runs an online check and returns the loader (disposed by the caller).</summary>
+        public static UpdateXMLFileManager Check(UpdateManagerSettingConfiguration settings, UpdateServer server, List<UpdateXMLFileManagerStatusEventArgs> statuses)
         {
-            var files = new UpdateXMLFileManager(settings, MultiFileDownloadManager.GetInstance(settings));
+            var files = new UpdateXMLFileManager(settings, server.DownloadManager);
             files.UpdateXMlFileUpdateManagerStatusEvent += statuses.Add;
             files.CheckServerForUpdates();
             return files;
@@ -50,7 +67,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             using (var machine = new TestMachine())
             {
                 var statuses = new List<UpdateXMLFileManagerStatusEventArgs>();
-                using (UpdateXMLFileManager files = Check(Settings(machine), statuses))
+                using (UpdateXMLFileManager files = Check(Settings(machine, mServer), mServer, statuses))
                 {
                     Assert.Equal(new[] { "IEDA", "IEDB" }, files.PCMConnPackDependecyMatrix.Products.Select(p => p.IEDType));
                     Assert.Equal("2.12", files.PCMProduct.Products.Single().Version);
@@ -59,16 +76,17 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 }
             }
         }
+
         [Fact]
         public void AFileThatDoesNotMatchTheCatalogIsRejected()
         {
             using (var machine = new TestMachine())
             {
-                UpdateManagerSettingConfiguration settings = Settings(machine);
+                UpdateManagerSettingConfiguration settings = Settings(machine, mServer);
                 var statuses = new List<UpdateXMLFileManagerStatusEventArgs>();
                 string updateFiles = Path.Combine(settings.SparedFilesLocation, "Update Files");
                 string local = Path.Combine(updateFiles, "PCMProductUpdates.xml");
-                Check(settings, statuses).Dispose();
+                Check(settings, mServer, statuses).Dispose();
                 File.AppendAllText(local, " ");
                 string offline = Path.Combine(machine.Folder, "offline", "Update Files");
                 Directory.CreateDirectory(offline);
@@ -78,15 +96,15 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 }
 
                 // A later check replaces the changed local file with the server's.
-                using (UpdateXMLFileManager files = Check(settings, statuses))
+                using (UpdateXMLFileManager files = Check(settings, mServer, statuses))
                 {
-                    Assert.Equal(File.ReadAllBytes(Path.Combine(Server, "PCMProductUpdates.xml")), File.ReadAllBytes(local));
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(StandIn, "PCMProductUpdates.xml")), File.ReadAllBytes(local));
                     Assert.NotNull(files.PCMProduct);
                 }
 
                 // An offline source with the changed file loads the other files only.
                 settings.OfflineServerPath = Path.GetDirectoryName(offline);
-                using (var files = new UpdateXMLFileManager(settings, MultiFileDownloadManager.GetInstance(settings)))
+                using (var files = new UpdateXMLFileManager(settings, mServer.DownloadManager))
                 {
                     var done = new ManualResetEvent(false);
                     files.UpdateXMlFileUpdateManagerStatusEvent += status => done.Set();
