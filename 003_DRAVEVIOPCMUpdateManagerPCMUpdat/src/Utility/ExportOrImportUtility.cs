@@ -276,9 +276,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
                     // The checksum catalog inside the package is the reference that every listed
                     // XML file is validated against.
-                    catalogHandler = new CryptCatalogInfo(Path.Combine(downloadSourcePath + @"\ExportPackage", Constants.UpdateCheckSumFile));
+                    catalogHandler = new CryptCatalogInfo(Path.Combine(downloadSourcePath, ExportPackageFolder, Constants.UpdateCheckSumFile));
 
-                    downloadFile = downloadSourcePath + @"\ExportPackage\" + Constants.DownloadUpdateFile;
+                    downloadFile = downloadSourcePath + @"\ExportPackage" + Path.DirectorySeparatorChar + Constants.DownloadUpdateFile;
                     // Without the download update file in the package, result stays false and the
                     // integrity failure message is shown below.
                     if (File.Exists(downloadFile))
@@ -1839,7 +1839,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// Exports the selected downloads of SparedFilesLocation to DestinationFolderPath on a
         /// background thread. The local update files and their catalog are put in the package's
         /// ExportPackage folder first, and the export is refused when they do not match the
-        /// catalog; the files keep their place relative to SparedFilesLocation.
+        /// catalog; the files keep their place relative to SparedFilesLocation. The update files
+        /// go along in "Update Files", so that the package is also an offline source.
         /// </summary>
         public void Export(PCMProductConfiguration pcmProducts, SABProductConfiguration sabProducts, PCMConnPackDependencyMatrixConfiguration iedProducts, GeneralProductUpdatesConfiguration generalUpdates, UpdateManagerUpdatesConfiguration umUpdates)
         {
@@ -1857,6 +1858,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
                 List<string> files = GetSelectedItemsToExport(pcmProducts, sabProducts, iedProducts, generalUpdates, umUpdates);
                 files.AddRange(Directory.GetFiles(packagePath, "*", SearchOption.AllDirectories));
+                files.AddRange(Directory.GetFiles(updateFilesPath));
                 return files;
             });
         }

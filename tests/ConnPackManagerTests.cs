@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
+using Xunit;
+
+namespace DRAVEVIO.PCM.UpdateManager.Tests
+{
+    /// <summary>
+    /// The connpack manager screen's jobs: the installed versions of a connpack and the one active
+    /// for a tool are read (Mono's registry gives key names in lower case), and the version the
+    /// user chooses is written to the connpack list the set-latest job also keeps.
+    /// </summary>
+    [Collection(TestMachine.Collection)]
+    public class ConnPackManagerTests
+    {
+        [Fact]
+        public void TheChosenVersionBecomesTheToolsActiveVersion()
+        {
+            using (var machine = new TestMachine())
+            {
+                const string Package = @"Software\DRAVEVIO\Products\SA Connectivity Packages\IEDA_ConnPack\";
+                machine.Seed(@"SOFTWARE\DRAVEVIO MV AG\IED Configurator\Products\Tool", "ProductName", "DNP3 OPC Server", "ProductVersion", "PCM600", "IsHidden", "0");
+                machine.Seed(Package + "1.0", Definitions.IED_REL_VERSION_REGKEY, "1.0");
+                machine.Seed(Package + "2.0", Definitions.IED_REL_VERSION_REGKEY, "2.0");
+                var tool = new ConnPackList("tool");
+                tool.Add(new ConnPack("ieda_connpack", "2.0"));
+                var list = new ProductList();
+                list.Add(tool);
+                Directory.CreateDirectory(Path.GetDirectoryName(machine.ListFile));
+                ProductList.Serialize(machine.ListFile, list);
+
+                var manager = new ConnectivityPackageManager();
+                manager.ReadCurrentInstallation(new ConnPackGroupVersionMapConfiguration { ConnPackGroups = new ConnPackGroup[0] }, null, "None");
+                CompatibleIEDProductInstalled pack = manager.PCMConnPackConfiguration.PCMVersions.Single().IEDProduct.Single();
+                Assert.Equal(new[] { "1.0", "2.0" }, pack.VersionInstalled);
+                Assert.Equal("2.0", pack.ActiveVersion);
+
+                var chosen = new Dictionary<string, ConnectivityPackageDetails> { { "ieda_connpack", new ConnectivityPackageDetails { ConnectivityPackageChangedVersion = "1.0" } } };
+                manager.SetActiveConnPackList(new Dictionary<string, Dictionary<string, ConnectivityPackageDetails>> { { "tool", chosen } }, "None");
+
+                ConnPack active = ProductList.Deserialize(machine.ListFile).GetItemByName("tool").GetItemByName("ieda_connpack");
+                Assert.Equal("1.0", active.Version);
+                Assert.True(active.ForceOlderVersion);
+            }
+        }
+    }
+}

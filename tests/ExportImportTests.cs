@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
+using Xunit;
+
+namespace DRAVEVIO.PCM.UpdateManager.Tests
+{
+    /// <summary>
+    /// Export of the chosen downloads of a connected machine to a folder, and import and install of
+    /// that folder on a machine in offline installation mode.
+    /// </summary>
+    [Collection(UpdateServer.Collection)]
+    public class ExportImportTests
+    {
+        private readonly UpdateServer mServer;
+
+        public ExportImportTests(UpdateServer server)
+        {
+            mServer = server;
+        }
+
+        /// <summary>Starts an export or import and waits for its completion event.</summary>
+        private static ExportOrImportEventArgs Run(ExportOrImportUtility utility, System.Action start)
+        {
+            ExportOrImportEventArgs result = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                utility.ExportOrImportCompletedEvent += e => { result = e; done.Set(); };
+                start();
+                Assert.True(done.WaitOne(30000));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Marks the installed tool's hotfix chosen on the recommended screen and downloaded below
+        /// root, where its download goes; returns that path.
+        /// </summary>
+        private static string ChooseHotfix(PCMProductConfiguration pcm, string root)
+        {
+            PCMProducts tool = pcm.Products.Single();
+            ProductHotFix hotfix = tool.PCMProductHotFixes.Single();
+            tool.IsInstalled = hotfix.IsSelected = hotfix.IsDownloaded = true;
+            hotfix.DownloadPath = Path.Combine(root, "PCM_IEDPackages", tool.Version, hotfix.PCMProductHotFix, "PCMHotfix", "PCMHotfix.msi");
+            return hotfix.DownloadPath;
+        }
+
+        /// <summary>Checks the server, downloads the tool's hotfix (a copy) and exports it to the package folder.</summary>
+        private void ExportHotfix(TestMachine machine, string package)
+        {
+            UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, mServer);
+            using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, mServer, new List<UpdateXMLFileManagerStatusEventArgs>()))
+            {
+                string download = ChooseHotfix(files.PCMProduct, settings.SparedFilesLocation);
+                Directory.CreateDirectory(Path.GetDirectoryName(download));
+                File.Copy(Path.Combine(UpdateFilesTests.StandIn, "Packages", "PCMHotfix.msi"), download);
+                Directory.CreateDirectory(package);
+
+                var export = new ExportOrImportUtility(settings) { DestinationFolderPath = package, SelectedScreenInUM = SelectedScreen.RecommendedUpdates };
+                Assert.True(Run(export, () => export.Export(files.PCMProduct, files.SABProductConfiguration, files.PCMConnPackDependecyMatrix, files.GeneralProductUpdates, files.UpdateManagerUpdates)).IsExportOrImportSuccessful);
+            }
+        }
+
+        /// <summary>
+        /// On a machine in offline installation mode whose offline source is the package: loads
+        /// the update files from it, chooses the hotfix there and imports it, installing through
+        /// the given install manager.
+        /// </summary>
+        private ExportOrImportEventArgs Import(TestMachine machine, string package, MultiFileInstallManager manager = null, System.Action<bool, MultiFileInstallManagerCompletedEventArg> installed = null)
+        {
+            var settings = new UpdateManagerSettingConfiguration
+            {
+                IsOfflineInstalltionMode = true,
+                OfflineServerPath = package,
+                SparedFilesLocation = Path.Combine(machine.Folder, "imported"),
+                LogFilesLocation = Path.Combine(machine.Folder, "log"),
+                SelectedLanguages = new string[0],
+            };
+            using (var files = new UpdateXMLFileManager(settings, mServer.DownloadManager))
+            using (var loaded = new ManualResetEvent(false))
+            {
+                files.UpdateXMlFileUpdateManagerStatusEvent += status => loaded.Set();
+                files.CheckOfflineUpdates(true);
+                Assert.True(loaded.WaitOne(30000));
+                ChooseHotfix(files.PCMProduct, package);
+
+                RecommendedUpdatesManager updates = null;
+                if (manager != null)
+                {
+                    updates = new RecommendedUpdatesManager(manager, null, settings);
+                    updates.RecommendedUpdatesManagerDownloadInstallCompletedEvent += (success, e) => installed(success, e);
+                }
+                var import = new ExportOrImportUtility(settings, updates) { DestinationFolderPath = settings.SparedFilesLocation, SourceFolderPath = package, SelectedScreenInUM = SelectedScreen.RecommendedUpdates };
+                return Run(import, () => import.ImportAndInstall(files.PCMProduct, files.SABProductConfiguration, files.PCMConnPackDependecyMatrix, files.GeneralProductUpdates, files.UpdateManagerUpdates));
+            }
+        }
+
+        [Fact]
+        public void AnExportedFolderIsImportedAndInstalled()
+        {
+            using (var machine = new TestMachine())
+            {
+                string package = Path.Combine(machine.Folder, "package");
+                ExportHotfix(machine, package);
+                ExportOrImportEventArgs imported = null;
+
+                var installed = mServer.Run((manager, completed) => imported = Import(machine, package, manager, completed));
+
+                Assert.True(imported.IsExportOrImportSuccessful);
+                Assert.Empty(imported.FailedItems);
+                string hotfix = Path.Combine("PCM_IEDPackages", "2.12", "Hotfix 1", "PCMHotfix", "PCMHotfix.msi");
+                Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", hotfix)));
+                Assert.True(installed.Item1);
+                Assert.Contains("/package " + Path.Combine(package, hotfix), File.ReadAllText(installed.Item2.AllCommands.Values.Single().MsiLogFile));
+            }
+        }
+
+        [Fact]
+        public void AnExportedFolderWithAChangedFileIsRefused()
+        {
+            using (var machine = new TestMachine())
+            using (var dialogs = new DialogCloser())
+            {
+                string package = Path.Combine(machine.Folder, "package");
+                ExportHotfix(machine, package);
+                File.AppendAllText(Path.Combine(package, "ExportPackage", "PCMProductUpdates.xml"), " ");
+
+                ExportOrImportEventArgs imported = Import(machine, package);
+
+                Assert.False(imported.IsExportOrImportSuccessful);
+                Assert.False(Directory.Exists(Path.Combine(machine.Folder, "imported", "PCM_IEDPackages")));
+                Assert.Single(dialogs.Shown);
+            }
+        }
+    }
+}
