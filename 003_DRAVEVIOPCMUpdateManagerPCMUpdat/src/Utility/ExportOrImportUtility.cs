@@ -1915,10 +1915,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     exceptionHandler.LogMessage(ex, mode + " Error", "Failed to copy the update files", ErrorSeverity.High);
                 }
 
-                ExportOrImportCompletedEvent?.Invoke(result);
-                if (result.IsExportOrImportSuccessful && result.FailedItems.Count == 0 && afterSuccess != null)
+                try
                 {
-                    afterSuccess();
+                    ExportOrImportCompletedEvent?.Invoke(result);
+                    if (result.IsExportOrImportSuccessful && result.FailedItems.Count == 0 && afterSuccess != null)
+                    {
+                        afterSuccess();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Nothing may escape the worker thread.
+                    exceptionHandler.LogMessage(ex, mode + " Error", "Failed to complete the export or import", ErrorSeverity.High);
                 }
             });
             worker.IsBackground = true;
