@@ -78,6 +78,22 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         [Fact]
+        public void AServerWithoutItsListCountsAsUnreachable()
+        {
+            using (var machine = new TestMachine())
+            {
+                UpdateManagerSettingConfiguration settings = Settings(machine, mServer);
+                File.Delete(Path.Combine(new Uri(settings.ServerAddress).LocalPath, "UpdateManagerFileVersion_v2.xml"));
+                var statuses = new List<UpdateXMLFileManagerStatusEventArgs>();
+                using (UpdateXMLFileManager files = Check(settings, mServer, statuses))
+                {
+                    Assert.Equal(UpdateManagerOnlineStatus.NoUpdateFilesInSource, statuses.Last().OnlineStatus);
+                    Assert.Null(files.PCMProduct);
+                }
+            }
+        }
+
+        [Fact]
         public void AFileThatDoesNotMatchTheCatalogIsRejected()
         {
             using (var machine = new TestMachine())

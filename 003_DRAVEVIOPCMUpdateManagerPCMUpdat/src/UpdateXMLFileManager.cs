@@ -1425,7 +1425,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 interFaceJobMap.Clear();
             }
 
-            return true;
+            // Only a failed probe gets here: the server counts as not reachable, so the later
+            // downloads, which wait without a time limit, are not started.
+            return false;
         }
 
         private void UpdateConfigFilesFromServer(UpdateManagerUpdateFilesConfiguration_v2 source, CryptCatalogInfo cat, Boolean stadards)
