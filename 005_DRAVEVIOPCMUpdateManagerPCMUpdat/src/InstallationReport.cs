@@ -8,7 +8,7 @@ using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls.Forms;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Enumerators;
+using DownloadStatus = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.MultiFileDownloadResult;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {

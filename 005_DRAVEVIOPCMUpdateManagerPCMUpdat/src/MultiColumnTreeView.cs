@@ -2,10 +2,11 @@ using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
+namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
     /// <summary>
     /// TreeView control. Minimum implementation of a grid control

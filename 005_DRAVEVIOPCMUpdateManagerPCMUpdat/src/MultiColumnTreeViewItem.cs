@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {

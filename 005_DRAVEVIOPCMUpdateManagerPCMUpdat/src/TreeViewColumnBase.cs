@@ -3,10 +3,20 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
+// One XML namespace for the tree and the cell controls, which sit in two CLR namespaces; the cell
+// templates of the columns use it under the prefix "l".
+[assembly: XmlnsDefinition(DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.TreeViewColumnBase.TreeXmlNamespace, "DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI")]
+[assembly: XmlnsDefinition(DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.TreeViewColumnBase.TreeXmlNamespace, "DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls")]
+
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
     public class TreeViewColumnBase : GridViewColumn
     {
+        /// <summary>
+        /// XML namespace of MultiColumnTreeView and the controls its cells hold.
+        /// </summary>
+        public const string TreeXmlNamespace = "http://schemas.dravevio.com/pcm/updatemanager/treeview";
+
         public static readonly DependencyProperty MinWidthProperty =
              DependencyProperty.Register("MinWidth", typeof(double), typeof(TreeViewColumnBase), new PropertyMetadata(0.0));
         
@@ -17,7 +27,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             parserContext.XmlnsDictionary.Add("", "http://schemas.microsoft.com/winfx/2006/xaml/presentation");//Adding default Namespace to the parser
             parserContext.XamlTypeMapper = new XamlTypeMapper(new string[0]);
             parserContext.XmlnsDictionary.Add("hyperlink", "hyperlink");
-
+            parserContext.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
+            parserContext.XmlnsDictionary.Add("l", TreeXmlNamespace);
 
             parserContext.XmlnsDictionary.Add("md", "clr-namespace:DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI");
             var type = typeof(HyperLinkTextBlock);

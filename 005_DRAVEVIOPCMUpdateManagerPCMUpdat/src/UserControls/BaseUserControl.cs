@@ -6,8 +6,6 @@ using System.Runtime.CompilerServices;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls.WPF;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Resources.Utils;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Resources;
 using System.IO;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls

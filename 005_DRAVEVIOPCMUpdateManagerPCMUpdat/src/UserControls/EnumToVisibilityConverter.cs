@@ -6,10 +6,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     using System.Windows;
     using System.Windows.Data;
     using System.Globalization;
+    using MediaItem = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model.MediaItem;
 
     /// <summary>
     /// Maps a MediaItem to the visibility of one news view; the ConverterParameter names the view
-    /// as a NewsMediaType member name, compared as text.
+    /// as a NewsMediaType member name, compared by value (an alias names the same view).
     /// </summary>
     public class EnumToVisibilityConverter : IValueConverter
     {
@@ -26,9 +27,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
 
             var mediaItem = (MediaItem)value;
+            var view = (NewsMediaType)Enum.Parse(typeof(NewsMediaType), parameter.ToString());
             if (mediaItem.MediaType == NewsMediaType.ImageAndText)
             {
-                if (mediaItem.MediaType.ToString() == parameter.ToString())
+                if (view == NewsMediaType.ImageAndText)
                 {
                     return mediaItem.MediaVisiblity;
                 }
@@ -38,7 +40,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // the two views shows.
             if (mediaItem.MediaType == NewsMediaType.ImageAndText)
             {
-                if (NewsMediaType.Text.ToString() == parameter.ToString())
+                if (view == NewsMediaType.Text)
                 {
                     return mediaItem.MediaVisiblity != Visibility.Visible ? Visibility.Visible : Visibility.Collapsed;
                 }
@@ -47,11 +49,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // stay collapsed.
             if (mediaItem.MediaType == NewsMediaType.Image)
             {
-                return parameter.ToString() == NewsMediaType.ImageAndText.ToString() ? Visibility.Visible : Visibility.Collapsed;
+                return view == NewsMediaType.ImageAndText ? Visibility.Visible : Visibility.Collapsed;
             }
 
             // Remaining types show only the view whose name matches their own.
-            var retVal = mediaItem.MediaType.ToString() == parameter.ToString() ? Visibility.Visible : Visibility.Collapsed;
+            var retVal = mediaItem.MediaType == view ? Visibility.Visible : Visibility.Collapsed;
             return retVal;
         }
 
@@ -65,7 +67,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     }
 
     /// <summary>
-    /// Shows the indicator whose parameter text equals the item's NetworkStatus name; anything else
+    /// Shows the indicator whose parameter names the item's NetworkStatus value; anything else
     /// collapses.
     /// </summary>
     public class EnumToVisibilityNetworkConverter : IValueConverter
@@ -79,7 +81,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             var mediaItem = value as MediaItem;
             if (mediaItem != null)
             {
-                var retval = mediaItem.NetworkStatus.ToString() == parameter.ToString() ? Visibility.Visible : Visibility.Collapsed;
+                var retval = mediaItem.NetworkStatus == (NewtworkStatus)Enum.Parse(typeof(NewtworkStatus), parameter.ToString()) ? Visibility.Visible : Visibility.Collapsed;
                 return retval;
             }
             return Visibility.Collapsed;

@@ -1,6 +1,4 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.Entities;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.Interfaces;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls.WPF;
 using Microsoft.Win32;
 using System;

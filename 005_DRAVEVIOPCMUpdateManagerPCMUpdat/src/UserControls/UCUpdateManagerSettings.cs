@@ -41,6 +41,31 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     /// </summary>
     private UpdateManagerSettingsVM _viewModel;
 
+    /// <summary>
+    ///   Sources, texts and captions of the errors this screen logs or shows.
+    /// </summary>
+    private const string exSet_btnOpenDownloadsFolder_Click = "UCUpdateManagerSettings.DisplayDownloadsFolderOnFileExplorer";
+    private const string exSet_btnOpenDownloadsFolder_Title = "Opening the downloads folder failed.";
+    private const string exSetDowload = "UCUpdateManagerSettings.DownloadsFolderPathBrowseButtonClick";
+    private const string exSetDowload_t = "Choosing the downloads folder failed.";
+    private const string exSetLog = "UCUpdateManagerSettings.DisplayLogFolderOnFileExplorer";
+    private const string exSetLog_t = "Opening the log folder failed.";
+    private const string exSetDefaultServerURL = "UCUpdateManagerSettings.DisplayServerFolderOnFileExplorer";
+    private const string exSetDefaultServerURL_t = "Restoring the default update server address failed.";
+    private const string exSetOfflineSerLoc = "UCUpdateManagerSettings.DisplayServerFolderOnFileExplorerButtonOnClick";
+    private const string exSetOfflineSerLoc_t = "Choosing the offline source folder failed.";
+    private const string exSetOfflineSer = "UCUpdateManagerSettings.DisplayServerFolderOnFileExplorerButtonOnClick1";
+    private const string exSetOfflineSer_t = "Opening the offline source folder failed.";
+    private const string exSetRestoreSetMessage = "Restore Settings";
+    private const string exSetRestoreSet = "UCUpdateManagerSettings.DisplaySettingsOnRestoreSettingsButtonClick";
+    private const string exSetRestoreSet_t = "Restoring the settings failed.";
+    private const string exSetLogfile = "UCUpdateManagerSettings.LogFolderPathBrowseButtonClick";
+    private const string exSetLogfile_t = "Choosing the log folder failed.";
+    private const string exSetEnterProxyAddress = "Proxy Settings";
+    private const string exValSaveConfig = "Save Settings";
+    private const string exValSaveConfigMessage = "UCUpdateManagerSettings.ValidateAndSaveConfiguration";
+    private const string exValSaveConfigMsg = "Validating and saving the settings failed.";
+
     #endregion
 
     #region Constructors and Destructors

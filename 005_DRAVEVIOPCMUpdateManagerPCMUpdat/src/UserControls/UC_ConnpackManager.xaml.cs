@@ -1,7 +1,7 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
-using ExceptionHandler;
+using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
