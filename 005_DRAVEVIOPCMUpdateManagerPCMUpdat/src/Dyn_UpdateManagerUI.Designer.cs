@@ -1927,7 +1927,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to OtherVersion.
+        ///   Looks up a localized string similar to ConnPack_IED_Library.
         /// </summary>
         public static string OtherVersion {
             get {
@@ -2099,7 +2099,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SAB600.
+        ///   Looks up a localized string similar to ProtectionandControl_IED_Library.
         /// </summary>
         public static string SAB {
             get {

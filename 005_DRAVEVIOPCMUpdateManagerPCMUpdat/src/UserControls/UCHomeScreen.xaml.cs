@@ -147,6 +147,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
             if (!isLinux)
                 textBlock.FontWeight = FontWeights.Bold;
+
+            FeedbackPanel.Children.Add(textBlock);
         }
     }
 }

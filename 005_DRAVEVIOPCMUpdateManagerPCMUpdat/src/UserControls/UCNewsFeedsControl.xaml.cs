@@ -345,17 +345,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             Uri source = new Uri(medialink.MediaLink);
 
-            using (WebClient myWebClient = new WebClient())
+            // The file NewsFeedCollection shows when there is no connection, e.g.
+            // "<base>\Cache\Image_7.jpg" for news 7.
+            string destination = $"{offlineFilesImagePath}\\{PCMUpdateManagerBL.Constants.NewsImagesFolder}\\{medialink.MediaType}{PCMUpdateManagerBL.Constants.NewsImageFilePath}{medialink.NewsCounter}.jpg";
+            if (Helper.GetInternetConnectionStatus() == NewtworkStatus.Available)
             {
-                // NewsCounter 7 of a PHOTO item gives "<base>\PHOTO\7\".
-                var filePath = $"{offlineFilesImagePath}\\{medialink.MediaType}\\{medialink.NewsCounter}\\";
-
-                string destination = string.Format(filePath);
-                if (Helper.GetInternetConnectionStatus() == NewtworkStatus.Available && destination.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) != -1)
-                {
-                    // Downloads the resource with the specified URI to a local file.
-                    myWebClient.DownloadFileAsync(source, destination);
-                }
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(destination));
+                // The client is disposed once the download has ended.
+                WebClient myWebClient = new WebClient();
+                myWebClient.DownloadFileCompleted += (sender, e) => myWebClient.Dispose();
+                myWebClient.DownloadFileAsync(source, destination);
             }
         }
 

@@ -875,10 +875,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 UpdateManagerSettingsHasChanged(serverAddress, proxyAddress, proxySetting, isOfflineInstalltionMode, offlinePath);
                 ClearSettingsAttribute();
 
-                //create the directory.
-                if (!Directory.Exists(l_UpdaterSettings.OfflineInstallLogFilePath))
+                //create the directory of the offline installation log.
+                if (!Directory.Exists(Path.GetDirectoryName(l_UpdaterSettings.OfflineInstallLogFilePath)))
                 {
-                    CreateRecursiveDirectory(l_UpdaterSettings.OfflineInstallLogFilePath);
+                    CreateRecursiveDirectory(Path.GetDirectoryName(l_UpdaterSettings.OfflineInstallLogFilePath));
                 }
 
                 return true;
@@ -950,8 +950,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // An empty or unparsable port is saved as 80.
                 CheckProxyAddressAndPortChanged(l_UpdaterSettings, ProxyAddress, int.TryParse(ProxyPort, out int proxyPort) ? proxyPort : ProxyPortDefault);
 
-                // The settings file always lives in the user's local application data folder.
-                string updateManagerConfigFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UpdateManagerConfiguration.xml");
+                // The settings file UpdateManagerBL reads, in the user's local application data folder.
+                string updateManagerConfigFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Definitions.UPDATEMANAGERCONFIGFILENAME);
                 // The cast throws if the configuration is of another type; the exception is caught
                 // below and the save reports false.
                 l_UpdateManagerXMLSerializer.SerializeUpdateManagerSettingsConfig((UpdateManagerSettingConfiguration)l_UpdaterSettings, updateManagerConfigFilePath);
@@ -1172,20 +1172,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             try
             {
-                // Paths are joined by plain concatenation, so catalogPath must end with a
-                // separator, for example D:\Offline\ gives D:\Offline\FileDownloader.
-                if (Directory.Exists(catalogPath + "FileDownloader"))
+                // For example D:\Offline gives D:\Offline\FileDownloader.
+                if (Directory.Exists(Path.Combine(catalogPath, "FileDownloader")))
                 {
                     UpdateManagerUpdateFilesConfiguration_v2 updateManagerUpdateFilesConfiguration_v2 = null;
-                    if (File.Exists(catalogPath + "UpdateManagerUpdateFile.xml"))
+                    if (File.Exists(Path.Combine(catalogPath, "UpdateManagerUpdateFile.xml")))
                     {
                         UpdateManagerXMLSerializer updateManagerXMLSerializer = new UpdateManagerXMLSerializer();
-                        string updateFileConfigFilePath = Path.Combine(catalogPath + "FileDownloader", "UpdateFilesConfiguration.xml");
+                        string updateFileConfigFilePath = Path.Combine(catalogPath, "FileDownloader", "UpdateFilesConfiguration.xml");
 
                         if (File.Exists(updateFileConfigFilePath))
                         {
                             CryptCatalogInfo cryptCatalogInfo = new CryptCatalogInfo(updateFileConfigFilePath);
-                            updateManagerUpdateFilesConfiguration_v2 = updateManagerXMLSerializer.DeserializeUpdateFile_v2InformationConfig(catalogPath + "UpdateManagerUpdateFile.xml", cryptCatalogInfo);
+                            updateManagerUpdateFilesConfiguration_v2 = updateManagerXMLSerializer.DeserializeUpdateFile_v2InformationConfig(Path.Combine(catalogPath, "UpdateManagerUpdateFile.xml"), cryptCatalogInfo);
                             // Both file lists must be present and valid; a null configuration
                             // passes both checks.
                             if (VerifyConnPackUpdateFiles(updateManagerUpdateFilesConfiguration_v2, catalogPath, cryptCatalogInfo) && VerifyUpdateFiles(updateManagerUpdateFilesConfiguration_v2, catalogPath, cryptCatalogInfo))
@@ -1222,7 +1221,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             {
                 foreach (string fileName in updateManagerUpdateFilesConfiguration_v2.ConnPackUpdateFiles.Select(k => k.Name))
                 {
-                    string UpdatedownloadedFilePath = Path.Combine(catalogPath + "FileDownloader", fileName);
+                    string UpdatedownloadedFilePath = Path.Combine(catalogPath, "FileDownloader", fileName);
                     // One missing or invalid file fails the whole check.
                     if (!File.Exists(UpdatedownloadedFilePath) || !cryptCatalogInfo.IsValidXml(UpdatedownloadedFilePath))
                     {
@@ -1247,7 +1246,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             {
                 foreach (string fileName in updateManagerUpdateFilesConfiguration_v2.UpdateFiles.Select(k => k.Name))
                 {
-                    string UpdatedownloadedFilePath = Path.Combine(catalogPath + "FileDownloader", fileName);
+                    string UpdatedownloadedFilePath = Path.Combine(catalogPath, "FileDownloader", fileName);
                     if (!File.Exists(UpdatedownloadedFilePath) || !cryptCatalogInfo.IsValidXml(UpdatedownloadedFilePath))
                     {
                         return false;
