@@ -5,6 +5,41 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
     /// </summary>
     public static class Constants
     {
+        #region Silent install (005 ArgumentsManager, InstallConnpacksFromPCM)
+        /// <summary>
+        /// The markers 006 routes a silent install by: both are removed from the argument list,
+        /// and the token after FromPcm600 is the tool's registry version ("-e PCM600 REF615").
+        /// </summary>
+        public const string ConnpackManifestParameter = "-e";
+        public const string ConnpackManifestArgument = "-Silent";
+        public const string FromPcm600 = ConnpackManifestParameter;
+        /// <summary>
+        /// Text the version token holds: the tool's key name under Definitions.ProductsPath.
+        /// </summary>
+        public const string PCMVersion = PCMUpdateManagerInterfaces.Definitions.ProductName;
+        /// <summary>
+        /// Patterns stripped from names before they are compared, the same as the connpack
+        /// selection (CommandSelectionManager) strips, so both pick the same products.
+        /// </summary>
+        public const string TextAndUnderscore = RegexPattern.ProtAndCtrl;
+        public const string TextAndNumbersAndUnderscore = RegexPattern.ProtAndCtrl;
+        public const string TextLargerThanOneNumbersUnderscore = RegexPattern.Dra;
+        /// <summary>
+        /// Under a connpack root key: the hotfix subkey, which is no connpack; and the values of a
+        /// version key holding the installed version and marking a copy installed elsewhere.
+        /// </summary>
+        public const string HotfixValue = "HotFix";
+        public const string InstalledCPVersionValue = PCMUpdateManagerInterfaces.Definitions.ProductVersion;
+        public const string InstalledInCustomerLocationValue = "InstalledInCustomerLocation";
+        /// <summary>
+        /// Log texts and the message box caption of the silent install.
+        /// </summary>
+        public const string SuccessfullyProcessedArguments = "Arguments received";
+        public const string ArgumentsManagerDeserialiseException = "Reading the connpacks to install failed";
+        public const string ArgumentsManagerDeserialiseExceptionXml = "Reading the request file failed";
+        public const string strUpdateManagerCaption = "PCM Update Manager";
+        #endregion
+
         #region News
         /// <summary>
         /// Folder, under the news images folder, holding images cached for offline display. A

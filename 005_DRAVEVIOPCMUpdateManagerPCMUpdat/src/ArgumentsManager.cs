@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using IEDTypeDataIntegration = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.IEDTypeDataIntegrationType;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -387,7 +388,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 this.mPcmVersion = m_DfindPcmVersion(parameters);
                 this.mParameterList = parameters.ToList();
                 // List.Remove drops only the first occurrence of each marker. Constants.FromPcm600
-                // is not removed and stays in the list.
+                // is the first of them.
                 this.mParameterList.Remove(Constants.ConnpackManifestParameter);
                 this.mParameterList.Remove(Constants.ConnpackManifestArgument);
                 // Skipped when no version was found, so an empty argument is not removed by

@@ -1,4 +1,5 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls.Forms;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls;
 using System.Windows.Forms;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI

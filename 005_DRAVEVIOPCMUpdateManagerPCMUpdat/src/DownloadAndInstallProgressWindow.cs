@@ -1,6 +1,7 @@
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls.Forms;
 using System;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using System.Drawing;
+using InstallMethodType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.InstallCommands;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -388,13 +390,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
                     grdUpdateList.Rows[rowIndex].Cells[ColFile.Name].Value = mExportImportLocation;
 
-                    DatGridViewProgressCell cell = new DatGridViewProgressCell();
+                    DatGridViewProgressCell cell = (DatGridViewProgressCell)grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name];
                     cell.IsProgressbarCell = false;
 
                     // Show the item completed...
                     cell.Value = Dyn_UpdateManagerUI.EXPORTED;
 
-                    grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name] = cell;
                     // The folder icon is set without a download status, so clicking it in
                     // CellClick goes straight to TryOpenFolder through the string Tag.
                     grdUpdateList.Rows[rowIndex].Cells[ColOpenDownload.Name].Value = OpenFolderIcon;
@@ -455,11 +456,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 // Tag.
                 grdUpdateList.Rows[rowIndex].Cells[ColFile.Name].Value = Path.GetFileNameWithoutExtension(item.ExportedPath);
 
-                DatGridViewProgressCell cell = new DatGridViewProgressCell();
+                DatGridViewProgressCell cell = (DatGridViewProgressCell)grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name];
                 cell.IsProgressbarCell = false;
                 cell.Value = item.Error;
 
-                grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name] = cell;
             }
             grdUpdateList.Refresh();                      
         }
@@ -490,8 +490,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         {
             if (estimatedTime.Hours > 0)
             {
-                // Example: 1 h 5 min 30 s is formatted with 1 and 5; the seconds are not passed.
-                return string.Format(Dyn_UpdateManagerUI.HourMinSecLeft, estimatedTime.Hours, estimatedTime.Minutes);
+                return string.Format(Dyn_UpdateManagerUI.HourMinSecLeft, estimatedTime.Hours, estimatedTime.Minutes, estimatedTime.Seconds);
             }
             else if ((estimatedTime.Hours == 0) && (estimatedTime.Minutes > 1) && (estimatedTime.Minutes < 2))
             {
@@ -499,15 +498,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             }
             else if ((estimatedTime.Hours == 0) && (estimatedTime.Minutes > 0))
             {
-                // Example: 0 h 3 min 10 s is formatted with 3. Only minutes are passed, even
-                // though the format name suggests seconds.
-                return string.Format(Dyn_UpdateManagerUI.MinSecLeft, estimatedTime.Minutes);
+                return string.Format(Dyn_UpdateManagerUI.MinSecLeft, estimatedTime.Minutes, estimatedTime.Seconds);
             }
             else if ((estimatedTime.Hours == 0) && (estimatedTime.Minutes == 0) && (estimatedTime.Seconds > 0))
             {
-                // Any sub-minute remainder is formatted with the constant 1, so 40 s and 5 s
-                // produce the same text.
-                return string.Format(Dyn_UpdateManagerUI.SecFormat, 1);
+                return string.Format(Dyn_UpdateManagerUI.SecFormat, estimatedTime.Seconds);
             }
             else
             {
@@ -693,24 +688,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     // written with the disabled one.
                     SetMandatoryDownloadRowState(grdUpdateList.Rows[rowIndex], e.OperationType);
 
-                    DatGridViewProgressCell cell = new DatGridViewProgressCell();
+                    // The row's own cell, made from the column's template: Mono's cell collection
+                    // inserts an assigned cell instead of replacing the one there.
+                    DatGridViewProgressCell cell = (DatGridViewProgressCell)grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name];
 
                     switch (e.OperationType)
                     {
                         case OperationType.Install:
-                            grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name] = cell;
                             cell.IsProgressbarCell = false;                            
                             // With at least one downloaded item every row reads "not started";
                             // otherwise each row shows the text mapped from its own InstallStatus.
                             cell.Value = (numberOfDownloadedItems > 0) ? Dyn_UpdateManagerUI.InstallStatusNotStarted : GetTextForInstallStatus(keyvaluepair.Value.InstallStatus, e.OperationType);                            
                             break;
                         case OperationType.Uninstallation:
-                            grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name] = cell;
                             cell.IsProgressbarCell = false;
                             cell.Value = (numberOfDownloadedItems > 0) ? Dyn_UpdateManagerUI.UninstallStatusNotStarted : GetTextForInstallStatus(keyvaluepair.Value.InstallStatus, e.OperationType);
                             break;
                         case OperationType.Download:
-                            grdUpdateList.Rows[rowIndex].Cells[DownloadOperation.Name] = cell;
                             if (keyvaluepair.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.InterruptedByUser)
                             {
                                 if(keyvaluepair.Value.DownloadCommand.UpdateItem.Retired)
@@ -1477,6 +1471,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             {
                 mCustomErrorHandler.LogMessage(ex, "Opening the context menu of grid view", ex.StackTrace, ErrorSeverity.Critical);
             }
+        }
+
+        /// <summary>
+        /// Offers each action only where its click handler acts: opening one selected row, or
+        /// cancelling a selection.
+        /// </summary>
+        private void contextMenuStrip_Opening(object sender, CancelEventArgs e)
+        {
+            openWindowsExplorerToolStripMenuItem.Enabled = grdUpdateList.SelectedRows.Count == 1;
+            cancelSelectedJobsToolStripMenuItem.Enabled = grdUpdateList.SelectedRows.Count > 0;
         }
 
         private void grdUpdateList_CellMouseMove(object sender, DataGridViewCellMouseEventArgs e)

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Windows;
+using System.Windows.Forms;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
+using InstallStatusCode = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.InstallResult;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -207,8 +208,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     }
 
                     // With nothing to install, the closing path is run directly to release
-                    // resources and activate packages. Because isCancelled is passed as true,
-                    // ExitCode becomes 1 here.
+                    // resources and activate packages, as a completed run (ExitCode 0).
                     mProgressForm_FormClosing(true, false);
                 }
             }
@@ -230,8 +230,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             try
             {
                 Dictionary<string, List<string>> lstConnPackIndicators = new Dictionary<string, List<string>>();
-                lstConnPackIndicators.Add("not-installed-list", new List<string>());
-                lstConnPackIndicators.Add("active-list", new List<string>());
+                lstConnPackIndicators.Add(Definitions.NOTDEPLOYED, new List<string>());
+                lstConnPackIndicators.Add(Definitions.DPLOYED, new List<string>());
 
                 if (!String.IsNullOrEmpty(mPCMVersion))
                 {
@@ -248,7 +248,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                         {
                             // Name matching here ignores case. Names with no matching activation
                             // item are skipped, and only IsActivated is changed.
-                            foreach (string item in lstConnPackIndicators["not-installed-list"])
+                            foreach (string item in lstConnPackIndicators[Definitions.DPLOYED])
                             {
                                 UpdateManagerItem itemActivate = lstItemsToBeActivated.Where(i => i.Name.ToString().ToLower() == item.ToLower()).FirstOrDefault();
                                 if (itemActivate != null)
@@ -256,20 +256,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                     itemActivate.IsActivated = true;
                                 }
                             }
+                            // The caller reads the activation back from the request file.
+                            PackageItemsToBeActivated();
                         }
-                        else if (lstConnPackIndicators["not-installed-list"].Count > 0)
+                        else if (lstConnPackIndicators[Definitions.DPLOYED].Count > 0)
                         {
-                            MessageBox.Show(GetMessageForActiveConnpacks(lstConnPackIndicators["not-installed-list"]),
+                            MessageBox.Show(GetMessageForActiveConnpacks(lstConnPackIndicators[Definitions.DPLOYED]),
                                             Constants.strUpdateManagerCaption,
-                                            MessageBoxButton.OK,
-                                            MessageBoxImage.Information);
+                                            MessageBoxButtons.OK,
+                                            MessageBoxIcon.Information);
                         }
                         else
                         {
-                            MessageBox.Show(string.Format(Dyn_UpdateManagerUI.ConnpackActivatationError, string.Join(", ", lstConnPackIndicators["active-list"])),
+                            MessageBox.Show(string.Format(Dyn_UpdateManagerUI.ConnpackActivatationError, string.Join(", ", lstConnPackIndicators[Definitions.NOTDEPLOYED])),
                                            Constants.strUpdateManagerCaption,
-                                           MessageBoxButton.OK,
-                                           MessageBoxImage.Error);
+                                           MessageBoxButtons.OK,
+                                           MessageBoxIcon.Error);
                         }
                     }
                 }
@@ -277,7 +279,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             catch (Exception ex)
             {
                 this.objExceptionHandler.LogMessage(ex, "EXCEPTION", ex.StackTrace, ErrorSeverity.High);
-                MessageBox.Show("Error while activating Connpacks", Constants.strUpdateManagerCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error while activating Connpacks", Constants.strUpdateManagerCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -294,7 +296,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
                 if ((activeList != null) && (activeList.Count > 0))
                 {
-                    message = string.Format(Dyn_UpdateManagerUI.ConnpacksActivated, string.Join(", ", activeList));
+                    message = string.Format(Dyn_UpdateManagerUI.ConnpackActivated, string.Join(", ", activeList));
                 }
 
             }
@@ -342,15 +344,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
-        /// Called both by the progress form's ProgressClosing event and directly when there is
-        /// nothing to install. Only a cancel sets ExitCode to 1; everything else sets it to 0.
+        /// Called both by the progress form's ProgressClosing event, with whether every command
+        /// completed, and directly when there is nothing to install. A run closed before every
+        /// command completed (cancelled or failed) sets ExitCode to 1; a completed one to 0.
         /// </summary>
-        private void mProgressForm_FormClosing(bool isCancelled, bool hasUpdates)
+        private void mProgressForm_FormClosing(bool isCompleted, bool hasUpdates)
         {
             try
             {
                 this.objExceptionHandler.LogMessage(null, "", "hasUpdates =", ErrorSeverity.Info);
-                this.mExitCode = isCancelled == true ? 1 : 0;
+                this.mExitCode = isCompleted == true ? 0 : 1;
                 if (hasUpdates)
                 {
                     // Any running download or install is aborted before the managers that run it
@@ -547,7 +550,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             if (umItem.DownloadID != Guid.Empty)
             {
                 var command = allCommands.Where(d => d.Key == umItem.DownloadID).FirstOrDefault();
-                if (command.Value != null && command.Value.InstallStatus != InstallStatusCode.Failed)
+                if (command.Value != null && command.Value.InstallStatus != InstallStatusCode.Completed)
                 {
                     return false;
                 }
@@ -658,7 +661,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 // progress form is notified in either case.
                 if (isCancelled != true && eventArg.IsUpdateManagerOffline)
                 {
-                    MessageBox.Show(Dyn_UpdateManagerUI.FailedDuringDownloadAndInstallMessage, Dyn_UpdateManagerUI.FailedDuringDownloadAndInstallCaption, MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(string.Format(Dyn_UpdateManagerUI.FailedDuringDownloadAndInstallMessage, Dyn_UpdateManagerUI.More), Dyn_UpdateManagerUI.FailedDuringDownloadAndInstallCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
 
                 // The form may already be closed and disposed by the time the completion event
@@ -682,13 +685,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         private bool CheckIfHasWriteAccessToAppFolders(IUpdateManagerConfiguration configuration)
         {
             // Access is probed by reading each folder's ACL. Any exception, including a missing
-            // folder, counts as no access.
+            // folder, counts as no access; where the platform has no ACLs (Mono) nothing is known.
             bool hasFolderAccess = true;
 
             try
             {
                 System.Security.AccessControl.DirectorySecurity sparedFolderSecurity = System.IO.Directory.GetAccessControl(configuration.SparedFilesLocation);
             }
+            catch (PlatformNotSupportedException) { }
 
             catch (Exception ex)
             {
@@ -704,6 +708,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 {
                     System.Security.AccessControl.DirectorySecurity logFolderSecurity = System.IO.Directory.GetAccessControl(configuration.LogFilesLocation);
                 }
+                catch (PlatformNotSupportedException) { }
 
                 catch (Exception ex)
                 {
@@ -773,22 +778,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// Event handler to handle the NoInstallData event, if there is no data to install.
         /// </summary>
         /// <param name="command">multifile install command</param>
-        /// <param name="hasUpdates"> hasupdates for installation</param>
+        /// <param name="hasUpdates">the manager's flag: set for an empty uninstall, clear for an empty install</param>
         private void mupackageCtrl_NoInstallData(string command, bool hasUpdates)
         {
             this.objExceptionHandler.LogMessage(null, "", "No connpacks to install", ErrorSeverity.Info);
             // This handler switches the window into its non-failed finishing state and sets the
-            // command text as the final caption. If the form does not exist yet,
-            // CreateProgressForm applies these values later.
+            // command text as the final caption, with Close enabled so the message can be
+            // dismissed. If the form does not exist yet, CreateProgressForm applies these values
+            // later.
             this.strUpdateManagerCaptionForSuccess = Dyn_UpdateManagerUI.completedWithErrors;
             this.strUpdateManagerCaptionForFailed = command;
             this.mIsFailed = false;
             if (this.mProgressForm != null)
             {
-                this.mProgressForm.SetFormControls(command, hasUpdates, this.mIsFailed);
+                this.mProgressForm.SetFormControls(command, true, this.mIsFailed);
             }
             // This exit code is set before any close; mProgressForm_FormClosing overwrites it
-            // later from its cancel flag.
+            // later from whether every command completed.
             this.mExitCode = 0;
         }
 

@@ -104,7 +104,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         // Type2 keeps them per variant.
         Type1 = Tightly,
         Type2 = Seperate,
-        ConnPack = Tightly
+        ConnPack = Tightly,
+        // The silent install's name for device types whose packages come per variant.
+        Hardware = Seperate
     }
 
     public enum NewsFeedType

@@ -175,14 +175,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls
                 // not applied.
                 Rectangle normalizedBounds = cellBounds;
 
-                // Paint the outline of the cell
-                ProgressBarRenderer.DrawHorizontalBar(e, normalizedBounds);
+                // Paint the outline of the cell; where visual styles are missing (Mono), a plain
+                // framed bar stands in for the themed one.
+                bool isStyled = ProgressBarRenderer.IsSupported;
+                if (isStyled) ProgressBarRenderer.DrawHorizontalBar(e, normalizedBounds);
+                else { e.FillRectangle(SystemBrushes.Window, normalizedBounds); e.DrawRectangle(SystemPens.ControlDark, normalizedBounds.X, normalizedBounds.Y, normalizedBounds.Width - 1, normalizedBounds.Height - 1); }
 
                 // Calculate the progress percentage and paint it appropriately
                 float progressPercent = this.ProgressValue / 100.0f * normalizedBounds.Width;
 
                 // Paint the progress chunks
-                ProgressBarRenderer.DrawHorizontalChunks(e, new Rectangle(normalizedBounds.Left + 2, normalizedBounds.Top + 2, (int)progressPercent - 4, normalizedBounds.Height - 4));
+                Rectangle chunks = new Rectangle(normalizedBounds.Left + 2, normalizedBounds.Top + 2, (int)progressPercent - 4, normalizedBounds.Height - 4);
+                if (isStyled) ProgressBarRenderer.DrawHorizontalChunks(e, chunks);
+                else if (chunks.Width > 0) e.FillRectangle(Brushes.LimeGreen, chunks);
 
                 // The status text comes first, followed by the percentage. For example, status
                 // "Downloading " with value 42 gives "Downloading 42%".

@@ -66,7 +66,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager
             // 
             // NoButton
             // 
-            NoButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            NoButton.DialogResult = System.Windows.Forms.DialogResult.No;
             resources.ApplyResources(NoButton, "NoButton");
             NoButton.Name = "NoButton";
             NoButton.UseVisualStyleBackColor = true;
@@ -74,7 +74,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager
             // 
             // OKButton
             // 
-            OKButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+            OKButton.DialogResult = System.Windows.Forms.DialogResult.Yes;
             resources.ApplyResources(OKButton, "OKButton");
             OKButton.Name = "OKButton";
             OKButton.UseVisualStyleBackColor = true;

@@ -15,8 +15,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager
 
             // The resource text holds a {0} placeholder for the product name. A stray brace in it
             // would make String.Format throw FormatException.
-            lblGreeting.Text = String.Format(lblGreeting.Text, PCMUpdateManagerBL.Strings_PCM.PCM_CONNECTIVITY_PACK_MANAGER);
-            Text = PCMUpdateManagerBL.Strings_PCM.PCM_CONNECTIVITY_PACK_MANAGER;
+            lblGreeting.Text = String.Format(lblGreeting.Text, PCMUpdateManagerInterfaces.Definitions.UpdateManagerName);
+            Text = PCMUpdateManagerInterfaces.Definitions.UpdateManagerName;
         }
         #endregion
 
@@ -24,7 +24,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager
 
         /// <summary>
         /// Both buttons only close the form; the caller reads the result from their DialogResult
-        /// values (OK or Cancel).
+        /// values (Yes to restart elevated, No to go on without).
         /// </summary>
         private void OKButton_Click(object sender, EventArgs e)
         {
