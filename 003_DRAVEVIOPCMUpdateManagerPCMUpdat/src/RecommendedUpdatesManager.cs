@@ -92,8 +92,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             // The utility fills multiFileInstallCommands in place, keyed by Guid. Any of the
             // product configurations may yield no commands, and an empty dictionary ends the call
-            // without any further action.
-            updateCommand.GetDownloadInstallCommands(isDownloadOnly, false, pcmProducts,
+            // without any further action. The connectivity package items are those selected in
+            // the recommended (software) updates.
+            updateCommand.GetDownloadInstallCommands(isDownloadOnly, true, pcmProducts,
                 sabProducts, iedProducts, generalUpdates, umUpdates, multiFileInstallCommands);
 
             if (multiFileInstallCommands.Count > 0)

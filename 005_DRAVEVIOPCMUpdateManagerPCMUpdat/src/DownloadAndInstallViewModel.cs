@@ -205,7 +205,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             }
         }
 
-        private string ConvertSizeToString(double size)
+        internal string ConvertSizeToString(double size)
         {
             // Zero gives an empty text rather than "0.00 MB".
             if (size == 0)
@@ -222,7 +222,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             return (size / 1024).ToString("#,##0.00 GB");
         }
-        private double CalculateSizeInMB()
+        internal double CalculateSizeInMB()
         {
             // If ischecked is false then return the size as 0
             if (IsChecked == false)

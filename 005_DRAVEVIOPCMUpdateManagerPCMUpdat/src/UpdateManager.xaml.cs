@@ -131,6 +131,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// </summary>
         internal OnlineConnectivityPackageManager OnlineConnPackManager { get; private set; }
 
+        /// <summary>
+        /// Downloads and installs the software updates chosen on the software updates screen.
+        /// </summary>
+        internal RecommendedUpdatesManager RecommendedUpdatesManager
+        {
+            get { return this.mRecommendedUpdatesManager; }
+        }
+
         public bool IsBitsAccessible
         {
             get { return this.mDownloadManager.IsBitsAccessible; }

@@ -449,6 +449,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
 
         public IEDACTTemplate[] ACTTemplateItems { get; set; }
 
+        /// <summary>
+        /// Attribute tags of the variant version and their values, as the update file lists them;
+        /// empty when it lists none. The software updates screen counts a version that has more
+        /// than one of each.
+        /// </summary>
+        public string[] Tag { get; set; } = new string[0];
+
+        public string[] Values { get; set; } = new string[0];
+
         [XmlIgnore]
         public bool IsCPVariantSelected { get; set; }
         [XmlIgnore]

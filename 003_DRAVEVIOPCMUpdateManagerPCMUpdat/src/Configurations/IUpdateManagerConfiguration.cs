@@ -80,6 +80,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         /// </summary>
         MsiUpdate,
 
+        /// <summary>
+        /// Kinds of the documentation, preconfiguration and ACT template items, which the IED
+        /// screens tell apart: a replaced (retired) document, the preconfiguration of the complete
+        /// IED base product, and an optional template. They do not count when the screens decide
+        /// whether an item still needs an update.
+        /// </summary>
+        REP,
+        IED_BASEPRODUCT,
+        Optional,
+
         SoftwarePackageDownload = DownloadOnly
     }
 
@@ -99,6 +109,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         ConnectivityPackge = Tightly,
 
         IEDVariant = Seperate,
+
+        // The software updates screen's names: packages come with the product or per variant.
+        ConnectivityPackage = Tightly,
+        CompactSATypeDataPackage = Seperate,
 
         // Names the download and install commands use: Type1 packs connpacks with the product,
         // Type2 keeps them per variant.

@@ -2,7 +2,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-    using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Communication;
     using System;
     using System.Windows;
     using System.Windows.Controls;
@@ -10,9 +9,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     using System.Windows.Interop;
     using System.Data;
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls;
-    using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Properties;
     using System.Windows.Controls.Primitives;
-    using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Resources.Localization;
 
 
     public partial class UCRecommendedUpdatesMain : BaseUserControl, IDisposable
@@ -46,7 +43,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                             }
                             // Runs for every hardware entry, including one whose VariantVersions
                             // is null, so an existing LMU alone is enough to report a selection.
-                            if (IsLMUExists(iEDHardware))
+                            if (IsHardwareContentSelected(iEDHardware))
                             {
                                 return true;
                             }
@@ -256,8 +253,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 var umV2 = ne.Products_V2;
                 if (umV2 != null)
                 {
-                    // Updater products are judged by IsChecked rather than IsSelected.
-                    var count = from umAddonProduct in ne.Products_V2 where umAddonProduct.IsChecked select umAddonProduct;
+                    // Updater products are judged by IsSelectedInSoftwareUpdates rather than IsSelected.
+                    var count = from umAddonProduct in ne.Products_V2 where umAddonProduct.IsSelectedInSoftwareUpdates select umAddonProduct;
                     if (count.Count() > 0)
                     {
                         return true;
@@ -313,7 +310,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // an empty selection means no product language counts.
                 if (SelectedLanguages != null && SelectedLanguages.Count() > 0)
                 {
-                    var count = iedProduct.Languages.Where(IsLanguageSelected);
+                    var count = iedProduct.Languages.Where(IsLocaleStatusSelectedCheckPassed);
                     if (count.Count() > 0)
                     {
                         return true;
@@ -331,7 +328,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // never counts, whatever the items say.
                 if (SelectedDocumentationLanguages != null && SelectedDocumentationLanguages.Count() > 0)
                 {
-                    var count = iedProduct.DocumentationItems.Where(IsDocumentationSelected);
+                    var count = iedProduct.DocumentationItems.Where(IsMLStatusNotInstalledCheckPassed);
                     if (count.Count() > 0)
                     {
                         return true;
@@ -347,7 +344,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// </summary>
         private bool IsIEDDocumentationSelected(IEDHardware iEDHardware)
         {
-            var count = iEDHardware.DocumentationItems.Where(IsHardwareDocumentationSelected);
+            var count = iEDHardware.DocumentationItems.Where(IsMLStatusNotInstalledCheckPassed);
             if (count.Count() > 0)
             {
                 return true;
@@ -362,7 +359,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // A non-empty pre-configuration selection is required before any item can count.
                 if (SelectedPreConfigurations != null && SelectedPreConfigurations.Count() > 0)
                 {
-                    var count = iedProduct.PreConfigurationItems.Where(IsPreConfigurationSelected);
+                    var count = iedProduct.PreConfigurationItems.Where(IsPreConfigurationStatusNotInstalledCheckPassed);
                     if (count.Count() > 0)
                     {
                         return true;
@@ -377,7 +374,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// </summary>
         private bool IsIEDPreConfigurationSelected(IEDHardware iEDHardware)
         {
-            var count = iEDHardware.PreConfigurationItems.Where(IsHardwarePreConfigurationSelected);
+            var count = iEDHardware.PreConfigurationItems.Where(IsPreConfigurationStatusNotInstalledCheckPassed);
             if (count.Count() > 0)
             {
                 return true;

@@ -1,18 +1,14 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using Logger;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
-using Dyn_UpdateManagerUI = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Properties.Resources;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Windows;
+using TypeDataUpdatePolicy = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.IEDTypeDataIntegrationType;
+using Dyn_UpdateManagerUI = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Dyn_UpdateManagerUI;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Exceptions;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Common;
-using MD.UMT.Common.UI;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
@@ -26,7 +22,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             // True when at least one ACT template on the hardware is supported. A null
             // ACTTemplateItems would throw here, so callers check it first.
-            if (iedHWItem.ACTTemplateItems.Where(p => p.IsSupported).Count() > 0)
+            if (iedHWItem.ACTTemplateItems.Where(p => p.HardwareVersion == iedHWItem.HardwareVersion).Count() > 0)
             {
                 return true;
             }
@@ -42,12 +38,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             // Each kind of content counts as selected only when its item list and the matching
             // selection filter are non-null. Any one match returns true.
-            if (iedHWItem.DocumentationItems != null && SelectedDocumentationLanguages != null && IsDocumentationSelected(iedHWItem) == true)
+            if (iedHWItem.DocumentationItems != null && SelectedDocumentationLanguages != null && IsIEDDocumentationSelected(iedHWItem) == true)
             {
                 return true;
             }
 
-            if (iedHWItem.PreConfigurationItems != null && SelectedPreConfigurations != null && IsPreConfigurationSelected(iedHWItem) == true)
+            if (iedHWItem.PreConfigurationItems != null && SelectedPreConfigurations != null && IsIEDPreConfigurationSelected(iedHWItem) == true)
             {
                 return true;
             }
@@ -348,9 +344,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 var selectedItems = 0;
                 // Returns 0 when there is nothing to display, instead of failing on a null product
                 // list.
-                if (PCMProductToDisplay != null && PCMProductToDisplay.Products != null)
+                if (nd != null && nd.Products != null)
                 {
-                    foreach (var product in PCMProductToDisplay.Products)
+                    foreach (var product in nd.Products)
                     {
                         // Hotfixes, add-ons and language add-ons of each product are added
                         // together. Null collections contribute zero.
@@ -447,9 +443,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             get
             {
                 var selectedItems = 0;
-                if (SABProductToDisplay != null && SABProductToDisplay.Products != null)
+                if (sj != null && sj.Products != null)
                 {
-                    foreach (var product in SABProductToDisplay.Products)
+                    foreach (var product in sj.Products)
                     {
                         // Device count is the sum, over SAB products, of selected includes,
                         // pre-configurations and ACT templates. A null display object or product

@@ -3,13 +3,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Copyright;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Enums;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Interface;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Properties;
 using WinForms = System.Windows.Forms;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
@@ -17,7 +14,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     /// <summary>
     /// Interaction logic for UCRecommendedUpdatesMain.xaml
     /// </summary>
-    public partial class UCRecommendedUpdatesMain : BaseUserControl, IDisposable, System.Windows.Markup.IComponentConnector
+    public partial class UCRecommendedUpdatesMain : BaseUserControl, IDisposable
     {
         /// <summary>
         /// Gets the total size of the documentation items which are not installed and selected.
@@ -341,7 +338,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 {
                     OnExpandedChanged(row, row.IsExpanded);
                 }
-                else if (e.PropertyName == "CheckState")
+                else if (e.PropertyName == "IsChecked")
                 {
                     UpdateRowItemSize(row);
                 }
@@ -396,7 +393,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             string toolStripText = sender.ToString();
             switch (toolStripText)
             {
-                case "Download & Install":
+                case "DownloadAndInstall":
                     UpdateSelectedSWUpdatesInNormalMode();
                     break;
 
@@ -461,55 +458,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 MessageBox.Show(Window.GetWindow(this), Dyn_UpdateManagerUI.ErrIndSoftUpdates);
                 ErrorHandler.LogMessage(ex, this.Name, "Error in UpdateSelectedSWUpdatesInForceUpdateMode - Offline Update", ErrorSeverity.Error);
             }
-        }
-
-        /// <summary>
-        /// Initializes the component.
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (cb) {
-                return;
-            }
-            cb = true;
-            System.Uri resourceLocater = new System.Uri("/PCMUpdateManagerUI;component/usercontrols/ucrecommendedupdatesmain.xaml", System.UriKind.Relative);
-            
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification="Generated code.")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Naming", "CA1709:IdentifiersShouldBeCasedCorrectly", MessageId="ucSWUpdates")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.ucSoftwareUpdates = ((UCRecommendedUpdatesMain)(target));
-            return;
-            case 2:
-            this.GridControl = ((System.Windows.Controls.Grid)(target));
-            return;
-            case 3:
-            this.TvUpdateManager = ((DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls.MultiColumnTreeView)(target));
-            return;
-            case 4:
-            this.splitBtnGetSWUpdates = ((DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls.SplitButton)(target));
-            return;
-            case 5:
-            this.tbSWUpdates = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            }
-            this.cb = true;
         }
 
         static UCRecommendedUpdatesMain()

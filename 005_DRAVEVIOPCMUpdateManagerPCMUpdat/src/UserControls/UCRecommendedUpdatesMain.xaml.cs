@@ -5,6 +5,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
+    using ACTTemplateType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.UpdateType;
 
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
@@ -148,7 +149,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 string downloadFolder = Path.Combine(downloadPath, nameWithoutExtension);
                 // IsDownloaded is set before the view model is built, because the update-required
                 // check in the caller reads it afterwards.
-                actTemplate.IsDownloaded = CheckForExistenceofFiles(downloadFolder, actTemplate.ACTTemplate.InstallableFileName);
+                actTemplate.IsDownloaded = IsIEDModuleDownloaded(downloadFolder, actTemplate.ACTTemplate.InstallableFileName);
                 actTemplate.DownloadPath = Path.Combine(downloadFolder, actTemplate.ACTTemplate.InstallableFileName);
                 childDownloadAndInstallViewModel = new DownloadAndInstallViewModel
                 {
@@ -204,7 +205,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                 nameWithoutExtension = Path.GetFileNameWithoutExtension(data.LanguageAddOn.InstallableFileName);
                                 fileDownloadPath = Path.Combine(downloadPath, nameWithoutExtension);
                                 directoryPath = Path.Combine(fileDownloadPath, data.LanguageAddOn.InstallableFileName);
-                                data.IsDownloaded = CheckForExistenceofFiles(fileDownloadPath, data.LanguageAddOn.InstallableFileName);
+                                data.IsDownloaded = IsIEDModuleDownloaded(fileDownloadPath, data.LanguageAddOn.InstallableFileName);
                                 data.DownloadPath = directoryPath;
                                 // This is evaluated again for every add-on with the same
                                 // arguments. The last result is the one left in isCompletePackage.
@@ -292,7 +293,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                         nameWithoutExtension = Path.GetFileNameWithoutExtension(IEDLang.LanguageAddOn.InstallableFileName);
                                         fileDownloadPath = Path.Combine(downloadPath, nameWithoutExtension);
                                         directoryPath = Path.Combine(fileDownloadPath, IEDLang.LanguageAddOn.InstallableFileName);
-                                        IEDLang.IsDownloaded = CheckForExistenceofFiles(fileDownloadPath, IEDLang.LanguageAddOn.InstallableFileName);
+                                        IEDLang.IsDownloaded = IsIEDModuleDownloaded(fileDownloadPath, IEDLang.LanguageAddOn.InstallableFileName);
                                         IEDLang.DownloadPath = directoryPath;
                                         isCompletePackage = GetCompleteInstallerRequired(product, null);
                                         // The connectivity pack's version is passed where the
@@ -472,7 +473,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private bool IsAnyConnPackSelected(IEDProducts iedProduct)
         {
             // Any selected pack is enough, so language checks run only when no pack is selected.
-            if (iedProduct.IEDConnPack.Count(connPack => connPack.IsSelected) > 0)
+            if (iedProduct.IEDConnPack.Count(connPack => connPack.IsSelectedInRecommended) > 0)
             {
                 return true;
             }
@@ -483,7 +484,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // exist. Otherwise the pack adds nothing.
                 if (connPack.Languages != null && SelectedLanguages != null)
                 {
-                    if (connPack.Languages.Count(IsLanguageSelected) > 0)
+                    if (connPack.Languages.Count(IsLocaleStatusSelectedCheckPassed) > 0)
                     {
                         return true;
                     }
