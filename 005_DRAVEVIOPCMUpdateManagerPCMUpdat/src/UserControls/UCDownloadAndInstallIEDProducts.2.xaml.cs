@@ -1,21 +1,11 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUtils;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUtils.AppSettings.Utils;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Services;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Extensions;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Services.CommunicationHub;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUtils.CommunicationHub;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUtils.CommunicationHub.Messages;
-using PCMResource = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Properties.Resources;
 using ToolTip = System.Windows.Controls.ToolTip;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Helpers;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
@@ -77,10 +67,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private bool CPVariantForIEDFilter(IEDVariantsVersion i) => !i.IsCPVariantSelected && (i.IsInstalled == UseToolEmergency);
 
         /// <summary>
-        /// Documentation, preconfigurations, templates and language versions are all passed here as
-        /// IEDConnPack, so this one download rule serves every item type.
+        /// Documentation, preconfigurations, templates and language versions have the same two
+        /// flags as IEDConnPack, so one download rule serves every item type.
         /// </summary>
         private bool IsConnPkgDownloadNeeded(IEDConnPack connpack) => (!connpack.IsSelectedInConnPack) && (connpack.IsDownloaded == UseToolEmergency);
+        private bool IsConnPkgDownloadNeeded(IEDVersionLanguages item) => (!item.IsSelectedInConnPack) && (item.IsDownloaded == UseToolEmergency);
+        private bool IsConnPkgDownloadNeeded(IEDDocumentation item) => (!item.IsSelectedInConnPack) && (item.IsDownloaded == UseToolEmergency);
+        private bool IsConnPkgDownloadNeeded(IEDPreConfiguration item) => (!item.IsSelectedInConnPack) && (item.IsDownloaded == UseToolEmergency);
+        private bool IsConnPkgDownloadNeeded(IEDACTTemplate item) => (!item.IsSelectedInConnPack) && (item.IsDownloaded == UseToolEmergency);
         /// <summary>
         /// Download counterpart of CPVariantForIEDFilter, using IsDownloaded instead of
         /// IsInstalled.

@@ -1,21 +1,14 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.ExceptionHandler;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.UM_Encapsulated;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using DRAVEVIO.PCM.Plugins.UpdateManager.Download.Helpers;
-using DRAVEVIO.PCM.Service.DataManager.Data.V1.Types;
 using System.IO;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.FormWindow;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Windows;
-using DRAVEVIO.PCM.ExceptionHandling.Common;
-using DRAVEVIO.PCM.ExceptionHandling.Interfaces;
-using DRAVEVIO.PCM;
+using DocumentationType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.UpdateType;
+using PreConfigurationType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.UpdateType;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {

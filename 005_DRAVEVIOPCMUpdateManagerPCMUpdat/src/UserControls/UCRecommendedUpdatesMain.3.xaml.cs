@@ -20,8 +20,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         #region Private Methods
         private bool CheckActTemplatesAvailable(IEDHardware iedHWItem)
         {
-            // True when at least one ACT template on the hardware is supported. A null
-            // ACTTemplateItems would throw here, so callers check it first.
+            // True when at least one ACT template on the hardware is supported, that is built for
+            // its hardware version. A null ACTTemplateItems would throw here, so callers check it
+            // first.
             if (iedHWItem.ACTTemplateItems.Where(p => p.HardwareVersion == iedHWItem.HardwareVersion).Count() > 0)
             {
                 return true;

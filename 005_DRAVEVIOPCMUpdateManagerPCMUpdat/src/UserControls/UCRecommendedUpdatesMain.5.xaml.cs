@@ -180,8 +180,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Ticks each item row as its update is selected in the configuration, sizes the
-        /// connectivity package rows and starts following the rows' changes.
+        /// Ticks each item row as its update is selected in the configuration, marks the rows
+        /// above as their ticks give, sizes the connectivity package rows and starts following
+        /// the rows' changes.
         /// </summary>
         private void InitializeRows(DownloadAndInstallViewModel row)
         {
@@ -195,7 +196,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 InitializeRows(childRow);
             }
 
-            UpdateConnectivityPackItemSize(row);
+            UpdateRowItemSize(row);
             row.PropertyChanged += InstallationUpdate_PropertyChanged;
         }
 
