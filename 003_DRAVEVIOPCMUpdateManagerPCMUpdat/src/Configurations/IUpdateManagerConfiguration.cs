@@ -42,7 +42,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         Installed,
         PartlyInstalled,
         NotInstalled,
-        None
+        None,
+
+        // The export screen's name: a product not installed is one to download.
+        Download = NotInstalled
     }
 
     /// <summary>

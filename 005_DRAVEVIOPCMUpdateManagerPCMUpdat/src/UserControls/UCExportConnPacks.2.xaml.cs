@@ -70,10 +70,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <returns></returns>
         private bool UpdateManagerIsChecked()
         {
-            if (UpdateManagerUpdatesConfiguration != null)
+            if (_updateManagerUpdatesConfiguration != null)
             {
                 // Any one downloaded release that is marked for export is enough.
-                return UpdateManagerUpdatesConfiguration.Products_V2.Where(x => x.IsDownloaded == true && x.IsSelectedInExportUpdates == true).Any();
+                return _updateManagerUpdatesConfiguration.Products_V2.Where(x => x.IsDownloaded == true && x.IsSelectedInExportUpdates == true).Any();
             }
             return false;
         }
@@ -84,12 +84,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <returns></returns>
         private bool CheckIfOtherProductIsSelected()
         {
-            if (PCM600GeneralProductUpdatesConfiguration != null)
+            if (_generalProductUpdatesConfiguration != null)
             {
                 // Other products are matched on IsSelected and IsRecommended rather than
                 // IsSelectedInExportUpdates, so a product that is not recommended never counts
                 // here.
-                return PCM600GeneralProductUpdatesConfiguration.Products.Where(x => x.IsDownloaded == true && x.IsRecommended == true && x.IsSelected == true).Any();
+                return _generalProductUpdatesConfiguration.Products.Where(x => x.IsDownloaded == true && x.IsRecommended == true && x.IsSelected == true).Any();
             }
             return false;
         }

@@ -3,12 +3,9 @@ using System.Linq;
 using System.Windows;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Windows;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Components;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls;
 using System.Windows.Controls;
-using ExceptionHandler;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls.ExportToCCTControls;
+using UpdateManagerEnum = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.InstalledStatus;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
@@ -305,7 +302,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // With no selected languages, language add-ons never cause pre-selection, even if
                 // flagged.
                 if (SelectedLanguages != null && SelectedLanguages.Any())
-                    if (selectedPcmProducts.PCMProductLanguageAddOns.Where(x => SelectedLanguages.Contains(x.ProductLanguageAddOn)).Where(x => x.IsSelectedInExportUpdates == true).Any())
+                    if (selectedPcmProducts.PCMProductLanguageAddOns.Where(x => SelectedLanguages.Contains(x.PCMProductLanguageAddOn)).Where(x => x.IsSelectedInExportUpdates == true).Any())
                     {
                         return true;
                     }
