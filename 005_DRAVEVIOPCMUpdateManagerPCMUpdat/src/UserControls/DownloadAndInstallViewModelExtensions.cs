@@ -1,3 +1,4 @@
+using System;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
@@ -40,6 +41,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         public static bool IsObjReferenceNull<T>(this T obj)
         {
             return (object)obj == null;
+        }
+
+        /// <summary>
+        /// Runs the action for the row and every row below it; the rows below a row come first,
+        /// so a row is reached when its children are done.
+        /// </summary>
+        public static void ForEachRow(this DownloadAndInstallViewModel row, Action<DownloadAndInstallViewModel> action)
+        {
+            foreach (DownloadAndInstallViewModel childRow in row.Children)
+            {
+                childRow.ForEachRow(action);
+            }
+
+            action(row);
         }
 
         public static bool IsNullEmptyOrWhiteSpace(this string str)

@@ -71,7 +71,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             InitializeDirectoryPath();
             mDependencyMatrix = dependencyMatrix;
             LoadTreeView();
-            ReBuildModel = false;
         }
 
         /// <summary>
@@ -116,7 +115,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
             foreach (DownloadAndInstallViewModel productNode in ConnectivityPackages)
             {
-                InitializeRows(productNode);
+                productNode.ForEachRow(InitializeRow);
             }
 
             UpdateButton();
@@ -213,19 +212,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Ticks each item row as its item is selected for the connectivity packages, marks the
+        /// Ticks an item row as its item is selected for the connectivity packages, marks the
         /// rows above as their ticks give and follows the rows' changes.
         /// </summary>
-        private void InitializeRows(DownloadAndInstallViewModel row)
+        private void InitializeRow(DownloadAndInstallViewModel row)
         {
             if (row.Children.Count == 0)
             {
                 row.IsChecked = IsSelectedInConnPack(row.Tag);
-            }
-
-            foreach (DownloadAndInstallViewModel childRow in row.Children)
-            {
-                InitializeRows(childRow);
             }
 
             MarkSelection(row);
@@ -236,19 +230,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             foreach (DownloadAndInstallViewModel productNode in ConnectivityPackages)
             {
-                UnsubscribeRows(productNode);
+                productNode.ForEachRow(row => row.PropertyChanged -= Row_PropertyChanged);
             }
 
             ConnectivityPackages.Clear();
-        }
-
-        private void UnsubscribeRows(DownloadAndInstallViewModel row)
-        {
-            row.PropertyChanged -= Row_PropertyChanged;
-            foreach (DownloadAndInstallViewModel childRow in row.Children)
-            {
-                UnsubscribeRows(childRow);
-            }
         }
 
         #endregion

@@ -67,7 +67,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             _generalProductUpdatesConfiguration = configurations.OfType<GeneralProductUpdatesConfiguration>().FirstOrDefault();
             _updateManagerUpdatesConfiguration = configurations.OfType<UpdateManagerUpdatesConfiguration>().FirstOrDefault();
             LoadTreeView();
-            ReBuildModel = false;
         }
 
         /// <summary>
@@ -169,7 +168,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             AddRootNode(updateManagerNode);
             foreach (DownloadAndInstallViewModel rootNode in ExportItems)
             {
-                InitializeRows(rootNode);
+                rootNode.ForEachRow(InitializeRow);
             }
 
             ButtonEnabled = ExportItems.Any(row => row.IsChecked != false);
@@ -244,19 +243,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Ticks each package row as it is selected for export, marks the product rows as their
+        /// Ticks a package row as it is selected for export, marks the product rows as their
         /// ticks give and follows the rows' changes.
         /// </summary>
-        private void InitializeRows(DownloadAndInstallViewModel row)
+        private void InitializeRow(DownloadAndInstallViewModel row)
         {
             if (row.Children.Count == 0)
             {
                 row.IsChecked = IsSelectedInExportUpdates(row.Tag);
-            }
-
-            foreach (DownloadAndInstallViewModel childRow in row.Children)
-            {
-                InitializeRows(childRow);
             }
 
             MarkSelection(row);
@@ -267,19 +261,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             foreach (DownloadAndInstallViewModel rootNode in ExportItems)
             {
-                UnsubscribeRows(rootNode);
+                rootNode.ForEachRow(row => row.PropertyChanged -= Row_PropertyChanged);
             }
 
             ExportItems.Clear();
-        }
-
-        private void UnsubscribeRows(DownloadAndInstallViewModel row)
-        {
-            row.PropertyChanged -= Row_PropertyChanged;
-            foreach (DownloadAndInstallViewModel childRow in row.Children)
-            {
-                UnsubscribeRows(childRow);
-            }
         }
 
         #endregion

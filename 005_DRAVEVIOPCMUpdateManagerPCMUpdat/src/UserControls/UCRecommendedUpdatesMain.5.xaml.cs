@@ -81,9 +81,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             nb = configurations.OfType<GeneralProductUpdatesConfiguration>().FirstOrDefault();
             ne = configurations.OfType<UpdateManagerUpdatesConfiguration>().FirstOrDefault();
             LoadTreeView();
-            // The model now matches the configurations; the builder rebuilds it again only when
-            // they or the settings change.
-            ReBuildModel = false;
         }
 
         /// <summary>
@@ -173,27 +170,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
             foreach (DownloadAndInstallViewModel rootNode in SoftwareUpdates)
             {
-                InitializeRows(rootNode);
+                rootNode.ForEachRow(InitializeRow);
             }
 
             UpdateSWUpdatesSizeInBottom(null);
         }
 
         /// <summary>
-        /// Ticks each item row as its update is selected in the configuration, marks the rows
-        /// above as their ticks give, sizes the connectivity package rows and starts following
-        /// the rows' changes.
+        /// Ticks an item row as its update is selected in the configuration, marks a row above
+        /// (reached after its rows) as their ticks give, sizes the connectivity package rows and
+        /// starts following the row's changes.
         /// </summary>
-        private void InitializeRows(DownloadAndInstallViewModel row)
+        private void InitializeRow(DownloadAndInstallViewModel row)
         {
             if (row.Children.Count == 0)
             {
                 row.IsChecked = IsRecommendedItemSelected(row.Tag);
-            }
-
-            foreach (DownloadAndInstallViewModel childRow in row.Children)
-            {
-                InitializeRows(childRow);
             }
 
             UpdateRowItemSize(row);
@@ -204,19 +196,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             foreach (DownloadAndInstallViewModel rootNode in SoftwareUpdates)
             {
-                UnsubscribeRows(rootNode);
+                rootNode.ForEachRow(row => row.PropertyChanged -= InstallationUpdate_PropertyChanged);
             }
 
             SoftwareUpdates.Clear();
-        }
-
-        private void UnsubscribeRows(DownloadAndInstallViewModel row)
-        {
-            row.PropertyChanged -= InstallationUpdate_PropertyChanged;
-            foreach (DownloadAndInstallViewModel childRow in row.Children)
-            {
-                UnsubscribeRows(childRow);
-            }
         }
 
         /// <summary>
