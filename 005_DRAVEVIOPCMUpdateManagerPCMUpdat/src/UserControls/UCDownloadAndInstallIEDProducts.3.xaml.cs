@@ -165,7 +165,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private DownloadAndInstallViewModel GetHardwareNode(IEDProducts product, IEDVariants variant, IEDHardware hardware)
         {
             var hardwareNode = new DownloadAndInstallViewModel { Text = hardware.HardwareVersion, Tag = hardware };
-            string hardwarePath = Path.Combine(IedConnPackDownloadLocation, product.IEDType, variant.VariantType.Replace(Encapsulated.Binaries, Encapsulated.Binaries), hardware.HardwareVersion);
+            string hardwarePath = Path.Combine(IedConnPackDownloadLocation, product.IEDType, variant.VariantType, hardware.HardwareVersion);
             foreach (IEDVariantsVersion version in (hardware.VariantVersions ?? new IEDVariantsVersion[0]).Where(v => v.IEDModule != null && EmegencyFilter(v)))
             {
                 string moduleFolder = Path.Combine(hardwarePath, Path.GetFileNameWithoutExtension(version.IEDModule.InstallableFileName));
