@@ -94,6 +94,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             this.mRecommendedUpdatesManager.RecommendedUpdatesManagerFreezeMainUIEvent += this.FreezeMainUI;
             this.mRecommendedUpdatesManager.RecommendedUpdatesManagerProgressEvent += this.ShowStatus;
             this.mRecommendedUpdatesManager.RecommendedUpdatesManagerDownloadInstallCompletedEvent += this.DownloadInstallCompleted;
+            this.ImportAndInstallManager.ExportOrImportCompletedEvent += this.ExportOrImportCompleted;
         }
 
         #endregion
@@ -199,7 +200,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         {
             try
             {
-                UIBuilder builder = null; // Stage 1: UIBuilderFactory comes into the build with the screens.
+                UIBuilder builder = UIBuilderFactory.GetBuilderFactoryInstance().GetUIBuilder(screen);
                 UserControl control;
                 switch (screen)
                 {
@@ -239,10 +240,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
-        /// Reads which connectivity packages are installed and active, for the connpack manager.
+        /// Reads what this machine holds: the installed items of the update files, for the
+        /// screens, and the connectivity packages installed and active, for the connpack manager.
         /// </summary>
         private void ReadCurrentInstallation()
         {
+            new ReadCurrentMachineConfiguration().ReadCurrentMachineSetting(this.XMlFileManager.PCMProduct, this.XMlFileManager.SABProductConfiguration, this.XMlFileManager.GeneralProductUpdates, this.XMlFileManager.UpdateManagerUpdates, this.XMlFileManager.PCMConnPackDependecyMatrix, this.UpdateManagerConfiguration);
             this.ConnPackManager.ConnpackVerIEDTypeMapping = this.XMlFileManager.ConnpackVerIEDTypeMapping;
             this.ConnPackManager.ReadCurrentInstallation(this.XMlFileManager.ConnPackGroupVersionMap, this.XMlFileManager.PCMConnPackDependecyMatrix, Dyn_UpdateManagerUI.LblNone);
         }
@@ -345,6 +348,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
+        /// Tells how an export or an import (before its installation) ended.
+        /// </summary>
+        private void ExportOrImportCompleted(ExportOrImportEventArgs result)
+        {
+            bool isExport = result.ProgressType == ProgressMode.Export;
+            if (result.IsExportOrImportSuccessful && result.FailedItems.Count == 0)
+            {
+                this.ShowStatus(isExport ? Dyn_UpdateManagerUI.EXPORTSUCCESSFUL : Dyn_UpdateManagerUI.IMPORTSUCCESSFUL);
+            }
+            else
+            {
+                this.ShowStatus(isExport ? Dyn_UpdateManagerUI.EXPORTFAILED : Dyn_UpdateManagerUI.IMPORTFAILED);
+            }
+        }
+
+        /// <summary>
         /// A saved settings change: the view mode, the screens that show add-ons, and the update
         /// source follow it.
         /// </summary>
@@ -354,7 +373,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             this.SetUninstallTabVisibility(this.UMSettings == UpdateManagerViewSettings.AdvanceSettingView);
             if (settingsEArgs.IsAnyAddOnSelectionChanged && this.mIsSoftwareUpdatesBuilt)
             {
-                // Stage 1: UIBuilderFactory comes into the build with the screens.
+                UIBuilderFactory.GetBuilderFactoryInstance().GetUIBuilder(UIBuilderOptions.SoftwareUpdates).UpdateMangerOptionsChanged();
             }
 
             if (settingsEArgs.ServerAddressChanged)
