@@ -42,7 +42,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         Installed,
         PartlyInstalled,
         NotInstalled,
-        None
+        None,
+
+        // The export screen's name: a product not installed is one to download.
+        Download = NotInstalled
     }
 
     /// <summary>
@@ -80,6 +83,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         /// </summary>
         MsiUpdate,
 
+        /// <summary>
+        /// Kinds of the documentation, preconfiguration and ACT template items, which the IED
+        /// screens tell apart: a replaced (retired) document, the preconfiguration of the complete
+        /// IED base product, and an optional template. They do not count when the screens decide
+        /// whether an item still needs an update.
+        /// </summary>
+        REP,
+        IED_BASEPRODUCT,
+        Optional,
+
         SoftwarePackageDownload = DownloadOnly
     }
 
@@ -100,11 +113,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
 
         IEDVariant = Seperate,
 
+        // The software updates screen's names: packages come with the product or per variant.
+        ConnectivityPackage = Tightly,
+        CompactSATypeDataPackage = Seperate,
+
         // Names the download and install commands use: Type1 packs connpacks with the product,
         // Type2 keeps them per variant.
         Type1 = Tightly,
         Type2 = Seperate,
-        ConnPack = Tightly
+        ConnPack = Tightly,
+        // The silent install's name for device types whose packages come per variant.
+        Hardware = Seperate
     }
 
     public enum NewsFeedType
