@@ -734,8 +734,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         }
 
         /// <summary>
-        /// This is a substring match, so "app" also matches "myapp2". Process name lookup can throw
-        /// for some system processes on some machines.
+        /// This is a substring match, so "app" also matches "myapp2". A process that exits after it
+        /// was listed has no name any more and is skipped.
         /// </summary>
         public static bool IsProcessOpen(string processName)
         {
@@ -745,11 +745,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             for (int i = 0; i < Processes.Length; i++)
                 //now we're going to see if any of the running processes
                 //contains the name provided
-                if (Processes[i].ProcessName.Contains(processName))
+                try
                 {
-                    //if the process is found to be running then we
-                    //return a true
-                    return true;
+                    if (Processes[i].ProcessName.Contains(processName))
+                    {
+                        //if the process is found to be running then we
+                        //return a true
+                        return true;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
                 }
             //otherwise we return a false
             return false;
@@ -791,7 +797,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public static bool ValidateUpdateServerCatalog(string updateServerAddress, ProxySettings proxySettings, string proxyAddress)
         {
-            string tempCatalogFile = Path.Combine(Path.GetTempPath(), "UpdateServer.catalog");
+            // A temporary file of its own: under one fixed name, two processes checking at once
+            // overwrite and delete each other's copy.
+            string tempCatalogFile = Path.GetTempFileName();
             try
             {
                 using (WebClient webClient = new WebClient())

@@ -329,11 +329,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         }
                                     }
 
-                                    downloadCommand.DownloadJob.Resume();
-                                    // The status becomes Downloading only after Resume succeeds. A
-                                    // failure in any earlier step goes to the catch block, which
-                                    // marks the command as Error.
+                                    // The status becomes Downloading before Resume: the job may
+                                    // be transferred and reported Done on a BITS thread before
+                                    // Resume returns. A failure in any step goes to the catch
+                                    // block, which marks the command as Error.
                                     downloadCommand.DownloadStatus = MultiFileDownloadResult.Downloading;
+                                    downloadCommand.DownloadJob.Resume();
                                 }
                             }
                 }
@@ -424,10 +425,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         private void CancelDownlaod(Guid downloadID)
         {
-            if (currentDownloadDictionary.ContainsKey(downloadID))
+            // BITS calls this on its own threads while the download thread adds to the map, so the
+            // map is read under the queue lock that guards its changes.
+            MultiFileDownloadCommand currentDownloadCommand;
+            lock (downloadingQueue)
+                currentDownloadDictionary.TryGetValue(downloadID, out currentDownloadCommand);
+            if (currentDownloadCommand != null)
             {
-                var currentDownloadCommand = currentDownloadDictionary[downloadID];
-
                 try
                 {
                     if (currentDownloadCommand.DownloadJob.CanCancel)
@@ -519,10 +523,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                         // Only commands still in the active map are completed, so a transfer event
                         // that arrives after a cancel has removed the command is ignored.
-                        if (currentDownloadDictionary.ContainsKey(currentId))
+                        MultiFileDownloadCommand currentdownload;
+                        lock (downloadingQueue)
+                            currentDownloadDictionary.TryGetValue(currentId, out currentdownload);
+                        if (currentdownload != null)
                         {
-                            var currentdownload = currentDownloadDictionary[currentId];
-
                             // Complete makes the transferred files available at their local paths.
                             // The status is set to Done only after Complete succeeds.
                             currentdownload.DownloadJob.Complete();

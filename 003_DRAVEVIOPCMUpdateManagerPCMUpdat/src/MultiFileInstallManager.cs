@@ -919,12 +919,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         /// <summary>
         /// Returns false while any item is still downloading or waiting to download (status
-        /// success). It also returns false when no download set exists yet, so completions that
-        /// arrive before one is built are never taken as the end.
+        /// success), or while the completion of any item is not yet handled here: a download reads
+        /// Done as soon as its job is completed, before its completion is taken from the queue and
+        /// its hash checked. It also returns false when no download set exists yet, so completions
+        /// that arrive before one is built are never taken as the end.
         /// </summary>
         private bool IsDownloadFinished()
         {
-            if (this.m_dicDownloadCommands != null)
+            if (this.m_dicDownloadCommands != null && this.m_iDownloadCompletedCount >= this.m_dicDownloadCommands.Count)
             {
                 foreach (KeyValuePair<Guid, MultiFileDownloadCommand> objPair in this.m_dicDownloadCommands)
                 {
