@@ -32,7 +32,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         /// <summary>Seeds tool "sltool" with package "slpack" 1.2 and 1.10 and its offline folder; the list holds only an older entry.</summary>
-        private static void SeedTool(TestMachine machine)
+        internal static void SeedTool(TestMachine machine)
         {
             machine.Seed(Products + "sltool", "Installed", "1", "Activated", "1");
             machine.Seed(Products + @"SA Connectivity Packages\slpack\1.2", "ConnPackString", "slpack 1.2");
