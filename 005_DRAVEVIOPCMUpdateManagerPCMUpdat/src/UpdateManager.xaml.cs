@@ -44,6 +44,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         private UIBuilderOptions mCurrentScreen = UIBuilderOptions.Home;
 
         /// <summary>
+        /// The progress window of the running job; made on the job's first report, let go at its
+        /// end (it stays open for the user), so that the next job gets a new one.
+        /// </summary>
+        private DownloadAndInstallProgressWindow mProgressWindow;
+
+        /// <summary>
         /// SoftwareUpdatesBuilder can pass an option change on only once it has built its screen.
         /// </summary>
         private bool mIsSoftwareUpdatesBuilt;
@@ -90,10 +96,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             this.OnlineConnPackManager.OnlineConnectivityPackageManagerFreezeMainUIEvent += this.FreezeMainUI;
             this.OnlineConnPackManager.OnlineConnectivityPackageManagerProgressEvent += this.ShowStatus;
             this.OnlineConnPackManager.OnlineConnectivityPackageManagerDownloadInstallCompletedEvent += this.DownloadInstallCompleted;
+            this.OnlineConnPackManager.OnlineConnectivityPackageManagerJobProgressEvent += e => this.ShowProgress(window => window.ReceiveData(e));
             this.OnlineConnPackManager.NoInstallersToInstall += (message, isUninstall) => this.ShowStatus(message);
             this.mRecommendedUpdatesManager.RecommendedUpdatesManagerFreezeMainUIEvent += this.FreezeMainUI;
             this.mRecommendedUpdatesManager.RecommendedUpdatesManagerProgressEvent += this.ShowStatus;
             this.mRecommendedUpdatesManager.RecommendedUpdatesManagerDownloadInstallCompletedEvent += this.DownloadInstallCompleted;
+            this.mRecommendedUpdatesManager.RecommendedUpdatesManagerJobProgressEvent += e => this.ShowProgress(window => window.ReceiveData(e));
+            this.ImportAndInstallManager.ExportOrImportStartedEvent += (files, installables, location) => this.ShowProgress(window => window.ResetControlsForExportProgress(files, installables, location));
+            this.ImportAndInstallManager.ExportOrImportProgressEvent += e => this.ShowProgress(window => window.ReceiveExportProgress(e));
             this.ImportAndInstallManager.ExportOrImportCompletedEvent += this.ExportOrImportCompleted;
         }
 
@@ -250,6 +260,45 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             this.ConnPackManager.ReadCurrentInstallation(this.XMlFileManager.ConnPackGroupVersionMap, this.XMlFileManager.PCMConnPackDependecyMatrix, Dyn_UpdateManagerUI.LblNone);
         }
 
+        /// <summary>
+        /// Passes a report of the running job to its progress window, made and shown on the first
+        /// one; the window's download cancels go to the download manager, as in the silent
+        /// install. The window may close during the job (cancelling every download closes it),
+        /// but shows no Cancel button: closing it does not stop the job. A window the user has
+        /// closed gets no more reports of its job.
+        /// </summary>
+        private void ShowProgress(Action<DownloadAndInstallProgressWindow> report)
+        {
+            this.Dispatcher.BeginInvoke((Action)(() =>
+            {
+                if (this.mProgressWindow == null)
+                {
+                    this.mProgressWindow = new DownloadAndInstallProgressWindow(this.UpdateManagerConfiguration) { IsCancelButtonEnabled = true };
+                    this.mProgressWindow.DownloadCancelEvent += (mode, command) => this.mDownloadManager.CancelDownLoad(command);
+                    this.mProgressWindow.EnqueueDownloadCancelCommandEvent += this.mDownloadManager.EnqueueDownloadCancelCommand;
+                    this.mProgressWindow.Show();
+                }
+
+                if (!this.mProgressWindow.IsDisposed)
+                {
+                    report(this.mProgressWindow);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Passes the end of the job to its progress window, if one is open, and lets the window go.
+        /// </summary>
+        private void EndProgress(Action<DownloadAndInstallProgressWindow> complete)
+        {
+            if (this.mProgressWindow != null && !this.mProgressWindow.IsDisposed)
+            {
+                complete(this.mProgressWindow);
+            }
+
+            this.mProgressWindow = null;
+        }
+
         private void SetFreeze(bool freeze)
         {
             this.FreezeUI = freeze;
@@ -328,13 +377,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
-        /// After an installation or uninstallation the failed items are reported, and the screen is
-        /// built again from the machine's new state.
+        /// After a download, installation or uninstallation the progress window shows each item's
+        /// result, the failed items are reported, and the screen is built again from the
+        /// machine's new state.
         /// </summary>
         private void DownloadInstallCompleted(bool success, MultiFileInstallManagerCompletedEventArg e)
         {
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
+                this.EndProgress(window => window.DownloadInstallCompleted(e));
                 if (!success && e != null)
                 {
                     InstallationReport report = new InstallationReport(this);
@@ -348,10 +399,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
-        /// Tells how an export or an import (before its installation) ended.
+        /// Tells how an export or an import (before its installation) ended, in the status and
+        /// in the progress window.
         /// </summary>
         private void ExportOrImportCompleted(ExportOrImportEventArgs result)
         {
+            this.Dispatcher.BeginInvoke((Action)(() => this.EndProgress(window => window.ExportCompleted(result))));
             bool isExport = result.ProgressType == ProgressMode.Export;
             if (result.IsExportOrImportSuccessful && result.FailedItems.Count == 0)
             {
