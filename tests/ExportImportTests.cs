@@ -5,6 +5,8 @@ using System.Threading;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI;
 using Xunit;
 
 namespace DRAVEVIO.PCM.UpdateManager.Tests
@@ -16,6 +18,9 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     [Collection(UpdateServer.Collection)]
     public class ExportImportTests
     {
+        /// <summary>Where the tool's hotfix is downloaded, below the spared folder or the offline source.</summary>
+        private static readonly string Hotfix = Path.Combine("PCM_IEDPackages", "2.12", "Hotfix 1", "PCMHotfix", "PCMHotfix.msi");
+
         private readonly UpdateServer mServer;
 
         public ExportImportTests(UpdateServer server)
@@ -37,16 +42,15 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         /// <summary>
-        /// Marks the installed tool's hotfix chosen on the recommended screen and downloaded below
-        /// root, where its download goes; returns that path.
+        /// Marks what the machine holds, as the program does before it builds commands (the
+        /// hotfix is downloaded when it lies where its download goes), and chooses the installed
+        /// tool's hotfix on the recommended screen.
         /// </summary>
-        private static string ChooseHotfix(PCMProductConfiguration pcm, string root)
+        private static void ChooseHotfix(PCMProductConfiguration pcm, IUpdateManagerConfiguration settings)
         {
+            new ReadCurrentMachineConfiguration().ReadCurrentMachineSetting(pcm, null, null, null, null, settings);
             PCMProducts tool = pcm.Products.Single();
-            ProductHotFix hotfix = tool.PCMProductHotFixes.Single();
-            tool.IsInstalled = hotfix.IsSelected = hotfix.IsDownloaded = true;
-            hotfix.DownloadPath = Path.Combine(root, "PCM_IEDPackages", tool.Version, hotfix.PCMProductHotFix, "PCMHotfix", "PCMHotfix.msi");
-            return hotfix.DownloadPath;
+            tool.IsInstalled = tool.PCMProductHotFixes.Single().IsSelected = true;
         }
 
         /// <summary>Checks the server, downloads the tool's hotfix (a copy) and exports it to the package folder.</summary>
@@ -55,9 +59,10 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, mServer);
             using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, mServer, new List<UpdateXMLFileManagerStatusEventArgs>()))
             {
-                string download = ChooseHotfix(files.PCMProduct, settings.SparedFilesLocation);
+                string download = Path.Combine(settings.SparedFilesLocation, Hotfix);
                 Directory.CreateDirectory(Path.GetDirectoryName(download));
                 File.Copy(Path.Combine(UpdateFilesTests.StandIn, "Packages", "PCMHotfix.msi"), download);
+                ChooseHotfix(files.PCMProduct, settings);
                 Directory.CreateDirectory(package);
 
                 var export = new ExportOrImportUtility(settings) { DestinationFolderPath = package, SelectedScreenInUM = SelectedScreen.RecommendedUpdates };
@@ -86,7 +91,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 files.UpdateXMlFileUpdateManagerStatusEvent += status => loaded.Set();
                 files.CheckOfflineUpdates(true);
                 Assert.True(loaded.WaitOne(30000));
-                ChooseHotfix(files.PCMProduct, package);
+                ChooseHotfix(files.PCMProduct, settings);
 
                 RecommendedUpdatesManager updates = null;
                 if (manager != null)
@@ -112,10 +117,9 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
                 Assert.True(imported.IsExportOrImportSuccessful);
                 Assert.Empty(imported.FailedItems);
-                string hotfix = Path.Combine("PCM_IEDPackages", "2.12", "Hotfix 1", "PCMHotfix", "PCMHotfix.msi");
-                Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", hotfix)));
+                Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", Hotfix)));
                 Assert.True(installed.Item1);
-                Assert.Contains("/package " + Path.Combine(package, hotfix), File.ReadAllText(installed.Item2.AllCommands.Values.Single().MsiLogFile));
+                Assert.Contains("/package " + Path.Combine(package, Hotfix), File.ReadAllText(installed.Item2.AllCommands.Values.Single().MsiLogFile));
             }
         }
 

@@ -3,6 +3,7 @@ using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
@@ -11,14 +12,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
     /// Marks on the products read from the update files what this machine holds, before download
     /// and install commands are chosen from them: a package is installed when Windows Installer
     /// lists its product code, a connpack version is supported when a tool installed here maps to
-    /// it.
+    /// it, a product package is downloaded when its installer lies where its download puts it.
     /// </summary>
     public class ReadCurrentMachineConfiguration
     {
         #region - Public Methods -
 
         /// <summary>
-        /// Sets the installed and supported flags of every configuration given; a null
+        /// Sets the installed and supported flags of every configuration given, and the downloaded
+        /// flag and path of the product packages (the screens mark the IED packages); a null
         /// configuration is skipped.
         /// </summary>
         public void ReadCurrentMachineSetting(PCMProductConfiguration pcmProductConfiguration, SABProductConfiguration sabProductConfiguration,
@@ -29,6 +31,60 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             ReadInstalled(sabProductConfiguration?.Products, p => p.MsiGuid, (p, installed) => p.IsInstalled = installed);
             ReadInstalled(generalProductUpdatesConfiguration?.Products, p => p.Product?.MsiPackageID ?? Guid.Empty, (p, installed) => p.IsInstalled = installed);
             ReadInstalled(updateManagerUpdatesConfiguration?.Products, p => p.Product?.MsiPackageID ?? Guid.Empty, (p, installed) => p.IsInstalled = installed);
+
+            // The folders of DownloadInstallCommandUtility: below the spared folder or, in offline
+            // installation mode, the offline source.
+            string root = configuration.IsOfflineInstalltionMode ? configuration.OfflineServerPath : configuration.SparedFilesLocation;
+            foreach (PCMProducts product in pcmProductConfiguration?.Products ?? new PCMProducts[0])
+            {
+                string folder = Path.Combine(root, "PCM_IEDPackages", product.Version);
+                foreach (ProductHotFix hotFix in product.PCMProductHotFixes ?? new ProductHotFix[0])
+                {
+                    hotFix.IsDownloaded = File.Exists(hotFix.DownloadPath = DownloadPath(hotFix.PCMHotFix, folder, hotFix.PCMProductHotFix));
+                    foreach (LanguageAddOnHotFix languageHotFix in hotFix.LangAddonHotFixes ?? new LanguageAddOnHotFix[0])
+                    {
+                        languageHotFix.IsDownloaded = File.Exists(languageHotFix.DownloadPath = DownloadPath(languageHotFix.LanguageAddOnHotFixItem, folder, hotFix.PCMProductHotFix, languageHotFix.PCMProductHotFixLanguageAddOn));
+                    }
+                }
+
+                foreach (ProductLanguageAddOn languageAddOn in product.PCMProductLanguageAddOns ?? new ProductLanguageAddOn[0])
+                {
+                    languageAddOn.IsDownloaded = File.Exists(languageAddOn.DownloadPath = DownloadPath(languageAddOn.LanguageAddOn, folder, languageAddOn.PCMProductLanguageAddOn));
+                }
+
+                foreach (ProductAddOn addOn in product.PCMProductAddOns ?? new ProductAddOn[0])
+                {
+                    addOn.IsDownloaded = File.Exists(addOn.DownloadPath = DownloadPath(addOn.AddOn, folder, addOn.ProductName));
+                }
+            }
+
+            foreach (SABProducts product in sabProductConfiguration?.Products ?? new SABProducts[0])
+            {
+                string folder = Path.Combine(root, "PCM_IEDResources", product.Version);
+                foreach (SABProductHotFix hotFix in product.SABProductHotFixes ?? new SABProductHotFix[0])
+                {
+                    hotFix.IsDownloaded = File.Exists(hotFix.DownloadPath = DownloadPath(hotFix.SABHotFix, folder, hotFix.ProductHotFix));
+                    foreach (SABLanguageAddOnHotFix languageHotFix in hotFix.LangAddonHotFixes ?? new SABLanguageAddOnHotFix[0])
+                    {
+                        languageHotFix.IsDownloaded = File.Exists(languageHotFix.DownloadPath = DownloadPath(languageHotFix.LanguageAddOnHotFixItem, folder, hotFix.ProductHotFix, languageHotFix.SABProductHotFixLanguageAddOn));
+                    }
+                }
+
+                foreach (SABProductLanguageAddOn languageAddOn in product.SABProductLanguageAddOns ?? new SABProductLanguageAddOn[0])
+                {
+                    languageAddOn.IsDownloaded = File.Exists(languageAddOn.DownloadPath = DownloadPath(languageAddOn.LanguageAddOn, folder, languageAddOn.ProductLanguageAddOn));
+                }
+            }
+
+            foreach (OtherProducts product in generalProductUpdatesConfiguration?.Products ?? new OtherProducts[0])
+            {
+                product.IsDownloaded = File.Exists(product.DownloadPath = DownloadPath(product.Product, root, "PCM_IEDDocs", product.ProductTypeName));
+            }
+
+            foreach (UMUpdate_V2 update in updateManagerUpdatesConfiguration?.Products_V2 ?? new UMUpdate_V2[0])
+            {
+                update.IsDownloaded = File.Exists(update.DownloadPath = DownloadPath(update.Product, root, "PCM_IEDLangs", update.ProductTypeName));
+            }
 
             if (pcmConnPackDependencyMatrix?.Products == null)
             {
@@ -94,6 +150,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 Guid code = productCode(item);
                 setInstalled(item, code != Guid.Empty && Helpers.CheckMsiInstalled(code));
             }
+        }
+
+        /// <summary>
+        /// Where a download command puts the package's installer: in a folder named after it
+        /// below the given folder; null without a package.
+        /// </summary>
+        private static string DownloadPath(UpdateManagerDownloadItem package, params string[] folders)
+        {
+            return package == null ? null : Path.Combine(Path.Combine(folders), Path.GetFileNameWithoutExtension(package.InstallableFileName), package.InstallableFileName);
         }
 
         private static Guid Code(UpdateManagerDownloadItem package)
