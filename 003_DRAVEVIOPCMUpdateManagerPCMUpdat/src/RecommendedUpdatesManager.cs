@@ -104,8 +104,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     multiFileInstallCommands.OrderBy(e => e.Value.InstallOrder).ToDictionary(e => e.Key, e => e.Value);
 
                 var changeType = !isDownloadOnly;
-                // The freeze flag carries isDownloadOnly, so the main UI is frozen only for a run
-                // that also installs. A download-only run sends false and leaves the UI usable.
+                // The main UI is frozen only for a run that also installs. A download-only run
+                // sends false and leaves the UI usable.
                 RecommendedUpdatesManagerFreezeMainUIEvent?.Invoke(changeType);
 
                 // Handlers are attached only when there is at least one command, so an empty run
