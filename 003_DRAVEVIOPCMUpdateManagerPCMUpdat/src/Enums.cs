@@ -237,8 +237,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         MsiPatch = InstallMsiUpdate,
         NoInstall = DownloadOnly,
         None = DownloadOnly,
-        install = Install,
-        reinstall = Repair,
         /// <summary>
         /// MultiFileInstallManager settles these commands itself (deletes or keeps the file and
         /// counts them done) and never queues them for the installer: the download-only kind.

@@ -535,7 +535,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         }
 
         /// <summary>
-        /// Only items that are already on disk or explicitly marked install or reinstall are
+        /// Only items whose package is on disk (already there or downloaded and checked) are
         /// considered. Among those, the same commands as for uninstall are queued, and items needing an Update
         /// Manager restart are not. Anything else is marked alreadyReplaced and never queued.
         /// </summary>
@@ -549,9 +549,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     {
                         MultiFileInstallManagerCommand objCmd = this.m_dicAllCommands[objKey];
 
-                        if (objCmd.DownloadCommand.DownloadStatus == MultiFileDownloadResult.alreadyDownloaded ||
-                            objCmd.InstallCommand == InstallCommands.install ||
-                            objCmd.InstallCommand == InstallCommands.reinstall)
+                        if (objCmd.DownloadCommand.DownloadStatus == MultiFileDownloadResult.alreadyDownloaded)
                         {
                             if (objCmd.InstallCommand != InstallCommands.DownloadOnly)
                             {
