@@ -16,19 +16,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             bool isDocumentation = false;
             if (connpacks != null)
             {
-                if (connpacks.Where(i => i.IsRecommended == true).Count() > 0)
+                if (connpacks.Where(i => i.ConnPack != null).Count() > 0)
                 {
-                    // Only the first connectivity package flagged with ConnPack is examined. If
-                    // that one is already installed, nothing is marked, even when later flagged
-                    // packages are not installed.
-                    if (connpacks.Where(i => i.IsRecommended == true).ElementAt(0).IsInstalled == false)
+                    // Only the first connectivity package with a ConnPack download item is
+                    // examined. If that one is already installed, nothing is marked, even when
+                    // later packages are not installed.
+                    if (connpacks.Where(i => i.ConnPack != null).ElementAt(0).IsInstalled == false)
                     {
-                        // Outside recommended-variant mode, the first flagged package is marked
+                        // Outside recommended-variant mode, that first package is marked
                         // for the connectivity-pack selection unconditionally, without checking
                         // hardware, language or documentation choices.
-                        if ((busingRecommedVariant == false) && (connpacks.Where(i => i.IsRecommended == true).Count() > 0))
+                        if ((busingRecommedVariant == false) && (connpacks.Where(i => i.ConnPack != null).Count() > 0))
                         {
-                            connpacks.Where(i => i.IsRecommended == true).ElementAt(0).IsSelectedInConnPack = true;
+                            connpacks.Where(i => i.ConnPack != null).ElementAt(0).IsSelectedInConnPack = true;
                         }
                         else
                         {
@@ -44,9 +44,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // The package is marked as recommended only when at least one of
                             // hardware, language or documentation is chosen. Otherwise it stays
                             // unmarked and yields no install command later.
-                            if ((connpacks.Where(i => i.IsRecommended == true).Count() > 0) && (isHardware || isLanguage || isDocumentation))
+                            if ((connpacks.Where(i => i.ConnPack != null).Count() > 0) && (isHardware || isLanguage || isDocumentation))
                             {
-                                connpacks.Where(i => i.IsRecommended == true).ElementAt(0).IsSelectedInRecommended = true;
+                                connpacks.Where(i => i.ConnPack != null).ElementAt(0).IsSelectedInRecommended = true;
                             }
                         }
                     }
