@@ -201,7 +201,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     UpdateFiles = new List<string>();
                     break;
                 case MsiInstallOptions.Repair:
-                    // These four flags are written as the letters o, u, m and s after "/f". A
+                    // These four flags are written as the letters o, u, m and s after "/fva". A
                     // HashSet keeps each flag once, but its enumeration order, and so the order of
                     // the letters, is not guaranteed.
                     RepairOptions.Add(MsiRepairOptions.OlderVersionInstalled);
@@ -371,8 +371,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         private void PopulateParametersForRepair(StringBuilder commandLine)
         {
             // The letters appended to this switch are the chosen repair flags. Enum values
-            // without a case add no letter, and an empty set leaves "/f" alone.
-            commandLine.Append("/f");
+            // without a case add no letter, and an empty set leaves "/fva" alone.
+            commandLine.Append("/fva");
             foreach (MsiRepairOptions option in RepairOptions)
             {
 
