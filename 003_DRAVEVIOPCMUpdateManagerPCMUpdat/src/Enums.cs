@@ -148,7 +148,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         Full = 0,
 
         Quiet = NoUI,
-        Unattended = Full,
+        Unattended = NoUI,
         Silent = NoUI,
         Full_UI = Full
     }
