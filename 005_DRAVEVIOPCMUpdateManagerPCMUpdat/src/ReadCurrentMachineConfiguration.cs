@@ -1,5 +1,6 @@
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using System;
 using System.Collections.Generic;
@@ -30,14 +31,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             ReadInstalled(pcmProductConfiguration?.Products, p => p.MsiGuid, (p, installed) => p.IsInstalled = installed);
             ReadInstalled(sabProductConfiguration?.Products, p => p.MsiGuid, (p, installed) => p.IsInstalled = installed);
             ReadInstalled(generalProductUpdatesConfiguration?.Products, p => p.Product?.MsiPackageID ?? Guid.Empty, (p, installed) => p.IsInstalled = installed);
-            ReadInstalled(updateManagerUpdatesConfiguration?.Products, p => p.Product?.MsiPackageID ?? Guid.Empty, (p, installed) => p.IsInstalled = installed);
+            ReadInstalled(updateManagerUpdatesConfiguration?.Products_V2, p => p.Product?.MsiPackageID ?? Guid.Empty, (p, installed) => p.IsInstalled = installed);
 
-            // The folders of DownloadInstallCommandUtility: below the spared folder or, in offline
-            // installation mode, the offline source.
-            string root = configuration.IsOfflineInstalltionMode ? configuration.OfflineServerPath : configuration.SparedFilesLocation;
+            // The folders the download commands use for tool, SAB, general and update-manager
+            // packages: below the spared folder or, in offline installation mode, the offline
+            // source, where they have other names.
+            string[] folders = DownloadInstallCommandUtility.GetDownloadLocations(configuration);
             foreach (PCMProducts product in pcmProductConfiguration?.Products ?? new PCMProducts[0])
             {
-                string folder = Path.Combine(root, "PCM_IEDPackages", product.Version);
+                string folder = Path.Combine(folders[0], product.Version);
                 foreach (ProductHotFix hotFix in product.PCMProductHotFixes ?? new ProductHotFix[0])
                 {
                     hotFix.IsDownloaded = File.Exists(hotFix.DownloadPath = DownloadPath(hotFix.PCMHotFix, folder, hotFix.PCMProductHotFix));
@@ -60,7 +62,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             foreach (SABProducts product in sabProductConfiguration?.Products ?? new SABProducts[0])
             {
-                string folder = Path.Combine(root, "PCM_IEDResources", product.Version);
+                string folder = Path.Combine(folders[1], product.Version);
                 foreach (SABProductHotFix hotFix in product.SABProductHotFixes ?? new SABProductHotFix[0])
                 {
                     hotFix.IsDownloaded = File.Exists(hotFix.DownloadPath = DownloadPath(hotFix.SABHotFix, folder, hotFix.ProductHotFix));
@@ -78,12 +80,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             foreach (OtherProducts product in generalProductUpdatesConfiguration?.Products ?? new OtherProducts[0])
             {
-                product.IsDownloaded = File.Exists(product.DownloadPath = DownloadPath(product.Product, root, "PCM_IEDDocs", product.ProductTypeName));
+                product.IsDownloaded = File.Exists(product.DownloadPath = DownloadPath(product.Product, folders[2], product.ProductTypeName));
             }
 
             foreach (UMUpdate_V2 update in updateManagerUpdatesConfiguration?.Products_V2 ?? new UMUpdate_V2[0])
             {
-                update.IsDownloaded = File.Exists(update.DownloadPath = DownloadPath(update.Product, root, "PCM_IEDLangs", update.ProductTypeName));
+                update.IsDownloaded = File.Exists(update.DownloadPath = DownloadPath(update.Product, folders[3], update.ProductTypeName));
             }
 
             if (pcmConnPackDependencyMatrix?.Products == null)

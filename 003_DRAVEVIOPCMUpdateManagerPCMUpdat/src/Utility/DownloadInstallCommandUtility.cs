@@ -56,22 +56,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         public void GetDownloadInstallCommands(bool isDownloadOnly, bool isRecommededInstallationMode, PCMProductConfiguration pcmProducts, SABProductConfiguration sabProducts, PCMConnPackDependencyMatrixConfiguration iedProducts, GeneralProductUpdatesConfiguration generalUpdates, UpdateManagerUpdatesConfiguration umUpdates, Dictionary<Guid, MultiFileInstallManagerCommand> allCommands)
         {
             
-            string Pcmdownloadlocation = iedPackagePath;
-            string Swddownloadlocation = resourcePath;
-            string UMDownloadlocation = documentationPath;
-            string GeneralDownloadlocation = langaugePath;
+            string[] downloadLocations = GetDownloadLocations(currentConfiguration);
+            string Pcmdownloadlocation = downloadLocations[0];
+            string Swddownloadlocation = downloadLocations[1];
+            string UMDownloadlocation = downloadLocations[2];
+            string GeneralDownloadlocation = downloadLocations[3];
             try
             {
-                // In offline mode, packages are read from the server share instead of the local
-                // cache folders, so nothing is fetched into SparedFilesLocation for these groups.
-                if (currentConfiguration.IsOfflineInstalltionMode)
-                {        
-                    Pcmdownloadlocation = Path.Combine(currentConfiguration.OfflineServerPath, "PCM_IEDPackages");                   
-                    Swddownloadlocation = Path.Combine(currentConfiguration.OfflineServerPath, "PCM_IEDDocs");
-                    UMDownloadlocation = Path.Combine(currentConfiguration.OfflineServerPath, "PCM_IEDLangs");
-                    GeneralDownloadlocation = Path.Combine(currentConfiguration.OfflineServerPath, "PCM_IEDResources");
-                }
-               
                 CreatePCMCommand(pcmProducts, Pcmdownloadlocation,
                     allCommands, isDownloadOnly);
                 CreateSABCommand(sabProducts, Swddownloadlocation,
@@ -88,6 +79,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The folders of the tool (PCM), SAB, general and update-manager packages, in that order.
+        /// In offline mode, packages are read from the server share instead of the local cache
+        /// folders, where the SAB, general and update-manager folders have other names.
+        /// </summary>
+        public static string[] GetDownloadLocations(IUpdateManagerConfiguration configuration)
+        {
+            if (configuration.IsOfflineInstalltionMode)
+            {
+                return new[] { "PCM_IEDPackages", "PCM_IEDDocs", "PCM_IEDLangs", "PCM_IEDResources" }.Select(f => Path.Combine(configuration.OfflineServerPath, f)).ToArray();
+            }
+            return new[] { "PCM_IEDPackages", "PCM_IEDResources", "PCM_IEDDocs", "PCM_IEDLangs" }.Select(f => Path.Combine(configuration.SparedFilesLocation, f)).ToArray();
         }
 
         public void GetConnPackUninstallCommands(PCMConnPackDependencyMatrixConfiguration iedProducts,
