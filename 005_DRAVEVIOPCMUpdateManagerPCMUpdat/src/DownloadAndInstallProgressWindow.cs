@@ -1473,14 +1473,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             }
         }
 
-        /// <summary>
-        /// Offers each action only where its click handler acts: opening one selected row, or
-        /// cancelling a selection.
-        /// </summary>
+        // Wired by the designer; the click handlers check the selection themselves.
         private void contextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
-            openWindowsExplorerToolStripMenuItem.Enabled = grdUpdateList.SelectedRows.Count == 1;
-            cancelSelectedJobsToolStripMenuItem.Enabled = grdUpdateList.SelectedRows.Count > 0;
         }
 
         private void grdUpdateList_CellMouseMove(object sender, DataGridViewCellMouseEventArgs e)
