@@ -57,6 +57,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// </summary>        
         private System.Threading.Mutex objMutex;
 
+        /// <summary>
+        /// The name of the mutex a running update manager holds, silent or interactive (the main
+        /// window); 006 checks it before it starts a mode.
+        /// </summary>
+        public const string UpdateManagerMutexName = "Global\\{2F899E9D-0F42-4fca-6E8D-7CAB656C6B4E}";
+
         private IList<string> mstringConnpacksToBeInstalled;
         private IList<string> mstringConnpacksTobeActivated;
         private System.Collections.Generic.List<UpdateManagerItem> lstItemsToBeInstalled;
@@ -98,7 +104,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 // createdNew true and holds it until mProgressForm_FormClosing releases it. The
                 // name carries the "Global\" prefix, so the check spans all sessions on the
                 // machine, not just the current one.
-                objMutex = new System.Threading.Mutex(true, "Global\\{2F899E9D-0F42-4fca-6E8D-7CAB656C6B4E}", out createdNew);
+                objMutex = new System.Threading.Mutex(true, UpdateManagerMutexName, out createdNew);
 
                 // The order of the steps below matters. Logging must exist before anything logs.
                 // CommunicateWithUMInstaller fills the dependency matrix and product configuration

@@ -25,12 +25,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         #region Member Variables
 
         /// <summary>
-        /// The mutex a running update manager holds, silent (InstallConnpacksFromPCM) or
-        /// interactive; 006 checks it before it starts a mode.
-        /// </summary>
-        private const string UpdateManagerMutexName = "Global\\{2F899E9D-0F42-4fca-6E8D-7CAB656C6B4E}";
-
-        /// <summary>
         /// The help keyword of the troubleshooting box shown when the update server is not reached.
         /// </summary>
         private const string UpdateServerHelpKeyword = "Update Server";
@@ -66,7 +60,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <param name="isRunAsAdmin">True when the process runs elevated.</param>
         public UpdateManager(bool isRunAsAdmin)
         {
-            this.mSingleInstanceMutex = new Mutex(true, UpdateManagerMutexName, out bool isFirstInstance);
+            this.mSingleInstanceMutex = new Mutex(true, InstallConnpacksFromPCM.UpdateManagerMutexName, out bool isFirstInstance);
             this.IsSecondTimeOpening = !isFirstInstance;
             if (this.IsSecondTimeOpening)
             {

@@ -9,11 +9,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
     internal abstract class IRunUpdateManager
     {
         /// <summary>
-        /// The mutex a running update manager holds (InstallConnpacksFromPCM and the main window).
-        /// </summary>
-        private const string UpdateManagerMutexName = "Global\\{2F899E9D-0F42-4fca-6E8D-7CAB656C6B4E}";
-
-        /// <summary>
         /// Runs the mode and returns the program's exit code.
         /// </summary>
         public abstract int RunUpdateManager(string[] args);
@@ -25,7 +20,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
         public virtual bool Validate()
         {
             Mutex objMutex;
-            if (Mutex.TryOpenExisting(UpdateManagerMutexName, out objMutex))
+            if (Mutex.TryOpenExisting(PCMUpdateManagerUI.InstallConnpacksFromPCM.UpdateManagerMutexName, out objMutex))
             {
                 objMutex.Dispose();
                 WindowOptionsAPI.BringMainWindowToFront();
