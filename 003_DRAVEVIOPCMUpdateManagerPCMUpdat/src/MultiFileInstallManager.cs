@@ -575,8 +575,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         }
 
         /// <summary>
-        /// Uninstall commands are settled here without the install manager. The package file is
-        /// deleted, the command is marked success, and it is counted as done.
+        /// Download-only commands (InstallCommands.uninstall) are settled here without the install
+        /// manager. The package file is deleted, the command is marked success, and it is counted
+        /// as done.
         /// </summary>
         private void MarkUninstallCommands()
         {
@@ -606,9 +607,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         /// <summary>
         /// Settles commands that need no install run, raising m_iInstallCompletedCount so the
-        /// completion checks account for them. Uninstall commands with an existing file count as
-        /// done. Items that need an Update Manager restart count as done without a status change.
-        /// Retired items are marked invalidCommand.
+        /// completion checks account for them. Download-only commands with an existing file count
+        /// as done. Items that need an Update Manager restart count as done without a status
+        /// change. Retired items are marked invalidCommand.
         /// </summary>
         private void PrepareInstallCommands()
         {
@@ -1162,8 +1163,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         /// <summary>
         /// Only completions whose command was already downloaded advance the count. The run ends
-        /// when the count reaches the installable total, which excludes skipped items. Uninstall
-        /// commands that were already downloaded count as successes for the final verdict.
+        /// when the count reaches the installable total, which excludes skipped items.
+        /// Download-only commands that were already downloaded count as successes for the final
+        /// verdict.
         /// </summary>
         private void OnInstallCommandCompleted(MultiFileInstallManagerCommand objCmdCompleted)
         {

@@ -550,9 +550,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <returns>true if the item and all its sub items are done</returns>
         private bool UpdateUMItem(UpdateManagerItem umItem, Dictionary<Guid, MultiFileInstallManagerCommand> allCommands, ref bool hasInstalledSomething)
         {
-            // A command that is found and not Failed means the item is still pending. A missing
-            // command gives a default pair whose Value is null, and a failed command also counts
-            // as finished, so neither blocks the item.
+            // A command that is found and not Completed means the item is not done. A missing
+            // command gives a default pair whose Value is null and does not block the item.
             if (umItem.DownloadID != Guid.Empty)
             {
                 var command = allCommands.Where(d => d.Key == umItem.DownloadID).FirstOrDefault();

@@ -370,8 +370,8 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                             if (!p.WaitForExit(COMMAND_EXECUTION_TIME))
                             {
                                 // The timeout throws, so control leaves the while loop and goes to
-                                // the catch and finally blocks below. No further queued commands
-                                // are processed in this call.
+                                // the catch block below. No further queued commands are processed
+                                // in this call.
                                 p.Kill();
                                 currentInstall.InstallStatus = InstallResult.TransactionFailed;
                                 ReportInstallStatus?.Invoke(currentInstall, "Uninstalling");

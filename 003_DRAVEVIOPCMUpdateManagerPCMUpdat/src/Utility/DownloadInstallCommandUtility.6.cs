@@ -139,7 +139,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             if (hotfix.LangAddonHotFixes != null)
                             {
                                 // The selected language is lower-cased before the comparison but
-                                // ProductLanguageAddOn is not, so a name stored with any
+                                // PCMProductHotFixLanguageAddOn is not, so a name stored with any
                                 // upper-case letter never matches.
                                 var languageitems = hotfix.LangAddonHotFixes.Where(l =>
                                     l.PCMProductHotFixLanguageAddOn.Equals(selectedLang.ToLower()));

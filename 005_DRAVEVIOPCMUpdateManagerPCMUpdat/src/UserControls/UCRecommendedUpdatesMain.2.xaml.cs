@@ -42,7 +42,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                 }
                             }
                             // Runs for every hardware entry, including one whose VariantVersions
-                            // is null, so an existing LMU alone is enough to report a selection.
+                            // is null, so selected documentation, preconfigurations or ACT
+                            // templates of the hardware alone report a selection.
                             if (IsHardwareContentSelected(iEDHardware))
                             {
                                 return true;

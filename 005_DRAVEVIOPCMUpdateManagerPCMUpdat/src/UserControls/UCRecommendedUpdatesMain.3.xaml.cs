@@ -448,7 +448,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 {
                     foreach (var product in sj.Products)
                     {
-                        // Device count is the sum, over SAB products, of selected includes,
+                        // Device count is the sum, over the IED products, of selected includes,
                         // pre-configurations and ACT templates. A null display object or product
                         // list gives 0.
                         selectedItems += GetIncludesSelectedCount(product)
