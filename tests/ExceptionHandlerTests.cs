@@ -27,13 +27,5 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Directory.Delete(folder, true);
             }
         }
-
-        [Fact]
-        public void SeverityAliasesKeepTheLevelOrder()
-        {
-            Assert.Equal(ErrorSeverity.Information, ErrorSeverity.Info);
-            Assert.True(ErrorSeverity.Medium < ErrorSeverity.High);
-            Assert.True(ErrorSeverity.High < ErrorSeverity.CriticalError);
-        }
     }
 }

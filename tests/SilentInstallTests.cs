@@ -129,6 +129,9 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Assert.Equal("IEDX_ConnPack", item.Name);
                 Assert.NotEqual(true, item.IsInstalled);
                 Assert.NotEqual(true, item.IsActivated);
+                // The engine found no installer for it, and the job logged so.
+                string log = string.Concat(Directory.GetFiles(Path.Combine(machine.Folder, "log"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+                Assert.Contains("No connpacks to install", log);
             }
         }
     }
