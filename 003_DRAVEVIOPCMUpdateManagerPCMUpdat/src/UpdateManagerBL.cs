@@ -351,8 +351,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
     }
 
     /// <summary>
-    /// Overwrites every setting with its default, including the user's server and proxy choices,
-    /// and makes sure the working folders exist.
+    /// Overwrites every setting with its default, including the user's server and proxy choices
+    /// (a missing selection list becomes an empty one), and makes sure the working folders exist.
     /// </summary>
     private void SetDefaultUpdateManagerSettingsConfiguration(UpdateManagerSettingConfiguration UMSettingsConfig)
     {
@@ -375,6 +375,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
       UMSettingsConfig.IsOfflineInstalltionMode = false;
 
       UMSettingsConfig.CurrentProxySetting = ProxySettings.Default;
+      CorrectNocullDataForActivatedUMCollectionsList(UMSettingsConfig);
 
       CreateUMDependentFolders(UMSettingsConfig);
     }

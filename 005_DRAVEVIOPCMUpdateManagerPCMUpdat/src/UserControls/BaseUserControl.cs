@@ -170,7 +170,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             string mainDirectoryPath = this.UpdateMangerMainForm.UpdateManagerConfiguration.IsOfflineInstalltionMode ? this.UpdateMangerMainForm.UpdateManagerConfiguration.OfflineServerPath : this.UpdateMangerMainForm.UpdateManagerConfiguration.SparedFilesLocation;
             this.GeneralPackagePath = Path.Combine(mainDirectoryPath, "General");
             this.Pcm600PackagePath = Path.Combine(mainDirectoryPath, "PCM600");
-            this.IedConnPackDownloadLocation = Path.Combine(mainDirectoryPath, "IEDConnectivityPackages");
+            // IED packages lie where the connpack download commands put them.
+            this.IedConnPackDownloadLocation = Path.Combine(mainDirectoryPath, "PCM_IEDTempDwnld");
             this.Sab600PackagePath = Path.Combine(mainDirectoryPath, "SAB600");
             // Two-level subfolder under the root, for example "D:\Share" gives
             // "D:\Share\PCM\UMUpdate".
@@ -230,7 +231,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             // Must build the path the same way as InitializeDirectoryPath; any difference in root
             // choice or folder name would always report a change.
-            string currentPath = Path.Combine(this.UpdateMangerMainForm.UpdateManagerConfiguration.IsOfflineInstalltionMode ? this.UpdateMangerMainForm.UpdateManagerConfiguration.OfflineServerPath : this.UpdateMangerMainForm.UpdateManagerConfiguration.SparedFilesLocation, "IEDConnectivityPackages");
+            string currentPath = Path.Combine(this.UpdateMangerMainForm.UpdateManagerConfiguration.IsOfflineInstalltionMode ? this.UpdateMangerMainForm.UpdateManagerConfiguration.OfflineServerPath : this.UpdateMangerMainForm.UpdateManagerConfiguration.SparedFilesLocation, "PCM_IEDTempDwnld");
 
             // Plain ordinal string comparison, so a change in case or a trailing separator counts
             // as a different path.

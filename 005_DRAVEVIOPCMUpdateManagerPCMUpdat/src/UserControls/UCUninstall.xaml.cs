@@ -57,7 +57,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 DataGridTreeViewModel productNode = new DataGridTreeViewModel { Text = product.IEDType, Tag = product };
                 foreach (IEDConnPack connPack in (product.IEDConnPack ?? new IEDConnPack[0]).Where(pack => pack.ShowInUninstallTab))
                 {
-                    DataGridTreeViewModel connPackNode = AddItem(productNode, connPack, connPack.ConnPack.Name);
+                    DataGridTreeViewModel connPackNode = AddItem(productNode, connPack, connPack.ConnPack?.Name ?? connPack.Version);
                     AddItems(connPackNode, connPack.Languages, language => language.ShowInUninstallTab, language => language.LanguageAddOn.Name);
                 }
 
