@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Threading;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.SolleLix;
 using Xunit;
@@ -13,12 +16,20 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     /// SolleLix.exe's engine without its window: installers matched with the update manager updates
     /// file in tests/data/SelfUpdate (its catalog in the wintrust stand-in format; it lists the
     /// sample packages PackageA/B.msi, signed with the test certificate, and Unsigned.msi) and
-    /// installed through the msiexec stand-in.
+    /// installed through the msiexec stand-in; and the update manager's hand-off of its own
+    /// updates to SolleLix.exe, with the update server stand-in.
     /// </summary>
-    [Collection(TestMachine.Collection)]
+    [Collection(UpdateServer.Collection)]
     public class SelfUpdateTests
     {
         private static readonly ResourceManager Texts = new ResourceManager("DRAVEVIO.PCM.UpdateManager.SolleLix.Dyn_UMEngineResource", typeof(UMUpdateEngine).Assembly);
+
+        private readonly UpdateServer mServer;
+
+        public SelfUpdateTests(UpdateServer server)
+        {
+            mServer = server;
+        }
 
         /// <summary>
         /// Writes the user's settings (spared files at tests/data/SelfUpdate), copies the packages
@@ -63,6 +74,41 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Environment.SetEnvironmentVariable("PATH", path);
             }
             return progress;
+        }
+
+        /// <summary>
+        /// A check of the server brings its update of the update manager (one that needs the update
+        /// manager to restart) and the updates file SolleLix.exe matches installers with; once the
+        /// software updates job has downloaded and installed the ticked update, the main window's
+        /// call starts SolleLix.exe beside the update manager with the downloaded installer.
+        /// </summary>
+        [Fact]
+        public void AnUpdateOfTheUpdateManagerIsHandedToSolleLix()
+        {
+            using (var machine = new TestMachine())
+            {
+                UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, mServer);
+                using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, mServer, new List<UpdateXMLFileManagerStatusEventArgs>()))
+                {
+                    files.UpdateManagerUpdates.Products_V2.Single().IsSelectedInSoftwareUpdates = true;
+                    RecommendedUpdatesManager updates = null;
+                    var result = mServer.Run((manager, completed) =>
+                    {
+                        updates = new RecommendedUpdatesManager(manager, null, settings);
+                        updates.RecommendedUpdatesManagerDownloadInstallCompletedEvent += (success, e) => completed(success, e);
+                        updates.DownloadAndInstall(false, files.PCMProduct, files.SABProductConfiguration, files.PCMConnPackDependecyMatrix, files.GeneralProductUpdates, files.UpdateManagerUpdates);
+                    });
+
+                    string installer = result.Item2.AllCommands.Values.Single().MsiFilePath;
+                    using (Process solleLix = updates.StartUpdateManagerUpdateEngine(result.Item2))
+                    {
+                        Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolleLix.exe"), solleLix.StartInfo.FileName);
+                        Assert.Equal("\"" + installer + "\"", solleLix.StartInfo.Arguments);
+                    }
+                    Assert.True(File.Exists(installer));
+                    Assert.Contains("<InstallableFileName>" + Path.GetFileName(installer) + "</InstallableFileName>", File.ReadAllText(Path.Combine(settings.SparedFilesLocation, "Update Files", "UpdateManagerSelfUpdates.xml")));
+                }
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
@@ -158,6 +159,27 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             this.multiFileInstallManager.MultiFileCompleteEvent -= this.HandleUpgradeDownloadInstallCompletedType;
             this.multiFileInstallManager.MultiFileProgressEvent -= this.HandleRecommendedUpdatesDownloadProgress;
             this.multiFileInstallManager.MultiFileJobProgressEvent -= this.HandleUpdateManagerUpdatesDownloadInstallJobProgress;
+        }
+
+        /// <summary>
+        /// Hands the updates that need the update manager to restart, which the install manager
+        /// leaves out, to the update manager's update engine once a download and install job has
+        /// ended: SolleLix.exe, beside the running update manager, is started with the paths of
+        /// their downloaded installers and installs them once the update manager has closed.
+        /// </summary>
+        /// <param name="argument">The ended job's commands</param>
+        /// <returns>The started engine, after which the update manager is to close; null when the
+        /// job only downloaded or has no such installer on disk.</returns>
+        public Process StartUpdateManagerUpdateEngine(MultiFileInstallManagerCompletedEventArg argument)
+        {
+            string[] installers = argument.AllCommands.Values.Where(command => command.DownloadCommand.UpdateItem.IsAutoRestartOfUMRequired && File.Exists(command.MsiFilePath))
+                .Select(command => "\"" + command.MsiFilePath + "\"").ToArray();
+            if (this.isDownloadOnly || installers.Length == 0)
+            {
+                return null;
+            }
+
+            return Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Definitions.UpdateManagerUpdateEngineExeName), string.Join(" ", installers));
         }
 
         /// <summary>

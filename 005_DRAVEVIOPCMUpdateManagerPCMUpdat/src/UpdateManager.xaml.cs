@@ -373,7 +373,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <summary>
         /// After a download, installation or uninstallation the progress window shows each item's
         /// result, the failed items are reported, and the screen is built again from the
-        /// machine's new state.
+        /// machine's new state; after an installation that downloaded updates of the update
+        /// manager itself, its update engine is started with them and the window closes.
         /// </summary>
         private void DownloadInstallCompleted(bool success, MultiFileInstallManagerCompletedEventArg e)
         {
@@ -385,6 +386,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     InstallationReport report = new InstallationReport(this);
                     report.SaveSelectedUpdatesData(e);
                     report.ShowDialog();
+                }
+
+                // Updates of the update manager itself are installed by its update engine once
+                // this window has closed and its files can be replaced.
+                if (this.mRecommendedUpdatesManager.StartUpdateManagerUpdateEngine(e) != null)
+                {
+                    this.Close();
+                    return;
                 }
 
                 this.ReadCurrentInstallation();
