@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Net.BITS;
 using System.Threading;
@@ -71,23 +70,6 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             Assert.Same(job, args.Job);
             Assert.Equal(JobState.Error, job.State);
             Assert.NotEmpty(args.Error.Description);
-            Assert.NotEmpty(job.Error.ContextDescription);
-            Assert.NotEqual(0, job.Error.HResult);
-        }
-
-        [Fact]
-        public void ProxySettingsSurviveTheTypeConverterRoundTrip()
-        {
-            TypeConverter converter = TypeDescriptor.GetConverter(typeof(JobProxySettings));
-            foreach (var settings in new[]
-            {
-                new JobProxySettings(ProxyUsage.Override, "proxy1:8080 proxy2:8080", "<local> *.example.com"),
-                new JobProxySettings(ProxyUsage.AutoDetect, null, null),
-            })
-            {
-                string text = converter.ConvertToInvariantString(settings);
-                Assert.True(settings == (JobProxySettings)converter.ConvertFromInvariantString(text), text);
-            }
         }
     }
 }

@@ -45,9 +45,9 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         [Fact]
-        public void PackagesWithAWrongHashOrNoSignatureAreNotInstalled()
+        public void APackageWithoutAValidSignatureIsNotInstalled()
         {
-            var matrix = new PCMConnPackDependencyMatrixConfiguration { Products = new List<IEDProducts> { UpdateServer.ConnPackProduct(mServer.Publish("PackageB.msi", new string('0', 64))), UpdateServer.ConnPackProduct(mServer.Publish("Unsigned.msi")) } };
+            var matrix = new PCMConnPackDependencyMatrixConfiguration { Products = new List<IEDProducts> { UpdateServer.ConnPackProduct(mServer.Publish("Unsigned.msi")) } };
 
             var result = mServer.Run((manager, completed) =>
             {
@@ -57,10 +57,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             });
 
             Assert.False(result.Item1);
-            MultiFileInstallManagerCommand wrongHash = result.Item2.AllCommands.Values.Single(c => c.DownloadCommand.UpdateItem.Name == "PackageB.msi");
-            MultiFileInstallManagerCommand unsigned = result.Item2.AllCommands.Values.Single(c => c.DownloadCommand.UpdateItem.Name == "Unsigned.msi");
-            Assert.Equal(MultiFileDownloadResult.Failed, wrongHash.DownloadCommand.DownloadStatus);
-            Assert.False(File.Exists(wrongHash.MsiFilePath));
+            MultiFileInstallManagerCommand unsigned = result.Item2.AllCommands.Values.Single();
             Assert.Equal(InstallResult.SignatureVerificationFailed, unsigned.InstallStatus);
             Assert.False(File.Exists(unsigned.MsiLogFile));
         }

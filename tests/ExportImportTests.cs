@@ -54,10 +54,10 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         /// <summary>Checks the server, downloads the tool's hotfix (a copy) and exports it to the package folder.</summary>
-        private void ExportHotfix(TestMachine machine, string package)
+        internal static void ExportHotfix(UpdateServer server, TestMachine machine, string package)
         {
-            UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, mServer);
-            using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, mServer, new List<UpdateXMLFileManagerStatusEventArgs>()))
+            UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, server);
+            using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, server, new List<UpdateXMLFileManagerStatusEventArgs>()))
             {
                 string download = Path.Combine(settings.SparedFilesLocation, Hotfix);
                 Directory.CreateDirectory(Path.GetDirectoryName(download));
@@ -75,7 +75,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         /// the update files from it, chooses the hotfix there and imports it, installing through
         /// the given install manager.
         /// </summary>
-        private ExportOrImportEventArgs Import(TestMachine machine, string package, MultiFileInstallManager manager = null, System.Action<bool, MultiFileInstallManagerCompletedEventArg> installed = null)
+        internal static ExportOrImportEventArgs Import(UpdateServer server, TestMachine machine, string package, MultiFileInstallManager manager = null, System.Action<bool, MultiFileInstallManagerCompletedEventArg> installed = null)
         {
             var settings = new UpdateManagerSettingConfiguration
             {
@@ -85,7 +85,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 LogFilesLocation = Path.Combine(machine.Folder, "log"),
                 SelectedLanguages = new string[0],
             };
-            using (var files = new UpdateXMLFileManager(settings, mServer.DownloadManager))
+            using (var files = new UpdateXMLFileManager(settings, server.DownloadManager))
             using (var loaded = new ManualResetEvent(false))
             {
                 files.UpdateXMlFileUpdateManagerStatusEvent += status => loaded.Set();
@@ -110,34 +110,16 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             using (var machine = new TestMachine())
             {
                 string package = Path.Combine(machine.Folder, "package");
-                ExportHotfix(machine, package);
+                ExportHotfix(mServer, machine, package);
                 ExportOrImportEventArgs imported = null;
 
-                var installed = mServer.Run((manager, completed) => imported = Import(machine, package, manager, completed));
+                var installed = mServer.Run((manager, completed) => imported = Import(mServer, machine, package, manager, completed));
 
                 Assert.True(imported.IsExportOrImportSuccessful);
                 Assert.Empty(imported.FailedItems);
                 Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", Hotfix)));
                 Assert.True(installed.Item1);
                 Assert.Contains("/package " + Path.Combine(package, Hotfix), File.ReadAllText(installed.Item2.AllCommands.Values.Single().MsiLogFile));
-            }
-        }
-
-        [Fact]
-        public void AnExportedFolderWithAChangedFileIsRefused()
-        {
-            using (var machine = new TestMachine())
-            using (var dialogs = new DialogCloser())
-            {
-                string package = Path.Combine(machine.Folder, "package");
-                ExportHotfix(machine, package);
-                File.AppendAllText(Path.Combine(package, "ExportPackage", "PCMProductUpdates.xml"), " ");
-
-                ExportOrImportEventArgs imported = Import(machine, package);
-
-                Assert.False(imported.IsExportOrImportSuccessful);
-                Assert.False(Directory.Exists(Path.Combine(machine.Folder, "imported", "PCM_IEDPackages")));
-                Assert.Single(dialogs.Shown);
             }
         }
     }

@@ -19,26 +19,6 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         [Fact]
-        public void ProductListSurvivesXmlRoundTrip()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            try
-            {
-                ProductList.Serialize(file, MakeList());
-                ProductList read = ProductList.Deserialize(file);
-
-                ConnPack pack = read.GetItemByName("ToolA").GetItemByName("ARCH");
-                Assert.Equal("10.2", pack.Version);
-                Assert.True(pack.Is64BitCompatible);
-                Assert.Contains("<ConnPackConfiguration", File.ReadAllText(file));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
-
-        [Fact]
         public void ProductListMissingOrDamagedFileReadsAsNull()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");

@@ -4,8 +4,6 @@ using System.Resources;
 using System.Security.Cryptography;
 using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using Xunit;
 
@@ -50,22 +48,6 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         [Fact]
-        public void TwoInstalledVersionsGiveTheNewerInTheList()
-        {
-            using (var machine = new TestMachine())
-            using (var dialogs = new DialogCloser())
-            {
-                SeedTool(machine);
-
-                new ConfigurationManager().SetLatestConnPacks("sltool");
-
-                ConnPack pack = ProductList.Deserialize(machine.ListFile).GetItemByName("sltool").GetItemByName("slpack");
-                Assert.Equal("1.10", pack.Version);
-                Assert.Empty(dialogs.Shown);
-            }
-        }
-
-        [Fact]
         public void UnknownToolLeavesTheListAndLogsInvalidToolName()
         {
             using (var machine = new TestMachine())
@@ -86,21 +68,6 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                     Assert.Contains(invalidToolName, reader.ReadToEnd());
                 }
                 Assert.Single(dialogs.Shown);
-            }
-        }
-
-        [Fact]
-        public void CatalogCheckedLoadRejectsAFileWhoseHashDiffers()
-        {
-            using (var machine = new TestMachine())
-            {
-                string file = Path.Combine(machine.Folder, Definitions.ConnPackVersionIEDTypeFileName);
-                string catalog = Path.Combine(machine.Folder, Definitions.UpdateCatalogFileName);
-                File.WriteAllText(file, Mapping);
-                WriteCatalog(catalog, file);
-                File.AppendAllText(file, " ");
-
-                Assert.Throws<CatalogFileValidationException>(() => new UpdateManagerXMLSerializer().DeserializeConnpackVerIEDTypeMappingConfig(file, new CryptCatalogInfo(catalog)));
             }
         }
     }

@@ -1,21 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager;
 using Xunit;
 
 namespace DRAVEVIO.PCM.UpdateManager.Tests
 {
     /// <summary>
     /// The silent install (006's -e/-Silent or request-file mode) against the update server
-    /// stand-in, with the msiexec stand-in on PATH. Tool PCM600 is installed; connpack IEDA_ConnPack
-    /// 1.0 and IEDB_ConnPack 1.0 have the registry entries their installers leave (the msiexec
-    /// stand-in installs nothing), but no Windows Installer product, so a request file names them
-    /// missing.
+    /// stand-in, with the msiexec stand-in on PATH. Tool PCM600 is installed; the connpacks a test
+    /// prepares have the registry entries their installers leave (the msiexec stand-in installs
+    /// nothing), but no Windows Installer product, so a request file names them missing.
     /// </summary>
     [Collection(TestMachine.Collection)]
     public class SilentInstallTests
@@ -24,8 +21,11 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
         private static readonly string Server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServer");
 
-        /// <summary>Seeds the machine and the settings; returns a request file naming the connpacks (version 1.0).</summary>
-        private static string Prepare(TestMachine machine, params string[] connPacks)
+        /// <summary>
+        /// Seeds the machine and the settings; the given connpacks get the SA Connectivity Packages
+        /// entry (version 1.0) that their installers leave.
+        /// </summary>
+        private static void Prepare(TestMachine machine, params string[] installed)
         {
             string repository = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(repository, "stubs", "msiexec")))
@@ -35,7 +35,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             Environment.SetEnvironmentVariable("PATH", Path.Combine(repository, "stubs", "msiexec") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 
             machine.Seed(Products + "PCM600", "Installed", "1", "Activated", "1");
-            foreach (string connPack in new[] { "IEDA_ConnPack", "IEDB_ConnPack" })
+            foreach (string connPack in installed)
             {
                 machine.Seed(Products + @"SA Connectivity Packages\" + connPack + @"\1.0", "ConnPackString", connPack + " 1.0");
             }
@@ -57,12 +57,22 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             Directory.CreateDirectory(settings.LogFilesLocation);
             Directory.CreateDirectory(Path.Combine(machine.Folder, "DRAVEVIO", "UpdateManager"));
             new UpdateManagerXMLSerializer().SerializeUpdateManagerSettingsConfig(settings, Path.Combine(machine.Folder, "DRAVEVIO", "UpdateManager", "UpdateManager.xml"));
+        }
 
+        /// <summary>Writes a request file naming the connpacks (version 1.0).</summary>
+        private static string Request(TestMachine machine, params string[] connPacks)
+        {
             string request = Path.Combine(machine.Folder, "request.xml");
             var items = new UpdateManagerItems { PCMVersion = "PCM600" };
             items.UMItems.AddRange(connPacks.Select(name => new UpdateManagerItem { Name = name, Version = "1.0" }));
             items.SerializeUmItemsInfo(items, request);
             return request;
+        }
+
+        /// <summary>Where the download of a connpack of the stand-in goes; msiexec writes its log beside it.</summary>
+        private static string Package(TestMachine machine, string iedType)
+        {
+            return Path.Combine(machine.Folder, "spared", "PCM_IEDTempDwnld", iedType, "1.0", iedType + "_ConnPack", iedType + "_ConnPack.msi");
         }
 
         private static UpdateManagerItems Read(string request)
@@ -75,7 +85,8 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         {
             using (var machine = new TestMachine())
             {
-                string request = Prepare(machine, "IEDA_ConnPack", "IEDB_ConnPack");
+                Prepare(machine, "IEDA_ConnPack", "IEDB_ConnPack");
+                string request = Request(machine, "IEDA_ConnPack", "IEDB_ConnPack");
 
                 int exitCode = SilentJob.Run(false, request);
 
@@ -85,32 +96,24 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Assert.All(items.UMItems, item => Assert.True(item.IsInstalled == true && item.IsActivated == true, item.Name));
                 foreach (string iedType in new[] { "IEDA", "IEDB" })
                 {
-                    string package = Path.Combine(machine.Folder, "spared", "PCM_IEDTempDwnld", iedType, "1.0", iedType + "_ConnPack", iedType + "_ConnPack.msi");
-                    Assert.Contains("/package " + package, File.ReadAllText(Path.ChangeExtension(package, ".log")));
+                    Assert.Contains("/package " + Package(machine, iedType), File.ReadAllText(Path.ChangeExtension(Package(machine, iedType), ".log")));
                 }
             }
         }
 
         [Fact]
-        public void ArgumentListWithOneInstalledConnPackInstallsOnlyTheOther()
+        public void ArgumentListInstallsTheConnPackWithoutAnEntryAndActivates()
         {
             using (var machine = new TestMachine())
             {
-                machine.Seed(Products + @"SA Connectivity Packages\IEDA_ConnPack\1.0", "ProductVersion", "1.0");
-                var matrix = new PCMConnPackDependencyMatrixConfiguration { Products = new System.Collections.Generic.List<IEDProducts>() };
-                foreach (string file in new[] { "ConnPack_IEDA.xml", "ConnPack_IEDB.xml" })
-                {
-                    using (Stream stream = File.OpenRead(Path.Combine(Server, file)))
-                    {
-                        matrix.Products.Add((IEDProducts)new XmlSerializer(typeof(IEDProducts)).Deserialize(stream));
-                    }
-                }
+                Prepare(machine, "IEDA_ConnPack");
 
-                var arguments = new ArgumentsManager(new[] { "-Silent", "-e", "PCM600", "IEDA_ConnPack", "IEDB_ConnPack" }, new ExceptionHandler.ExceptionHandler(), matrix);
+                // The job ends with the "Activated" message, closed as a user would.
+                int exitCode = SilentJob.Run(false, "-e", "PCM600", "IEDA_ConnPack", "IEDB_ConnPack");
 
-                Assert.Equal("PCM600", arguments.PCMVersion);
-                Assert.Equal(new[] { "IEDA_ConnPack", "IEDB_ConnPack" }, arguments.ConnpacksToBeActivated);
-                Assert.Equal(new[] { "IEDB_ConnPack" }, arguments.ConnpacksToBeInstalled);
+                Assert.Equal(0, exitCode);
+                Assert.Contains("/package " + Package(machine, "IEDB"), File.ReadAllText(Path.ChangeExtension(Package(machine, "IEDB"), ".log")));
+                Assert.False(File.Exists(Package(machine, "IEDA")));
             }
         }
 
@@ -119,7 +122,8 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         {
             using (var machine = new TestMachine())
             {
-                string request = Prepare(machine, "IEDX_ConnPack");
+                Prepare(machine, "IEDA_ConnPack", "IEDB_ConnPack");
+                string request = Request(machine, "IEDX_ConnPack");
 
                 // The window tells that there is nothing to install; it is closed as a user would.
                 int exitCode = SilentJob.Run(true, request);
@@ -137,20 +141,20 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     }
 
     /// <summary>
-    /// Runs the silent install as 006 does (InstallConnpacksFromPCM, then the progress window's
-    /// message loop) in an application domain of its own, since the job ends by disposing the
-    /// process's download and install managers.
+    /// Runs 006's silent install mode in an application domain of its own, since the job ends by
+    /// disposing the process's download and install managers. Message boxes are closed as a user
+    /// would close them.
     /// </summary>
     public sealed class SilentJob : MarshalByRefObject
     {
-        /// <summary>Returns the job's exit code; closeWindows closes each window it shows.</summary>
-        public static int Run(bool closeWindows, params string[] args)
+        /// <summary>Returns the run's exit code; closeProgressWindow also closes the progress window.</summary>
+        public static int Run(bool closeProgressWindow, params string[] args)
         {
             AppDomain domain = AppDomain.CreateDomain("silent install", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 var job = (SilentJob)domain.CreateInstanceAndUnwrap(typeof(SilentJob).Assembly.FullName, typeof(SilentJob).FullName);
-                return job.RunHere(closeWindows, args);
+                return job.RunHere(closeProgressWindow, args);
             }
             finally
             {
@@ -158,21 +162,11 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             }
         }
 
-        public int RunHere(bool closeWindows, string[] args)
+        public int RunHere(bool closeProgressWindow, string[] args)
         {
-            using (closeWindows ? new DialogCloser() : null)
-            using (var job = new InstallConnpacksFromPCM(args))
+            using (new DialogCloser(closeProgressWindow))
             {
-                job.DownloadInstallAndActivateConnpacks();
-                if (job.ProgressForm != null)
-                {
-                    // A job that never ends is closed after two minutes, as a user would.
-                    using (new System.Threading.Timer(state => job.ProgressForm.BeginInvoke((Action)job.ProgressForm.Close), null, 120000, System.Threading.Timeout.Infinite))
-                    {
-                        Application.Run(job.ProgressForm);
-                    }
-                }
-                return job.ExitCode;
+                return new RunUMToActiaveOrInstallMissingConnpacks().RunUpdateManager(args);
             }
         }
     }

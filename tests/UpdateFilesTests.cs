@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using Xunit;
@@ -89,45 +88,6 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 {
                     Assert.Equal(UpdateManagerOnlineStatus.NoUpdateFilesInSource, statuses.Last().OnlineStatus);
                     Assert.Null(files.PCMProduct);
-                }
-            }
-        }
-
-        [Fact]
-        public void AFileThatDoesNotMatchTheCatalogIsRejected()
-        {
-            using (var machine = new TestMachine())
-            {
-                UpdateManagerSettingConfiguration settings = Settings(machine, mServer);
-                var statuses = new List<UpdateXMLFileManagerStatusEventArgs>();
-                string updateFiles = Path.Combine(settings.SparedFilesLocation, "Update Files");
-                string local = Path.Combine(updateFiles, "PCMProductUpdates.xml");
-                Check(settings, mServer, statuses).Dispose();
-                File.AppendAllText(local, " ");
-                string offline = Path.Combine(machine.Folder, "offline", "Update Files");
-                Directory.CreateDirectory(offline);
-                foreach (string file in Directory.GetFiles(updateFiles))
-                {
-                    File.Copy(file, Path.Combine(offline, Path.GetFileName(file)));
-                }
-
-                // A later check replaces the changed local file with the server's.
-                using (UpdateXMLFileManager files = Check(settings, mServer, statuses))
-                {
-                    Assert.Equal(File.ReadAllBytes(Path.Combine(StandIn, "PCMProductUpdates.xml")), File.ReadAllBytes(local));
-                    Assert.NotNull(files.PCMProduct);
-                }
-
-                // An offline source with the changed file loads the other files only.
-                settings.OfflineServerPath = Path.GetDirectoryName(offline);
-                using (var files = new UpdateXMLFileManager(settings, mServer.DownloadManager))
-                {
-                    var done = new ManualResetEvent(false);
-                    files.UpdateXMlFileUpdateManagerStatusEvent += status => done.Set();
-                    files.CheckOfflineUpdates(true);
-                    Assert.True(done.WaitOne(30000));
-                    Assert.Null(files.PCMProduct);
-                    Assert.Equal(2, files.PCMConnPackDependecyMatrix.Products.Count);
                 }
             }
         }

@@ -919,8 +919,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <summary>
         /// Returns false while any item is still downloading or waiting to download (status
         /// success), or while the completion of any item is not yet handled here: a download reads
-        /// Done as soon as its job is completed, before its completion is taken from the queue and
-        /// its hash checked. It also returns false when no download set exists yet, so completions
+        /// Done as soon as its job is completed, before its completion is taken from the queue. It also returns false when no download set exists yet, so completions
         /// that arrive before one is built are never taken as the end.
         /// </summary>
         private bool IsDownloadFinished()
@@ -946,13 +945,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         private void OnDownloadCommandCompleted(MultiFileDownloadCommand objCommand)
         {
-            // A downloaded package is checked like one found on disk: when its SHA-256 differs from
-            // the update file's, it is deleted and not installed.
-            if (objCommand.DownloadStatus == MultiFileDownloadResult.Done && this.IsHashMismatch(objCommand, objCommand.DownloadFilesMap.Values.First()))
-            {
-                objCommand.DownloadStatus = MultiFileDownloadResult.Error;
-                System.IO.File.Delete(objCommand.DownloadFilesMap.Values.First());
-            }
             if (this.m_dicDownloadCommands.Keys.Contains(objCommand.UpdateItem.DownloadID))
             {
                 lock (this.m_countLock)

@@ -8,17 +8,19 @@ using System.Windows.Forms;
 namespace DRAVEVIO.PCM.UpdateManager.Tests
 {
     /// <summary>
-    /// Closes every Windows Forms window (message boxes included) that opens while it lives, so a
-    /// job that shows a message does not wait for a user; records each window's text.
+    /// Closes every Windows Forms window (message boxes included, or only those) that opens while
+    /// it lives, so a job that shows a message does not wait for a user; records each window's text.
     /// </summary>
     public sealed class DialogCloser : IDisposable
     {
         private readonly List<string> mShown = new List<string>();
+        private readonly bool mCloseEveryWindow;
         private volatile bool mStop;
         private readonly Thread mThread;
 
-        public DialogCloser()
+        public DialogCloser(bool closeEveryWindow = true)
         {
+            mCloseEveryWindow = closeEveryWindow;
             mThread = new Thread(CloseLoop) { IsBackground = true };
             mThread.Start();
         }
@@ -40,6 +42,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                     {
                         // Mono's message box keeps its text in a private field.
                         FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        if (text == null && !mCloseEveryWindow) continue;
                         lock (mShown)
                         {
                             mShown.Add(form.Text + ": " + (text == null ? string.Empty : text.GetValue(form)));

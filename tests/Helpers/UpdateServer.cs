@@ -64,9 +64,9 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
         /// <summary>
         /// Puts a sample package on the server under a new remote folder and describes it as the
-        /// update files do; hash is the SHA-256 the update file names (the package's own if null).
+        /// update files do.
         /// </summary>
-        public UpdateManagerDownloadItem Publish(string package, string hash = null)
+        public UpdateManagerDownloadItem Publish(string package)
         {
             var item = new UpdateManagerDownloadItem
             {
@@ -80,7 +80,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             };
             Directory.CreateDirectory(Path.Combine(Folder, "server", item.RemoteFilePath));
             File.Copy(Path.Combine(Packages, package), Path.Combine(Folder, "server", item.RemoteFilePath, package));
-            item.InstallableHashCode = hash ?? Sha256(Path.Combine(Packages, package));
+            item.InstallableHashCode = Sha256(Path.Combine(Packages, package));
             return item;
         }
 
