@@ -68,7 +68,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             using (var dialogs = new DialogCloser())
             {
                 string package = Path.Combine(machine.Folder, "package");
-                ExportImportTests.ExportHotfix(mServer, machine, package);
+                ExportImportTests.ExportDownloads(mServer, machine, package);
                 File.AppendAllText(Path.Combine(package, "ExportPackage", "PCMProductUpdates.xml"), " ");
 
                 ExportOrImportEventArgs imported = ExportImportTests.Import(mServer, machine, package);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
+using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI;
 using Xunit;
 
 namespace DRAVEVIO.PCM.UpdateManager.Tests
@@ -62,40 +63,66 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             Assert.False(File.Exists(unsigned.MsiLogFile));
         }
 
+        /// <summary>
+        /// What the machine holds marks the update server stand-in's tool hotfix recommended, as the
+        /// software updates screen lists it, for the tool installed here; once ticked, the software
+        /// updates job downloads and installs it.
+        /// </summary>
         [Fact]
         public void ProductUpdatesAreDownloadedAndInstalled()
         {
-            var general = new GeneralProductUpdatesConfiguration { Products = new[] { new OtherProducts { ProductTypeName = "Tools", Product = mServer.Publish("PackageA.msi"), IsSelected = true } } };
-
-            var result = mServer.Run((manager, completed) =>
+            using (var machine = new TestMachine())
             {
-                var updates = new RecommendedUpdatesManager(manager, new OnlineConnectivityPackageManager(manager, mServer.Configuration), mServer.Configuration);
-                updates.RecommendedUpdatesManagerDownloadInstallCompletedEvent += (success, e) => completed(success, e);
-                updates.DownloadAndInstall(false, new PCMProductConfiguration { Products = new PCMProducts[0] }, new SABProductConfiguration { Products = new SABProducts[0] },
-                    new PCMConnPackDependencyMatrixConfiguration { Products = new List<IEDProducts>() }, general, null);
-            });
+                UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, mServer);
+                using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, mServer, new List<UpdateXMLFileManagerStatusEventArgs>()))
+                {
+                    PCMProducts tool = files.PCMProduct.Products.Single();
+                    machine.SeedInstalled(tool.MsiGuid);
+                    new ReadCurrentMachineConfiguration().ReadCurrentMachineSetting(files.PCMProduct, files.SABProductConfiguration, files.GeneralProductUpdates, files.UpdateManagerUpdates, files.PCMConnPackDependecyMatrix, settings);
+                    ProductHotFix hotfix = tool.PCMProductHotFixes.Single();
+                    Assert.True(hotfix.IsRecommended);
+                    hotfix.IsSelected = true;
 
-            Assert.True(result.Item1);
-            MultiFileInstallManagerCommand command = result.Item2.AllCommands.Values.Single();
-            Assert.Contains("/package " + command.MsiFilePath, File.ReadAllText(command.MsiLogFile));
+                    var result = mServer.Run((manager, completed) =>
+                    {
+                        var updates = new RecommendedUpdatesManager(manager, new OnlineConnectivityPackageManager(manager, settings), settings);
+                        updates.RecommendedUpdatesManagerDownloadInstallCompletedEvent += (success, e) => completed(success, e);
+                        updates.DownloadAndInstall(false, files.PCMProduct, files.SABProductConfiguration, files.PCMConnPackDependecyMatrix, files.GeneralProductUpdates, files.UpdateManagerUpdates);
+                    });
+
+                    Assert.True(result.Item1);
+                    MultiFileInstallManagerCommand command = result.Item2.AllCommands.Values.Single();
+                    Assert.Equal(hotfix.PCMHotFix, command.DownloadCommand.UpdateItem);
+                    Assert.Contains("/package " + command.MsiFilePath, File.ReadAllText(command.MsiLogFile));
+                }
+            }
         }
 
+        /// <summary>
+        /// An installed connpack, the latest of its device type as what the machine holds marks
+        /// it, is removed by its product code once ticked on the uninstall screen.
+        /// </summary>
         [Fact]
         public void ConnPackUninstallRemovesTheProductByItsCode()
         {
-            UpdateManagerDownloadItem item = mServer.Publish("PackageA.msi");
-            var matrix = new PCMConnPackDependencyMatrixConfiguration { Products = new List<IEDProducts> { UpdateServer.ConnPackProduct(item, true) } };
-
-            var result = mServer.Run((manager, completed) =>
+            using (var machine = new TestMachine())
             {
-                var connPacks = new OnlineConnectivityPackageManager(manager, mServer.Configuration);
-                connPacks.OnlineConnectivityPackageManagerDownloadInstallCompletedEvent += (success, e) => completed(success, e);
-                connPacks.UninstallAndDelete(matrix, false);
-            });
+                UpdateManagerDownloadItem item = mServer.Publish("PackageA.msi");
+                machine.SeedInstalled(item.MsiPackageID);
+                var matrix = new PCMConnPackDependencyMatrixConfiguration { Products = new List<IEDProducts> { UpdateServer.ConnPackProduct(item, true) } };
+                new ReadCurrentMachineConfiguration().ReadCurrentMachineSetting(null, null, null, null, matrix, mServer.Configuration);
 
-            Assert.True(result.Item1);
-            MultiFileInstallManagerCommand command = result.Item2.AllCommands.Values.Single();
-            Assert.Contains("Command Line: /x {" + item.MsiPackageID + "} /qb /lv", File.ReadAllText(command.MsiLogFile));
+                var result = mServer.Run((manager, completed) =>
+                {
+                    var connPacks = new OnlineConnectivityPackageManager(manager, mServer.Configuration);
+                    connPacks.OnlineConnectivityPackageManagerDownloadInstallCompletedEvent += (success, e) => completed(success, e);
+                    connPacks.UninstallAndDelete(matrix, false);
+                });
+
+                Assert.True(result.Item1);
+                MultiFileInstallManagerCommand command = result.Item2.AllCommands.Values.Single();
+                Assert.Contains("Command Line: /x {" + item.MsiPackageID + "} /qb /lv", File.ReadAllText(command.MsiLogFile));
+            }
         }
     }
 }

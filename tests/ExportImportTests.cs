@@ -21,6 +21,9 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         /// <summary>Where the tool's hotfix is downloaded, below the spared folder or the offline source.</summary>
         private static readonly string Hotfix = Path.Combine("PCM_IEDPackages", "2.12", "Hotfix 1", "PCMHotfix", "PCMHotfix.msi");
 
+        /// <summary>Where the connpack of device type IEDA is downloaded, below the spared folder.</summary>
+        private static readonly string ConnPack = Path.Combine("PCM_IEDTempDwnld", "IEDA", "1.0", "IEDA_ConnPack", "IEDA_ConnPack.msi");
+
         private readonly UpdateServer mServer;
 
         public ExportImportTests(UpdateServer server)
@@ -42,30 +45,49 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         /// <summary>
-        /// Marks what the machine holds, as the program does before it builds commands (the
-        /// hotfix is downloaded when it lies where its download goes), and chooses the installed
-        /// tool's hotfix on the recommended screen.
+        /// Marks what the machine holds, as the program does before it builds commands (the tool
+        /// is installed, the hotfix downloaded when it lies where its download goes), and chooses
+        /// the tool's hotfix on the recommended screen.
         /// </summary>
         private static void ChooseHotfix(PCMProductConfiguration pcm, IUpdateManagerConfiguration settings)
         {
             new ReadCurrentMachineConfiguration().ReadCurrentMachineSetting(pcm, null, null, null, null, settings);
-            PCMProducts tool = pcm.Products.Single();
-            tool.IsInstalled = tool.PCMProductHotFixes.Single().IsSelected = true;
+            pcm.Products.Single().PCMProductHotFixes.Single().IsSelected = true;
         }
 
-        /// <summary>Checks the server, downloads the tool's hotfix (a copy) and exports it to the package folder.</summary>
-        internal static void ExportHotfix(UpdateServer server, TestMachine machine, string package)
+        /// <summary>
+        /// On a machine with the tool installed and registered (its connpack mapping makes IEDA's
+        /// connpack supported): checks the server, downloads the tool's hotfix (a copy) and, through
+        /// the connpack download job, IEDA's connpack ticked for it; marks what the machine holds,
+        /// as the main window does after each job, and exports both, ticked on the export screen,
+        /// to the package folder.
+        /// </summary>
+        internal static void ExportDownloads(UpdateServer server, TestMachine machine, string package)
         {
             UpdateManagerSettingConfiguration settings = UpdateFilesTests.Settings(machine, server);
+            machine.Seed(@"Software\DRAVEVIO\Products\PCM600", "Installed", "1");
             using (UpdateXMLFileManager files = UpdateFilesTests.Check(settings, server, new List<UpdateXMLFileManagerStatusEventArgs>()))
             {
+                PCMProducts tool = files.PCMProduct.Products.Single();
+                machine.SeedInstalled(tool.MsiGuid);
                 string download = Path.Combine(settings.SparedFilesLocation, Hotfix);
                 Directory.CreateDirectory(Path.GetDirectoryName(download));
                 File.Copy(Path.Combine(UpdateFilesTests.StandIn, "Packages", "PCMHotfix.msi"), download);
-                ChooseHotfix(files.PCMProduct, settings);
+                var machineState = new ReadCurrentMachineConfiguration();
+                machineState.ReadCurrentMachineSetting(files.PCMProduct, null, null, null, files.PCMConnPackDependecyMatrix, settings);
+                IEDProducts iedA = files.PCMConnPackDependecyMatrix.Products.Single(p => p.IEDType == "IEDA");
+                iedA.IEDConnPack.Single().IsSelectedInConnPack = true;
+                server.Run((manager, completed) =>
+                {
+                    var connPacks = new OnlineConnectivityPackageManager(manager, settings);
+                    connPacks.OnlineConnectivityPackageManagerDownloadInstallCompletedEvent += (success, e) => completed(success, e);
+                    connPacks.DownloadAndInstall(true, false, files.PCMConnPackDependecyMatrix);
+                });
+                machineState.ReadCurrentMachineSetting(files.PCMProduct, null, null, null, files.PCMConnPackDependecyMatrix, settings);
+                iedA.IsSelectedInExportUpdates = iedA.IEDConnPack.Single().IsSelectedInExportUpdates = tool.PCMProductHotFixes.Single().IsSelectedInExportUpdates = true;
                 Directory.CreateDirectory(package);
 
-                var export = new ExportOrImportUtility(settings) { DestinationFolderPath = package, SelectedScreenInUM = SelectedScreen.RecommendedUpdates };
+                var export = new ExportOrImportUtility(settings) { DestinationFolderPath = package, SelectedScreenInUM = SelectedScreen.Expert };
                 Assert.True(Run(export, () => export.Export(files.PCMProduct, files.SABProductConfiguration, files.PCMConnPackDependecyMatrix, files.GeneralProductUpdates, files.UpdateManagerUpdates)).IsExportOrImportSuccessful);
             }
         }
@@ -110,11 +132,12 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             using (var machine = new TestMachine())
             {
                 string package = Path.Combine(machine.Folder, "package");
-                ExportHotfix(mServer, machine, package);
+                ExportDownloads(mServer, machine, package);
                 ExportOrImportEventArgs imported = null;
 
                 var installed = mServer.Run((manager, completed) => imported = Import(mServer, machine, package, manager, completed));
 
+                Assert.True(File.Exists(Path.Combine(package, ConnPack)));
                 Assert.True(imported.IsExportOrImportSuccessful);
                 Assert.Empty(imported.FailedItems);
                 Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", Hotfix)));

@@ -83,6 +83,12 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             }
         }
 
+        /// <summary>Lists the product code under HKLM Uninstall, as Windows Installer does for an installed product.</summary>
+        public void SeedInstalled(Guid productCode)
+        {
+            Seed(Definitions.RegUninstallPath + Definitions.PathDelimiter + productCode.ToString("B").ToUpperInvariant());
+        }
+
         public void Dispose()
         {
             foreach (var old in mOldValues)

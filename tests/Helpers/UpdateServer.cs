@@ -84,8 +84,8 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             return item;
         }
 
-        /// <summary>A connpack device type whose one connpack is chosen for install.</summary>
-        public static IEDProducts ConnPackProduct(UpdateManagerDownloadItem item, bool isInstalled = false)
+        /// <summary>A connpack device type whose one connpack is chosen for install, or for uninstall.</summary>
+        public static IEDProducts ConnPackProduct(UpdateManagerDownloadItem item, bool forUninstall = false)
         {
             return new IEDProducts
             {
@@ -94,7 +94,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Variants = new IEDVariants[0],
                 IEDConnPack = new[]
                 {
-                    new IEDConnPack { Version = "1.0", ConnPack = item, IsSupported = true, IsSelectedInConnPack = !isInstalled, IsInstalled = isInstalled, IsLatestConnpack = true, IsSelectedInUninstall = isInstalled }
+                    new IEDConnPack { Version = "1.0", ConnPack = item, IsSupported = true, IsSelectedInConnPack = !forUninstall, IsSelectedInUninstall = forUninstall }
                 }
             };
         }
