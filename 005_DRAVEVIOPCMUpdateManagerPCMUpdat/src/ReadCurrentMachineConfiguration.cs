@@ -174,7 +174,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// Marks the connpacks installed, supported, recommended, latest and downloaded: supported
         /// when a mapping of a tool installed here names the version as its dedicated or a
         /// supported connpack, recommended (with its languages) when it is the dedicated one, latest
-        /// when it has the highest version (as the connpack lists compare versions), downloaded
+        /// when it has the highest version of those installed (as the connpack lists compare
+        /// versions), downloaded
         /// when it lies below the device type's folder in a folder named after its version.
         /// </summary>
         /// <returns>the supported versions</returns>
@@ -182,7 +183,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         {
             IEnumerable<PCM600ConnPackVersionMapping> toolMappings = (mappings ?? new PCM600ConnPackVersionMapping[0]).Where(m => m.PCM600RegistryVersion != null && installedTools.Contains(m.PCM600RegistryVersion));
             ReadInstalled(connPacks, c => Code(c.ConnPack), (c, installed) => c.IsInstalled = installed);
-            IEDConnPack latest = (connPacks ?? new IEDConnPack[0]).OrderBy(c => Version.TryParse(c.Version, out Version version) ? version : null).LastOrDefault();
+            IEDConnPack latest = (connPacks ?? new IEDConnPack[0]).Where(c => c.IsInstalled).OrderBy(c => Version.TryParse(c.Version, out Version version) ? version : null).LastOrDefault();
             foreach (IEDConnPack connPack in connPacks ?? new IEDConnPack[0])
             {
                 connPack.IsSupported = toolMappings.Any(m => m.DedicatedConnPack == connPack.Version || (m.ConnPackVersionSupported != null && m.ConnPackVersionSupported.Contains(connPack.Version)));
