@@ -33,17 +33,12 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
         /// <summary>
         /// Writes the user's settings (spared files at tests/data/SelfUpdate), copies the packages
-        /// into a folder, runs the engine on them with the msiexec stand-in first on PATH and waits
-        /// until the batch is done.
+        /// into a folder, runs the engine on them (the server put the msiexec stand-in first on
+        /// PATH) and waits until the batch is done.
         /// </summary>
-        private static UMUpdateProgressVM Install(TestMachine machine, params string[] packages)
+        private UMUpdateProgressVM Install(TestMachine machine, params string[] packages)
         {
-            string repository = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(repository, "stubs", "msiexec")))
-            {
-                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            string data = Path.Combine(repository, "tests", "data");
+            string data = mServer.Packages;
             string settingsFile = Path.Combine(machine.Folder, "DRAVEVIO", "UpdateManager", "UpdateManager.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
             Directory.CreateDirectory(Path.Combine(machine.Folder, "log"));
@@ -59,20 +54,11 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 if (File.Exists(source)) File.Copy(source, package); else File.WriteAllText(package, "not listed");
             }
 
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(repository, "stubs", "msiexec") + Path.PathSeparator + path);
             var progress = new UMUpdateProgressVM();
             var done = new ManualResetEventSlim();
             progress.PropertyChanged += (sender, e) => { if (progress.ProgressValue == 100) done.Set(); };
-            try
-            {
-                new UMUpdateEngine().InstallUpdates(paths, progress);
-                Assert.True(done.Wait(60000), "the batch did not complete");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PATH", path);
-            }
+            new UMUpdateEngine().InstallUpdates(paths, progress);
+            Assert.True(done.Wait(60000), "the batch did not complete");
             return progress;
         }
 

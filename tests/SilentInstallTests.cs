@@ -27,12 +27,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         /// </summary>
         private static void Prepare(TestMachine machine, params string[] installed)
         {
-            string repository = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(repository, "stubs", "msiexec")))
-            {
-                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(repository, "stubs", "msiexec") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            UpdateServer.UseMsiexecStandIn();
 
             machine.Seed(Products + "PCM600", "Installed", "1", "Activated", "1");
             foreach (string connPack in installed)

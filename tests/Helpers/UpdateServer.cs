@@ -31,13 +31,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
         public UpdateServer()
         {
-            string repository = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(repository, "stubs", "msiexec")))
-            {
-                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(repository, "stubs", "msiexec") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-            Packages = Path.Combine(repository, "tests", "data");
+            Packages = Path.Combine(UseMsiexecStandIn(), "tests", "data");
 
             Folder = Path.Combine(Path.GetTempPath(), "um-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Folder, "server"));
@@ -113,6 +107,18 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Assert.True(completed.WaitOne(60000), "the job ended without its completion event");
             }
             return result;
+        }
+
+        /// <summary>Puts the msiexec stand-in first on PATH; returns the repository's folder.</summary>
+        public static string UseMsiexecStandIn()
+        {
+            string repository = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(repository, "stubs", "msiexec")))
+            {
+                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(repository, "stubs", "msiexec") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            return repository;
         }
 
         public static string Sha256(string file)
