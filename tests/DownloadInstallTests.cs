@@ -66,7 +66,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         /// <summary>
         /// What the machine holds marks the update server stand-in's tool hotfix recommended, as the
         /// software updates screen lists it, for the tool installed here; once ticked, the software
-        /// updates job downloads and installs it.
+        /// updates job downloads and installs it, and the key its installer writes marks it installed.
         /// </summary>
         [Fact]
         public void ProductUpdatesAreDownloadedAndInstalled()
@@ -94,6 +94,11 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                     MultiFileInstallManagerCommand command = result.Item2.AllCommands.Values.Single();
                     Assert.Equal(hotfix.PCMHotFix, command.DownloadCommand.UpdateItem);
                     Assert.Contains("/package " + command.MsiFilePath, File.ReadAllText(command.MsiLogFile));
+
+                    // The key a hotfix installer writes below its product's hotfix registry path.
+                    machine.Seed(tool.HotFixRegistryPath + "\\" + hotfix.HotFixID);
+                    new ReadCurrentMachineConfiguration().ReadCurrentMachineSetting(files.PCMProduct, files.SABProductConfiguration, files.GeneralProductUpdates, files.UpdateManagerUpdates, files.PCMConnPackDependecyMatrix, settings);
+                    Assert.True(hotfix.IsInstalled);
                 }
             }
         }

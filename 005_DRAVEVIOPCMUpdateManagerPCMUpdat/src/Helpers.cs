@@ -7,7 +7,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
     /// <summary>
     /// Tells from the registry whether packages are on this machine: Windows Installer lists each
-    /// installed product under HKLM Uninstall by its product code.
+    /// installed product under HKLM Uninstall by its product code, and an installed hotfix has a
+    /// key named by its HotFixID below its product's hotfix registry path.
     /// </summary>
     internal static class Helpers
     {
@@ -21,6 +22,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         public static bool CheckMsiInstalled(Guid productCode)
         {
             return KeyExists(Definitions.RegUninstallPath + Definitions.PathDelimiter + productCode.ToString("B").ToUpperInvariant());
+        }
+
+        /// <summary>
+        /// Gets whether the hotfix with this HotFixID is installed: false without a path or ID.
+        /// </summary>
+        /// <param name="hotFixRegistryPath">the HKLM path below which installed hotfixes have their keys</param>
+        /// <param name="hotFixID">the hotfix's HotFixID</param>
+        public static bool CheckHotFixInstalled(string hotFixRegistryPath, string hotFixID)
+        {
+            return !string.IsNullOrEmpty(hotFixRegistryPath) && !string.IsNullOrEmpty(hotFixID) && KeyExists(hotFixRegistryPath + Definitions.PathDelimiter + hotFixID);
         }
 
         /// <summary>
@@ -45,7 +56,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         #region - Private Methods -
 
         /// <summary>
-        /// MSI installs are checked by product code, hotfixes by their registry key; null when
+        /// MSI installs are checked by product code, hotfixes by their HotFixID's key; null when
         /// the command's kind has nothing to check.
         /// </summary>
         private static bool? IsInstalled(MultiFileInstallManagerCommand command)
@@ -59,7 +70,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     return Guid.TryParse(command.MsiProductCode, out productCode) ? CheckMsiInstalled(productCode) : (bool?)null;
                 case InstallCommands.InstallHotFix:
                 case InstallCommands.UninstallHotFix:
-                    return string.IsNullOrEmpty(command.HotFixRegistryPath) ? (bool?)null : KeyExists(command.HotFixRegistryPath);
+                    return string.IsNullOrEmpty(command.HotFixRegistryPath) || string.IsNullOrEmpty(command.HotFixID) ? (bool?)null : CheckHotFixInstalled(command.HotFixRegistryPath, command.HotFixID);
                 default:
                     return null;
             }

@@ -12,9 +12,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
     /// <summary>
     /// Marks on the products read from the update files what this machine holds, before download
     /// and install commands are chosen from them: a package is installed when Windows Installer
-    /// lists its product code, a connpack version is supported when a tool installed here maps to
-    /// it, a package is downloaded when its installer lies where its download puts it, and an
-    /// update is recommended when it is for what is installed or supported here.
+    /// lists its product code (a hotfix when its key is below its product's hotfix registry path),
+    /// a connpack version is supported when a tool installed here maps to it, a package is
+    /// downloaded when its installer lies where its download puts it, and an update is
+    /// recommended when it is for what is installed or supported here.
     /// </summary>
     public class ReadCurrentMachineConfiguration
     {
@@ -46,6 +47,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             {
                 string folder = Path.Combine(folders[0], product.Version);
                 int newest = (product.PCMProductHotFixes ?? new ProductHotFix[0]).Select(h => h.InstallOrder).DefaultIfEmpty().Max();
+                ReadHotFixesInstalled(product.PCMProductHotFixes, h => product.HotFixRegistryPath, h => h.HotFixID, h => h.RollUpHotFixIDs, (h, installed) => h.IsInstalled = installed);
+                ReadHotFixesInstalled(product.PCMProductHotFixes?.SelectMany(h => h.LangAddonHotFixes ?? new LanguageAddOnHotFix[0]), l => l.HotFixRegistryPath, l => l.HotFixID, l => l.RollUpHotFixIDs, (l, installed) => l.IsInstalled = installed);
                 foreach (ProductHotFix hotFix in product.PCMProductHotFixes ?? new ProductHotFix[0])
                 {
                     hotFix.IsDownloaded = File.Exists(hotFix.DownloadPath = DownloadPath(hotFix.PCMHotFix, folder, hotFix.PCMProductHotFix));
@@ -74,6 +77,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             {
                 string folder = Path.Combine(folders[1], product.Version);
                 int newest = (product.SABProductHotFixes ?? new SABProductHotFix[0]).Select(h => h.InstallOrder).DefaultIfEmpty().Max();
+                ReadHotFixesInstalled(product.SABProductHotFixes, h => product.HotFixRegistryPath, h => h.HotFixID, h => h.RollUpHotFixIDs, (h, installed) => h.IsInstalled = installed);
+                ReadHotFixesInstalled(product.SABProductHotFixes?.SelectMany(h => h.LangAddonHotFixes ?? new SABLanguageAddOnHotFix[0]), l => l.HotFixRegistryPath, l => l.HotFixID, l => l.RollUpHotFixIDs, (l, installed) => l.IsInstalled = installed);
                 foreach (SABProductHotFix hotFix in product.SABProductHotFixes ?? new SABProductHotFix[0])
                 {
                     hotFix.IsDownloaded = File.Exists(hotFix.DownloadPath = DownloadPath(hotFix.SABHotFix, folder, hotFix.ProductHotFix));
@@ -206,6 +211,21 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             {
                 Guid code = productCode(item);
                 setInstalled(item, code != Guid.Empty && Helpers.CheckMsiInstalled(code));
+            }
+        }
+
+        /// <summary>
+        /// Marks hotfixes installed when the registry path their install commands carry holds a
+        /// key named by their HotFixID, or when an installed roll-up among them lists that ID.
+        /// </summary>
+        private static void ReadHotFixesInstalled<T>(IEnumerable<T> hotFixes, Func<T, string> registryPath, Func<T, string> hotFixID, Func<T, string[]> rollUpHotFixIDs, Action<T, bool> setInstalled)
+        {
+            List<T> items = (hotFixes ?? Enumerable.Empty<T>()).ToList();
+            HashSet<string> installedIDs = new HashSet<string>(items.Where(h => Helpers.CheckHotFixInstalled(registryPath(h), hotFixID(h)))
+                .SelectMany(h => (rollUpHotFixIDs(h) ?? new string[0]).Concat(new[] { hotFixID(h) })));
+            foreach (T item in items)
+            {
+                setInstalled(item, hotFixID(item) != null && installedIDs.Contains(hotFixID(item)));
             }
         }
 
