@@ -160,7 +160,7 @@ namespace DRAVEVIO.PCM.UpdateManager.ExceptionHandler
 
             switch (errorSeverity)
             {
-                case ErrorSeverity.Info:
+                case ErrorSeverity.Information:
                     image = MessageBoxIcon.Information;
                     break;
                 case ErrorSeverity.Warning:
