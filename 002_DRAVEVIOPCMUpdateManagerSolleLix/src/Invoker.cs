@@ -163,7 +163,8 @@ internal sealed class Invoker
 
 		System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
-		builder.Append(returnType.FullName);
+		if (returnType != null)
+			builder.Append(returnType.FullName);
 		builder.Append("@");
 
 		pt = parameterTypes;
