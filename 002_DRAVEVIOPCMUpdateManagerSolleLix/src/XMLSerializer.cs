@@ -20,15 +20,17 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix
         /// </summary>
         public UpdateManagerUpdatesConfiguration DeserializeUMUpdatesConfig(string filePath, CryptCatalogInfo catalogInfo)
         {
-            ValidateCatalogBeforeProcessFile(filePath, catalogInfo);
             UpdateManagerUpdatesConfiguration umUpdateConfig = null;
-            // A null path returns null rather than throwing; callers must handle a null
-            // configuration.
-            if (filePath != null)
+            // The file is held open with read-only sharing so it cannot be written or replaced
+            // between the catalog check and parsing.
+            using (FileStream fs = filePath != null ? File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read) : null)
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(UpdateManagerUpdatesConfiguration));
-                using (FileStream fs = File.OpenRead(filePath))
+                ValidateCatalogBeforeProcessFile(filePath, catalogInfo);
+                // A null path returns null rather than throwing; callers must handle a null
+                // configuration.
+                if (filePath != null)
                 {
+                    XmlSerializer xmlSerializer = new XmlSerializer(typeof(UpdateManagerUpdatesConfiguration));
                     // 'as' yields null rather than throwing if the root is of another type;
                     // malformed XML still throws InvalidOperationException.
                     umUpdateConfig = xmlSerializer.Deserialize(fs) as UpdateManagerUpdatesConfiguration;
