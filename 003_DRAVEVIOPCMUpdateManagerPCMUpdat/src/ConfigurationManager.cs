@@ -591,9 +591,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             bool IsSave = false;
             ConnPackList storedConnPackList = mProductList.GetItemByName(connPackList.ProductName);
+            if (storedConnPackList == null)
+            {
+                storedConnPackList = new ConnPackList(connPackList.ProductName);
+                mProductList.Add(storedConnPackList);
+            }
             foreach (ConnPack connPack in connPackList.ConnPacks)
             {
-                // storedConnPackList must exist for this product, or this line throws.
+                // storedConnPackList exists for this product at this point.
                 ConnPack storedProductListItem = storedConnPackList.GetItemByName(connPack.Name);
                 if (storedProductListItem == null)
                 {
@@ -903,7 +908,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     List<string> connpacksList = GetConnpacksCount(toolName, connPack.Name);
                     if (connpacksList.Count != 0)
                     {
-                        // The last entry after the string sort becomes the active version, and
+                        // The last entry after the version sort becomes the active version, and
                         // clearing ForceOlderVersion lets later automatic runs replace it.
                         connPack.Version = connpacksList[connpacksList.Count - 1].ToString();
                         connPack.ForceOlderVersion = false;
@@ -975,9 +980,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         }
                     }
                 }
-                // This is a plain string sort, not VersionComparer, so "10.0" sorts before "9.0"
-                // and the last entry is not always the highest version.
-                keyValueNames.Sort();
+                // After sorting with VersionComparer the last entry is the highest version.
+                keyValueNames.Sort(new VersionComparer());
             }
             catch (Exception ex)
             {
