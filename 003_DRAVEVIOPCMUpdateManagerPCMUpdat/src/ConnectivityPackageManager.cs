@@ -112,7 +112,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     {
                         ConnPackList cpList = new ConnPackList(productName);
                         List<string> AddedCPNames = new List<string>();
-                        ConnPack[] connPacks = GetConnPackList(molActiveProducts, productName);
+                        ConnPack[] connPacks = GetConnPackList(molActiveProducts, productName) ?? new ConnPack[0];
                         Dictionary<string, ConnectivityPackageDetails> skippedConnPackVersions = activeProductList[productName];
                         for (int listIndex = 0; listIndex < connPacks.Length; listIndex++)
                         {
@@ -174,12 +174,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 else
                                 {
                                     validCp.Version = skippedCPVersion.ConnectivityPackageChangedVersion;
-                                    // Unlike the loop above, the registry-name translation here
-                                    // happens before the object types are looked up.
-                                    // GetObjectTypes therefore receives the translated version.
+                                    // As in the loop above, GetObjectTypes receives the chosen
+                                    // display version, not the translated registry name.
                                     validCp.ForceOlderVersion = IsForceOlderVersionApplicable(productName, validCp);
                                     validCp.Version = GetRegistryConnpackVersion(validCp.Name, skippedCPVersion.ConnectivityPackageChangedVersion);
-                                    validCp.ObjectTypes = GetObjectTypes(validCp.Name, validCp.Version);
+                                    validCp.ObjectTypes = GetObjectTypes(validCp.Name, skippedCPVersion.ConnectivityPackageChangedVersion);
                                     validCp.Is64BitCompatible = CheckUMSupport(validCp.Name, skippedCPVersion.ConnectivityPackageChangedVersion);
                                 }
                                 //Append skipped and not installed CPs also in the connpack list
@@ -410,7 +409,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
             }
 
-            if (versionsInstalled != null)
+            if (versionsInstalled != null && versionsInstalled.Length > 0)
             {
                 // Version parsing requires dotted numbers, so any non-numeric installed entry
                 // throws FormatException here.
