@@ -73,8 +73,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         private void ProcessLogging(StringBuilder command)
         {
             // Every chosen option adds one letter to a single L switch. For example,
-            // AllErrorMessages plus VerboseOutput gives " Lev".
-            command.Append(" L");
+            // AllErrorMessages plus VerboseOutput gives " /Lev".
+            command.Append(" /L");
             // HashSet enumeration order is not guaranteed, so the letter order can differ between
             // runs with the same options.
             foreach (var option in LoggingOptions)
@@ -123,7 +123,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     case ExeLoggingOptions.VerboseOutput:
                         command.Append('v');
                         break;
-                    // Unknown options add nothing. An empty set leaves a bare " L".
+                    // Unknown options add nothing. An empty set leaves a bare " /L".
                     default:
                         break;
                 }
