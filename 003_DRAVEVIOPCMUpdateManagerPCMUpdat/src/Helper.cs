@@ -164,64 +164,70 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             break;
                                         }
 
-                                        char CMZeroSeperator = '0';
-                                        // Converting Conpack verson number to single value
-                                        TempConpackversion = conpackversion.Split('.');
-                                        // Integer division yields zero here, so the minor part
-                                        // adds nothing when it is not zero; e.g. "2.1" gives 2 +
-                                        // 1/'0'. The character '0' converts to 48, so this is not
-                                        // a division by zero. With a minor part of 0 the sum is 2
-                                        // + 0/48 = 2. A version without a dot throws
-                                        // IndexOutOfRange, and a minor part that isn't numeric
-                                        // throws FormatException; the empty catch below swallows
-                                        // both and ends the scan.
-                                        NewConpackversion = float.Parse(TempConpackversion[0]) + (float.Parse(TempConpackversion[1]) / CMZeroSeperator);
-
-                                        // An installed value may be a range such as "1.2-1.5".
-                                        // tempStr[0] is the lower bound and tempStr[1], if
-                                        // present, is the upper bound.
-                                        tempStr = conpacknode.Attributes["conpackversion"].Value.Split('-');
-                                        conpackVersion = tempStr[0].ToCharArray();
-
-                                        if ((String.Compare(conpacknode.Attributes["conpackname"].Value, conpackname, true, CultureInfo.InvariantCulture) == 0))
+                                        try
                                         {
-                                            if ((conpackVersion.Length == 0))
+                                            char CMZeroSeperator = '0';
+                                            // Converting Conpack verson number to single value
+                                            TempConpackversion = conpackversion.Split('.');
+                                            // Integer division yields zero here, so the minor part
+                                            // adds nothing when it is not zero; e.g. "2.1" gives 2 +
+                                            // 1/'0'. The character '0' converts to 48, so this is not
+                                            // a division by zero. With a minor part of 0 the sum is 2
+                                            // + 0/48 = 2. A version without a dot throws
+                                            // IndexOutOfRange, and a minor part that isn't numeric
+                                            // throws FormatException; the catch below skips this
+                                            // node and the scan continues.
+                                            NewConpackversion = float.Parse(TempConpackversion[0]) + (float.Parse(TempConpackversion[1]) / CMZeroSeperator);
+
+                                            // An installed value may be a range such as "1.2-1.5".
+                                            // tempStr[0] is the lower bound and tempStr[1], if
+                                            // present, is the upper bound.
+                                            tempStr = conpacknode.Attributes["conpackversion"].Value.Split('-');
+                                            conpackVersion = tempStr[0].ToCharArray();
+
+                                            if ((String.Compare(conpacknode.Attributes["conpackname"].Value, conpackname, true, CultureInfo.InvariantCulture) == 0))
                                             {
-                                                versionFound = false;
-                                                break;
-                                            }
-                                        }
-
-                                        if ((conpackVersion.Length != 0))
-                                        {
-                                            // Converting Older conpack version to single value
-                                            string[] oldVersionParts = tempStr[0].Split('.');
-                                            OldConpackVersion = float.Parse(oldVersionParts[0]) + (float.Parse(oldVersionParts[1]) / CMZeroSeperator);
-
-                                            if ((tempStr.Length > 1))
-                                            {
-                                                mainTempStr = tempStr[1].Split('.');
-                                                OldConpackVersion2 = float.Parse(mainTempStr[0]) + (float.Parse(mainTempStr[1]) / CMZeroSeperator);
-
-                                                if (String.Compare(conpacknode.Attributes["conpackname"].Value, conpackname, true, CultureInfo.InvariantCulture) == 0)
+                                                if ((conpackVersion.Length == 0))
                                                 {
-                                                    // The offered version is treated as already present
-                                                    // when it equals either bound or lies strictly
-                                                    // inside the range. Values that exist only as a
-                                                    // single version with no '-' never reach this check.
-                                                    if ((NewConpackversion == OldConpackVersion2) || (NewConpackversion == OldConpackVersion))
+                                                    versionFound = false;
+                                                    break;
+                                                }
+                                            }
+
+                                            if ((conpackVersion.Length != 0))
+                                            {
+                                                // Converting Older conpack version to single value
+                                                string[] oldVersionParts = tempStr[0].Split('.');
+                                                OldConpackVersion = float.Parse(oldVersionParts[0]) + (float.Parse(oldVersionParts[1]) / CMZeroSeperator);
+
+                                                if ((tempStr.Length > 1))
+                                                {
+                                                    mainTempStr = tempStr[1].Split('.');
+                                                    OldConpackVersion2 = float.Parse(mainTempStr[0]) + (float.Parse(mainTempStr[1]) / CMZeroSeperator);
+
+                                                    if (String.Compare(conpacknode.Attributes["conpackname"].Value, conpackname, true, CultureInfo.InvariantCulture) == 0)
                                                     {
-                                                        versionFound = false;
-                                                        break;
-                                                    }
-                                                    else if ((NewConpackversion < OldConpackVersion2) && (NewConpackversion > OldConpackVersion))
-                                                    {
-                                                        // If newer version lies within the installed version range then return false.
-                                                        versionFound = false;
-                                                        break;
+                                                        // The offered version is treated as already present
+                                                        // when it equals either bound or lies strictly
+                                                        // inside the range. Values that exist only as a
+                                                        // single version with no '-' never reach this check.
+                                                        if ((NewConpackversion == OldConpackVersion2) || (NewConpackversion == OldConpackVersion))
+                                                        {
+                                                            versionFound = false;
+                                                            break;
+                                                        }
+                                                        else if ((NewConpackversion < OldConpackVersion2) && (NewConpackversion > OldConpackVersion))
+                                                        {
+                                                            // If newer version lies within the installed version range then return false.
+                                                            versionFound = false;
+                                                            break;
+                                                        }
                                                     }
                                                 }
                                             }
+                                        }
+                                        catch
+                                        {
                                         }
                                     }
                                 }
