@@ -337,8 +337,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 						System.Diagnostics.Process p = new System.Diagnostics.Process();
 						p.StartInfo = psi;
 						p.Start();
-						// Timeout is 1,800,000 ms, which is 30 minutes. The exit code is never
-						// read, so any process that exits in time is reported as Success.
+						// Timeout is 1,800,000 ms, which is 30 minutes. A process that exits in
+						// time is reported as Success only when its exit code is ExitCode.
 						bool isCompleted = p.WaitForExit(InstallTimeOut);
 						if (!isCompleted)
 						{
@@ -347,7 +347,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 							throw new ApplicationException(Resources.InstallTimeout);
 						}		
 
-						msiCommand.InstallStatus = InstallResult.Success;
+						msiCommand.InstallStatus = p.ExitCode == ExitCode ? InstallResult.Success : InstallResult.Failure;
 					}
 					else
 					{
