@@ -378,10 +378,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 }
 
-                // With an empty command set, the count 0 equals the total 0, but no completion
-                // event is raised and the state stays Uninstall.
+                // With an empty command set, the count 0 equals the total 0, and the run is
+                // reported through the same completion handling as the background thread.
                 if (this.m_iInstallCompletedCount == this.m_dicAllCommands.Count)
                 {
+                    this.RegisterEvents(false);
                     if (this.m_dicAllCommands.Count != 0)
                     {
                         NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
@@ -401,6 +402,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         this.m_eDownloadState = DownloadState.Ready;
                         return;
                     }
+                    this.OnUninstallCommandCompleted(null);
+                    return;
                 }
 
                 this.QueueUninstallCommands();
@@ -456,6 +459,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 if (this.m_iInstallCompletedCount == this.m_dicAllCommands.Count)//install completed or failed
                 {
+                    this.RegisterEvents(false);
                     if (this.m_dicAllCommands.Count != 0)
                     {
                         NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
@@ -474,12 +478,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         this.m_eDownloadState = DownloadState.Ready;
                         return;
                     }
+                    this.OnInstallCommandCompleted(null);
+                    return;
                 }
 
                 // When every command is either skipped or already counted, and at least one was
                 // skipped, the run ends as a critical error instead of queuing an empty set.
                 if (iSkippedCommandsCount > 0 && this.m_dicAllCommands.Count == iSkippedCommandsCount + this.m_iInstallCompletedCount)
                 {
+                    this.RegisterEvents(false);
                     NotifyProgress(Dyn_PCMUpdateManagerBL.MulFFailed);
                     if (this.MultiFileCompleteEvent != null)
                     {
