@@ -7,8 +7,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
     public partial class DownloadInstallCommandUtility
     {
         /// <summary>
-        /// Returns true as soon as one connection pack passes IsConnPackUptoDate, so a single
-        /// up-to-date pack is enough; otherwise the answer rests on
+        /// Returns false as soon as one connection pack fails IsConnPackUptoDate, so every
+        /// pack must be up to date; otherwise the answer rests on
         /// HardwareVariantsLanguageAvailable. A null product skips the pack loop and still reaches
         /// that call with null.
         /// </summary>
@@ -18,9 +18,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 foreach (IEDConnPack iedConn in iedProduct.IEDConnPack)
                 {
-                    if (this.IsConnPackUptoDate(iedConn.Languages))
+                    if (!this.IsConnPackUptoDate(iedConn.Languages))
                     {
-                        return true;
+                        return false;
                     }
                 }
             }
