@@ -231,9 +231,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         {
                             if (pack.IsSupported)
                             {
-                                // The personalised branch does not check IsInstalled, so
-                                // recommended packs are prepared even when already installed.
-                                if ((isUpdatePersonalised && pack.IsSelectedInRecommended) || (!isUpdatePersonalised && pack.IsSelectedInConnPack && !pack.IsInstalled))
+                                // Both branches check IsInstalled, so packs that are already
+                                // installed are not prepared again.
+                                if ((isUpdatePersonalised && pack.IsSelectedInRecommended && !pack.IsInstalled) || (!isUpdatePersonalised && pack.IsSelectedInConnPack && !pack.IsInstalled))
                                 {
                                     string localInstallDirectory = Path.Combine(directory, pack.Version);
                                     MultiFileInstallManagerCommand manager = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
