@@ -159,16 +159,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         protected override void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
         {
             base.NotifyPropertyChanged(propertyName);
-            // A size change refreshes only this node's text; parents pick it up on the next check
-            // change.
-            if (propertyName == "SizeInMB")
-            {
-                UpdateChecksAndSize();
-                return;
-            }
-            // Only check-state or child changes trigger the upward refresh, because only these
-            // affect the sums of ancestors.
-            if (propertyName != "IsChecked" && propertyName != "Children")
+            // Only check-state, size or child changes trigger the refresh of this node and its
+            // ancestors, because only these affect the sizes they show.
+            if (propertyName != "IsChecked" && propertyName != "Children" && propertyName != "SizeInMB")
             {
                 return;
             }
