@@ -1,6 +1,7 @@
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
     using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
     using System.Windows;
 
     public class ManageConnPackViewModel : DataGridTreeViewModel
@@ -13,14 +14,30 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             get => this.activeConnpacks;
             set
             {
-                // Replacing the collection notifies bindings; adding to or removing from it raises
-                // only the collection's own events.
+                // Replacing the collection notifies bindings; adding to or removing from it also
+                // refreshes ComboBoxVisibility through the collection's own events.
+                if (this.activeConnpacks != null)
+                {
+                    this.activeConnpacks.CollectionChanged -= this.OnActiveConnpacksChanged;
+                }
+
                 this.activeConnpacks = value;
+                if (value != null)
+                {
+                    value.CollectionChanged += this.OnActiveConnpacksChanged;
+                }
+
                 this.NotifyPropertyChanged(nameof(this.ActiveConnpacks));
+                this.NotifyPropertyChanged(nameof(this.ComboBoxVisibility));
             }
         }
 
         private ObservableCollection<string> activeConnpacks = new ObservableCollection<string>();
+
+        private void OnActiveConnpacksChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.NotifyPropertyChanged(nameof(this.ComboBoxVisibility));
+        }
 
         /// <summary>
         /// Gets or sets selected connpack
@@ -74,9 +91,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         {
             get
             {
-                // Reads the current collection at each call, yet nothing here raises a change
-                // notice for ComboBoxVisibility, so the binding does not refresh on its own when
-                // connpacks are added or the collection is replaced.
+                // Reads the current collection at each call; a change notice for ComboBoxVisibility
+                // is raised when connpacks are added or removed or the collection is replaced.
                 if (this.ActiveConnpacks.Count > 0)
                 {
                     return Visibility.Visible;
@@ -94,12 +110,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         {
             // Check boxes stay hidden on this screen, whichever constructor is used.
             this.CheckBoxVisibility = Visibility.Hidden;
+            this.activeConnpacks.CollectionChanged += this.OnActiveConnpacksChanged;
         }
 
         public ManageConnPackViewModel(DownloadAndInstallViewModel parent)
             : base(parent)
         {
             this.CheckBoxVisibility = Visibility.Hidden;
+            this.activeConnpacks.CollectionChanged += this.OnActiveConnpacksChanged;
         }
     }
 }
