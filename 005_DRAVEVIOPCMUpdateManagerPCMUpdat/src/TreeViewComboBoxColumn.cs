@@ -166,18 +166,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             }
 
             // Doubled braces are escapes for string.Format and become single braces of XAML
-            // markup; only {0} to {3} are replaced with the items source, selected item,
-            // visibility path and height.
+            // markup; only {0} to {4} are replaced with the items source, selected item,
+            // visibility path, height and display member path.
             string templateString = @" <DataTemplate>
                     <Border Margin=""-6,0,-6,0"" BorderThickness=""{{Binding CellBorderThickness, RelativeSource={{RelativeSource AncestorType={{x:Type l:MultiColumnTreeView}}}}}}""  
                             BorderBrush=""{{Binding CellBorderBrush, RelativeSource={{RelativeSource AncestorType={{x:Type l:MultiColumnTreeView}}}}}}"">
-                        <l:ComboBoxExtended ItemsSource=""{{Binding {0}}}"" SelectedItem=""{{Binding {1}}}""  Height=""{3}"" 
+                        <l:ComboBoxExtended ItemsSource=""{{Binding {0}}}"" SelectedItem=""{{Binding {1}}}""  Height=""{3}"" DisplayMemberPath=""{4}"" 
                                 VerticalContentAlignment=""Center"" HorizontalAlignment=""Stretch"" Margin=""8,2,8,2"" IsTabStop=""False"" Visibility = ""{{Binding {2} }}"" SelectionChangedCommand = ""{{Binding ComboBoxSelectionChanged, RelativeSource = {{ RelativeSource AncestorType ={{ x:Type l:MultiColumnTreeView }}}}}}""/>
                     </Border>   
                 </DataTemplate>";
-            // DisplayMemberPath is not passed to the template, so changing it only triggers a
-            // rebuild with the same output.
-            string templateParsed = string.Format(templateString, ItemsSourcePath, SeletedItemPath, ComboBoxVisibilityPath, ComboBoxHeight.ToString());
+            // DisplayMemberPath is passed to the template, so changing it rebuilds the template
+            // with the new display member.
+            string templateParsed = string.Format(templateString, ItemsSourcePath, SeletedItemPath, ComboBoxVisibilityPath, ComboBoxHeight.ToString(), DisplayMemberPath);
             SetUpCellTemplate(templateParsed);
         }
 
