@@ -68,11 +68,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UIBuilders
 
         /// <summary>
         /// Passes the option change on to the control. If the list overload has never run, the
-        /// control is still null and this throws NullReferenceException.
+        /// control is still null and there is nothing to notify.
         /// </summary>
         public override void UpdateMangerOptionsChanged()
         {
-            ucRecommendedUpdates.UpdateManagerOptionsChanged();
+            if (ucRecommendedUpdates != null)
+                ucRecommendedUpdates.UpdateManagerOptionsChanged();
         }
     }
 }
