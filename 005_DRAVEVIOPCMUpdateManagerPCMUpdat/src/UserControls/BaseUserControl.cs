@@ -148,11 +148,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // still null.
             if (this.IsDocumentationSelected == this.UpdateMangerMainForm.IsDocumentationSelected
                         && this.IsACTTemplateSelected == this.UpdateMangerMainForm.UpdateManagerConfiguration.ACTTemplateDownload
-                        && this.SelectedLanguages.SequenceEqual(this.UpdateMangerMainForm.UpdateManagerConfiguration.SelectedLanguages)
+                        && this.SelectedLanguages.SequenceEqual(this.UpdateMangerMainForm.UpdateManagerConfiguration.SelectedLanguages ?? Enumerable.Empty<string>())
                         && this.SelectedViewInSettings == this.UpdateMangerMainForm.UMSettings
                         && this.IsPreConfigSelected == this.UpdateMangerMainForm.UpdateManagerConfiguration.PreConfigurationDownload
-                        && this.SelectedPreConfigurations.SequenceEqual(this.UpdateMangerMainForm.UpdateManagerConfiguration.SelectedPreConfigurations)
-                        && this.SelectedDocumentationLanguages.SequenceEqual(this.UpdateMangerMainForm.UpdateManagerConfiguration.SelectedDocumentationLanguages)
+                        && this.SelectedPreConfigurations.SequenceEqual(this.UpdateMangerMainForm.UpdateManagerConfiguration.SelectedPreConfigurations ?? Enumerable.Empty<string>())
+                        && this.SelectedDocumentationLanguages.SequenceEqual(this.UpdateMangerMainForm.UpdateManagerConfiguration.SelectedDocumentationLanguages ?? Enumerable.Empty<string>())
                         && this.IsOfflineInstalltionMode == this.UpdateMangerMainForm.UpdateManagerConfiguration.IsOfflineInstalltionMode)
             {
                 // All selections are equal, so the only remaining difference can be the package
