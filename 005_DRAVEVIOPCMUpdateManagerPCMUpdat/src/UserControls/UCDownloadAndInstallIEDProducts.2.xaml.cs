@@ -60,7 +60,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// emergency mode, not-installed ones otherwise.
         /// </summary>
         private bool IsConnPackSelected(IEDConnPack connpack) => connpack.IsSelectedInConnPack &&  connpack.IsInstalled == UseToolEmergency;
-        private bool IsConnPackSelectedInOtherEmergencyMode(IEDConnPack connpack) => connpack.IsSelectedInConnPack && connpack.IsInstalled == UseToolEmergency;
+        private bool IsConnPackSelectedInOtherEmergencyMode(IEDConnPack connpack) => connpack.IsSelectedInConnPack && connpack.IsInstalled != UseToolEmergency;
         /// <summary>
         /// Variants not yet picked as a CP variant, with the same emergency flip on IsInstalled.
         /// </summary>
