@@ -21,7 +21,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private int GetSelectedExportUpdatesCountSABProducts()
         {
             int totalExportUpdatesSelected = 0;
-            if (_sabProductConfiguration != null)
+            if (_sabProductConfiguration != null && _sabProductConfiguration.Products != null)
             {
                 SABProducts[] sABProducts = _sabProductConfiguration.Products;
                 for (int iSABProductIndex = 0; iSABProductIndex < sABProducts.Length; iSABProductIndex++)
