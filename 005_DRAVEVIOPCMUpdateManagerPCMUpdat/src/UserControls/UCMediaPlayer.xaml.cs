@@ -91,7 +91,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             // The labels use hh:mm:ss. For example, 3725 s shows as 01:02:05.
             lblProgressStatus.Text = TimeSpan.FromSeconds(sliProgress.Value).ToString(@"hh\:mm\:ss");
-            lblTotalLength.Text = TimeSpan.FromSeconds(mePlayer.NaturalDuration.TimeSpan.TotalSeconds).ToString(@"hh\:mm\:ss");
+            if (mePlayer.NaturalDuration.HasTimeSpan)
+                lblTotalLength.Text = TimeSpan.FromSeconds(mePlayer.NaturalDuration.TimeSpan.TotalSeconds).ToString(@"hh\:mm\:ss");
         }
 
         private void UserControlLoaded(object sender, RoutedEventArgs e)
