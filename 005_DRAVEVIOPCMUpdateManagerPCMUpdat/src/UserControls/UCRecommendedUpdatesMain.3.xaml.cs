@@ -78,13 +78,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                         bool isProductACTTemplateSelected)
         {
             // A product module selection is enough on its own. Every other flag counts only when
-            // its selection list is non-empty. For example, with no selected languages, the
-            // hardware documentation flag is ignored.
+            // its selection list is non-empty. For example, with no selected documentation
+            // languages, the hardware documentation flag is ignored.
             if (isProductModuleSelected
                             || IsContentDocumentationSelected(isHardwareDocumentationSelected)
                             || IsContentPreConfigurationSelected(isHardwarePreCongigurationSelected)
                             || IsContentProductDocumentationSelected(isProductDocumentationSelected)
-                            || (SelectedDocumentationLanguages.Count() > 0 && isHardwareACTTemplateSelected)
+                            || (IsACTTemplateSelected && isHardwareACTTemplateSelected)
                             || (SelectedPreConfigurations.Count() > 0 && isProductPreCongigurationSelected))
             {
                 return true;
@@ -96,17 +96,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private bool IsContentDocumentationSelected(bool isHardwareDocumentationSelected)
         {
-            return (SelectedLanguages.Count() > 0 && isHardwareDocumentationSelected);
+            return (SelectedDocumentationLanguages.Count() > 0 && isHardwareDocumentationSelected);
         }
 
         private bool IsContentPreConfigurationSelected(bool isHardwarePreCongigurationSelected)
         {
-            return SelectedLanguages.Count() > 0 && isHardwarePreCongigurationSelected;
+            return SelectedPreConfigurations.Count() > 0 && isHardwarePreCongigurationSelected;
         }
 
         private bool IsContentProductDocumentationSelected(bool isProductDocumentationSelected)
         {
-            return SelectedLanguages.Count() > 0 && isProductDocumentationSelected;
+            return SelectedDocumentationLanguages.Count() > 0 && isProductDocumentationSelected;
         }
 
         private bool IsContentSelected(bool isProductModuleSelected,
