@@ -538,20 +538,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         /// </summary>
         public UpdateManagerUpdatesConfiguration DeserializeUMUpdatesConfig(string filePath, CryptCatalogInfo catalogInfo)
         {
-            VerifyCatalogFileConsistency(filePath, catalogInfo);
-
             UpdateManagerUpdatesConfiguration deserializedConfig = null;
 
-            if (filePath != null)
+            // The file is held open with read-only sharing so it cannot be written or replaced
+            // between the catalog check and parsing.
+            using (System.IO.FileStream stream = filePath != null ? System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read) : null)
             {
+                VerifyCatalogFileConsistency(filePath, catalogInfo);
 
-                // HelpLink is registered as an extra type. SerializeUMUpdatesConfig uses the same
-                // list.
-                Type[] types = new Type[] { typeof(HelpLink) };
-                XmlSerializer deserializer = new XmlSerializer(typeof(UpdateManagerUpdatesConfiguration), types);
-
-                using (System.IO.FileStream stream = System.IO.File.OpenRead(filePath))
+                if (filePath != null)
                 {
+                    // HelpLink is registered as an extra type. SerializeUMUpdatesConfig uses the
+                    // same list.
+                    Type[] types = new Type[] { typeof(HelpLink) };
+                    XmlSerializer deserializer = new XmlSerializer(typeof(UpdateManagerUpdatesConfiguration), types);
                     deserializedConfig = deserializer.Deserialize(stream) as UpdateManagerUpdatesConfiguration;
                 }
             }
