@@ -11,7 +11,8 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     /// <summary>
     /// The connpack manager screen's jobs: the installed versions of a connpack and the one active
     /// for a tool are read (Mono's registry gives key names in lower case), and the version the
-    /// user chooses is written to the connpack list the set-latest job also keeps.
+    /// user chooses is written to the connpack list the set-latest job also keeps, also for a tool the
+    /// list does not hold yet.
     /// </summary>
     [Collection(TestMachine.Collection)]
     public class ConnPackManagerTests
@@ -39,11 +40,12 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Assert.Equal("2.0", pack.ActiveVersion);
 
                 var chosen = new Dictionary<string, ConnectivityPackageDetails> { { "ieda_connpack", new ConnectivityPackageDetails { ConnectivityPackageChangedVersion = "1.0" } } };
-                manager.SetActiveConnPackList(new Dictionary<string, Dictionary<string, ConnectivityPackageDetails>> { { "tool", chosen } }, "None");
+                manager.SetActiveConnPackList(new Dictionary<string, Dictionary<string, ConnectivityPackageDetails>> { { "tool", chosen }, { "newtool", chosen } }, "None");
 
                 ConnPack active = ProductList.Deserialize(machine.ListFile).GetItemByName("tool").GetItemByName("ieda_connpack");
                 Assert.Equal("1.0", active.Version);
                 Assert.True(active.ForceOlderVersion);
+                Assert.Equal("1.0", ProductList.Deserialize(machine.ListFile).GetItemByName("newtool").GetItemByName("ieda_connpack").Version);
             }
         }
     }

@@ -63,6 +63,32 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             Assert.False(File.Exists(unsigned.MsiLogFile));
         }
 
+        [Fact]
+        public void AnInstallerThatExitsWithAnErrorIsReportedAsFailed()
+        {
+            string installer = Path.Combine(mServer.Folder, "Failing.sh");
+            File.WriteAllText(installer, "#!/bin/sh\nexit 1603\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + installer).WaitForExit();
+            var command = new MultiFileInstallManagerCommand { CommandID = Guid.NewGuid(), InstallCommand = InstallCommands.InstallEXE, MsiFilePath = installer };
+            var done = new System.Threading.ManualResetEventSlim();
+            InstallManager.CommandCompleted completed = c => { if (c == command) done.Set(); };
+            InstallManager installManager = InstallManager.GetInstance();
+            bool verifyFileSignature = installManager.VerifyFileSignature;
+            installManager.VerifyFileSignature = false;
+            installManager.CommandCompletedEvent += completed;
+            try
+            {
+                installManager.AddForInstallation(command);
+                Assert.True(done.Wait(60000));
+                Assert.Equal(InstallResult.Failure, command.InstallStatus);
+            }
+            finally
+            {
+                installManager.CommandCompletedEvent -= completed;
+                installManager.VerifyFileSignature = verifyFileSignature;
+            }
+        }
+
         /// <summary>
         /// What the machine holds marks the update server stand-in's tool hotfix recommended, as the
         /// software updates screen lists it, for the tool installed here; once ticked, the software

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Resources;
@@ -45,6 +46,23 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             list.Add(new ConnPackList("sltool"));
             Directory.CreateDirectory(Path.GetDirectoryName(machine.ListFile));
             ProductList.Serialize(machine.ListFile, list);
+        }
+
+        [Fact]
+        public void ActivationTakesTheHighestInstalledVersion()
+        {
+            using (var machine = new TestMachine())
+            {
+                SeedTool(machine);
+                ProductList list = ProductList.Deserialize(machine.ListFile);
+                list.GetItemByName("sltool").Add(new ConnPack("slpack", "1.2"));
+                ProductList.Serialize(machine.ListFile, list);
+                var status = new Dictionary<string, List<string>> { { Definitions.NOTDEPLOYED, new List<string>() }, { Definitions.DPLOYED, new List<string>() } };
+
+                new ConfigurationManager().ActivateLatestConnPacks("sltool", new List<string> { "slpack" }, status);
+
+                Assert.Equal("1.10", ProductList.Deserialize(machine.ListFile).GetItemByName("sltool").GetItemByName("slpack").Version);
+            }
         }
 
         [Fact]
