@@ -1,6 +1,6 @@
 // Stand-in for the Windows BITS service (Background Intelligent Transfer Service). This managed
 // BackgroundCopyManager takes the place of the COM class of that name (CLSID
-// 4991D34B-80A1-4291-83B6-3328366B9097) where COM is absent: 001_SystemNetBITS builds this file
+// 4991D34B-80A1-4291-83B6-3328366B9097) where COM is absent: System.Net.BITS builds this file
 // instead of src/BackgroundCopyManager.cs when $(OS) is not Windows_NT. It implements the BITS
 // interfaces that System.Net.BITS calls. Jobs live as long as the process. Resume transfers the
 // job's files (file:// URLs or local paths, and http(s):// URLs, with the job's proxy settings and
