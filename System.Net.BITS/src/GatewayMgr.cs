@@ -18,14 +18,14 @@ namespace System.Net.BITS
 		/// Leaves bgwMgr null on older BITS versions or when the manager lacks the interface, so
 		/// Gateways can report the feature as unsupported.
 		/// </summary>
-		internal GatewayMgr(Manager tm)
+		internal GatewayMgr(Manager manager)
 		{
-			mgr = tm;
+			mgr = manager;
 			try
 			{
-				if (tm.Version >= BITSVersion.Version15)
+				if (manager.Version >= BITSVersion.Version15)
 				{
-					bgwMgr = (IGatewayMgr)tm.BCM;
+					bgwMgr = (IGatewayMgr)manager.BCM;
 				}
 			}
 			catch (InvalidCastException)
@@ -47,19 +47,19 @@ namespace System.Net.BITS
 				Gateway[] gateways = null;
 				try
 				{
-					IntPtr strMem = IntPtr.Zero;
+					IntPtr node = IntPtr.Zero;
 					List<Gateway> list = new List<Gateway>();
-					bgwMgr.GetGateways(out strMem);
+					bgwMgr.GetGateways(out node);
 					// The service returns a linked list; each node holds the address of the next,
 					// and a zero address ends the walk.
-					while (strMem != IntPtr.Zero)
+					while (node != IntPtr.Zero)
 					{
-						IntPtr infoMem = strMem;
+						IntPtr infoMem = node;
 						// Next is read before the node's memory is freed, since the freed node can
 						// no longer be read.
 						Utils.TaskFree(ref infoMem, delegate() {
-							_BG_GATEWAY_INFO bgi = (_BG_GATEWAY_INFO)Marshal.PtrToStructure(strMem, typeof(_BG_GATEWAY_INFO));
-							strMem = bgi.Next;
+							_BG_GATEWAY_INFO bgi = (_BG_GATEWAY_INFO)Marshal.PtrToStructure(node, typeof(_BG_GATEWAY_INFO));
+							node = bgi.Next;
 							list.Add(new Gateway(bgi));
 						});
 					}

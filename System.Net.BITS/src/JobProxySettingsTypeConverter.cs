@@ -11,25 +11,25 @@ namespace System.Net.BITS
 {
 	internal class JobProxySettingsTypeConverter : ExpandableObjectConverter
 	{
-		public override bool CanConvertTo(ITypeDescriptorContext e, Type i)
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-			return (i == typeof(string) || i == typeof(InstanceDescriptor)) ? true : base.CanConvertTo(e, i);
+			return (destinationType == typeof(string) || destinationType == typeof(InstanceDescriptor)) ? true : base.CanConvertTo(context, destinationType);
 		}
 
-		public override object ConvertTo(ITypeDescriptorContext e, CultureInfo i, object p, Type @as)
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 		{
-			if (@as == typeof(string))
+			if (destinationType == typeof(string))
 			{
-				return (p != null) ? p.ToString() : string.Empty;
+				return (value != null) ? value.ToString() : string.Empty;
 			}
-			else if (@as == typeof(InstanceDescriptor))
+			else if (destinationType == typeof(InstanceDescriptor))
 			{
-				if (p is JobProxySettings)
+				if (value is JobProxySettings)
 				{
 					object[] parameters;
 					ConstructorInfo constructor;
 
-					JobProxySettings settings = (JobProxySettings)p;
+					JobProxySettings settings = (JobProxySettings)value;
 
 					// Settings equal to a freshly constructed instance are written to designer
 					// code as a parameterless constructor call. All other settings pass usage,
@@ -53,19 +53,19 @@ namespace System.Net.BITS
 
 			// Other target types, and InstanceDescriptor requests for anything other than
 			// JobProxySettings, fall through to the base converter.
-			return base.ConvertTo(e, i, p, @as);
+			return base.ConvertTo(context, culture, value, destinationType);
 		}
 
-		public override bool CanConvertFrom(ITypeDescriptorContext e, Type i)
+		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 		{
-			return (i == typeof(string)) ? true : base.CanConvertFrom(e, i);
+			return (sourceType == typeof(string)) ? true : base.CanConvertFrom(context, sourceType);
 		}
 
-		public override Object ConvertFrom(ITypeDescriptorContext e, CultureInfo i, Object p)
+		public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, Object value)
 		{
-			if (p.GetType() == typeof(string))
+			if (value.GetType() == typeof(string))
 			{
-				string val = p as string;
+				string val = value as string;
 
 				// An empty string maps back to default settings, matching what ConvertTo produces
 				// for null.
@@ -89,7 +89,7 @@ namespace System.Net.BITS
 					match.Groups["bypass"].Value);
 			}
 
-			return base.ConvertFrom(e, i, p);
+			return base.ConvertFrom(context, culture, value);
 		}
 	}
 }

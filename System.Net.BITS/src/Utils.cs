@@ -11,8 +11,7 @@ namespace System.Net.BITS
         /// <summary>Convert a FILETIME to a <see cref="DateTime"/> structure.</summary>
         internal static DateTime ToDateTime(_FILETIME fileTime)
         {
-            long raw = (((long)fileTime.dwHighDateTime) << 32) + ((uint)fileTime.dwLowDateTime);
-            return DateTime.FromFileTime(raw);
+            return DateTime.FromFileTime((((long)fileTime.dwHighDateTime) << 32) + fileTime.dwLowDateTime);
         }
 
         /// <summary>
