@@ -280,8 +280,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                         // Only Install, InstallHotFix, InstallEXE and InstallMsiUpdate check the
                         // package signature. Uninstall, Repair, UninstallHotFix, DownloadOnly and
                         // unknown types keep VerifyResult true.
-                        InstallCommands installCommands = currentInstall.InstallCommandType;
-                        switch (installCommands)
+                        switch (currentInstall.InstallCommandType)
                         {
                             case InstallCommands.Install:
                                 // MSI logging is switched on whenever at least one MSI logging

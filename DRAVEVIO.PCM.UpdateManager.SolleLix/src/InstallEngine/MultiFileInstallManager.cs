@@ -29,7 +29,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		const int ProgressInterval = 1000;
 		// Joined with the system's separator: the catalog is opened by native code and its members
 		// are matched by file name.
-		private static readonly string MetaData_Folder = System.IO.Path.Combine("Update Files", "UpdateManagerSelfUpdates.xml");
+		private static readonly string MetaDataFile = System.IO.Path.Combine("Update Files", "UpdateManagerSelfUpdates.xml");
 		private static readonly string ConfigurationCatFile = System.IO.Path.Combine("Update Files", "UpdateManagerXML.cat");
 
 		bool  IsStopEventProcessingTask;
@@ -106,7 +106,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 					// Offline mode reads the catalogue from the offline server path. Otherwise it
 					// reads from the spared files location.
 					targetPath = updateManagerConfiguration.IsOfflineInstalltionMode ? updateManagerConfiguration.OfflineServerPath : updateManagerConfiguration.SparedFilesLocation;
-					string updatesConfigurationFile = System.IO.Path.Combine(targetPath, MetaData_Folder);
+					string updatesConfigurationFile = System.IO.Path.Combine(targetPath, MetaDataFile);
 
 					// The signed catalogue file is handed to the deserializer along with the
 					// metadata XML.
@@ -148,14 +148,14 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 				installManager.InstallCompleted -= new Action<InstallCommand>(Handle_UpdateInstallComplete);
 			}
 		}
-		void Handle_UpdateInstallComplete(InstallCommand arg1)
+		void Handle_UpdateInstallComplete(InstallCommand completedCommand)
 		{
 			lock (m_lock)
 			{
 				// Enqueue before Pulse, so the woken monitor already sees the new count. The
 				// percentage in FireCompleteEvent reads the same count.
-				completedCommands.Enqueue(arg1);
-				installEventArgs.CompletedCommand = arg1;
+				completedCommands.Enqueue(completedCommand);
+				installEventArgs.CompletedCommand = completedCommand;
 				Monitor.Pulse(m_lock);
 				FireCompleteEvent();
 				OnInstallComplete(installEventArgs);
@@ -165,23 +165,20 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		/// <summary>
 		/// this method will update the Install progress
 		/// </summary>
-		/// <param name="arg1"></param>
-		/// <param name="arg2"></param>
-		private void ReportInstallStatus(InstallCommand arg1, string arg2)
+		/// <param name="command"></param>
+		/// <param name="status"></param>
+		private void ReportInstallStatus(InstallCommand command, string status)
 		{
 			IEnumerable<UpdateManagerUpdate> lstUpdates;
-			var command = arg1;
 			installEventArgs.CurrentCommand = command;
 			// This query is lazy. It runs when Count is evaluated inside the status lock.
 			lstUpdates = progressViewModel.UpdateManagerUpdates.Where(c => c.CommandID == command.CommandID);
-			object statusLock = m_lock_status;
-
-			lock (statusLock)
+			lock (m_lock_status)
 			{
 				if (lstUpdates.Count() > 0)
 				{
 					// Only the first row with a matching CommandID gets the new status.
-					lstUpdates.ElementAtOrDefault(0).Status = arg2;
+					lstUpdates.ElementAtOrDefault(0).Status = status;
 				}
 			}
 		}
@@ -205,24 +202,24 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                         // below.
                         installEventArgs.AllCommands = installCommands;
 
-                        string download;
-                        InstallCommand setting;
+                        string filePath;
+                        InstallCommand command;
 
                         for (int i = 0; i < args.Length; i += 1)
                         {
-                            download = args[i];
-                            setting = PrepareInstallSeetings(download);
+                            filePath = args[i];
+                            command = PrepareInstallSeetings(filePath);
                             // A path with no entry in the updates file is reported there and
                             // not installed.
-                            if (setting == null)
+                            if (command == null)
                             {
                                 continue;
                             }
-                            installCommands.Add(setting);
+                            installCommands.Add(command);
                             // Each command is queued on the install manager in argument order, so
                             // packages install in the order given.
-                            installManager.AddForInstalltion(setting);
-                            progressViewModel.UpdateManagerUpdates.Add(PrepareUpdatItem(setting));
+                            installManager.AddForInstalltion(command);
+                            progressViewModel.UpdateManagerUpdates.Add(PrepareUpdatItem(command));
                         }
 
                         // Set only after the loop, so the total counts every command queued for
@@ -248,13 +245,13 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		{
 			try
 			{
-				int updateStatus = ProgressInterval;
+				int waitTimeout = ProgressInterval;
 
 				do
 				{
 					// True means a completion signalled progressEvent. False means the wait timed
 					// out and progress creeps up by one.
-					if (progressEvent.WaitOne(updateStatus))
+					if (progressEvent.WaitOne(waitTimeout))
 					{
 						FireProgressEvent(currentProgress, GetStatus(installEventArgs));
 					}
@@ -264,8 +261,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 						// bring the bar to 100.
 						if (currentProgress < 99)
 						{
-							object m_taskLock = m_lock_task;
-							lock (m_taskLock)
+							lock (m_lock_task)
 							{ 
                                 currentProgress += 1; 
                             }
@@ -274,7 +270,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 					}
 					// The timeout grows by 1000 ms each pass (1000, 2000, 3000 ms...), so the
 					// creep slows the longer the batch runs.
-					updateStatus += ProgressInterval;
+					waitTimeout += ProgressInterval;
 
 				} while (currentProgress < MaxProgress);
 			}
@@ -320,9 +316,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		string GetStatus(MultiFileInstallCommandEventArgs e)
 		{
 			string resultStatus = string.Empty;
-			object m_taskLock = m_lock_status;
-
-			lock (m_taskLock)
+			lock (m_lock_status)
 			{
 				if (e != null)
 				{
@@ -346,8 +340,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 			{
 				while (!IsStopEventProcessingTask)
 				{
-					object m_lockOne = m_lock;
-					lock (m_lockOne)
+					lock (m_lock)
 					{
 						if (completedCommands.Count == 0)
 						{
@@ -413,7 +406,6 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 		{
 			InstallCommand installCommand = null;
 
-			string update = filePath;
 			UpdateManagerDownloadItem downloadItem;
 			UpdateType type;
 
@@ -440,9 +432,9 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
 				{
 					installCommand = new InstallCommand();
 					downloadItem = resultVal.Product;
-					installCommand.MsiFilePath = update;
-					installCommand.FileName = System.IO.Path.GetFileNameWithoutExtension(update);
-					installCommand.InstallDirectory = System.IO.Path.GetDirectoryName(update);
+					installCommand.MsiFilePath = filePath;
+					installCommand.FileName = System.IO.Path.GetFileNameWithoutExtension(filePath);
+					installCommand.InstallDirectory = System.IO.Path.GetDirectoryName(filePath);
 					installCommand.Version = resultVal.Version;
 					installCommand.CommandID = downloadItem.DownloadID;
 					type = resultVal.Product.Type;
