@@ -98,9 +98,9 @@ namespace DRAVEVIO.PCM.UpdateManager.ExceptionHandler
             // The name includes the second, so each session usually gets its own file; two calls
             // within one second write to the same file.
             var fileName = string.Format("IXVATROUpdateInstall_{0}.log", date.ToString("yyyyMMdd_HHmmss"));
-            using (var fileStream = new StreamWriter(Path.Combine(_logFolder, fileName), true))
+            using (var streamWriter = new StreamWriter(Path.Combine(_logFolder, fileName), true))
             {
-                fileStream.WriteLine(message);
+                streamWriter.WriteLine(message);
             }
         }
 

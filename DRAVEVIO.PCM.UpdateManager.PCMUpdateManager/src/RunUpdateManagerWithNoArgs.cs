@@ -16,11 +16,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
         {
             if (Validate())
             {
-                bool user = UACAdminRightsHelper.IsUserInAdminGroup();
+                bool isUserInAdminGroup = UACAdminRightsHelper.IsUserInAdminGroup();
                 bool isRunAsAdmin = UACAdminRightsHelper.IsRunAsAdmin();
                 // Only a user in the administrators group who is not yet elevated is asked; others
                 // open the window directly.
-                if (user && !isRunAsAdmin)
+                if (isUserInAdminGroup && !isRunAsAdmin)
                 {
                     AdminRightRequest adminRightRequest = new AdminRightRequest();
                     DialogResult result = adminRightRequest.ShowDialog();

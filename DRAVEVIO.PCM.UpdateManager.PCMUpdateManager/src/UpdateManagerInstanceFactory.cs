@@ -13,7 +13,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
         /// </summary>
         public static IRunUpdateManager GetUMInstance(string[] args)
         {
-            IRunUpdateManager objRunUpdateManager = null;
             try
             {
                 if (args != null)
@@ -44,7 +43,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
                         if (!System.IO.File.Exists(args[0]))
                         {
                             MessageBox.Show(Dyn_UpdateManagerResource.QATXMLMissing, "PCM Update Manager", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            return objRunUpdateManager;
+                            return null;
                         }
                     }
                     // Unrecognised arguments, including an empty array, fall back to the default
@@ -56,7 +55,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManager.RunUpdateManager
             {
                 MessageBox.Show(Dyn_UpdateManagerResource.GetUMInstanceError, "PCM Update Manager", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            return objRunUpdateManager;
+            return null;
         }
 
         /// <summary>
