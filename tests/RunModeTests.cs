@@ -8,7 +8,7 @@ using Xunit;
 namespace DRAVEVIO.PCM.UpdateManager.Tests
 {
     /// <summary>
-    /// 006: the run mode each argument form selects, and the built executable's -sl run.
+    /// UpdateManager.exe: the run mode each argument form selects, and the built executable's -sl run.
     /// </summary>
     [Collection(TestMachine.Collection)]
     public class RunModeTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace DRAVEVIO.PCM.UpdateManager.Tests
 {
     /// <summary>
-    /// The silent install (006's -e/-Silent or request-file mode) against the update server
+    /// The silent install (UpdateManager.exe's -e/-Silent or request-file mode) against the update server
     /// stand-in, with the msiexec stand-in on PATH. Tool PCM600 is installed; the connpacks a test
     /// prepares have the registry entries their installers leave (the msiexec stand-in installs
     /// nothing), but no Windows Installer product, so a request file names them missing.
@@ -136,7 +136,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     }
 
     /// <summary>
-    /// Runs 006's silent install mode in an application domain of its own, since the job ends by
+    /// Runs UpdateManager.exe's silent install mode in an application domain of its own, since the job ends by
     /// disposing the process's download and install managers. Message boxes are closed as a user
     /// would close them.
     /// </summary>

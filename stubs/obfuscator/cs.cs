@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's string helper that 003's Dyn_PCMUpdateManagerBL calls. The real helper
+// Stand-in for the obfuscator's string helper that PCMUpdateManagerBL's Dyn_PCMUpdateManagerBL calls. The real helper
 // returns hidden strings by number; this one returns the number itself as text and decodes nothing.
 // Built into the BL assembly (see the BL csproj) together with Dyn_PCMUpdateManagerBL.hidden.resx.
 using System.Globalization;

@@ -1,6 +1,6 @@
 /*
  * wintrust.c: STAND-IN for Windows' wintrust.dll, so that the update manager's P/Invoke calls
- * (003's CryptCatalog.cs, which SolleLix also uses, and the WinVerifyTrust signature check) run under Mono on 64-bit
+ * (PCMUpdateManagerBL's CryptCatalog.cs, which SolleLix also uses, and the WinVerifyTrust signature check) run under Mono on 64-bit
  * Linux. Built by wintrust.targets into libwintrust.so and libWintrust.dll.so (Mono's names for
  * DllImport "wintrust.dll" and "Wintrust.dll"). Structs follow the Windows layouts the C# declares.
  *
