@@ -19,10 +19,10 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     public class ExportImportTests
     {
         /// <summary>Where the tool's hotfix is downloaded, below the spared folder or the offline source.</summary>
-        private static readonly string Hotfix = Path.Combine("PCM_IEDPackages", "2.12", "Hotfix 1", "PCMHotfix", "PCMHotfix.msi");
+        private static readonly string HotfixDownload = Path.Combine("PCM_IEDPackages", "2.12", "Hotfix 1", "PCMHotfix", "PCMHotfix.msi");
 
         /// <summary>Where the connpack of device type IEDA is downloaded, below the spared folder.</summary>
-        private static readonly string ConnPack = Path.Combine("PCM_IEDTempDwnld", "IEDA", "1.0", "IEDA_ConnPack", "IEDA_ConnPack.msi");
+        private static readonly string ConnPackDownload = Path.Combine("PCM_IEDTempDwnld", "IEDA", "1.0", "IEDA_ConnPack", "IEDA_ConnPack.msi");
 
         private readonly UpdateServer mServer;
 
@@ -70,7 +70,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
             {
                 PCMProducts tool = files.PCMProduct.Products.Single();
                 machine.SeedInstalled(tool.MsiGuid);
-                string download = Path.Combine(settings.SparedFilesLocation, Hotfix);
+                string download = Path.Combine(settings.SparedFilesLocation, HotfixDownload);
                 Directory.CreateDirectory(Path.GetDirectoryName(download));
                 File.Copy(Path.Combine(UpdateFilesTests.StandIn, "Packages", "PCMHotfix.msi"), download);
                 var machineState = new ReadCurrentMachineConfiguration();
@@ -137,12 +137,12 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
                 var installed = mServer.Run((manager, completed) => imported = Import(mServer, machine, package, manager, completed));
 
-                Assert.True(File.Exists(Path.Combine(package, ConnPack)));
+                Assert.True(File.Exists(Path.Combine(package, ConnPackDownload)));
                 Assert.True(imported.IsExportOrImportSuccessful);
                 Assert.Empty(imported.FailedItems);
-                Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", Hotfix)));
+                Assert.True(File.Exists(Path.Combine(machine.Folder, "imported", HotfixDownload)));
                 Assert.True(installed.Item1);
-                Assert.Contains("/package " + Path.Combine(package, Hotfix), File.ReadAllText(installed.Item2.AllCommands.Values.Single().MsiLogFile));
+                Assert.Contains("/package " + Path.Combine(package, HotfixDownload), File.ReadAllText(installed.Item2.AllCommands.Values.Single().MsiLogFile));
             }
         }
     }

@@ -496,13 +496,13 @@ EXPORT int32_t WinVerifyTrust(void *hwnd, const GUID *pgActionID, WINTRUST_DATA 
         s->magic = STATE_MAGIC;
     if (s && p7) {
         s->signer.cbStruct = sizeof s->signer;
-        int chain = load_chain(s, p7, roots);
+        int chainError = load_chain(s, p7, roots);
         char *argv[] = { "osslsigncode", "verify", "-in", file, "-CAfile", roots ? roots : "/nonexistent", NULL };
         if (run(argv) == 0)
             result = 0;
-        else if (chain == X509_V_ERR_CERT_HAS_EXPIRED || chain == X509_V_ERR_CERT_NOT_YET_VALID)
+        else if (chainError == X509_V_ERR_CERT_HAS_EXPIRED || chainError == X509_V_ERR_CERT_NOT_YET_VALID)
             result = CERT_E_EXPIRED;
-        else if (chain != X509_V_OK)
+        else if (chainError != X509_V_OK)
             result = CERT_E_UNTRUSTEDROOT;
         else
             result = TRUST_E_BAD_DIGEST;

@@ -41,11 +41,11 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                     {
                         // Mono's message box keeps its text in a private field.
-                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                        if (text == null && !mCloseEveryWindow) continue;
+                        FieldInfo textField = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        if (textField == null && !mCloseEveryWindow) continue;
                         lock (mShown)
                         {
-                            mShown.Add(form.Text + ": " + (text == null ? string.Empty : text.GetValue(form)));
+                            mShown.Add(form.Text + ": " + (textField == null ? string.Empty : textField.GetValue(form)));
                         }
                         form.BeginInvoke((Action)form.Close);
                     }
