@@ -48,7 +48,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.Utility
             
             // The handle is compared with -1 only; a zero handle from OpenCatalog on a null name
             // is not stopped here, and the enumeration then returns nothing.
-            if (ctx != new IntPtr(-1))
+            if (ctx != new IntPtr(INVALID_HANDLE_VALUE))
             {
                 try
                 {             
