@@ -87,14 +87,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// When nd is null, no PCM item can count. Each product is tested for hotfixes, then
+        /// When _pcmProductConfiguration is null, no PCM item can count. Each product is tested for hotfixes, then
         /// language add-ons, then add-ons, and the first match ends the scan.
         /// </summary>
         private bool IsPCMProductsConfigurationNotNull()
         {
-            if (nd != null)
+            if (_pcmProductConfiguration != null)
             {
-                foreach (PCMProducts pcmProduct in nd.Products)
+                foreach (PCMProducts pcmProduct in _pcmProductConfiguration.Products)
                 {
                     if(pcmProduct.PCMProductHotFixes != null)
                     {
@@ -174,9 +174,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// </summary>
         private bool IsSABProductsConfigurationNotNull()
         {
-            if (nc.Products != null)
+            if (_sabProductConfiguration.Products != null)
             {
-                foreach (SABProducts sabProduct in nc.Products)
+                foreach (SABProducts sabProduct in _sabProductConfiguration.Products)
                 {
                     if (sabProduct.SABProductHotFixes != null)
                     {
@@ -249,13 +249,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private bool IsUMProductsConfigurationNotNull()
         {
-            if (ne != null)
+            if (_updateManagerUpdatesConfiguration != null)
             {
-                var umV2 = ne.Products_V2;
+                var umV2 = _updateManagerUpdatesConfiguration.Products_V2;
                 if (umV2 != null)
                 {
                     // Updater products are judged by IsSelectedInSoftwareUpdates rather than IsSelected.
-                    var count = from umAddonProduct in ne.Products_V2 where umAddonProduct.IsSelectedInSoftwareUpdates select umAddonProduct;
+                    var count = from umAddonProduct in _updateManagerUpdatesConfiguration.Products_V2 where umAddonProduct.IsSelectedInSoftwareUpdates select umAddonProduct;
                     if (count.Count() > 0)
                     {
                         return true;
@@ -267,9 +267,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private bool IsOtherProductsConfigurationNotNull()
         {
-            if (nb != null)
+            if (_generalProductUpdatesConfiguration != null)
             {
-                var count = from otherProducts in nb.Products where otherProducts.IsSelected select otherProducts;
+                var count = from otherProducts in _generalProductUpdatesConfiguration.Products where otherProducts.IsSelected select otherProducts;
                 if (count.Count() > 0)
                 {
                     return true;

@@ -345,9 +345,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 var selectedItems = 0;
                 // Returns 0 when there is nothing to display, instead of failing on a null product
                 // list.
-                if (nd != null && nd.Products != null)
+                if (_pcmProductConfiguration != null && _pcmProductConfiguration.Products != null)
                 {
-                    foreach (var product in nd.Products)
+                    foreach (var product in _pcmProductConfiguration.Products)
                     {
                         // Hotfixes, add-ons and language add-ons of each product are added
                         // together. Null collections contribute zero.
@@ -444,9 +444,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             get
             {
                 var selectedItems = 0;
-                if (sj != null && sj.Products != null)
+                if (_pcmConnPackDependencyMatrixConfiguration != null && _pcmConnPackDependencyMatrixConfiguration.Products != null)
                 {
-                    foreach (var product in sj.Products)
+                    foreach (var product in _pcmConnPackDependencyMatrixConfiguration.Products)
                     {
                         // Device count is the sum, over the IED products, of selected includes,
                         // pre-configurations and ACT templates. A null display object or product

@@ -122,11 +122,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="rowData">The selected row data.</param>
         private void UpdateConnectivityPackItemSize(DownloadAndInstallViewModel rowData)
         {
-            if (sj != null)
+            if (_pcmConnPackDependencyMatrixConfiguration != null)
             {
-                if (sj.Products != null)
+                if (_pcmConnPackDependencyMatrixConfiguration.Products != null)
                 {
-                    foreach (IEDProducts item in sj.Products)
+                    foreach (IEDProducts item in _pcmConnPackDependencyMatrixConfiguration.Products)
                     {
                         if (rowData.Tag == item)
                         {
@@ -447,11 +447,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 UpdateMangerMainForm.ImportAndInstallManager.SourceFolderPath = UpdateMangerMainForm.UpdateManagerConfiguration.OfflineServerPath;
                 UpdateMangerMainForm.ImportAndInstallManager.SelectedScreenInUM = SelectedScreen.RecommendedUpdates;
                 UpdateMangerMainForm.ImportAndInstallManager.ImportAndInstall(
-                    nd,
-                    nc,
-                    sj,
-                    nb,
-                    ne);
+                    _pcmProductConfiguration,
+                    _sabProductConfiguration,
+                    _pcmConnPackDependencyMatrixConfiguration,
+                    _generalProductUpdatesConfiguration,
+                    _updateManagerUpdatesConfiguration);
             }
             catch (Exception ex)
             {

@@ -24,16 +24,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// that name on as the sender, so the keys are element names; SplitButton_Click switches
         /// on the same two names.
         /// </summary>
-        private readonly string sl = "DownloadAndInstall";
-        private readonly string sm = "Download";
+        private readonly string DownloadAndInstallMenuKey = "DownloadAndInstall";
+        private readonly string DownloadMenuKey = "Download";
 
         private static bool sk;
 
-        private PCMConnPackDependencyMatrixConfiguration sj;
-        private PCMProductConfiguration nd;
-        private SABProductConfiguration nc;
-        private GeneralProductUpdatesConfiguration nb;
-        private UpdateManagerUpdatesConfiguration ne;
+        private PCMConnPackDependencyMatrixConfiguration _pcmConnPackDependencyMatrixConfiguration;
+        private PCMProductConfiguration _pcmProductConfiguration;
+        private SABProductConfiguration _sabProductConfiguration;
+        private GeneralProductUpdatesConfiguration _generalProductUpdatesConfiguration;
+        private UpdateManagerUpdatesConfiguration _updateManagerUpdatesConfiguration;
 
         private bool mDisposed;
 
@@ -75,11 +75,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             base.Reinitialize(configurationList);
             InitializeDirectoryPath();
             IEnumerable<UpdateManagerConfiguration> configurations = configurationList ?? new List<UpdateManagerConfiguration>();
-            nd = configurations.OfType<PCMProductConfiguration>().FirstOrDefault();
-            nc = configurations.OfType<SABProductConfiguration>().FirstOrDefault();
-            sj = configurations.OfType<PCMConnPackDependencyMatrixConfiguration>().FirstOrDefault();
-            nb = configurations.OfType<GeneralProductUpdatesConfiguration>().FirstOrDefault();
-            ne = configurations.OfType<UpdateManagerUpdatesConfiguration>().FirstOrDefault();
+            _pcmProductConfiguration = configurations.OfType<PCMProductConfiguration>().FirstOrDefault();
+            _sabProductConfiguration = configurations.OfType<SABProductConfiguration>().FirstOrDefault();
+            _pcmConnPackDependencyMatrixConfiguration = configurations.OfType<PCMConnPackDependencyMatrixConfiguration>().FirstOrDefault();
+            _generalProductUpdatesConfiguration = configurations.OfType<GeneralProductUpdatesConfiguration>().FirstOrDefault();
+            _updateManagerUpdatesConfiguration = configurations.OfType<UpdateManagerUpdatesConfiguration>().FirstOrDefault();
             LoadTreeView();
         }
 
@@ -113,27 +113,27 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private void LoadTreeView()
         {
             ClearTree();
-            if (nd != null && nd.Products != null)
+            if (_pcmProductConfiguration != null && _pcmProductConfiguration.Products != null)
             {
                 // Updates are offered only for the versions installed here.
-                foreach (PCMProducts product in nd.Products.Where(p => p.IsInstalled))
+                foreach (PCMProducts product in _pcmProductConfiguration.Products.Where(p => p.IsInstalled))
                 {
                     AddRootNode(GetPCMProductNode(product));
                 }
             }
 
-            if (nc != null && nc.Products != null)
+            if (_sabProductConfiguration != null && _sabProductConfiguration.Products != null)
             {
-                foreach (SABProducts product in nc.Products.Where(p => p.IsInstalled))
+                foreach (SABProducts product in _sabProductConfiguration.Products.Where(p => p.IsInstalled))
                 {
                     AddRootNode(GetSABProductNode(product));
                 }
             }
 
-            if (sj != null && sj.Products != null)
+            if (_pcmConnPackDependencyMatrixConfiguration != null && _pcmConnPackDependencyMatrixConfiguration.Products != null)
             {
                 var connPacksNode = new DownloadAndInstallViewModel { Text = Dyn_UpdateManagerUI.LblConnectivityPackages };
-                foreach (IEDProducts product in sj.Products)
+                foreach (IEDProducts product in _pcmConnPackDependencyMatrixConfiguration.Products)
                 {
                     product.TotalIEDConnPackLangAddOnSize = 0;
                     DownloadAndInstallViewModel productNode = GetIEDProductNode(product);
@@ -146,10 +146,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 AddRootNode(connPacksNode);
             }
 
-            if (nb != null && nb.Products != null)
+            if (_generalProductUpdatesConfiguration != null && _generalProductUpdatesConfiguration.Products != null)
             {
                 var generalNode = new DownloadAndInstallViewModel { Text = Dyn_UpdateManagerUI.LblGeneralUpdates };
-                foreach (OtherProducts product in nb.Products.Where(p => p.IsRecommended && !p.IsInstalled))
+                foreach (OtherProducts product in _generalProductUpdatesConfiguration.Products.Where(p => p.IsRecommended && !p.IsInstalled))
                 {
                     AddItem(generalNode, product.Product, product, product.IsDownloaded);
                 }
@@ -157,10 +157,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 AddRootNode(generalNode);
             }
 
-            if (ne != null && ne.Products_V2 != null)
+            if (_updateManagerUpdatesConfiguration != null && _updateManagerUpdatesConfiguration.Products_V2 != null)
             {
                 var updateManagerNode = new DownloadAndInstallViewModel { Text = Dyn_UpdateManagerUI.LblUMUpdates };
-                foreach (UMUpdate_V2 update in ne.Products_V2.Where(p => p.IsRecommended && !p.IsInstalled))
+                foreach (UMUpdate_V2 update in _updateManagerUpdatesConfiguration.Products_V2.Where(p => p.IsRecommended && !p.IsInstalled))
                 {
                     AddItem(updateManagerNode, update.Product, update, update.IsDownloaded);
                 }
@@ -525,7 +525,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// </summary>
         private void DownloadProductUpdates(bool isDownloadOnly)
         {
-            UpdateMangerMainForm.RecommendedUpdatesManager.DownloadAndInstall(isDownloadOnly, nd, nc, sj, nb, ne);
+            UpdateMangerMainForm.RecommendedUpdatesManager.DownloadAndInstall(isDownloadOnly, _pcmProductConfiguration, _sabProductConfiguration, _pcmConnPackDependencyMatrixConfiguration, _generalProductUpdatesConfiguration, _updateManagerUpdatesConfiguration);
         }
 
         private bool GetIsSoftwarePackagesSelected()
@@ -535,12 +535,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private bool GetIsHotFixesSelected()
         {
-            return nc != null && IsSABProductsConfigurationNotNull();
+            return _sabProductConfiguration != null && IsSABProductsConfigurationNotNull();
         }
 
         private bool GetIsSelectedLanguages()
         {
-            return sj != null && sj.Products != null && sj.Products.Any(IsIEDLanguagesSelected);
+            return _pcmConnPackDependencyMatrixConfiguration != null && _pcmConnPackDependencyMatrixConfiguration.Products != null && _pcmConnPackDependencyMatrixConfiguration.Products.Any(IsIEDLanguagesSelected);
         }
 
         private bool GetIsPrerequisitesSelected()
@@ -680,7 +680,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             get
             {
-                return sj == null || sj.Products == null ? 0 : sj.Products
+                return _pcmConnPackDependencyMatrixConfiguration == null || _pcmConnPackDependencyMatrixConfiguration.Products == null ? 0 : _pcmConnPackDependencyMatrixConfiguration.Products
                     .SelectMany(p => (p.DocumentationItems ?? new IEDDocumentation[0]).Concat(GetHardware(p).SelectMany(h => h.DocumentationItems ?? new IEDDocumentation[0])))
                     .Count(IsMLStatusNotInstalledCheckPassed);
             }
@@ -693,8 +693,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             get
             {
-                return (nb == null || nb.Products == null ? 0 : nb.Products.Count(p => p.IsSelected && !p.IsInstalled))
-                    + (ne == null || ne.Products_V2 == null ? 0 : ne.Products_V2.Count(p => p.IsSelectedInSoftwareUpdates && !p.IsInstalled));
+                return (_generalProductUpdatesConfiguration == null || _generalProductUpdatesConfiguration.Products == null ? 0 : _generalProductUpdatesConfiguration.Products.Count(p => p.IsSelected && !p.IsInstalled))
+                    + (_updateManagerUpdatesConfiguration == null || _updateManagerUpdatesConfiguration.Products_V2 == null ? 0 : _updateManagerUpdatesConfiguration.Products_V2.Count(p => p.IsSelectedInSoftwareUpdates && !p.IsInstalled));
             }
         }
 
@@ -705,12 +705,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             get
             {
-                if (nc == null || nc.Products == null)
+                if (_sabProductConfiguration == null || _sabProductConfiguration.Products == null)
                 {
                     return 0;
                 }
 
-                return nc.Products.Sum(p => (p.SABProductHotFixes ?? new SABProductHotFix[0]).Count(h => h.IsSelected && !h.IsInstalled)
+                return _sabProductConfiguration.Products.Sum(p => (p.SABProductHotFixes ?? new SABProductHotFix[0]).Count(h => h.IsSelected && !h.IsInstalled)
                     + (p.SABProductHotFixes ?? new SABProductHotFix[0]).SelectMany(h => h.LangAddonHotFixes ?? new SABLanguageAddOnHotFix[0]).Count(h => h.IsSelected && !h.IsInstalled)
                     + (p.SABProductLanguageAddOns ?? new SABProductLanguageAddOn[0]).Count(a => a.IsSelected && !a.IsInstalled && SelectedLanguages.Contains(a.ProductLanguageAddOn))
                     + (p.SABProductAddOns ?? new SABProductAddOn[0]).Count(a => a.IsSelected && !a.IsInstalled));

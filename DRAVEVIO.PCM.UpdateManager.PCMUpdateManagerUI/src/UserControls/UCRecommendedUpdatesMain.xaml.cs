@@ -389,10 +389,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
             this.splitBtnGetSWUpdates.Text = textToDisplay;
             //Items need to be added to the listbox for display.. but should not be visible
-            this.splitBtnGetSWUpdates.SplitBtnListBox.Add(this.sl, textToDisplay);
+            this.splitBtnGetSWUpdates.SplitBtnListBox.Add(this.DownloadAndInstallMenuKey, textToDisplay);
             // The download entry is added only when items are selected. The empty state adds only
-            // the sl entry.
-            this.splitBtnGetSWUpdates.SplitBtnListBox.Add(this.sm, downloadText);
+            // the DownloadAndInstallMenuKey entry.
+            this.splitBtnGetSWUpdates.SplitBtnListBox.Add(this.DownloadMenuKey, downloadText);
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
 
             // Items need to be added to the listbox for display.. but should not be visible
-            splitBtnGetSWUpdates.SplitBtnListBox.Add(this.sl, Dyn_UpdateManagerUI.DownloadAndInstallText);
+            splitBtnGetSWUpdates.SplitBtnListBox.Add(this.DownloadAndInstallMenuKey, Dyn_UpdateManagerUI.DownloadAndInstallText);
         }
         #endregion
 
@@ -424,12 +424,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private bool GetIsOperatingSystemSelected()
         {
             // Checks run in this order and stop at the first hit. The dependency-matrix scan runs
-            // only when sj and its product list exist.
+            // only when _pcmConnPackDependencyMatrixConfiguration and its product list exist.
             return GetIsSoftwarePackagesSelected() ||
                 GetIsHotFixesSelected() ||
                 GetIsSelectedLanguages() ||
                 GetIsPrerequisitesSelected() ||
-                (sj != null && sj.Products != null && IsAnyDependencyMatrixProductSelected());
+                (_pcmConnPackDependencyMatrixConfiguration != null && _pcmConnPackDependencyMatrixConfiguration.Products != null && IsAnyDependencyMatrixProductSelected());
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <returns><c>true</c> if any product is selected; otherwise, <c>false</c>.</returns>
         private bool IsAnyDependencyMatrixProductSelected()
         {
-            foreach (IEDProducts iedProduct in sj.Products)
+            foreach (IEDProducts iedProduct in _pcmConnPackDependencyMatrixConfiguration.Products)
             {
                 // A product counts only when it is either chosen as a connectivity product or has
                 // any status other than NotInstalled, and an update of it is selected.
