@@ -303,7 +303,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Handles the Loaded event of the UCRecommendedUpdates.
+        /// Handles the RowCheckChanged event of the TvUpdateManager tree.
         /// </summary>
         /// <param name="sender">
         /// The source of the event.
@@ -311,7 +311,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="e">
         /// The <see cref="RowInteractedEventArgs"/> instance containing the event data.
         /// </param>
-        private void GchipControl_Loaded(object sender, RowInteractedEventArgs e)
+        private void TvUpdateManager_RowCheckChanged(object sender, RowInteractedEventArgs e)
         {
             DownloadAndInstallViewModel rowItem = e.DataItem as DownloadAndInstallViewModel;
             if (rowItem == null)
@@ -321,7 +321,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Handles the PropertyChanged event of the IntallationUpdate control.
+        /// Handles the PropertyChanged event of a row of the tree.
         /// </summary>
         /// <param name="sender">
         /// The source of the event.
@@ -329,7 +329,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="e">
         /// The <see cref="PropertyChangedEventArgs"/> instance containing the event data.
         /// </param>
-        private void InstallationUpdate_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void Row_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             try
             {
@@ -350,7 +350,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Handles the Click event of the BtnUpdateGeneralUpdates control.
+        /// Handles the SplitBtnClick event of the splitBtnGetSWUpdates control.
         /// </summary>
         /// <param name="sender">
         /// The source of the event.
@@ -358,7 +358,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="e">
         /// The <see cref="EventArgs"/> instance containing the event data.
         /// </param>
-        private void BtnUpdateGeneralUpdates_Click(object sender, EventArgs e)
+        private void SplitBtnGetSWUpdates_Click(object sender, EventArgs e)
         {
             try
             {
@@ -380,7 +380,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Handles the Click event of the SplitButton control.
+        /// Handles the SplitBtnItemSelected event of the splitBtnGetSWUpdates control.
         /// </summary>
         /// <param name="sender">
         /// The source of the event.
@@ -388,7 +388,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="e">
         /// The <see cref="EventArgs"/> instance containing the event data.
         /// </param>
-        private void SplitButton_Click(object sender, EventArgs e)
+        private void SplitBtnGetSWUpdates_ItemSelected(object sender, EventArgs e)
         {
             string toolStripText = sender.ToString();
             switch (toolStripText)

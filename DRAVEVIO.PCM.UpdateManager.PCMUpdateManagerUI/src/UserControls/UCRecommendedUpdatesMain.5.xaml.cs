@@ -21,7 +21,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         /// <summary>
         /// Menu keys of the split button. SplitButton names each menu entry by its key and passes
-        /// that name on as the sender, so the keys are element names; SplitButton_Click switches
+        /// that name on as the sender, so the keys are element names; SplitBtnGetSWUpdates_ItemSelected switches
         /// on the same two names.
         /// </summary>
         private readonly string DownloadAndInstallMenuKey = "DownloadAndInstall";
@@ -57,9 +57,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             TvUpdateManager.DataContext = this;
             // The split button starts without a menu dictionary, and DisplayOutputMessages clears it.
             splitBtnGetSWUpdates.SplitBtnListBox = new Dictionary<string, string>();
-            splitBtnGetSWUpdates.SplitBtnClick += BtnUpdateGeneralUpdates_Click;
-            splitBtnGetSWUpdates.SplitBtnItemSelected += SplitButton_Click;
-            TvUpdateManager.RowCheckChanged += GchipControl_Loaded;
+            splitBtnGetSWUpdates.SplitBtnClick += SplitBtnGetSWUpdates_Click;
+            splitBtnGetSWUpdates.SplitBtnItemSelected += SplitBtnGetSWUpdates_ItemSelected;
+            TvUpdateManager.RowCheckChanged += TvUpdateManager_RowCheckChanged;
             Reinitialize(builderConfigurations);
         }
 
@@ -99,9 +99,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
 
             ClearTree();
-            splitBtnGetSWUpdates.SplitBtnClick -= BtnUpdateGeneralUpdates_Click;
-            splitBtnGetSWUpdates.SplitBtnItemSelected -= SplitButton_Click;
-            TvUpdateManager.RowCheckChanged -= GchipControl_Loaded;
+            splitBtnGetSWUpdates.SplitBtnClick -= SplitBtnGetSWUpdates_Click;
+            splitBtnGetSWUpdates.SplitBtnItemSelected -= SplitBtnGetSWUpdates_ItemSelected;
+            TvUpdateManager.RowCheckChanged -= TvUpdateManager_RowCheckChanged;
             TvUpdateManager.Dispose();
             mDisposed = true;
         }
@@ -189,14 +189,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
 
             UpdateRowItemSize(row);
-            row.PropertyChanged += InstallationUpdate_PropertyChanged;
+            row.PropertyChanged += Row_PropertyChanged;
         }
 
         private void ClearTree()
         {
             foreach (DownloadAndInstallViewModel rootNode in SoftwareUpdates)
             {
-                rootNode.ForEachRow(row => row.PropertyChanged -= InstallationUpdate_PropertyChanged);
+                rootNode.ForEachRow(row => row.PropertyChanged -= Row_PropertyChanged);
             }
 
             SoftwareUpdates.Clear();
