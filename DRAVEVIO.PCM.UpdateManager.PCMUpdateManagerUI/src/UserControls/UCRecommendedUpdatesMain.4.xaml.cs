@@ -144,19 +144,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="rowData">The row data.</param>
         private void UpdateRowItemSize(DownloadAndInstallViewModel rowData)
         {
-            if (TryUpdatePCMProductItemSize(rowData))
+            if (TryMarkPCMProductSelection(rowData))
                 return;
 
-            if (TryUpdateSABProductItemSize(rowData))
+            if (TryMarkSABProductSelection(rowData))
                 return;
 
             if (TryUpdateConnectivityPackItemSize(rowData))
                 return;
 
-            if (TryUpdateGeneralUpdateItemSize(rowData))
+            if (TryMarkGeneralUpdateSelection(rowData))
                 return;
 
-            UpdateUpdateManagerItemSize(rowData);
+            MarkUpdateManagerUpdateSelection(rowData);
         }
 
         private bool IsNotInstalledItemDeselected(ProductLanguageAddOn p)

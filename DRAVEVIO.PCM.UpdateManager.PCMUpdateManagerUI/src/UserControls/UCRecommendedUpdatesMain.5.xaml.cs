@@ -424,7 +424,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Marks the PCM600 update of the row; false when the row holds none. The size of a PCM600
         /// row follows its ticked rows by itself.
         /// </summary>
-        private bool TryUpdatePCMProductItemSize(DownloadAndInstallViewModel rowData)
+        private bool TryMarkPCMProductSelection(DownloadAndInstallViewModel rowData)
         {
             bool isSelected = rowData.IsChecked != false;
             switch (rowData.Tag)
@@ -437,7 +437,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
         }
 
-        private bool TryUpdateSABProductItemSize(DownloadAndInstallViewModel rowData)
+        private bool TryMarkSABProductSelection(DownloadAndInstallViewModel rowData)
         {
             bool isSelected = rowData.IsChecked != false;
             switch (rowData.Tag)
@@ -473,7 +473,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
         }
 
-        private bool TryUpdateGeneralUpdateItemSize(DownloadAndInstallViewModel rowData)
+        private bool TryMarkGeneralUpdateSelection(DownloadAndInstallViewModel rowData)
         {
             if (rowData.Tag is OtherProducts otherProduct)
             {
@@ -484,7 +484,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private void UpdateUpdateManagerItemSize(DownloadAndInstallViewModel rowData)
+        private void MarkUpdateManagerUpdateSelection(DownloadAndInstallViewModel rowData)
         {
             if (rowData.Tag is UMUpdate update)
             {
