@@ -90,7 +90,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// When _pcmProductConfiguration is null, no PCM item can count. Each product is tested for hotfixes, then
         /// language add-ons, then add-ons, and the first match ends the scan.
         /// </summary>
-        private bool IsPCMProductsConfigurationNotNull()
+        private bool IsAnyPCMUpdateSelected()
         {
             if (_pcmProductConfiguration != null)
             {
@@ -105,14 +105,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     }
                     if(pcmProduct.PCMProductLanguageAddOns != null)
                     {
-                        if (GetPCMLanguageAddonConfig(pcmProduct))
+                        if (IsAnyPCMLanguageAddOnSelected(pcmProduct))
                         {
                             return true;
                         }
                     }
                     if(pcmProduct.PCMProductAddOns!= null)
                     {
-                        if (GetPCMProductAddOnConfig(pcmProduct))
+                        if (IsAnyPCMAddOnSelected(pcmProduct))
                         {
                             return true;
                         }
@@ -148,7 +148,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private static bool GetPCMLanguageAddonConfig(PCMProducts pcmProduct)
+        private static bool IsAnyPCMLanguageAddOnSelected(PCMProducts pcmProduct)
         {
             var count = from pcmAddonsProduct in pcmProduct.PCMProductLanguageAddOns where pcmAddonsProduct.IsSelected select pcmAddonsProduct;
             if (count.Count() > 0)
@@ -158,7 +158,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private static bool GetPCMProductAddOnConfig(PCMProducts pcmProduct)
+        private static bool IsAnyPCMAddOnSelected(PCMProducts pcmProduct)
         {
             var count = from pcmProdAddOns in pcmProduct.PCMProductAddOns where pcmProdAddOns.IsSelected select pcmProdAddOns;
             if (count.Count() > 0)
@@ -172,7 +172,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Products are tested for hotfixes, then add-ons, then language add-ons. A product with
         /// all three collections null contributes nothing.
         /// </summary>
-        private bool IsSABProductsConfigurationNotNull()
+        private bool IsAnySABUpdateSelected()
         {
             if (_sabProductConfiguration.Products != null)
             {
@@ -187,14 +187,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     }
                     if(sabProduct.SABProductAddOns != null)
                     {
-                        if (GetSABAddonConfig(sabProduct))
+                        if (IsAnySABAddOnSelected(sabProduct))
                         {
                             return true;
                         }
                     }
                     if(sabProduct.SABProductLanguageAddOns != null)
                     {
-                        if (GetSABLanguageAddonConfig(sabProduct))
+                        if (IsAnySABLanguageAddOnSelected(sabProduct))
                         {
                             return true;
                         }
@@ -227,7 +227,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private static bool GetSABAddonConfig(SABProducts sabProduct)
+        private static bool IsAnySABAddOnSelected(SABProducts sabProduct)
         {
             var count = from sabAddonProduct in sabProduct.SABProductAddOns where sabAddonProduct.IsSelected select sabAddonProduct;
             if (count.Count() > 0)
@@ -237,7 +237,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private static bool GetSABLanguageAddonConfig(SABProducts sabProduct)
+        private static bool IsAnySABLanguageAddOnSelected(SABProducts sabProduct)
         {
             var count = from sabLangAddonProduct in sabProduct.SABProductLanguageAddOns where sabLangAddonProduct.IsSelected select sabLangAddonProduct;
             if (count.Count() > 0)
@@ -247,7 +247,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private bool IsUMProductsConfigurationNotNull()
+        private bool IsAnyUpdateManagerUpdateSelected()
         {
             if (_updateManagerUpdatesConfiguration != null)
             {
@@ -265,7 +265,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return false;
         }
 
-        private bool IsOtherProductsConfigurationNotNull()
+        private bool IsAnyGeneralUpdateSelected()
         {
             if (_generalProductUpdatesConfiguration != null)
             {

@@ -530,12 +530,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private bool GetIsSoftwarePackagesSelected()
         {
-            return IsPCMProductsConfigurationNotNull();
+            return IsAnyPCMUpdateSelected();
         }
 
         private bool GetIsHotFixesSelected()
         {
-            return _sabProductConfiguration != null && IsSABProductsConfigurationNotNull();
+            return _sabProductConfiguration != null && IsAnySABUpdateSelected();
         }
 
         private bool GetIsSelectedLanguages()
@@ -545,7 +545,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private bool GetIsPrerequisitesSelected()
         {
-            return IsOtherProductsConfigurationNotNull() || IsUMProductsConfigurationNotNull();
+            return IsAnyGeneralUpdateSelected() || IsAnyUpdateManagerUpdateSelected();
         }
 
         private bool IsProductUpdateSelected(IEDProducts iedProduct)
