@@ -344,12 +344,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             string textToDisplay;
             string downloadText;
-            bool isOperationSystemSelected;
+            bool isAnyUpdateSelected;
             // The button starts enabled and as a drop-down, and the checks below only narrow it
             // down.
             ButtonEnabled = true;
             this.splitBtnGetSWUpdates.IsDropDownButton = true;
-            isOperationSystemSelected = GetIsOperatingSystemSelected();
+            isAnyUpdateSelected = IsAnyUpdateSelected();
             textToDisplay = string.Format(Dyn_UpdateManagerUI.DownloadAndInstallCountText, countOfItems);
             downloadText = string.Format(Dyn_UpdateManagerUI.DownloadCountText, countOfItems);
 
@@ -380,7 +380,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     this.splitBtnGetSWUpdates.IsDropDownButton = false; // disable Install option
                     textToDisplay = string.Format(Dyn_UpdateManagerUI.InstallCountText, countOfItems);
                 }
-                else if (!isOperationSystemSelected)
+                else if (!isAnyUpdateSelected)
                 {
                     this.splitBtnGetSWUpdates.IsDropDownButton = false; // disable Install option
                     textToDisplay = string.Format(Dyn_UpdateManagerUI.InstallCountText, countOfItems);
@@ -421,7 +421,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         #endregion
 
         #region helper method for Offline deployement prereq
-        private bool GetIsOperatingSystemSelected()
+        private bool IsAnyUpdateSelected()
         {
             // Checks run in this order and stop at the first hit. The dependency-matrix scan runs
             // only when _pcmConnPackDependencyMatrixConfiguration and its product list exist.
