@@ -155,9 +155,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
         }
 
-        private bool IsHardwareContentSelected(IEDProducts iedProductItem)
+        private bool IsAnyConnPackDownloadedNotInstalled(IEDProducts iedProductItem)
         {
-            var isHardwareDownloaded = false;
+            var isConnPackDownloaded = false;
             if (iedProductItem.IEDConnPack != null)
             {
                 var IEDConnPacks = iedProductItem.IEDConnPack;
@@ -168,16 +168,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     {
                         continue;
                     }
-                    if (isHardwareDownloaded == false)
+                    if (isConnPackDownloaded == false)
                     {
                         // Keeps the first true result: once a supported connectivity package is
                         // found downloaded but not installed, later packages cannot reset it to
                         // false.
-                        isHardwareDownloaded = item.IsDownloaded && item.IsInstalled == false;
+                        isConnPackDownloaded = item.IsDownloaded && item.IsInstalled == false;
                     }
                 }
             }
-            return isHardwareDownloaded;
+            return isConnPackDownloaded;
         }
 
         private bool IsSelectedProductContentDownloaded(IEDProducts iedProductItem, IEDHardware iedHWItem = null)

@@ -633,7 +633,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private void SetCSAProductDownloadStatus(IEDProducts iedProduct, ref bool isDownloaded)
         {
-            isDownloaded = IsHardwareContentSelected(iedProduct);
+            isDownloaded = IsAnyConnPackDownloadedNotInstalled(iedProduct);
         }
 
         /// <summary>
