@@ -23,13 +23,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         #region fields
 
         private NewsFeedCollection NewsUpdateCollection;
-        private UCMediaPlayer myCustomControl;
+        private UCMediaPlayer mediaPlayer;
         /// <summary>
         /// Number of items each paging step adds.
         /// </summary>
         private const int NewsItemsPageSize = 10;
         private const string NewsUpdateImagesLocation = "NewsUpdates\\Images";
-        private IUpdateManagerConfiguration newsUpdateManager;
+        private IUpdateManagerConfiguration updateManagerConfiguration;
         private string offlineFilesImagePath;
 
         #endregion
@@ -42,10 +42,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         #region constructor
 
-        public UCNewsFeedsControl(NewsUpdateConfiguration newsUpdateConfig, IUpdateManagerConfiguration updateMgr)
+        public UCNewsFeedsControl(NewsUpdateConfiguration newsUpdateConfig, IUpdateManagerConfiguration updateManagerConfiguration)
         {
             // Must be assigned before LoadOfflineSparedFilesLocation, which reads it.
-            newsUpdateManager = updateMgr;
+            this.updateManagerConfiguration = updateManagerConfiguration;
             NewsUpdateCollection = new NewsFeedCollection(newsUpdateConfig);
             InitializeComponent();
             offlineFilesImagePath = LoadOfflineSparedFilesLocation();
@@ -179,22 +179,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// </summary>
         private void SetNewsData(bool loadAll)
         {
-            int startIndex = 0;
+            int endIndex = 0;
             int itemscount = itemControl.Items.Count;
             if (loadAll)
             {
-                startIndex = NewsUpdateCollection.TotalItems;
+                endIndex = NewsUpdateCollection.TotalItems;
             }
             else
             {
-                startIndex = itemscount + NewsItemsPageSize;
+                endIndex = itemscount + NewsItemsPageSize;
             }
 
-            for (int i = itemscount; i < startIndex; i++)
+            for (int i = itemscount; i < endIndex; i++)
             {
                 // A negative result means no further item could be added, so both buttons are
                 // disabled and the rest of the range is skipped.
-                if (NewsUpdateCollection.AddNewsItemtolist(i, offlineFilesImagePath, newsUpdateManager.LastReadNews) < 0)
+                if (NewsUpdateCollection.AddNewsItemtolist(i, offlineFilesImagePath, updateManagerConfiguration.LastReadNews) < 0)
                 {
                     btnShowAll.IsEnabled = false;
                     btnShowmore.IsEnabled = false;
@@ -217,15 +217,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // The field is overwritten on every item load and holds the player of the last loaded
             // item.
             FrameworkElement child = FindChild(sender as ContentPresenter, "mediaPlayer");
-            myCustomControl = child as UCMediaPlayer;
-            if (myCustomControl != null)
+            mediaPlayer = child as UCMediaPlayer;
+            if (mediaPlayer != null)
             {
                 // The source is set only for a visible player whose Tag is a string.
-                if (myCustomControl.IsVisible)
+                if (mediaPlayer.IsVisible)
                 {
-                    if (myCustomControl.Tag is string mediaPlayerUrl)
+                    if (mediaPlayer.Tag is string mediaPlayerUrl)
                     {
-                        myCustomControl.MediaPlayerSource = mediaPlayerUrl;
+                        mediaPlayer.MediaPlayerSource = mediaPlayerUrl;
                     }
                 }
             }
@@ -322,7 +322,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     {
                         // Offline installation mode reads images from the server path and never
                         // downloads.
-                        if (!newsUpdateManager.IsOfflineInstalltionMode)
+                        if (!updateManagerConfiguration.IsOfflineInstalltionMode)
                         {
                             if (Medialem.MediaType == NewsMediaType.PHOTO)
                             {
@@ -340,14 +340,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Downloads News update images.
         /// Reference link https://docs.microsoft.com/en-us/dotnet/api/system.net.webclient.downloadfileasync?view=netframework-4.8
         /// </summary>
-        /// <param name="medialink"></param>
-        private void DownloadNewsUpdateImage(MediaItem medialink)
+        /// <param name="mediaItem"></param>
+        private void DownloadNewsUpdateImage(MediaItem mediaItem)
         {
-            Uri source = new Uri(medialink.MediaLink);
+            Uri source = new Uri(mediaItem.MediaLink);
 
             // The file NewsFeedCollection shows when there is no connection, e.g.
             // "<base>\Cache\Image_7.jpg" for news 7.
-            string destination = $"{offlineFilesImagePath}\\{PCMUpdateManagerBL.Constants.NewsImagesFolder}\\{medialink.MediaType}{PCMUpdateManagerBL.Constants.NewsImageFilePath}{medialink.NewsCounter}.jpg";
+            string destination = $"{offlineFilesImagePath}\\{PCMUpdateManagerBL.Constants.NewsImagesFolder}\\{mediaItem.MediaType}{PCMUpdateManagerBL.Constants.NewsImageFilePath}{mediaItem.NewsCounter}.jpg";
             if (Helper.GetInternetConnectionStatus() == NewtworkStatus.Available)
             {
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(destination));
@@ -364,14 +364,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <returns></returns>
         private string LoadOfflineSparedFilesLocation()
         {
-            if (newsUpdateManager.IsOfflineInstalltionMode)
+            if (updateManagerConfiguration.IsOfflineInstalltionMode)
             {
                 // The offline server folder is used as is and is never created here.
-                offlineFilesImagePath = System.IO.Path.Combine(newsUpdateManager.OfflineServerPath, NewsUpdateImagesLocation);
+                offlineFilesImagePath = System.IO.Path.Combine(updateManagerConfiguration.OfflineServerPath, NewsUpdateImagesLocation);
             }
             else
             {
-                offlineFilesImagePath = System.IO.Path.Combine(newsUpdateManager.SparedFilesLocation, NewsUpdateImagesLocation);
+                offlineFilesImagePath = System.IO.Path.Combine(updateManagerConfiguration.SparedFilesLocation, NewsUpdateImagesLocation);
                 // Create News Update Images directory if doesn't exist
                 if (!Directory.Exists(offlineFilesImagePath))
                 {
