@@ -181,11 +181,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls
                 if (isStyled) ProgressBarRenderer.DrawHorizontalBar(e, normalizedBounds);
                 else { e.FillRectangle(SystemBrushes.Window, normalizedBounds); e.DrawRectangle(SystemPens.ControlDark, normalizedBounds.X, normalizedBounds.Y, normalizedBounds.Width - 1, normalizedBounds.Height - 1); }
 
-                // Calculate the progress percentage and paint it appropriately
-                float progressPercent = this.ProgressValue / 100.0f * normalizedBounds.Width;
+                // Calculate the filled width in pixels and paint it appropriately
+                float filledWidth = this.ProgressValue / 100.0f * normalizedBounds.Width;
 
                 // Paint the progress chunks
-                Rectangle chunks = new Rectangle(normalizedBounds.Left + 2, normalizedBounds.Top + 2, (int)progressPercent - 4, normalizedBounds.Height - 4);
+                Rectangle chunks = new Rectangle(normalizedBounds.Left + 2, normalizedBounds.Top + 2, (int)filledWidth - 4, normalizedBounds.Height - 4);
                 if (isStyled) ProgressBarRenderer.DrawHorizontalChunks(e, chunks);
                 else if (chunks.Width > 0) e.FillRectangle(Brushes.LimeGreen, chunks);
 

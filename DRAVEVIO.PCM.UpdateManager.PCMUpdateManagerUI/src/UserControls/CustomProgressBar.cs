@@ -6,7 +6,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
     public class CustomProgressBar : ProgressBar
     {
-        Font f;
+        Font defaultFont;
         bool showPercentage;
         string startText;
         string endText;
@@ -42,31 +42,31 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
         }
 
-        Font fnt;
+        Font textFont;
         public Font TextFont
         {
-            get { return fnt; }
-            set { fnt = value; }
+            get { return textFont; }
+            set { textFont = value; }
         }
         public CustomProgressBar()
         {
             //To Set progree bar Style as UserPaint, so that we can make our required changes as we want..
             this.SetStyle(ControlStyles.UserPaint, true);
-            f = DefaultFont;
+            defaultFont = DefaultFont;
         }
         protected override void OnPaint(PaintEventArgs e)
         {
             Rectangle rec = e.ClipRectangle;
-            float fraction = 0.0f;
+            float filledWidth = 0.0f;
             // Fill width in pixels, e.g. Value 40, Maximum 100, width 200 gives 80.
-            fraction = (((float)Value) / ((float)Maximum)) * rec.Width;
+            filledWidth = (((float)Value) / ((float)Maximum)) * rec.Width;
 
             //////If The Progress Bar Has Another Color Then It Is Looking Odd.. Below I Have Override Progress Bar Default Behavior.
             e.Graphics.FillRectangle(Brushes.White, rec);//To Clear Default ProgressBar
             ProgressBarRenderer.DrawHorizontalBar(e.Graphics, rec);//To Put A Base White Colour ProgressBar
             // The chunks are inset 3 pixels from the top and left and are 6 pixels shorter than
             // the bar, so the bar frame stays visible.
-            ProgressBarRenderer.DrawHorizontalChunks(e.Graphics, new Rectangle(3, 3, (int)fraction, rec.Height - 6));
+            ProgressBarRenderer.DrawHorizontalChunks(e.Graphics, new Rectangle(3, 3, (int)filledWidth, rec.Height - 6));
 
             Point location;
 
