@@ -140,7 +140,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
                     // These subscriptions are removed in Dispose(bool). Keep both sides in step
                     // when adding or removing a handler.
-                    onlineConnectivityPackageManager.NoInstallersToInstall += new Action<string, bool>(mupackageCtrl_NoInstallData);
+                    onlineConnectivityPackageManager.NoInstallersToInstall += new Action<string, bool>(OnNoInstallersToInstall);
                     this.onlineConnectivityPackageManager.OnlineConnectivityPackageManagerDownloadInstallCompletedEvent
                         += new OnlineConnectivityPackageManager.OnlineConnectivityPackageManagerDownloadInstallCompeltedEventHandler(ClientMachineDownloadInstallCompleted);
                     this.onlineConnectivityPackageManager.OnlineConnectivityPackageManagerJobProgressEvent += new OnlineConnectivityPackageManager.OnlineConnectivityPackageManagerJobProgressEventHandler(ConnectivityManagerJobProgressHandler);
@@ -231,7 +231,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// Activation runs only when a tool version is known and at least one item name is given.
         /// Otherwise the method returns silently.
         /// </summary>
-        private void ActivateLatestConnpacks(List<string> installItems)
+        private void ActivateLatestConnpacks(List<string> connpacksToActivate)
         {
             try
             {
@@ -241,7 +241,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
                 if (!String.IsNullOrEmpty(mPCMVersion))
                 {
-                    if (installItems != null && installItems.Count > 0)
+                    if (connpacksToActivate != null && connpacksToActivate.Count > 0)
                     {
                         ConfigurationManager config = new ConfigurationManager();
                         // SetLatestConnPacks is called before ActivateLatestConnPacks for the same
@@ -249,7 +249,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                         // in.
                         config.SetLatestConnPacks(mPCMVersion);
 
-                        config.ActivateLatestConnPacks(mPCMVersion, installItems, lstConnPackIndicators);
+                        config.ActivateLatestConnPacks(mPCMVersion, connpacksToActivate, lstConnPackIndicators);
                         if (mInputFilePath != null)
                         {
                             // Name matching here ignores case. Names with no matching activation
@@ -334,7 +334,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     mProgressForm.EnqueueDownloadCancelCommandEvent += new DownloadAndInstallProgressWindow.EnqueueDownloadCancelCommandsEventHandler(EnqueueDownloadCancelCommandsHandler);
                     mProgressForm.ProgressClosing += new Action<bool, bool>(mProgressForm_FormClosing);
 
-                    // These captions may already have been replaced by mupackageCtrl_NoInstallData
+                    // These captions may already have been replaced by OnNoInstallersToInstall
                     // if it ran before the form was created.
                     mProgressForm.Text = strUpdateManagerCaptionForSuccess;
 
@@ -400,15 +400,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 // Activation happens only after every manager is disposed and the mutex is
                 // released. It covers the packages listed for activation, not the ones just
                 // installed.
-                List<string> lstItemsAlreadyinstalled = mstringConnpacksTobeActivated?.ToList();
+                List<string> connpacksToActivate = mstringConnpacksTobeActivated?.ToList();
                 if (mInputFilePath != null)
                 {
                     // In request-file mode the activation names are taken from the file items,
                     // whose IsActivated flags ActivateLatestConnpacks then updates.
-                    lstItemsAlreadyinstalled = lstItemsToBeActivated.Select(i => i.Name).ToList();
+                    connpacksToActivate = lstItemsToBeActivated.Select(i => i.Name).ToList();
                 }
-                this.objExceptionHandler.LogMessage(null, "Selected connpacks for activation are : ", string.Join(", ", lstItemsAlreadyinstalled), ErrorSeverity.Info);
-                ActivateLatestConnpacks(lstItemsAlreadyinstalled);
+                this.objExceptionHandler.LogMessage(null, "Selected connpacks for activation are : ", string.Join(", ", connpacksToActivate), ErrorSeverity.Info);
+                ActivateLatestConnpacks(connpacksToActivate);
                 return;
             }
             catch (Exception ex)
@@ -751,7 +751,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 {
                     // Removing a newly created delegate works because delegates compare equal by
                     // target and method.
-                    this.onlineConnectivityPackageManager.NoInstallersToInstall -= new Action<string, bool>(mupackageCtrl_NoInstallData);
+                    this.onlineConnectivityPackageManager.NoInstallersToInstall -= new Action<string, bool>(OnNoInstallersToInstall);
                     this.onlineConnectivityPackageManager.OnlineConnectivityPackageManagerDownloadInstallCompletedEvent
                     -= new OnlineConnectivityPackageManager.OnlineConnectivityPackageManagerDownloadInstallCompeltedEventHandler(ClientMachineDownloadInstallCompleted);
                     this.onlineConnectivityPackageManager.OnlineConnectivityPackageManagerJobProgressEvent
@@ -780,23 +780,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
-        /// Event handler to handle the NoInstallData event, if there is no data to install.
+        /// Event handler to handle the NoInstallersToInstall event, if there is no data to install.
         /// </summary>
-        /// <param name="command">multifile install command</param>
-        /// <param name="hasUpdates">the manager's flag: set for an empty uninstall, clear for an empty install</param>
-        private void mupackageCtrl_NoInstallData(string command, bool hasUpdates)
+        /// <param name="message">the message the manager sends</param>
+        /// <param name="isUninstall">the manager's flag: set for an empty uninstall, clear for an empty install</param>
+        private void OnNoInstallersToInstall(string message, bool isUninstall)
         {
             this.objExceptionHandler.LogMessage(null, "", "No connpacks to install", ErrorSeverity.Info);
             // This handler switches the window into its non-failed finishing state and sets the
-            // command text as the final caption, with Close enabled so the message can be
+            // message as the final caption, with Close enabled so the message can be
             // dismissed. If the form does not exist yet, CreateProgressForm applies these values
             // later.
             this.strUpdateManagerCaptionForSuccess = Dyn_UpdateManagerUI.completedWithErrors;
-            this.strUpdateManagerCaptionForFailed = command;
+            this.strUpdateManagerCaptionForFailed = message;
             this.mIsFailed = false;
             if (this.mProgressForm != null)
             {
-                this.mProgressForm.SetFormControls(command, true, this.mIsFailed);
+                this.mProgressForm.SetFormControls(message, true, this.mIsFailed);
             }
             // This exit code is set before any close; mProgressForm_FormClosing overwrites it
             // later from whether every command completed.
