@@ -109,7 +109,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 this.DeserialiseMode1PCMData(args);
                 // Needs mParameterList and mPcmVersion, so it must run after
                 // DeserialiseMode1PCMData.
-                this.mupdatemode1items();
+                this.BuildConnpackListsFromArguments();
                 string detailedMessage = String.Format("Number of Arguments sent from PCM600: {0}; Number of Connpacks to be Activated sent from PCM600: {1}; Number of Connpacks to be Installed sent from PCM600: {2}", this.mParameterList.Count, this.mConnpacksToBeActivated.Count, this.mConnpacksToBeInstalled.Count);
                 this.mExceptionHandler.LogMessage(null, null, detailedMessage, ErrorSeverity.Info);
             }
@@ -196,15 +196,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                             // products.
                             for (int i = 0; i < variants.Length; i++)
                             {
-                                IEDVariants variantlistResult = variants[i];
-                                string variantName = string.IsNullOrEmpty(variantlistResult.VariantTypeRegistryKey) ? variantlistResult.VariantType : variantlistResult.VariantTypeRegistryKey;
+                                IEDVariants variant = variants[i];
+                                string variantName = string.IsNullOrEmpty(variant.VariantTypeRegistryKey) ? variant.VariantType : variant.VariantTypeRegistryKey;
                                 // Variant names are matched with a different pattern,
                                 // Constants.TextLargerThanOneNumbersUnderscore, than the connpack
                                 // names.
                                 foreach (var item in this.mUpdateManagerItems.UMItems.Where(a => Regex.Replace(a.Name, Constants.TextLargerThanOneNumbersUnderscore, string.Empty).ToLower() == Regex.Replace(variantName, Constants.TextLargerThanOneNumbersUnderscore, string.Empty).ToLower()).ToList())
                                 {
                                     // Pick lcd hardware based on version
-                                    foreach (var lcdHardwareVersion in variantlistResult.HardwareVersion)
+                                    foreach (var lcdHardwareVersion in variant.HardwareVersion)
                                     {
                                         // Each hardware version that equals the item version adds
                                         // its variant versions again as sub-items of the same
@@ -218,7 +218,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                             // Starts as true, so a hardware version with no
                                             // variant versions counts as fully installed and the
                                             // item leaves the install list.
-                                            bool isLatestMsiInstalled = true;
+                                            bool areAllModuleMsisInstalled = true;
                                             IEDVariantsVersion[] variantVersions = lcdHardwareVersion.VariantVersions;
                                             for (int j = 0; j < variantVersions.Length; j++)
                                             {
@@ -240,7 +240,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                                 // are installed.
                                                 if (!Helpers.CheckMsiInstalled(variantVersionInfomration.IEDModule.MsiPackageID))
                                                 {
-                                                    isLatestMsiInstalled = false;
+                                                    areAllModuleMsisInstalled = false;
                                                     variantVersion.IsInstalled = false;
                                                 }
                                                 else
@@ -254,7 +254,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                             }
                                             // The parent is marked installed only when every
                                             // module MSI under this hardware version was found.
-                                            if (isLatestMsiInstalled)
+                                            if (areAllModuleMsisInstalled)
                                             {
                                                 item.IsInstalled = item.IsDownloaded = true;
                                                 this.mListOfItemsToBeInstalled.Remove(item);
@@ -296,7 +296,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <summary>
         /// Determines which of the given connpacks have to be installed before the activation
         /// </summary>
-        private void mupdatemode1items()
+        private void BuildConnpackListsFromArguments()
         {
             Version latestInstalledVersion;
             Version versionToBeActivated;
@@ -307,8 +307,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             try
             {
                 // Registry state is read once and used for every name in the loop.
-                IList<InstalledConnpackInformation> installedConnpacks = this.m_InstalledConnpacksInformation();
-                IList<PCM600ConnpackMappingInformation> mappingInformation = this.m_PCM600ConnpackMappingInformation();
+                IList<InstalledConnpackInformation> installedConnpacks = this.ReadInstalledConnpacks();
+                IList<PCM600ConnpackMappingInformation> mappingInformation = this.GetPCM600ConnpackMappings();
 
                 foreach (var connpackName in this.mParameterList)
                 {
@@ -330,7 +330,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 // Keeps only mapping rows whose PCM600 version equals the version
                                 // passed in. The first such row decides the target connpack
                                 // version.
-                                IEnumerable<string> cPVersions = filterConnpackInformation.FirstOrDefault().PCM600CPMappingList.Where(this.m_GetPCM600Version).Select(a => a.ConnpackVersion);
+                                IEnumerable<string> cPVersions = filterConnpackInformation.FirstOrDefault().PCM600CPMappingList.Where(this.IsMappingForPcmVersion).Select(a => a.ConnpackVersion);
                                 if (cPVersions.Count() > 0)
                                 {
                                     string item = cPVersions.FirstOrDefault().ToString();
@@ -385,7 +385,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             {
                 // The version must be read before the list is built, because its token is removed
                 // from the list below.
-                this.mPcmVersion = m_DfindPcmVersion(parameters);
+                this.mPcmVersion = FindPcmVersion(parameters);
                 this.mParameterList = parameters.ToList();
                 // List.Remove drops only the first occurrence of each marker. Constants.FromPcm600
                 // is the first of them.
@@ -405,7 +405,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <summary>
         /// Deserializes the data provided via parameter as an array <see cref="PCMMatrixConfigResult"/> items
         /// </summary>
-        private IList<PCM600ConnpackMappingInformation> m_PCM600ConnpackMappingInformation()
+        private IList<PCM600ConnpackMappingInformation> GetPCM600ConnpackMappings()
         {
             List<PCM600ConnpackMappingInformation> cPVersionInfo = new List<PCM600ConnpackMappingInformation>();
             if (this.mpcmCPDMConfig is not null)
@@ -453,7 +453,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <summary>
         /// Deserializes the data provided via parameter as an array <see cref="InstalledConnpackInformation"/> items
         /// </summary>
-        private IList<InstalledConnpackInformation> m_InstalledConnpacksInformation()
+        private IList<InstalledConnpackInformation> ReadInstalledConnpacks()
         {
             List<InstalledConnpackInformation> results = new List<InstalledConnpackInformation>();
             try
@@ -494,7 +494,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                             }
 
                             // A connpack key with no subkeys still gets an entry, with an empty
-                            // version list. mupdatemode1items treats that as not installed.
+                            // version list. BuildConnpackListsFromArguments treats that as not installed.
                             if (connpackRegKey.GetSubKeyNames().Length != 0)
                             {
                                 string[] subKeyNames = connpackRegKey.GetSubKeyNames();
@@ -529,24 +529,24 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// <summary>
         /// Find out if the PCM version is the second param
         /// </summary>
-        private string m_DfindPcmVersion(string[] parameters)
+        private string FindPcmVersion(string[] parameters)
         {
             try
             {
                 List<string> params_ = parameters.ToList();
 
-                // IndexOf returns -1 when the marker is absent, and the posOfHelper >= 0 check
+                // IndexOf returns -1 when the marker is absent, and the fromPcm600Index >= 0 check
                 // then makes this return empty.
-                int posOfHelper = params_.IndexOf(Constants.FromPcm600);
-                if (params_.Count > posOfHelper + 1 && posOfHelper >= 0)
+                int fromPcm600Index = params_.IndexOf(Constants.FromPcm600);
+                if (params_.Count > fromPcm600Index + 1 && fromPcm600Index >= 0)
                 {
-                    if (params_[posOfHelper + 1] is not null)
+                    if (params_[fromPcm600Index + 1] is not null)
                     {
                         // Only the token right after Constants.FromPcm600 is taken, and only if it
                         // contains Constants.PCMVersion.
-                        if (params_[posOfHelper + 1].Contains(Constants.PCMVersion))
+                        if (params_[fromPcm600Index + 1].Contains(Constants.PCMVersion))
                         {
-                            return params_[posOfHelper + 1];
+                            return params_[fromPcm600Index + 1];
                         }
                     }
                 }
@@ -559,14 +559,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         }
 
         /// <summary>
-        /// GetPCM600Version
+        /// Whether the mapping is for the PCM600 version given in the arguments
         /// </summary>
-        /// <param name="a"></param>
+        /// <param name="mapping"></param>
         /// <returns></returns>
-        private bool m_GetPCM600Version(PCM600Mapping a)
+        private bool IsMappingForPcmVersion(PCM600Mapping mapping)
         {
             // Exact, case-sensitive text equality with the version token taken from the arguments.
-            return a.PCM600Version == this.mPcmVersion;
+            return mapping.PCM600Version == this.mPcmVersion;
         }
 
         #endregion
