@@ -103,8 +103,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                         if (serializableInfo.ConnpackList != null)
                         {
                             //Dispaly the info from the xml file in the table
-                            foreach (ConnpackDetails uninstallItemRecords in serializableInfo.ConnpackList)
-                                this.DisplayInGrid(uninstallItemRecords);
+                            foreach (ConnpackDetails connpackDetails in serializableInfo.ConnpackList)
+                                this.DisplayInGrid(connpackDetails);
                         }
                     }
                 }
