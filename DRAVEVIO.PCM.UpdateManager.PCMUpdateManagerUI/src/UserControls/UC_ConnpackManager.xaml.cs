@@ -268,11 +268,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 {
                     if (otherSupportedVersion != null)
                     {
-                        ManageConnPackViewModel sabVersionNode = new ManageConnPackViewModel();
-                        sabVersionNode.Text = string.Format(Dyn_UpdateManagerUI.LblOtherVersion, otherSupportedVersion.ProductData.DisplayName, otherSupportedVersion.ProductData.Version.ToString());
-                        sabVersionNode.Tag = otherSupportedVersion;
+                        ManageConnPackViewModel otherVersionNode = new ManageConnPackViewModel();
+                        otherVersionNode.Text = string.Format(Dyn_UpdateManagerUI.LblOtherVersion, otherSupportedVersion.ProductData.DisplayName, otherSupportedVersion.ProductData.Version.ToString());
+                        otherVersionNode.Tag = otherSupportedVersion;
 
-                        ListOfIEDTypes.Add(sabVersionNode);
+                        ListOfIEDTypes.Add(otherVersionNode);
 
                         //Add child IED Series names to this Other version Node.
                         if (otherSupportedVersion.IEDProduct != null)
@@ -282,17 +282,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                 // False means rows under other products get no registry lookup for
                                 // bitness and signing, neither at load nor when the selection
                                 // changes.
-                                PopulateRowWithManageConnPackViewModel(sabVersionNode, iedSeriesVersion, false);
+                                PopulateRowWithManageConnPackViewModel(otherVersionNode, iedSeriesVersion, false);
                             }
 
-                            sabVersionNode.IsExpanded = otherSupportedVersion.isExpanded;
+                            otherVersionNode.IsExpanded = otherSupportedVersion.isExpanded;
                         }
                     }
                 }
             }
         }
 
-        private void PopulateRowWithManageConnPackViewModel(ManageConnPackViewModel parentNode, CompatibleIEDProductInstalled iedVersion, bool addIEDSeriesNameToUI)
+        private void PopulateRowWithManageConnPackViewModel(ManageConnPackViewModel parentNode, CompatibleIEDProductInstalled iedVersion, bool lookUpRegistryDetails)
         {
             if (iedVersion != null)
             {
@@ -302,7 +302,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
                 if (iedVersion.IsGrouped)
                 {
-                    PopulateTreeViewWhenSameIEDTypeFound(iedVersion, iedSeriesVersionNode, addIEDSeriesNameToUI);
+                    PopulateTreeViewWhenSameIEDTypeFound(iedVersion, iedSeriesVersionNode, lookUpRegistryDetails);
                     // A grouped series is attached only when at least one variant has an installed
                     // version, so a series with nothing installed never appears.
                     if (iedSeriesVersionNode.Children.Count > 0)
@@ -320,16 +320,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                         PopulateActiveConnPacks(iedVersion, iedSeriesVersionNode);
                         UpdateSelectedConnpack(iedVersion.ActiveVersion, iedSeriesVersionNode);
                         // Only rows under PCM and SAB versions look up bitness and signing here.
-                        if (addIEDSeriesNameToUI)
+                        if (lookUpRegistryDetails)
                         {
-                            SaveConnPackEdits(iedVersion.IEDSeriesNameInRegistry, iedVersion.ActiveVersion, iedSeriesVersionNode);
+                            LoadCompatibilityAndSigning(iedVersion.IEDSeriesNameInRegistry, iedVersion.ActiveVersion, iedSeriesVersionNode);
                         }
                     }
                 }
             }
         }
 
-        private void PopulateTreeViewWhenSameIEDTypeFound(CompatibleIEDProductInstalled CompatibleIEDProductInstalled, ManageConnPackViewModel iedSeriesVersionNode, bool addIEDSeriesNameToUI)
+        private void PopulateTreeViewWhenSameIEDTypeFound(CompatibleIEDProductInstalled CompatibleIEDProductInstalled, ManageConnPackViewModel iedSeriesVersionNode, bool lookUpRegistryDetails)
         {
              ManageConnPackViewModel iedVariantNode;
             if (CompatibleIEDProductInstalled != null && CompatibleIEDProductInstalled.IEDProductGroup != null)
@@ -369,12 +369,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
                         UpdateSelectedConnpack(iedVersion.ActiveVersion, iedVariantNode);
 
-                        if (addIEDSeriesNameToUI)
+                        if (lookUpRegistryDetails)
                         {
                             // Registry lookups and saved edits use the subkey name, not the shown
                             // text.
-                            string registryKeyForTVComboBox = GetDisplayNameForRegistryVersion(iedVersion.IEDVarientName, iedVersion.ActiveVersion);
-                            SaveConnPackEdits(iedVersion.IEDVarientName, registryKeyForTVComboBox, iedVariantNode);
+                            string registryKeyForTVComboBox = GetRegistrySubKeyNameForVersion(iedVersion.IEDVarientName, iedVersion.ActiveVersion);
+                            LoadCompatibilityAndSigning(iedVersion.IEDVarientName, registryKeyForTVComboBox, iedVariantNode);
                         }
                     }
                 }
@@ -446,7 +446,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             return ret;
         }
 
-        private void SaveConnPackEdits(string name, string version, ManageConnPackViewModel node)
+        private void LoadCompatibilityAndSigning(string name, string version, ManageConnPackViewModel node)
         {
             try
             {
@@ -590,7 +590,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// when a subkey with exactly that name exists, when nothing matches, and after a logged
         /// error.
         /// </summary>
-        private string GetDisplayNameForRegistryVersion(string iedName, string ActiveVersion)
+        private string GetRegistrySubKeyNameForVersion(string iedName, string ActiveVersion)
         {
             try
             {
@@ -642,32 +642,32 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <summary>
         /// Method is to save the edits to data members
         /// </summary>
+        /// <param name="productVersionName"></param>
         /// <param name="iedName"></param>
-        /// <param name="version"></param>
-        /// <param name="activeVersion"></param>
-        private void SaveConnpackEditsToDataMemroyMembers(string iedName, string version, ConnectivityPackageDetails activeVersion)
+        /// <param name="versionChange"></param>
+        private void SaveConnpackEditsToDataMemroyMembers(string productVersionName, string iedName, ConnectivityPackageDetails versionChange)
         {
             // An entry stays even when the selection returns to the loaded version, so
             // IsCPManagerPageModified stays true until the next load.
-            if (_cpManagerEdits.ContainsKey(iedName))
+            if (_cpManagerEdits.ContainsKey(productVersionName))
             {
-                if (_cpManagerEdits[iedName].ContainsKey(version) == true)
+                if (_cpManagerEdits[productVersionName].ContainsKey(iedName) == true)
                 {
                     // Replaces an earlier change for the same IED. The old version comes from the
                     // model's ActiveVersion, which no edit on this page changes. For example, on a
                     // row loaded with A, choosing B and then C stores A to C, not B to C.
-                    _cpManagerEdits[iedName][version] = activeVersion;
+                    _cpManagerEdits[productVersionName][iedName] = versionChange;
                 }
                 else
                 {
-                    _cpManagerEdits[iedName].Add(version, activeVersion);
+                    _cpManagerEdits[productVersionName].Add(iedName, versionChange);
                 }
             }
             else
             {
                 Dictionary<string, ConnectivityPackageDetails> activeAndAvailableVersions = new Dictionary<string, ConnectivityPackageDetails>();
-                activeAndAvailableVersions.Add(version, activeVersion);
-                _cpManagerEdits.Add(iedName, activeAndAvailableVersions);
+                activeAndAvailableVersions.Add(iedName, versionChange);
+                _cpManagerEdits.Add(productVersionName, activeAndAvailableVersions);
             }
         }
 
@@ -681,7 +681,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // Converted to the registry subkey name before it is looked up and stored. Tag is a
             // CompatibleIEDProductInstalled here because the combobox handler dispatches on that
             // type.
-            selectedIEDVersion = GetDisplayNameForRegistryVersion(compatibleIED.IEDSeriesNameInRegistry, selectedIEDVersion);
+            selectedIEDVersion = GetRegistrySubKeyNameForVersion(compatibleIED.IEDSeriesNameInRegistry, selectedIEDVersion);
 
             // The parent is the product version node, and its Tag type tells which product the
             // edit belongs to. The else chain sets only one name, so exactly one edit entry is
@@ -711,12 +711,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
             if (!string.IsNullOrEmpty(PCMName))
             {
-                SaveConnPackEdits(compatibleIED.IEDSeriesNameInRegistry, selectedIEDVersion, node);
+                LoadCompatibilityAndSigning(compatibleIED.IEDSeriesNameInRegistry, selectedIEDVersion, node);
                 SaveConnpackEditsToDataMemroyMembers(PCMName, compatibleIED.IEDSeriesNameInRegistry, activeAndAvailableVersions);
             }
             if (!string.IsNullOrEmpty(SABName))
             {
-                SaveConnPackEdits(compatibleIED.IEDSeriesNameInRegistry, selectedIEDVersion, node);
+                LoadCompatibilityAndSigning(compatibleIED.IEDSeriesNameInRegistry, selectedIEDVersion, node);
                 SaveConnpackEditsToDataMemroyMembers(SABName, compatibleIED.IEDSeriesNameInRegistry, activeAndAvailableVersions);
             }
             if (!string.IsNullOrEmpty(otherProductName))
@@ -741,12 +741,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     if (pcmVersion != null)
                     {
                         PCMName = pcmVersion.PCMVersionNameInRegistry;
-                        SaveConnPackEdits(iedVariantName, selectedVersion, node);
+                        LoadCompatibilityAndSigning(iedVariantName, selectedVersion, node);
                     }
                     else if (sabVersion != null)
                     {
                         SABName = sabVersion.SABVersionNameInRegistry;
-                        SaveConnPackEdits(iedVariantName, selectedVersion, node);
+                        LoadCompatibilityAndSigning(iedVariantName, selectedVersion, node);
                     }
                     else if (otherProductVersion != null)
                     {
@@ -758,20 +758,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
         private void SaveActiveAndAvailableConnPackData(ManageConnPackViewModel node)
         {
-            string selectedComboType = node.SelectedConnpack;
+            string selectedVersion = node.SelectedConnpack;
             IEDProductGroupInstalled iedProductGroup = node.Tag as IEDProductGroupInstalled;
 
             //Get the combobox selected connpack
-            selectedComboType = GetDisplayNameForRegistryVersion(iedProductGroup.IEDVarientName, selectedComboType);
+            selectedVersion = GetRegistrySubKeyNameForVersion(iedProductGroup.IEDVarientName, selectedVersion);
 
             string PCMName = string.Empty;
             string SABName = string.Empty;
             string otherProductName = string.Empty;
 
-            SaveConnpackEditsToDataMemoryMembersIfModified(node, iedProductGroup.IEDVarientName, selectedComboType, ref PCMName, ref SABName, ref otherProductName);
+            SaveConnpackEditsToDataMemoryMembersIfModified(node, iedProductGroup.IEDVarientName, selectedVersion, ref PCMName, ref SABName, ref otherProductName);
 
             var activeAndAvailableVersions = new ConnectivityPackageDetails();
-            activeAndAvailableVersions.ConnectivityPackageChangedVersion = selectedComboType;
+            activeAndAvailableVersions.ConnectivityPackageChangedVersion = selectedVersion;
             activeAndAvailableVersions.ConnectivityPackageOldVersion = iedProductGroup.ActiveVersion;
 
             if (!string.IsNullOrEmpty(PCMName))
@@ -782,12 +782,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 SaveConnpackEditsToDataMemroyMembers(otherProductName, iedProductGroup.IEDVarientName, activeAndAvailableVersions);
         }
 
-        private void UpdateSelectedConnpack(string ConnpackPath, ManageConnPackViewModel node)
+        private void UpdateSelectedConnpack(string activeVersion, ManageConnPackViewModel node)
         {
             // A null or empty active version is shown as LblNone.
-            if (!string.IsNullOrEmpty(ConnpackPath))
+            if (!string.IsNullOrEmpty(activeVersion))
             {
-                node.SelectedConnpack = ConnpackPath;
+                node.SelectedConnpack = activeVersion;
             }
             else
             {
