@@ -58,7 +58,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private bool l_DetectAutomatically;
         private string l_DownloadsPath;
         private bool l_DeleteDFAfterInstallation;
-        private string l_OfflineInstallLogFilePath;
+        private string l_LogFileLocation;
         private bool l_MainTemplate;
         private string l_ServerAddress;
         private string l_ProxyAddress;
@@ -116,9 +116,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private bool l_IsDownloadPathChangeNotified;
 
         /// <summary>
-        /// The is plugin added changed
+        /// The is add-on selection changed
         /// </summary>
-        private bool l_IsPluginAddedChanged;
+        private bool l_IsAddOnSelectionChanged;
         #endregion
 
         #region  Constructor and Public Methods
@@ -133,7 +133,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             l_View = settings;
             l_UpdaterSettings = settings.UpdaterConfiguration;
             l_UpdateManagerXMLSerializer = new UpdateManagerXMLSerializer();
-            SetPackageVariant();
+            LoadFromConfiguration();
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             l_updateManagerUpdateFilesConfig = updateFileConfiguration;
             l_UpdaterSettings = updaterSettings;
-            SetPackageVariant();
+            LoadFromConfiguration();
         }
 
         /// <summary>
@@ -235,13 +235,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// </value>
         public string LogFileLocation
         {
-            get { return l_OfflineInstallLogFilePath; }
+            get { return l_LogFileLocation; }
             set
             {
-                if (l_OfflineInstallLogFilePath != value)
+                if (l_LogFileLocation != value)
                 {
                     IsConfigChanged = true;
-                    l_OfflineInstallLogFilePath = value;
+                    l_LogFileLocation = value;
                     NotifyPropertyChanged();
                 }
             }
@@ -610,7 +610,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <summary>
         /// Set Inner configuration settings to its corresponding member
         /// </summary>
-        private void SetPackageVariant()
+        private void LoadFromConfiguration()
         {
             BasicMode = !l_UpdaterSettings.AdvancedMode;
             AdvanceMode = l_UpdaterSettings.AdvancedMode;
@@ -746,12 +746,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
 
         /// <summary>
-        /// Checks the proxy address and port changed.
+        /// Applies the proxy settings to the configuration.
         /// </summary>
         /// <param name="updateManagerActualConfiguration">The update manager actual configuration.</param>
-        /// <param name="portAddress">The port address.</param>
-        /// <param name="portValue">The port value.</param>
-        private void CheckProxyAddressAndPortChanged(IUpdateManagerConfiguration updateManagerActualConfiguration, string portAddress, int portValue)
+        /// <param name="proxyAddress">The proxy address.</param>
+        /// <param name="proxyPort">The proxy port.</param>
+        private void ApplyProxySettings(IUpdateManagerConfiguration updateManagerActualConfiguration, string proxyAddress, int proxyPort)
         {
             // Checked in order no proxy, automatic, manual; if none is set the stored proxy
             // setting is left as it was.
@@ -770,9 +770,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
             // The address is stored as "address:port", for example "proxyhost" and 8080 give
             // "proxyhost:8080"; an empty address clears the stored value to null.
-            if (portAddress != string.Empty)
+            if (proxyAddress != string.Empty)
             {
-                updateManagerActualConfiguration.ProxyAddress = string.Format("{0}:{1}", portAddress, portValue);
+                updateManagerActualConfiguration.ProxyAddress = string.Format("{0}:{1}", proxyAddress, proxyPort);
             }
             else
             {
@@ -948,7 +948,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 l_UpdaterSettings.PreConfigurationDownload = checkedListPreConfigurationVM.Count > 0;
 
                 // An empty or unparsable port is saved as 80.
-                CheckProxyAddressAndPortChanged(l_UpdaterSettings, ProxyAddress, int.TryParse(ProxyPort, out int proxyPort) ? proxyPort : ProxyPortDefault);
+                ApplyProxySettings(l_UpdaterSettings, ProxyAddress, int.TryParse(ProxyPort, out int proxyPort) ? proxyPort : ProxyPortDefault);
 
                 // The settings file UpdateManagerBL reads, in the user's local application data folder.
                 string updateManagerConfigFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Definitions.UPDATEMANAGERCONFIGFILENAME);
@@ -983,7 +983,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     isServerAddressChanged = true;
                 }
 
-                var args = new UpdateManagerSettingsChangedEventArg { ViewSettings = AdvanceMode ? UpdateManagerViewSettings.AdvanceSettingView : UpdateManagerViewSettings.BasicSettingView, IsAnyAddOnSelectionChanged = l_IsPluginAddedChanged, ServerAddressChanged = isServerAddressChanged };
+                var args = new UpdateManagerSettingsChangedEventArg { ViewSettings = AdvanceMode ? UpdateManagerViewSettings.AdvanceSettingView : UpdateManagerViewSettings.BasicSettingView, IsAnyAddOnSelectionChanged = l_IsAddOnSelectionChanged, ServerAddressChanged = isServerAddressChanged };
                 OnUpdateManagerSettingsChanged(args);
             }
         }
@@ -994,7 +994,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         private void ClearSettingsAttribute()
         {
             // Called only after a successful save, so a failed save keeps the changed flags.
-            l_IsPluginAddedChanged = false;
+            l_IsAddOnSelectionChanged = false;
             IsConfigChanged = false;
         }
 
@@ -1007,7 +1007,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             // Any property change of an item marks the settings changed, not only IsChecked.
             IsConfigChanged = true;
-            l_IsPluginAddedChanged = true;
+            l_IsAddOnSelectionChanged = true;
         }
 
         /// <summary>
