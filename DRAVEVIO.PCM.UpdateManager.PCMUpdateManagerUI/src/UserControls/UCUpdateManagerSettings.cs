@@ -455,7 +455,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
           // Checks run in this order: update server, offline path, proxy port, downloads folder,
           // log folder. The first failure selects the tab holding that box, focuses it and returns
           // false without saving, so later checks never run.
-          if (!this.ValidateUpdateServerAndManagementPortalServerAddresses())
+          if (!this.ValidateUpdateServerAddressAndCatalog())
           {
             this.settingsTabControl.SelectedItem = this.tabPageDataSoruce;
             // Focus is queued on the dispatcher so it runs after the tab switch above takes
@@ -514,12 +514,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     }
 
     /// <summary>
-    /// The validate update server and other server addresses.
+    /// Validates the update server address and the update server catalog.
     /// </summary>
     /// <returns>
     /// The <see cref="bool"/>.
     /// </returns>
-    private bool ValidateUpdateServerAndManagementPortalServerAddresses()
+    private bool ValidateUpdateServerAddressAndCatalog()
     {
       bool validationResult = false;
       // Returns true only when both the address and the catalog checks pass. The warning is shown
