@@ -166,20 +166,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // The style is set here from the loaded dictionary. The DefaultStyleKey set in the
             // static constructor is overridden by this explicit Style.
             this.Style = ResourceDictionary["MultiColumnTreeViewStyle"] as Style;
-            // Subscribed here and removed in DisposeOutRightMethods, so a disposed control no
+            // Subscribed here and removed in DetachEventHandlers, so a disposed control no
             // longer restripes.
             this.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
             this.SetValue(VirtualizingStackPanel.VirtualizationModeProperty, VirtualizationMode.Recycling);
-            this.Loaded += OnWindowLoaded;
+            this.Loaded += OnLoaded;
         }
 
         /// <summary>
         /// Detaches every handler this control attached. The body scroll viewer is null if Loaded
         /// never ran or the named parts were not found.
         /// </summary>
-        private void DisposeOutRightMethods()
+        private void DetachEventHandlers()
         {
-            this.Loaded -= OnWindowLoaded;
+            this.Loaded -= OnLoaded;
             if (this.ItemContainerGenerator != null)
                 this.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
             if (_bodyScrollViewer != null)
@@ -200,7 +200,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 return;
             if (disposing)
             {
-                this.DisposeOutRightMethods();
+                this.DetachEventHandlers();
             }
             _isdisposed = true;
         }
@@ -233,7 +233,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// The named scroll viewers only exist once the template has been applied, so they are
         /// looked up on Loaded and not in the constructor.
         /// </summary>
-        private void OnWindowLoaded(object sender, RoutedEventArgs e)
+        private void OnLoaded(object sender, RoutedEventArgs e)
         {
             FindAndSetHeaderAndBodyScrollViewer();
         }

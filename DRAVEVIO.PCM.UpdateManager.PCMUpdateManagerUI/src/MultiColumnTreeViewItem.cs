@@ -315,7 +315,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             ParentNode = node;
             // ParentNode is set before the bindings are attached, so Level can already see the
             // parent.
-            attachEvents();
+            SetUpBindings();
 
             this.ItemContainerGenerator.StatusChanged += itemContainerGenerator_StatusChangedHandler;
         }
@@ -386,18 +386,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 i = index + 1;
                 while (i < itemsControl.Items.Count)
                 {
-                    var childRootNodeItem = itemsControl.ItemContainerGenerator.ContainerFromItem(itemsControl.Items[i])
+                    var nextSibling = itemsControl.ItemContainerGenerator.ContainerFromItem(itemsControl.Items[i])
                         as MultiColumnTreeViewItem;
 
                     // Siblings with no generated container are stepped over rather than treated as
                     // visible.
-                    if (childRootNodeItem == null)
+                    if (nextSibling == null)
                     {
                         i += 1;
                         continue;
                     }
 
-                    if (childRootNodeItem.Visibility == Visibility.Visible)
+                    if (nextSibling.Visibility == Visibility.Visible)
                     {
                         //next Item is visible que is not last visible item
                         //turn the flag "IsLastVisible" => false
@@ -424,7 +424,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// Every path left empty or blank on the tree leaves the matching property at its default;
         /// all set paths bind two-way against the row's DataContext.
         /// </summary>
-        private void attachEvents()
+        private void SetUpBindings()
         {
             if (!String.IsNullOrWhiteSpace(_tree.TreeItemExpandedPath))
             {
@@ -486,7 +486,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
         private void detachEvents()
         {
-            // Only the generator events are removed; the bindings set in attachEvents stay in
+            // Only the generator events are removed; the bindings set in SetUpBindings stay in
             // place.
             if (this.ItemContainerGenerator != null)
             {
