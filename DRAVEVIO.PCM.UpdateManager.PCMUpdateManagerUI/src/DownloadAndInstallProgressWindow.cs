@@ -40,7 +40,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// </summary>
         public event Action<bool, bool> ProgressClosing;
         public bool ExitApplicationOnClosing { get; set; }
-        bool mIsCancelGroupPolicy;
+        bool mRebuildGridOnNextProgress;
         ExceptionHandler.ExceptionHandler mCustomErrorHandler = new ExceptionHandler.ExceptionHandler();
         string mExportImportLocation = string.Empty;
         ProgressMode mProgressType;
@@ -182,7 +182,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 // Tells the next ReceiveData call to rebuild the grid from its fresh command set.
                 // Without it, a following operation (for example install after download) would try
                 // to patch rows whose keys may no longer match.
-                mIsCancelGroupPolicy = true;
+                mRebuildGridOnNextProgress = true;
 
                 #region Enable/Disable Buttons
                 btnClose.Visible = true;
@@ -651,10 +651,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             // The grid is rebuilt from scratch in two cases: when the first non-empty command set
             // arrives while the grid is still empty, or when DownloadInstallCompleted has set
-            // mIsCancelGroupPolicy. Every other update with commands goes to ChildOperation, which
+            // mRebuildGridOnNextProgress. Every other update with commands goes to ChildOperation, which
             // patches existing rows in place and never adds rows for new keys.
             if ((e.AllCommands.Count > 0 && grdUpdateList.Rows.Count == 0)
-                || mIsCancelGroupPolicy)
+                || mRebuildGridOnNextProgress)
             {
                 // mCommands must be replaced before the rows are built.
                 // SetMandatoryDownloadRowState and every click handler look up rows by their Guid
@@ -666,7 +666,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
                 // Clearing the flag here means only the first progress event after a completion
                 // rebuilds the grid; later events patch rows in place.
-                mIsCancelGroupPolicy = false;
+                mRebuildGridOnNextProgress = false;
 
                 grdUpdateList.Rows.Clear();
 
@@ -787,11 +787,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             foreach (KeyValuePair<Guid, MultiFileInstallManagerCommand> allStatusUpdateItem in allStatusUpdateItems)
             {
-                DataGridViewRow SuccessRow = GetRowWithGuid(allStatusUpdateItem.Key);
+                DataGridViewRow row = GetRowWithGuid(allStatusUpdateItem.Key);
 
-                if (SuccessRow != null)
+                if (row != null)
                 {
-                    SetMandatoryDownloadRowState(SuccessRow, operationType);
+                    SetMandatoryDownloadRowState(row, operationType);
                     cell = null;
                     bool isInstallSkipped = false;
                     MultiFileInstallManagerCommand command = allStatusUpdateItem.Value;
@@ -799,9 +799,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     switch (operationType)
                     {
                         case OperationType.Install:
-                            if (SuccessRow.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
+                            if (row.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
                             {
-                                cell = (SuccessRow.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
+                                cell = (row.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
                                 cell.IsProgressbarCell = false;
                             }
 
@@ -813,15 +813,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 // IsOperationCompleted and later events see Completed too.
                                 command.InstallStatus = (command.InstallStatus == InstallResult.InstallFailure || command.InstallStatus == InstallResult.SignatureVerificationFailed) ? command.InstallStatus : InstallResult.Completed;
                                 isInstallSkipped = true;
-                                SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
+                                row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
                             }
 
                             // A row still waiting to download is shown as "installing" only when
                             // it is the first row (Index 0), which treats the top item as the
                             // active one.
-                            if (command.InstallStatus == InstallResult.OnGoing || (command.InstallStatus == InstallResult.ItemToDownload && SuccessRow.Index == 0))
+                            if (command.InstallStatus == InstallResult.OnGoing || (command.InstallStatus == InstallResult.ItemToDownload && row.Index == 0))
                             {
-                                SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installing;
+                                row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installing;
                             }
                             else if (command.InstallStatus == InstallResult.Completed)
                             {
@@ -831,22 +831,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 // returns.
                                 if (Helpers.CheckIfInstalledProperly(command) | isInstallSkipped)
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
                                 }
                                 else
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.InstallStatusFailed;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.InstallStatusFailed;
                                 }
                             }
                             else
                             {
-                                SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
+                                row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
                             }
                             break;
                         case OperationType.Uninstallation:
-                            if (SuccessRow.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
+                            if (row.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
                             {
-                                cell = (SuccessRow.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
+                                cell = (row.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
                                 cell.IsProgressbarCell = false;
                             }
 
@@ -855,33 +855,33 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 // Unlike the install branch, only InstallFailure is kept here. Any
                                 // other status on an item with no command becomes Completed.
                                 command.InstallStatus = command.InstallStatus == InstallResult.InstallFailure ? command.InstallStatus : InstallResult.Completed;
-                                SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
+                                row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
                             }
 
-                            if (command.InstallStatus == InstallResult.OnGoing || (command.InstallStatus == InstallResult.ItemToDownload && SuccessRow.Index == 0))
+                            if (command.InstallStatus == InstallResult.OnGoing || (command.InstallStatus == InstallResult.ItemToDownload && row.Index == 0))
                             {
-                                SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalling;
+                                row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalling;
                             }
                             else if (command.InstallStatus == InstallResult.Completed)
                             {
                                 if (Helpers.CheckIfUninstalledProperly(command))
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
                                 }
                                 else
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.UninstallStatusFailed;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.UninstallStatusFailed;
                                 }
                             }
                             else
                             {
-                                SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
+                                row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(command.InstallStatus, operationType);
                             }
                             break;
                         case OperationType.Download:
-                            if (SuccessRow.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
+                            if (row.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
                             {
-                                cell = (SuccessRow.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
+                                cell = (row.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
                                 // The progress is pushed into the bar first. The branches below
                                 // may then switch the cell to plain text for retired, finished or
                                 // cancelled items.
@@ -903,7 +903,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                             {
                                 cell.IsProgressbarCell = false;
                                 cell.Value = Dyn_UpdateManagerUI.Downloaded;
-                                SuccessRow.Cells[ColOpenDownload.Name].Value = OpenFolderIcon;
+                                row.Cells[ColOpenDownload.Name].Value = OpenFolderIcon;
                             }
                             else if (command.DownloadCommand.DownloadStatus == MultiFileDownloadResult.InterruptedByUser)
                             {
@@ -958,15 +958,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             // was.
             progBarDownloadProgress.Value = progBarDownloadProgress.Maximum;
 
-            foreach (KeyValuePair<Guid, MultiFileInstallManagerCommand> commands in e.AllCommands)
+            foreach (KeyValuePair<Guid, MultiFileInstallManagerCommand> commandEntry in e.AllCommands)
             {
-                DataGridViewRow SuccessRow = GetRowWithGuid(commands.Key);
-                if (SuccessRow != null)
+                DataGridViewRow row = GetRowWithGuid(commandEntry.Key);
+                if (row != null)
                 {
                     cell = null;
-                    if (SuccessRow.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
+                    if (row.Cells[DownloadOperation.Name] is DatGridViewProgressCell)
                     {
-                        cell = (SuccessRow.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
+                        cell = (row.Cells[DownloadOperation.Name] as DatGridViewProgressCell);
                         cell.IsProgressbarCell = false;
                     }
 
@@ -978,8 +978,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                             // survive.
                             lblStatus.Text = Dyn_UpdateManagerUI.downloadSuceessMessage;
 
-                            if (commands.Value.DownloadCommand.Progress == 100
-                                || commands.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.Done)
+                            if (commandEntry.Value.DownloadCommand.Progress == 100
+                                || commandEntry.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.Done)
                             {
                                 this.Text = Dyn_UpdateManagerUI.Downloaded;
                                 cell.Value = Dyn_UpdateManagerUI.Downloaded;
@@ -987,7 +987,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                             else
                             {
                                 failedDownloadCount++;
-                                if (commands.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.InterruptedByUser)
+                                if (commandEntry.Value.DownloadCommand.DownloadStatus == MultiFileDownloadResult.InterruptedByUser)
                                 {
                                     cell.Value = Dyn_UpdateManagerUI.DownloadCancelled;
                                 }
@@ -1000,22 +1000,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                         case OperationType.Install:
                             lblStatus.Text = Dyn_UpdateManagerUI.installSuccessMessage;
 
-                            if (commands.Value.InstallStatus == InstallResult.Completed)
+                            if (commandEntry.Value.InstallStatus == InstallResult.Completed)
                             {
-                                if (Helpers.CheckIfInstalledProperly(commands.Value))
+                                if (Helpers.CheckIfInstalledProperly(commandEntry.Value))
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
                                     this.Text = Dyn_UpdateManagerUI.Installed;                                    
                                 }
                                 else
                                 {
                                     failedInstallCount++;
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.InstallStatusFailed;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.InstallStatusFailed;
                                 }
                             }
-                            else if (commands.Value.InstallCommand == InstallMethodType.None && File.Exists(commands.Value.MsiFilePath))
+                            else if (commandEntry.Value.InstallCommand == InstallMethodType.None && File.Exists(commandEntry.Value.MsiFilePath))
                             {
-                                SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
+                                row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
                                 this.Text = Dyn_UpdateManagerUI.Installed;                                    
                             }
                             else
@@ -1023,41 +1023,41 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 failedInstallCount++;
                                 // Retired items that did not finish show the retired-package text
                                 // instead of their recorded status.
-                                if (commands.Value.DownloadCommand.UpdateItem.Retired)
+                                if (commandEntry.Value.DownloadCommand.UpdateItem.Retired)
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(InstallResult.ConnpackRetiredSinceDownloadFailed, e.OperationType);
+                                    row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(InstallResult.ConnpackRetiredSinceDownloadFailed, e.OperationType);
                                 }
                                 else
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(commands.Value.InstallStatus, e.OperationType);
+                                    row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(commandEntry.Value.InstallStatus, e.OperationType);
                                 }
                             }
                             break;
                         case OperationType.Uninstallation:
                             lblStatus.Text = Dyn_UpdateManagerUI.uninstallSuccessMessage;
 
-                            if (commands.Value.InstallStatus == InstallResult.Completed)
+                            if (commandEntry.Value.InstallStatus == InstallResult.Completed)
                             {
-                                if (Helpers.CheckIfUninstalledProperly(commands.Value))
+                                if (Helpers.CheckIfUninstalledProperly(commandEntry.Value))
                                 {
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
                                     this.Text = Dyn_UpdateManagerUI.Uninstalled;
                                 }
                                 else
                                 {
                                     failedInstallCount++;
-                                    SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.UninstallStatusFailed;
+                                    row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.UninstallStatusFailed;
                                 }
                             }
-                            else if (commands.Value.InstallCommand == InstallMethodType.None && !File.Exists(commands.Value.MsiFilePath))
+                            else if (commandEntry.Value.InstallCommand == InstallMethodType.None && !File.Exists(commandEntry.Value.MsiFilePath))
                             {
-                                SuccessRow.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
+                                row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
                                 this.Text = Dyn_UpdateManagerUI.Uninstalled;
                             }
                             else
                             {                               
                                 failedInstallCount++;
-                                SuccessRow.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(commands.Value.InstallStatus, e.OperationType);
+                                row.Cells[DownloadOperation.Name].Value = GetTextForInstallStatus(commandEntry.Value.InstallStatus, e.OperationType);
                             }
                             break;
                     }
