@@ -54,7 +54,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         #endregion
 
         #region Constants
-        const int mDwmNoClosebutton = 512;
+        const int CS_NOCLOSE = 512;
         #endregion
 
         #region Public Events
@@ -1563,7 +1563,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 CreateParams parameter = base.CreateParams;
                 // 512 is the Win32 CS_NOCLOSE class style, which greys out the title-bar close
                 // button and the system-menu Close item. Closing then depends on btnClose or code.
-                parameter.ClassStyle = parameter.ClassStyle | mDwmNoClosebutton;
+                parameter.ClassStyle = parameter.ClassStyle | CS_NOCLOSE;
 
                 return parameter;
             }
