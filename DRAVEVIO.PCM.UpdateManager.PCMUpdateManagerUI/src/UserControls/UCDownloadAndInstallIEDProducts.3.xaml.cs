@@ -23,7 +23,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Folder name fragments of the variant folders that hold the binaries and the
         /// preconfigurations of a variant.
         /// </summary>
-        private static class Encapsulated
+        private static class VariantFolder
         {
             internal const string Binaries = "Binaries";
             internal const string PreConfigurations = "PreConfigurations";
@@ -296,9 +296,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// The IED's connectivity package, which its documentation and preconfigurations need, is
         /// installed on this hardware or for the product.
         /// </summary>
-        private bool IsSettingsExist(IEDProducts iedProducts, IEDHardware ucHardware)
+        private bool IsSettingsExist(IEDProducts iedProducts, IEDHardware hardware)
         {
-            return ucHardware.IsInstalled || ucHardware.IsPartlyInstalled || (iedProducts.IEDConnPack != null && iedProducts.IEDConnPack.Any(c => c.IsInstalled));
+            return hardware.IsInstalled || hardware.IsPartlyInstalled || (iedProducts.IEDConnPack != null && iedProducts.IEDConnPack.Any(c => c.IsInstalled));
         }
 
         /// <summary>
@@ -323,12 +323,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Offline, or without BITS, nothing can be fetched: only a file that is on this machine,
         /// whose connectivity package is installed, can be chosen.
         /// </summary>
-        private void SetOptionToDeleteOnLocalMachine(IEDVariants variant, IEDDocumentation documentation, DownloadAndInstallViewModel viewModel, bool isSettingsExist)
+        private void SetDocumentationLocalAvailability(IEDVariants variant, IEDDocumentation documentation, DownloadAndInstallViewModel viewModel, bool isSettingsExist)
         {
             SetLocalAvailability(viewModel, documentation.IsDownloaded && isSettingsExist);
         }
 
-        private void SetPreConfigOptionToDeleteOnLocalMachine(IEDVariants variant, IEDPreConfiguration preConfiguration, DownloadAndInstallViewModel viewModel, bool isSettingsExist)
+        private void SetPreConfigLocalAvailability(IEDVariants variant, IEDPreConfiguration preConfiguration, DownloadAndInstallViewModel viewModel, bool isSettingsExist)
         {
             SetLocalAvailability(viewModel, preConfiguration.IsDownloaded && isSettingsExist);
         }

@@ -23,15 +23,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// of IED Products view/project selected while creating Offline Operations
         /// </summary>
         /// <param name="iedProducts"></param>
-        /// <param name="ucHardware"></param>
+        /// <param name="hardware"></param>
         /// <param name="item"></param>
         /// <param name="isSelectedLang"></param>
         /// <returns></returns>
-        private List<DownloadAndInstallViewModel> GetDocumentationList(IEDProducts iedProducts, IEDHardware ucHardware, IEDVariants item, ref bool isSelectedLang)
+        private List<DownloadAndInstallViewModel> GetDocumentationList(IEDProducts iedProducts, IEDHardware hardware, IEDVariants item, ref bool isSelectedLang)
         {
             List<DownloadAndInstallViewModel> documentationList = new List<DownloadAndInstallViewModel>();
 
-            string variantType = item.VariantType.Replace(Encapsulated.Binaries, Encapsulated.Binaries);
+            string variantType = item.VariantType.Replace(VariantFolder.Binaries, VariantFolder.Binaries);
             string downloadPath = System.IO.Path.Combine(iedProducts.IEDType, variantType);
 
             if (SelectedDocumentationLanguages != null)
@@ -41,18 +41,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 if (SelectedDocumentationLanguages.Count() > 0)
                 {
                     // Unsupported hardware contributes no documentation.
-                    if (ucHardware.IsSupported)
+                    if (hardware.IsSupported)
                     {
-                        if (ucHardware.DocumentationItems != null)
+                        if (hardware.DocumentationItems != null)
                         {
-                            foreach (IEDDocumentation document in ucHardware.DocumentationItems)
+                            foreach (IEDDocumentation document in hardware.DocumentationItems)
                             {
                                 // Hardware-level paths include the variant folder:
                                 // location\IEDType\variantType\HardwareVersion\language folder.
                                 string documentDownloadPath = Path.Combine(IedConnPackDownloadLocation, downloadPath,
                                 document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, ucHardware, item, document, documentDownloadPath, false);
+                                DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, hardware, item, document, documentDownloadPath, false);
 
                                 //Checking if SelectedDocumentationLanguages contains selected Documentation Language
                                 AddDocumentToDocList(document, docLangView, documentationList, ref isSelectedLang);
@@ -67,7 +67,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                 string documentDownloadPath = Path.Combine(IedConnPackDownloadLocation, iedProducts.IEDType,
                                 document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, ucHardware, item, document, documentDownloadPath, true);
+                                DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, hardware, item, document, documentDownloadPath, true);
 
                                 //Checking if SelectedDocumentationLanguages contains selected Documentation Language
                                 AddDocumentToDocList(document, docLangView, documentationList, ref isSelectedLang);
@@ -84,24 +84,24 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// of IED Type selected while creating Online Operations
         /// </summary>
         /// <param name="iedProducts"></param>
-        /// <param name="ucHardware"></param>
+        /// <param name="hardware"></param>
         /// <param name="item"></param>
         /// <param name="parent"></param>
         /// <param name="isSelectedLang"></param>
-        private void GetDocumentationList(IEDProducts iedProducts, IEDHardware ucHardware, IEDVariants item, DownloadAndInstallViewModel parent, ref bool isSelectedLang)
+        private void GetDocumentationList(IEDProducts iedProducts, IEDHardware hardware, IEDVariants item, DownloadAndInstallViewModel parent, ref bool isSelectedLang)
         {
-            string variantType = item.VariantType.Replace(Encapsulated.Binaries, Encapsulated.Binaries);
+            string variantType = item.VariantType.Replace(VariantFolder.Binaries, VariantFolder.Binaries);
             string downloadPath = System.IO.Path.Combine(iedProducts.IEDType, variantType);
 
             if (SelectedDocumentationLanguages != null)
             {
                 if (SelectedDocumentationLanguages.Count() > 0)
                 {
-                    if (ucHardware.IsSupported)
+                    if (hardware.IsSupported)
                     {
-                        if (ucHardware.DocumentationItems != null)
+                        if (hardware.DocumentationItems != null)
                         {
-                            foreach (IEDDocumentation document in ucHardware.DocumentationItems)
+                            foreach (IEDDocumentation document in hardware.DocumentationItems)
                             {
                                 //Ignore retired documentation files
                                 if (!document.Documentation.Retired)
@@ -109,7 +109,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                     string documentDownloadPath = Path.Combine(IedConnPackDownloadLocation, downloadPath,
                                                                document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                    DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, ucHardware, item, document, documentDownloadPath);
+                                    DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, hardware, item, document, documentDownloadPath);
 
                                     //Checking if SelectedDocumentationLanguages contains selected Documentation Language
                                     AddDocumentToDocList(document, docLangView, parent, ref isSelectedLang);
@@ -126,7 +126,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                     string documentDownloadPath = Path.Combine(IedConnPackDownloadLocation, iedProducts.IEDType,
                                                                document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                    DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, ucHardware, item, document, documentDownloadPath, true);
+                                    DownloadAndInstallViewModel docLangView = GetDocumentDownloadAndInstallViewModel(iedProducts, hardware, item, document, documentDownloadPath, true);
 
                                     //Checking if SelectedDocumentationLanguages contains selected Documentation Language
                                     AddDocumentToDocList(document, docLangView, parent, ref isSelectedLang);
@@ -180,18 +180,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Contruct Document for Orderless IED Products
         /// </summary>
         /// <param name="iedProducts"></param>
-        /// <param name="ucHardware"></param>
+        /// <param name="hardware"></param>
         /// <param name="item"></param>
         /// <param name="iedDocumentation"></param>
         /// <param name="downloadPath"></param>
         /// <param name="ignoreSize"></param>
         /// <returns></returns>
-        private DownloadAndInstallViewModel GetDocumentDownloadAndInstallViewModel(IEDProducts iedProducts, IEDHardware ucHardware, IEDVariants item, IEDDocumentation iedDocumentation, string downloadPath, bool ignoreSize = false)
+        private DownloadAndInstallViewModel GetDocumentDownloadAndInstallViewModel(IEDProducts iedProducts, IEDHardware hardware, IEDVariants item, IEDDocumentation iedDocumentation, string downloadPath, bool ignoreSize = false)
         {
             DownloadAndInstallViewModel documentVM = null;
             // Product-level lists can hold documents for several hardware versions. Only those
             // matching this hardware become rows; all others yield null.
-            if (iedDocumentation.HardwareVersion == ucHardware.HardwareVersion)
+            if (iedDocumentation.HardwareVersion == hardware.HardwareVersion)
             {
                 // Only packages in one of the chosen documentation languages get a view model.
                 // Otherwise null is returned, and the caller adds no row but still counts the
@@ -223,7 +223,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     // SetUpdatedStatus runs first. The Installed check below then overwrites its
                     // Status, so an installed document always shows Installed whatever its
                     // download state.
-                    var isDocumentationSettingsExist = IsSettingsExist(iedProducts, ucHardware);
+                    var isDocumentationSettingsExist = IsSettingsExist(iedProducts, hardware);
                     SetUpdatedStatus(documentVM, iedDocumentation.IsDownloaded, !isDocumentationSettingsExist);
 
                     documentVM.Status = iedDocumentation.IsInstalled ? Dyn_UpdateManagerUI.Installed : documentVM.Status;
@@ -233,7 +233,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 
                     // Whether settings exist is passed on, so the delete option can depend on it
                     // as well as on the download state.
-                    SetOptionToDeleteOnLocalMachine(item, iedDocumentation, documentVM, isDocumentationSettingsExist);
+                    SetDocumentationLocalAvailability(item, iedDocumentation, documentVM, isDocumentationSettingsExist);
                 }
             }
             return documentVM;
@@ -247,17 +247,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// of IED Products view/project selected while creating Offline Operations
         /// </summary>
         /// <param name="iedProducts"></param>
-        /// <param name="ucHardware"></param>
+        /// <param name="hardware"></param>
         /// <param name="item"></param>
         /// <param name="isSelectedLang"></param>
         /// <returns></returns>
-        private List<DownloadAndInstallViewModel> GetPreConfigsList(IEDProducts iedProducts, IEDHardware ucHardware, IEDVariants item, ref bool isSelectedLang)
+        private List<DownloadAndInstallViewModel> GetPreConfigsList(IEDProducts iedProducts, IEDHardware hardware, IEDVariants item, ref bool isSelectedLang)
         {
             List<DownloadAndInstallViewModel> preConfigList = new List<DownloadAndInstallViewModel>();
 
             // The variant folder name swaps the Binaries part for PreConfigurations, so
             // preconfigurations are stored apart from binaries.
-            string variantType = item.VariantType.Replace(Encapsulated.Binaries, Encapsulated.PreConfigurations);
+            string variantType = item.VariantType.Replace(VariantFolder.Binaries, VariantFolder.PreConfigurations);
             string downloadPath = System.IO.Path.Combine(iedProducts.IEDType, variantType);
 
             if (SelectedPreConfigurations != null)
@@ -266,16 +266,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // isSelectedLang keeps its value.
                 if (SelectedPreConfigurations.Count() > 0)
                 {
-                    if (ucHardware.IsSupported)
+                    if (hardware.IsSupported)
                     {
-                        if (ucHardware.PreConfigurationItems != null)
+                        if (hardware.PreConfigurationItems != null)
                         {
-                            foreach (IEDPreConfiguration preConfig in ucHardware.PreConfigurationItems)
+                            foreach (IEDPreConfiguration preConfig in hardware.PreConfigurationItems)
                             {
                                 string preConfigDownloadPath = Path.Combine(IedConnPackDownloadLocation, downloadPath,
                                 preConfig.HardwareVersion, Helper.GetDirectoryNameForAddOn(preConfig.Language));
 
-                                DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, ucHardware, item, preConfig, preConfigDownloadPath);
+                                DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, hardware, item, preConfig, preConfigDownloadPath);
 
                                 //Checking if SelectedPreConfigurations contains selected PreConfig Language
                                 AddPreConfigToPreConfigList(preConfig, preConfigLangView, preConfigList, ref isSelectedLang, true);
@@ -289,7 +289,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                 string preConfigDownloadPath = Path.Combine(IedConnPackDownloadLocation, iedProducts.IEDType,
                                 preConfig.HardwareVersion, Helper.GetDirectoryNameForAddOn(preConfig.Language));
 
-                                DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, ucHardware, item, preConfig, preConfigDownloadPath, true);
+                                DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, hardware, item, preConfig, preConfigDownloadPath, true);
 
                                 //Checking if SelectedPreConfigurations contains selected PreConfig Language
                                 AddPreConfigToPreConfigList(preConfig, preConfigLangView, preConfigList, ref isSelectedLang);
@@ -306,24 +306,24 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// of IED Type selected while creating Online Operations
         /// </summary>
         /// <param name="iedProducts"></param>
-        /// <param name="ucHardware"></param>
+        /// <param name="hardware"></param>
         /// <param name="item"></param>
         /// <param name="parent"></param>
         /// <param name="isSelectedLang"></param>
-        private void GetPreConfigsList(IEDProducts iedProducts, IEDHardware ucHardware, IEDVariants item, DownloadAndInstallViewModel parent, ref bool isSelectedLang)
+        private void GetPreConfigsList(IEDProducts iedProducts, IEDHardware hardware, IEDVariants item, DownloadAndInstallViewModel parent, ref bool isSelectedLang)
         {
-            string variantType = item.VariantType.Replace(Encapsulated.Binaries, Encapsulated.PreConfigurations);
+            string variantType = item.VariantType.Replace(VariantFolder.Binaries, VariantFolder.PreConfigurations);
             string downloadPath = System.IO.Path.Combine(iedProducts.IEDType, variantType);
 
             if (SelectedPreConfigurations != null)
             {
                 if (SelectedPreConfigurations.Count() > 0)
                 {
-                    if (ucHardware.IsSupported)
+                    if (hardware.IsSupported)
                     {
-                        if (ucHardware.PreConfigurationItems != null)
+                        if (hardware.PreConfigurationItems != null)
                         {
-                            foreach (IEDPreConfiguration preConfig in ucHardware.PreConfigurationItems)
+                            foreach (IEDPreConfiguration preConfig in hardware.PreConfigurationItems)
                             {
                                 //Ignore retired PreConfiguration files
                                 if (!preConfig.PreConfiguration.Retired)
@@ -331,7 +331,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                     string preConfigDownloadPath = Path.Combine(IedConnPackDownloadLocation, downloadPath,
                                                                preConfig.HardwareVersion, Helper.GetDirectoryNameForAddOn(preConfig.Language));
 
-                                    DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, ucHardware, item, preConfig, preConfigDownloadPath);
+                                    DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, hardware, item, preConfig, preConfigDownloadPath);
 
                                     //Checking if SelectedPreConfigurations contains selected PreConfig Language
                                     AddPreConfigToPreConfigList(preConfig, preConfigLangView, parent, ref isSelectedLang, true);
@@ -348,7 +348,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                                     string preConfigDownloadPath = Path.Combine(IedConnPackDownloadLocation, iedProducts.IEDType,
                                                                preConfig.HardwareVersion, Helper.GetDirectoryNameForAddOn(preConfig.Language));
 
-                                    DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, ucHardware, item, preConfig, preConfigDownloadPath, true);
+                                    DownloadAndInstallViewModel preConfigLangView = GetPreConfigDownloadAndInstallViewModel(iedProducts, hardware, item, preConfig, preConfigDownloadPath, true);
 
                                     //Checking if SelectedPreConfigurations contains selected PreConfig Language
                                     AddPreConfigToPreConfigList(preConfig, preConfigLangView, parent, ref isSelectedLang);
@@ -425,17 +425,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// Contruct PreConfig for Orderless IED Products
         /// </summary>
         /// <param name="iedProducts"></param>
-        /// <param name="ucHardware"></param>
+        /// <param name="hardware"></param>
         /// <param name="item"></param>
         /// <param name="iedPreConfig"></param>
         /// <param name="downloadPath"></param>
         /// <param name="ignoreSize"></param>
         /// <returns></returns>
-        private DownloadAndInstallViewModel GetPreConfigDownloadAndInstallViewModel(IEDProducts iedProducts, IEDHardware ucHardware, IEDVariants item, IEDPreConfiguration iedPreConfig, string downloadPath, bool ignoreSize = false)
+        private DownloadAndInstallViewModel GetPreConfigDownloadAndInstallViewModel(IEDProducts iedProducts, IEDHardware hardware, IEDVariants item, IEDPreConfiguration iedPreConfig, string downloadPath, bool ignoreSize = false)
         {
             DownloadAndInstallViewModel preConfigVM = null;
             // Preconfigurations for other hardware versions yield null and produce no row.
-            if (iedPreConfig.HardwareVersion == ucHardware.HardwareVersion)
+            if (iedPreConfig.HardwareVersion == hardware.HardwareVersion)
             {
                 // Only preconfigurations in a chosen language get a row.
                 if (Helper.CheckIfPreConfigLanguageIsSelected(SelectedPreConfigurations, iedPreConfig))
@@ -459,14 +459,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                     // SetUpdatedStatus runs only when Status is still empty. An installed package
                     // therefore keeps Installed.
                     preConfigVM.Status = iedPreConfig.IsInstalled ? Dyn_UpdateManagerUI.Installed : string.Empty;
-                    var isPreConfigSettingsExist = IsSettingsExist(iedProducts, ucHardware);
+                    var isPreConfigSettingsExist = IsSettingsExist(iedProducts, hardware);
                     if (string.IsNullOrEmpty(preConfigVM.Status))
                         SetUpdatedStatus(preConfigVM, iedPreConfig.IsDownloaded, !isPreConfigSettingsExist);
 
                     preConfigVM.CheckBoxVisibility = iedPreConfig.IsInstalled ? Visibility.Hidden : Visibility.Visible;
                     // The delete option is set after IsDownloaded, DownloadPath and Status, since
                     // it is given the updated documentation and view model.
-                    SetPreConfigOptionToDeleteOnLocalMachine(item, iedPreConfig, preConfigVM, isPreConfigSettingsExist);
+                    SetPreConfigLocalAvailability(item, iedPreConfig, preConfigVM, isPreConfigSettingsExist);
                     // Help links are attached only to preconfiguration rows. Documentation rows
                     // get none.
                     preConfigVM.AddLinks(iedPreConfig.PreConfiguration.HelpLinkList);
