@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using IEDTypeDataIntegration = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.IEDTypeDataIntegrationType;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -147,7 +146,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                         if (product is not null)
                         {
                             // Connpack part 
-                            if (product.TypeDataIntegrationType == IEDTypeDataIntegration.ConnPack)
+                            if (product.TypeDataIntegrationType == IEDTypeDataIntegrationType.ConnPack)
                             {
                                 // The registry key is preferred as the product name, and the IED
                                 // type is used only when the key is null or empty.
@@ -416,7 +415,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     {
                         if (product is not null)
                         {
-                            if (product.TypeDataIntegrationType == IEDTypeDataIntegration.ConnPack)
+                            if (product.TypeDataIntegrationType == IEDTypeDataIntegrationType.ConnPack)
                             {
                                 if (product.PCM600ConnPackVersionSupported is not null)
                                 {
@@ -426,7 +425,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                     cPVersionInfo.Add(new PCM600ConnpackMappingInformation { ConnpackName = product.RegistryKey is not null ? product.RegistryKey : product.IEDType, PCM600CPMappingList = cpVersion });
                                 }
                             }
-                            else if (product.TypeDataIntegrationType == IEDTypeDataIntegration.Hardware)
+                            else if (product.TypeDataIntegrationType == IEDTypeDataIntegrationType.Hardware)
                             {
                                 // Hardware products add one mapping entry per variant, named by
                                 // the variant registry key or else the variant type.

@@ -12,7 +12,6 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using System.Drawing;
-using InstallMethodType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.InstallCommands;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -805,7 +804,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 cell.IsProgressbarCell = false;
                             }
 
-                            if (command.InstallCommand == InstallMethodType.None)
+                            if (command.InstallCommand == InstallCommands.None)
                             {
                                 // For items with no install command, InstallFailure and
                                 // SignatureVerificationFailed are kept and anything else becomes
@@ -850,7 +849,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                 cell.IsProgressbarCell = false;
                             }
 
-                            if (command.InstallCommand == InstallMethodType.None)
+                            if (command.InstallCommand == InstallCommands.None)
                             {
                                 // Unlike the install branch, only InstallFailure is kept here. Any
                                 // other status on an item with no command becomes Completed.
@@ -1013,7 +1012,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                     row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.InstallStatusFailed;
                                 }
                             }
-                            else if (commandEntry.Value.InstallCommand == InstallMethodType.None && File.Exists(commandEntry.Value.MsiFilePath))
+                            else if (commandEntry.Value.InstallCommand == InstallCommands.None && File.Exists(commandEntry.Value.MsiFilePath))
                             {
                                 row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Installed;
                                 this.Text = Dyn_UpdateManagerUI.Installed;                                    
@@ -1049,7 +1048,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                     row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.UninstallStatusFailed;
                                 }
                             }
-                            else if (commandEntry.Value.InstallCommand == InstallMethodType.None && !File.Exists(commandEntry.Value.MsiFilePath))
+                            else if (commandEntry.Value.InstallCommand == InstallCommands.None && !File.Exists(commandEntry.Value.MsiFilePath))
                             {
                                 row.Cells[DownloadOperation.Name].Value = Dyn_UpdateManagerUI.Uninstalled;
                                 this.Text = Dyn_UpdateManagerUI.Uninstalled;

@@ -8,7 +8,6 @@ using DRAVEVIO.PCM.UpdateManager.ExceptionHandler;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
-using InstallStatusCode = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.InstallResult;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -555,7 +554,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             if (umItem.DownloadID != Guid.Empty)
             {
                 var command = allCommands.Where(d => d.Key == umItem.DownloadID).FirstOrDefault();
-                if (command.Value != null && command.Value.InstallStatus != InstallStatusCode.Completed)
+                if (command.Value != null && command.Value.InstallStatus != InstallResult.Completed)
                 {
                     return false;
                 }

@@ -8,7 +8,6 @@ using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls.Forms;
-using DownloadStatus = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.MultiFileDownloadResult;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 {
@@ -52,7 +51,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     if (command != null)
                     {
                         //Collect the files whose download or installation did not succeed
-                        if (command.DownloadCommand.DownloadStatus == DownloadStatus.Cancelled)
+                        if (command.DownloadCommand.DownloadStatus == MultiFileDownloadResult.Cancelled)
                             records.ConnpackList.Add(new ConnpackDetails { ConnpackName = command.DownloadCommand.UpdateItem.InstallableFileName, Status = Dyn_UpdateManagerUI.DownloadFailed, FilePath = command.DownloadCommand.DownloadDirectory });
                         else
                         {

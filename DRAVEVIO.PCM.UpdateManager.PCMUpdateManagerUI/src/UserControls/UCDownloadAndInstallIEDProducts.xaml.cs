@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.IO;
-using DocumentationType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.UpdateType;
-using PreConfigurationType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.UpdateType;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
@@ -147,8 +145,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="isSelectedLang"></param>
         private void AddDocumentToDocList(IEDDocumentation document, DownloadAndInstallViewModel docLangView, List<DownloadAndInstallViewModel> documentationList, ref bool isSelectedLang)
         {
-            // Setting isSelected variable to flase if Retired checkbox item(DocumentationType.REP) is checked
-            if (!isSelectedLang && document.Documentation.Type != DocumentationType.REP)
+            // Setting isSelected variable to flase if Retired checkbox item(UpdateType.REP) is checked
+            if (!isSelectedLang && document.Documentation.Type != UpdateType.REP)
                 isSelectedLang = document.IsDownloaded && !document.IsInstalled ? true : false;
 
             // A null view model means the item was filtered out by hardware version or language,
@@ -166,8 +164,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <param name="isSelectedLang"></param>
         private void AddDocumentToDocList(IEDDocumentation document, DownloadAndInstallViewModel docLangView, DownloadAndInstallViewModel parent, ref bool isSelectedLang)
         {
-            // Setting isSelected variable to flase if Retired checkbox item(DocumentationType.REP) is checked
-            if (!isSelectedLang && document.Documentation.Type != DocumentationType.REP)
+            // Setting isSelected variable to flase if Retired checkbox item(UpdateType.REP) is checked
+            if (!isSelectedLang && document.Documentation.Type != UpdateType.REP)
                 isSelectedLang = document.IsDownloaded && !document.IsInstalled ? true : false;
 
             // Rows are added under the parent node in the order the source list gives them.
@@ -381,7 +379,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 if (isParent)
                 {
                     // Not considering size of IEDProduct since it's huge length
-                    if (preConfig.PreConfiguration.Type != PreConfigurationType.IED_BASEPRODUCT)
+                    if (preConfig.PreConfiguration.Type != UpdateType.IED_BASEPRODUCT)
                       isSelectedLang = preConfig.IsDownloaded && !preConfig.IsInstalled ? true : false;
                 }
                 else
@@ -407,7 +405,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 if(isParent)
                 {
                     // Not considering size of IEDProduct since it's huge length
-                    if (preConfig.PreConfiguration.Type != PreConfigurationType.IED_BASEPRODUCT)
+                    if (preConfig.PreConfiguration.Type != UpdateType.IED_BASEPRODUCT)
                         isSelectedLang = preConfig.IsDownloaded && !preConfig.IsInstalled ? true : false;
                 }
                 else

@@ -5,7 +5,6 @@ using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls;
 using System.Windows.Controls;
-using UpdateManagerEnum = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.InstalledStatus;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
@@ -163,7 +162,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                         // not Download; conn packs and variants below are checked for every
                         // product.
                         if (selectedIedProduct.IsSelectedInExportUpdates == true ||
-                            selectedIedProduct.ProductInstalledStatus != UpdateManagerEnum.Download)
+                            selectedIedProduct.ProductInstalledStatus != InstalledStatus.Download)
                         {
                             if (ShouldPreSelectIEDLanguage(selectedIedProduct))
                                 return true;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
-using TypeDataUpdatePolicy = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.IEDTypeDataIntegrationType;
 using Dyn_UpdateManagerUI = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Dyn_UpdateManagerUI;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
@@ -187,11 +186,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // non-null package array. Compact SA type data needs hardware with at least one
             // variant version, and returns false without it.
             if (iedProductItem.IEDConnPack != null
-                && iedProductItem.TypeDataIntegrationType == TypeDataUpdatePolicy.ConnectivityPackage)
+                && iedProductItem.TypeDataIntegrationType == IEDTypeDataIntegrationType.ConnectivityPackage)
             {
                 SetCSAProductDownloadStatus(iedProductItem, ref isProductHardwareDownloaded);
             }
-            else if (iedProductItem.TypeDataIntegrationType == TypeDataUpdatePolicy.CompactSATypeDataPackage)
+            else if (iedProductItem.TypeDataIntegrationType == IEDTypeDataIntegrationType.CompactSATypeDataPackage)
             {
                 if (iedHWItem != null && iedHWItem.VariantVersions != null && iedHWItem.VariantVersions.Count() > 0)
                 {

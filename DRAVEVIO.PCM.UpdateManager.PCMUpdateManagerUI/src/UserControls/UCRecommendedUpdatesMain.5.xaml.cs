@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
 using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
-using TypeDataUpdatePolicy = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.IEDTypeDataIntegrationType;
 
 namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
 {
@@ -305,7 +304,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             var productNode = new DownloadAndInstallViewModel { Text = product.IEDType, Tag = product };
             bool isUpdateRequired = false;
             bool isLanguageDownloaded = false;
-            bool isCSA40 = product.TypeDataIntegrationType == TypeDataUpdatePolicy.ConnectivityPackage;
+            bool isCSA40 = product.TypeDataIntegrationType == IEDTypeDataIntegrationType.ConnectivityPackage;
 
             foreach (IEDConnPack connPack in (product.IEDConnPack ?? new IEDConnPack[0]).Where(c => c.IsSupported && c.IsRecommended && !c.IsInstalled && c.ConnPack != null))
             {

@@ -5,7 +5,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
-    using ACTTemplateType = DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations.UpdateType;
 
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL;
     using DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations;
@@ -102,7 +101,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 // hardware template raises it when it is neither downloaded nor installed.
                 if (isHardwareTemplate)
                 {
-                    if (actTemplate.ACTTemplate.Type != ACTTemplateType.Optional)
+                    if (actTemplate.ACTTemplate.Type != UpdateType.Optional)
                     {
                         isUpdateRequired = (actTemplate.IsDownloaded || actTemplate.IsInstalled) ? false : true;
                     }
