@@ -472,8 +472,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             if (this.InvokeRequired)
             {
                 // Invoke the main thread for updating user interface...
-                Action closeAction = new Action(CloseForm);
-                this.Invoke(closeAction);
+                this.Invoke(new Action(CloseForm));
             }
             else
             {
@@ -1250,9 +1249,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                         this.Text = Dyn_UpdateManagerUI.Closing;
                         Cursor = Cursors.WaitCursor;
 
-                        bool isOperationCompleted = IsOperationCompleted();
-
-                        ProgressClosing(isOperationCompleted, true);
+                        ProgressClosing(IsOperationCompleted(), true);
                     }
                 }
             }

@@ -188,8 +188,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 // nothing.
                 if (IsChecked == null || IsChecked == true)
                 {
-                    string result = ConvertSizeToString(CalculateSizeInMB());
-                    Size = result;
+                    Size = ConvertSizeToString(CalculateSizeInMB());
                 }
                 else
                 {

@@ -177,8 +177,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 </DataTemplate>";
             // DisplayMemberPath is passed to the template, so changing it rebuilds the template
             // with the new display member.
-            string templateParsed = string.Format(templateString, ItemsSourcePath, SeletedItemPath, ComboBoxVisibilityPath, ComboBoxHeight.ToString(), DisplayMemberPath);
-            SetUpCellTemplate(templateParsed);
+            SetUpCellTemplate(string.Format(templateString, ItemsSourcePath, SeletedItemPath, ComboBoxVisibilityPath, ComboBoxHeight.ToString(), DisplayMemberPath));
         }
 
         /// <summary>

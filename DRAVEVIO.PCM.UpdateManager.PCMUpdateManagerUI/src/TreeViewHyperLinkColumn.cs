@@ -140,8 +140,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 </DataTemplate>";
             // The argument order must match the placeholders: {0} is the items source, {1} the
             // text and {2} the URL.
-            string templateParsed = string.Format(templateString, ItemsSourcePath, TextPath, URLPath);
-            SetUpCellTemplate(templateParsed);
+            SetUpCellTemplate(string.Format(templateString, ItemsSourcePath, TextPath, URLPath));
         }
 
         /// <summary>

@@ -140,9 +140,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             // The order must match the placeholders: text path {0}, alignment {1}, tooltip path
             // {2}.
-            string templateParsed = string.Format(templateString, TextPath, HorizontalContentAlignment.ToString(), ToolTipText);
-
-            SetUpCellTemplate(templateParsed);
+            SetUpCellTemplate(string.Format(templateString, TextPath, HorizontalContentAlignment.ToString(), ToolTipText));
         }
 
         /// <summary>

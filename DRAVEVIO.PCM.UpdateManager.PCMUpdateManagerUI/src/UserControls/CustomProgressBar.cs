@@ -100,8 +100,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             Size size = System.Windows.Forms.TextRenderer.MeasureText(Text, TextFont);
             // Integer arithmetic, e.g. a 300x30 area and a 60x15 text give (100-20, 10-5) = (80,
             // 5).
-            Point location = new Point(x - size.Width / 3, y - size.Height / 3);
-            return location;
+            return new Point(x - size.Width / 3, y - size.Height / 3);
         }
     }
 }

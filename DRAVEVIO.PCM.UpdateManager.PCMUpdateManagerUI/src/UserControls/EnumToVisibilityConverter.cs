@@ -53,8 +53,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             }
 
             // Remaining types show only the view whose name matches their own.
-            var retVal = mediaItem.MediaType == view ? Visibility.Visible : Visibility.Collapsed;
-            return retVal;
+            return mediaItem.MediaType == view ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
@@ -81,8 +80,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             var mediaItem = value as MediaItem;
             if (mediaItem != null)
             {
-                var retval = mediaItem.NetworkStatus == (NewtworkStatus)Enum.Parse(typeof(NewtworkStatus), parameter.ToString()) ? Visibility.Visible : Visibility.Collapsed;
-                return retval;
+                return mediaItem.NetworkStatus == (NewtworkStatus)Enum.Parse(typeof(NewtworkStatus), parameter.ToString()) ? Visibility.Visible : Visibility.Collapsed;
             }
             return Visibility.Collapsed;
         }

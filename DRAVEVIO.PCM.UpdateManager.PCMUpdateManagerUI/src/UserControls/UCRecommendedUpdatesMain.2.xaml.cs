@@ -251,8 +251,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         {
             if (_updateManagerUpdatesConfiguration != null)
             {
-                var umV2 = _updateManagerUpdatesConfiguration.Products_V2;
-                if (umV2 != null)
+                if (_updateManagerUpdatesConfiguration.Products_V2 != null)
                 {
                     // Updater products are judged by IsSelectedInSoftwareUpdates rather than IsSelected.
                     var count = from umAddonProduct in _updateManagerUpdatesConfiguration.Products_V2 where umAddonProduct.IsSelectedInSoftwareUpdates select umAddonProduct;
