@@ -925,8 +925,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         /// </summary>
         private DataGridViewRow GetRowWithGuid(Guid actionArgsDownloadID)
         {
-            DataGridViewRow Row = null;
-
             if (grdUpdateList.Rows.Count > 0)
             {
                 foreach (DataGridViewRow row in grdUpdateList.Rows)
@@ -941,7 +939,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                 }
             }
 
-            return Row;
+            return null;
         }
 
         /// <summary>

@@ -193,10 +193,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.Controls
                 // "Downloading " with value 42 gives "Downloading 42%".
                 string text = this.ProgressStatus + this.Text;
 
-                Point point = new Point();
-
                 // The returned point is the top-left corner that centers the text in the cell.
-                point = this.GetCenterPoint(normalizedBounds, text);
+                Point point = this.GetCenterPoint(normalizedBounds, text);
 
                 // Paint the percent value
                 TextRenderer.DrawText(e, text, this.TextFont, point, Color.Black);

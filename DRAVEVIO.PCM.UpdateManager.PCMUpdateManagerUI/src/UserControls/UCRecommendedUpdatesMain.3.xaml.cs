@@ -296,7 +296,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         /// <returns></returns>
         private string GetParentContent(DownloadAndInstallViewModel item)
         {
-            string parentContent = string.Empty;
             var parent = item.Parent as DownloadAndInstallViewModel;
             if (parent != null)
             {
@@ -310,7 +309,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 if (parent != null && parent.Tag is IEDVariants)
                     return parent.Text;
             }
-            return parentContent;
+            return string.Empty;
         }
         #endregion
 
