@@ -910,7 +910,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 var checkedListLanguageVM = new List<string>();
                 foreach (var addOns in LanguageAddOns)
                 {
-                    if (((CheckedListVM)addOns).IsChecked)
+                    if (addOns.IsChecked)
                     {
                         checkedListLanguageVM.Add(addOns.Name.ToString());
                     }
@@ -924,7 +924,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 var checkedListDocumentationsVM = new List<string>();
                 foreach (var documentation in IEDDocumentation)
                 {
-                    if (((CheckedListVM)documentation).IsChecked)
+                    if (documentation.IsChecked)
                     {
                         checkedListDocumentationsVM.Add(documentation.Name.ToString());
                     }
@@ -937,7 +937,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 var checkedListPreConfigurationVM = new List<string>();
                 foreach (var preConfiguration in PreConfiguration)
                 {
-                    if (((CheckedListVM)preConfiguration).IsChecked)
+                    if (preConfiguration.IsChecked)
                     {
                         checkedListPreConfigurationVM.Add(preConfiguration.Name.ToString());
                     }
