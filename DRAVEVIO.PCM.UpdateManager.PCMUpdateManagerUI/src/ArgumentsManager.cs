@@ -469,18 +469,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                     if (rootRegKey is not null)
                     {
                         dedicatedSubKeys = rootRegKey.GetSubKeyNames();
-                        foreach (var item in dedicatedSubKeys)
+                        foreach (var connPackName in dedicatedSubKeys)
                         {
-                            var dedicatedKeyName = new { connPackName = item };
                             // The hotfix subkey is not a connpack and is skipped.
-                            if (dedicatedKeyName.connPackName.Equals(Constants.HotfixValue))
+                            if (connPackName.Equals(Constants.HotfixValue))
                             {
                                 continue;
                             }
-                            connpackRegKey = rootRegKey.OpenSubKey(dedicatedKeyName.connPackName);
+                            connpackRegKey = rootRegKey.OpenSubKey(connPackName);
 
                             List<string> installedConnpackVersions = new List<string>();
-                            InstalledConnpackInformation connpackInfo = results.FirstOrDefault(a => a.ConnpackName == dedicatedKeyName.connPackName);
+                            InstalledConnpackInformation connpackInfo = results.FirstOrDefault(a => a.ConnpackName == connPackName);
                             if (connpackInfo is not null)
                             {
                                 // Reuses the existing version list object, so versions added below
@@ -489,7 +488,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                             }
                             else
                             {
-                                results.Add(new InstalledConnpackInformation { ConnpackName = dedicatedKeyName.connPackName, InstalledCPVersions = installedConnpackVersions });
+                                results.Add(new InstalledConnpackInformation { ConnpackName = connPackName, InstalledCPVersions = installedConnpackVersions });
                             }
 
                             // A connpack key with no subkeys still gets an entry, with an empty
@@ -509,8 +508,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
                                     // The version value is preferred, and the subkey name is used
                                     // when the value is absent.
-                                    string value = subKey.GetValue(Constants.InstalledCPVersionValue) is not null ? subKey.GetValue(Constants.InstalledCPVersionValue).ToString() : subKeyName;
-                                    installedConnpackVersions.Add(value);
+                                    installedConnpackVersions.Add(subKey.GetValue(Constants.InstalledCPVersionValue) is not null ? subKey.GetValue(Constants.InstalledCPVersionValue).ToString() : subKeyName);
                                 }
                             }
                         }
