@@ -694,7 +694,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
             try
             {
-                System.Security.AccessControl.DirectorySecurity sparedFolderSecurity = System.IO.Directory.GetAccessControl(configuration.SparedFilesLocation);
+                System.IO.Directory.GetAccessControl(configuration.SparedFilesLocation);
             }
             catch (PlatformNotSupportedException) { }
 
@@ -710,7 +710,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             {
                 try
                 {
-                    System.Security.AccessControl.DirectorySecurity logFolderSecurity = System.IO.Directory.GetAccessControl(configuration.LogFilesLocation);
+                    System.IO.Directory.GetAccessControl(configuration.LogFilesLocation);
                 }
                 catch (PlatformNotSupportedException) { }
 
