@@ -121,8 +121,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
         #region Fields (2)
 
         /// <summary>
-        /// This constant is unused in Convert, which writes the literal 19 instead; the two must
-        /// stay equal for the connector to line up with LevelToIndentConverter.
+        /// The indent of one level; it must equal LevelToIndentConverter's kExpanderWidth for the
+        /// connector to line up with the indent.
         /// </summary>
         private const int kExpanderWidth = 19;
         PathHeightConverter _converter;
@@ -162,7 +162,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             string formatString = "";
             // values[4] is the int level; with 19 per level, level 2 gives x = 37, one pixel left
             // of the 38 indent boundary.
-            int offset = (int)values[4] * 19 - 1;
+            int offset = (int)values[4] * kExpanderWidth - 1;
             double y;
             // values[3] is checked first and wins over values[2]; each cast needs a boxed bool,
             // and the heights in values[0] and values[1] must be boxed doubles.

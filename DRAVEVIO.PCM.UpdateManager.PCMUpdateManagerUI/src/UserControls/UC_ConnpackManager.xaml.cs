@@ -161,7 +161,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
             // Usable width is the content width minus the scrollbar width and 2 pixels. For a
             // width of 1000 and a 17-pixel scrollbar this gives 981, so the columns become 294.3,
             // 196.2, 294.3 and 196.2.
-            Double mainWindowWidth = UpdateMangerMainForm.MainContent.ActualWidth - (System.Windows.SystemParameters.VerticalScrollBarWidth + 2);
+            Double mainWindowWidth = UpdateMangerMainForm.MainContent.ActualWidth - (System.Windows.SystemParameters.VerticalScrollBarWidth + SCROLLBARBUFFERWIDTH);
 
             ucConnpackManager.TvUpdateManager.Columns[0].Width = mainWindowWidth * PCMTreeViewColWidth;
             ucConnpackManager.TvUpdateManager.Columns[1].Width = mainWindowWidth * IEDVarientTreeViewColWidth;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -679,9 +680,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
                 }
                 else
                 {
-                    // No colon means no port was stored; 80 is used, matching ProxyPortDefault.
+                    // No colon means no port was stored; ProxyPortDefault (80) is used.
                     ProxyAddress = updateManagerActualConfiguration.ProxyAddress;
-                    ProxyPort = "80";
+                    ProxyPort = ProxyPortDefault.ToString(CultureInfo.InvariantCulture);
                 }
             }
             else
