@@ -58,7 +58,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
 
         /// <summary>
         /// The name of the mutex a running update manager holds, silent or interactive (the main
-        /// window); 006 checks it before it starts a mode.
+        /// window); UpdateManager.exe checks it before it starts a mode.
         /// </summary>
         public const string UpdateManagerMutexName = "Global\\{2F899E9D-0F42-4fca-6E8D-7CAB656C6B4E}";
 

@@ -14,7 +14,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
     {
         #region Private Methods
 
-        #region UpdateManager #185664-WIN-OS2-P & S
+        #region Documentation rows
 
         /// <summary>
         /// Get Documentation List by comparing Selected Documentation Languages 
@@ -238,7 +238,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI.UserControls
         }
         #endregion
 
-        #region UpdateManager #185666-WIN-OS2-P & S
+        #region Pre-configuration rows
 
         /// <summary>
         /// Get PreConfiguration List by comparing Selected PreConfig Languages 
