@@ -20,7 +20,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         private const int DOWNLOAD_MONITOR_WAIT_INDEFENITE = 0;
 
-        private const int WAIT_TIME_TILL_NEXT_TIMEOUT = 10;
+        private const int MAX_CONCURRENT_DOWNLOADS = 10;
 
         private Queue<MultiFileDownloadCommand> downloadingQueue;
 
@@ -199,7 +199,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             if (myManager != null)
             {
-                myManager.OnTransferred -= new EventHandler<JobTransferredEventArgs>(ResumeDownned);
+                myManager.OnTransferred -= new EventHandler<JobTransferredEventArgs>(ManagerOnTransferred);
 
                 myManager.OnModfication -= new EventHandler<JobModificationEventArgs>(ManagerOnModfication);
                 myManager.OnError -= new EventHandler<JobErrorEventArgs>(ManagerOnJobError);
@@ -242,7 +242,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             // the download thread is never started. Queued commands then stay queued.
             if (IsBitsAccessible)
             {
-                myManager.OnTransferred += new EventHandler<JobTransferredEventArgs>(ResumeDownned);
+                myManager.OnTransferred += new EventHandler<JobTransferredEventArgs>(ManagerOnTransferred);
                 myManager.OnError += new EventHandler<JobErrorEventArgs>(ManagerOnJobError);
                 myManager.OnModfication += new EventHandler<JobModificationEventArgs>(ManagerOnModfication);
 
@@ -274,7 +274,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         // downloads are active; the constant is used here as that cap. Otherwise
                         // the thread waits up to one second, so flags such as a pending abort are
                         // rechecked at least once a second even with no Pulse.
-                        if (downloadingQueue.Count == 0 || currentDownloadDictionary.Count >= WAIT_TIME_TILL_NEXT_TIMEOUT)
+                        if (downloadingQueue.Count == 0 || currentDownloadDictionary.Count >= MAX_CONCURRENT_DOWNLOADS)
                         {
                             Monitor.Wait(downloadingQueue, DOWNLOAD_QUEUE_MONITOR_WAIT_TIME_TILL_NEXT_TIMEOUT);
                             continue;
@@ -347,8 +347,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     {
                         if (downloadCommand != null)
                         {
-                            var currentID = downloadCommand.UpdateItem.DownloadID;
-                            downloadId = currentID.ToString();
+                            downloadId = downloadCommand.UpdateItem.DownloadID.ToString();
                             downloadCommand.DownloadStatus = MultiFileDownloadResult.Error;
                             downloadCommand.DownloadException = currentException;
                             // Removing the failed command frees a slot under the cap and pulses
@@ -388,8 +387,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             JobProxySettings jobProxySettings = null;
 
-            string jobNamespacePrefix = DOWNLOAD_JOB_NAME;
-            Job currentDownloadJob = new Job(jobNamespacePrefix + downLoadCommand.UpdateItem.DownloadID,
+            Job currentDownloadJob = new Job(DOWNLOAD_JOB_NAME + downLoadCommand.UpdateItem.DownloadID,
                 JobType.Download);
 
             foreach (string downloadFileURL in downLoadCommand.DownloadFilesMap.Keys)
@@ -402,7 +400,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
 
             currentDownloadJob.EventsEnabled = true;
-            // AutoComplete is off, so transferred files are committed only when ResumeDownned
+            // AutoComplete is off, so transferred files are committed only when ManagerOnTransferred
             // calls Complete.
             currentDownloadJob.AutoComplete = false;
 
@@ -511,7 +509,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     ErrorSeverity.Debug);
             }
         }
-        private void ResumeDownned(object sender, JobTransferredEventArgs e)
+        private void ManagerOnTransferred(object sender, JobTransferredEventArgs e)
         {
             try
             {
@@ -571,7 +569,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             continueProcessingDownloadQueue = false;
             if (myManager != null)
             {
-                myManager.OnTransferred -= new EventHandler<JobTransferredEventArgs>(ResumeDownned);
+                myManager.OnTransferred -= new EventHandler<JobTransferredEventArgs>(ManagerOnTransferred);
 
                 myManager.OnModfication -= new EventHandler<JobModificationEventArgs>(ManagerOnModfication);
                 myManager.OnError -= new EventHandler<JobErrorEventArgs>(ManagerOnJobError);
