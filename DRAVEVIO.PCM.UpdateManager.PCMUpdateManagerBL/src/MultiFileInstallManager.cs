@@ -77,7 +77,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// suppressed, and no new items are queued.
         /// </summary>
         private bool m_IsAbortDownloadInstall; //parent gui thread has set it
-        private bool m_bIsBackgroundThreadBusy; //background thread has set it
+        private bool m_bIsAbortAcknowledged; //background thread has set it
 
         private ulong m_ulTotalDownloadSize;
 
@@ -160,7 +160,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public void MultiDownloadInstallItems(Boolean downloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
-            bool IsInstallonSelectionAvailable;
+            bool isInstallSpaceAvailable;
             try
             {
                 if (this.m_eDownloadState == DownloadState.Ready)
@@ -192,7 +192,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                     if (this.m_dicDownloadCommands.Count > 0)
                     {
-                        IsInstallonSelectionAvailable = true;
+                        isInstallSpaceAvailable = true;
                         NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCheckDownloadSpace);
                         // On failure this method has already reset the state, detached the
                         // handlers, raised the offline completion event and logged, so a plain
@@ -208,18 +208,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             // Install space is checked only when something will be installed. For
                             // download only, the flag keeps its initial true.
                             if (this.m_eOperationType != OperationType.downloadOnly)
-                                IsInstallonSelectionAvailable = this.IsInstallSpaceAvailable(this.m_dicAllCommands, m_ulTotalDownloadSize, this.m_currentConfiguration.SparedFilesLocation);
+                                isInstallSpaceAvailable = this.IsInstallSpaceAvailable(this.m_dicAllCommands, m_ulTotalDownloadSize, this.m_currentConfiguration.SparedFilesLocation);
                         }
                         // When a space check fails, that check has already raised the completion
                         // event and written the log, so this branch simply does nothing more.
-                        if (isDownloadSpaceAvailable && IsInstallonSelectionAvailable)
+                        if (isDownloadSpaceAvailable && isInstallSpaceAvailable)
                         {
                             // The state is switched before the download starts, so the progress
                             // thread and the completion handling see Download as soon as the first
                             // job reports.
                             this.m_eDownloadState = DownloadState.Download;
-                            string strStatusMsg = String.Format(Dyn_PCMUpdateManagerBL.MulFDownloading, 0);
-                            NotifyProgress(strStatusMsg);
+                            NotifyProgress(String.Format(Dyn_PCMUpdateManagerBL.MulFDownloading, 0));
                             if (this.MultiFileJobProgressEvent != null)
                             {
                                 if (!this.m_IsAbortDownloadInstall)
@@ -285,14 +284,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         /// <summary>
         /// Asks both managers to stop, then blocks until the background thread sets
-        /// m_bIsBackgroundThreadBusy on its next pass, so this can take up to about a second. If
+        /// m_bIsAbortAcknowledged on its next pass, so this can take up to about a second. If
         /// the flag is already set from an earlier abort that was never reset, this does nothing.
         /// While m_IsAbortDownloadInstall is true, every progress and completion event is
         /// suppressed.
         /// </summary>
         public void AbortDownloadInstall()
         {
-            if (this.m_bIsBackgroundThreadBusy == false)
+            if (this.m_bIsAbortAcknowledged == false)
             {
                 this.m_IsAbortDownloadInstall = true;
                 m_objDownloadMgr.AbortDownload();
@@ -300,7 +299,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 // The flag is set only by the background thread. Each Monitor.Wait gives up the
                 // lock for up to 1000 ms before the flag is checked again.
-                while (!this.m_bIsBackgroundThreadBusy) //wait for flagging...
+                while (!this.m_bIsAbortAcknowledged) //wait for flagging...
                 {
                     lock (this.m_lockObj)
                     {
@@ -316,9 +315,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public void ResetAbort()
         {
-            if (this.m_bIsBackgroundThreadBusy)
+            if (this.m_bIsAbortAcknowledged)
             {
-                this.m_bIsBackgroundThreadBusy = false;
+                this.m_bIsAbortAcknowledged = false;
                 this.m_IsAbortDownloadInstall = false;
             }
         }
@@ -866,12 +865,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         lock (m_lockObj)
                         {
                             // This is the other half of the handshake in AbortDownloadInstall.
-                            // Setting m_bIsBackgroundThreadBusy here releases the caller waiting
+                            // Setting m_bIsAbortAcknowledged here releases the caller waiting
                             // there, at the latest one wait period (1000 ms) after the abort flag
                             // was raised.
                             if (this.m_IsAbortDownloadInstall == true)
                             {
-                                m_bIsBackgroundThreadBusy = true;
+                                m_bIsAbortAcknowledged = true;
                             }
 
                             if (this.m_notifyMsgsQue.Count == 0 && this.m_installerNotifyMsgsQue_ForMultiInstall.Count == 0)
@@ -879,7 +878,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 // This wakes on Monitor.Pulse from either completion handler, or
                                 // after 1000 ms so the stop and abort flags are rechecked even
                                 // when nothing arrives.
-                                Monitor.Wait(m_lockObj, 1000);
+                                Monitor.Wait(m_lockObj, c_iBackgroundWaitTime);
                                 continue;
                             }
                             if (this.m_notifyMsgsQue.Count > 0)
@@ -1051,9 +1050,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         iSuccessCount++;
                     }
                 }
-                bool bAlreadyReplaced = false;
                 // Passing false detaches the completion handlers; the run is over at this point.
-                this.RegisterEvents(bAlreadyReplaced);
+                this.RegisterEvents(false);
                 if (iSuccessCount == this.m_dicAllCommands.Count)
                 {
                     if (this.m_dicAllCommands.Count != 0)
@@ -1212,8 +1210,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         iSuccessCount++;
                     }
                 }
-                bool bAlreadyReplaced = false;
-                this.RegisterEvents(bAlreadyReplaced);
+                this.RegisterEvents(false);
                 // A run with no installable items never takes the success branch; it falls through
                 // to the failure report.
                 if (iSuccessCount == iCurrentInstallableCommandsCount)
@@ -1584,7 +1581,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     {
                         lock (objLock)
                         {
-                            Monitor.Wait(objLock, 1000);
+                            Monitor.Wait(objLock, c_iProgressWaitTime);
                         }
                         if (this.m_eDownloadState == DownloadState.Download)
                         {
@@ -1627,7 +1624,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             objCommand.LastBytesTransferred = ulJobBytesTransferred;
                                             // This is the per-item percentage; for example,
                                             // 3,145,728 bytes of 12,582,912 gives 25.
-                                            objCommand.Progress = (int)((ulong)(ulJobBytesTransferred * 100) / objCommand.DownloadJob.Progress.BytesTotal);
+                                            objCommand.Progress = (int)((ulJobBytesTransferred * 100) / objCommand.DownloadJob.Progress.BytesTotal);
                                             ulCompletedMB = ulCompletedMB + ulJobTransferredMB;
                                         }//end of else System.Net.BITS.JobState.Transferring
                                     }//end of foreach in m_dicDownloadCommands
@@ -1639,7 +1636,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         // Both values are in MB, because UpdateItem.Size is summed
                                         // into TotalDownloadSizeInMB. For example, 150 MB
                                         // completed of 600 MB gives 25.
-                                        int iProgress = (int)((ulong)(ulCompletedMB * 100) / m_ulTotalDownloadSize);
+                                        int iProgress = (int)((ulCompletedMB * 100) / m_ulTotalDownloadSize);
                                         string strType = Dyn_PCMUpdateManagerBL.MsgSpeedBytes;
                                         double dSpeed = Convert.ToDouble(ulTransferredBytes);
 
@@ -1666,7 +1663,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         // gives 307200 / 3072 = 100 seconds.
                                         ulong ulRemainingMB = m_ulTotalDownloadSize - ulCompletedMB;
                                         double dSpeedInKB = (ulTransferredBytes / 1024.0);
-                                        double dTimeRemain = (ulong)(ulRemainingMB * 1024) / dSpeedInKB;
+                                        double dTimeRemain = (ulRemainingMB * 1024) / dSpeedInKB;
                                         objTime = new TimeSpan(0, 0, (int)dTimeRemain);
                                         strSpeed = string.Format(" {0} {1}/s ", dSpeed, strType);
                                         if (strType == Dyn_PCMUpdateManagerBL.MsgSpeedKBytes)
@@ -1677,8 +1674,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         {
                                             strSpeed = string.Format(" {0} {1}/s ", dSpeed, strType);
                                         }
-                                        string StrDowningMsg = string.Format(Dyn_PCMUpdateManagerBL.MulFDownloading, iProgress);
-                                        NotifyProgress(StrDowningMsg);
+                                        NotifyProgress(string.Format(Dyn_PCMUpdateManagerBL.MulFDownloading, iProgress));
 
 
                                         if (this.MultiFileJobProgressEvent != null)
