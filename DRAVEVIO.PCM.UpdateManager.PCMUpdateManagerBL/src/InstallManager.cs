@@ -244,13 +244,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 					isSigningVerified = true;
 
 					InstallCommands installCommand = msiCommand.InstallCommand;
-					// A non-empty MSI log option set also turns on state saving for the EXE
+					// A non-empty MSI log option set also turns on logging for the EXE
 					// builder; ExeLogOption is not consulted here.
-					bool isStateSavingReq = LogOption.Count > 0;
+					bool enableLogging = LogOption.Count > 0;
 					switch (installCommand)
 					{
 						case InstallCommands.InstallEXE:
-							exeCommandLineBuilder = new ExeCommandLineBuilder(ExeInstallOption.Install, EXEDisplayOption, isStateSavingReq);
+							exeCommandLineBuilder = new ExeCommandLineBuilder(ExeInstallOption.Install, EXEDisplayOption, enableLogging);
 							if (VerifyFileSignature)
 							{
 								isSigningVerified = VerifySigning(msiCommand);
@@ -271,7 +271,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 							break;
 
 						case InstallCommands.Install:
-							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Install, isStateSavingReq);
+							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Install, enableLogging);
 							if (VerifyFileSignature)
 							{
 								isSigningVerified = VerifySigning(msiCommand);
@@ -283,15 +283,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 						// UninstallEXE goes through msiexec uninstall, which uses the product code
 						// rather than running the EXE.
 						case InstallCommands.UninstallEXE:
-							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Uninstall, isStateSavingReq);
+							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Uninstall, enableLogging);
 							break;
 
 						case InstallCommands.Repair:
-							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Reinstall, isStateSavingReq);
+							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Reinstall, enableLogging);
 							break;
 
 						case InstallCommands.InstallMsiUpdate:
-							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Update, isStateSavingReq);
+							msiCommandLineBuilder = new MsiCommandLineBuilder(MsiInstallOptions.Update, enableLogging);
 							msiCommandLineBuilder.OptionalPrameters = msiCommand.Parameters;
 							msiCommandLineBuilder.UpdateFiles.Add(msiCommand.MsiFilePath);
 							if (VerifyFileSignature)
