@@ -207,8 +207,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             // True means empty addresses or folders had to be refilled; the repaired file is saved
             // and the user is told the settings were damaged.
-            bool isDataCorrectable = IsOfflineConfigurationCorrectlyReadable(UMSettingsConfig);
-            if (isDataCorrectable)
+            bool wasRepaired = RepairEmptySettings(UMSettingsConfig);
+            if (wasRepaired)
             {
               xMLSerializer.SerializeUpdateManagerSettingsConfig(UMSettingsConfig, configFilePath);
               _exceptionHandler.NewMessage(null, "Common Error Message", Dyn_PCMUpdateManagerBL.mReadDamagedUMConfiguration, ErrorSeverity.Critical, true, true);
@@ -384,7 +384,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
     /// checks for empty settings in the Update Manager configuration and sets with default values accordingly
     /// </summary>
     /// <param name="configurations"> Update Manager configuration</param>
-    private bool IsOfflineConfigurationCorrectlyReadable(UpdateManagerSettingConfiguration configurations)
+    private bool RepairEmptySettings(UpdateManagerSettingConfiguration configurations)
     {
       // Filling an empty DefaultServerAddress alone does not count as a repair; the other empty
       // values do.
