@@ -336,7 +336,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                     else
                     {
-                        this.IsConection(true, serverConfigFile, localConfigFile);
+                        this.ApplyUpdateListAndReportOnline(true, serverConfigFile, localConfigFile);
                     }
 
                     if (!isCorrupt)
@@ -348,7 +348,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 // No server or no readable list from it: the shipped files are loaded, and copied
                 // to the local folder where it lacks them.
-                this.IsConection(false, null, null);
+                this.ApplyUpdateListAndReportOnline(false, null, null);
                 if (this.UpdateFilesConfig != null)
                 {
                     this.CopyConfigFilesInteral();
@@ -444,9 +444,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         /// <param name="sourceFile">File that is deleted first</param>
         /// <param name="destFile">Update files configuration to load</param>
-        /// <param name="val">True to download all the update files</param>
+        /// <param name="downloadAll">True to download all the update files</param>
         /// <param name="cryptCatalog">Catalog used for the signature checking</param>
-        private void SerializeConfigFileAndCopyLocally(String sourceFile, String destFile, bool val, CryptCatalogInfo cryptCatalog)
+        private void SerializeConfigFileAndCopyLocally(String sourceFile, String destFile, bool downloadAll, CryptCatalogInfo cryptCatalog)
         {
             UpdateManagerUpdateFilesConfiguration_v2 UpdateFileConfigRoot = null;
 
@@ -457,7 +457,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             UpdateFileConfigRoot = this.xmlSerializer.DeserializeUpdateFile_v2InformationConfig(destFile, cryptCatalog);
             // The new list is applied before UpdateFilesConfig changes, so version checks during
             // the download compare against the configurations loaded before this update.
-            this.UpdateConfigFilesFromServer(UpdateFileConfigRoot, cryptCatalog, val);
+            this.UpdateConfigFilesFromServer(UpdateFileConfigRoot, cryptCatalog, downloadAll);
             this.UpdateFilesConfig = UpdateFileConfigRoot;
 
             if (this.UpdateXMlFileStatusReportEvent != null)
@@ -476,23 +476,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <summary>
         /// Gets the catalog for the given catalog file path
         /// </summary>
-        /// <param name="interpath"></param>
+        /// <param name="catalogFilePath"></param>
         /// <returns>The catalog or null if it could not be read</returns>
-        private CryptCatalogInfo GetCatalog(String interpath)
+        private CryptCatalogInfo GetCatalog(String catalogFilePath)
         {
-            if (!File.Exists(interpath))
+            if (!File.Exists(catalogFilePath))
             {
-                this.eh.LogMessage(null, Resources.UECatalogFilePath, string.Format(CultureInfo.InvariantCulture, Resources.UECouldnotFindTheCatalogFilePath, interpath), ErrorSeverity.Normal);
+                this.eh.LogMessage(null, Resources.UECatalogFilePath, string.Format(CultureInfo.InvariantCulture, Resources.UECouldnotFindTheCatalogFilePath, catalogFilePath), ErrorSeverity.Normal);
                 return null;
             }
 
             try
             {
-                return new CryptCatalogInfo(interpath);
+                return new CryptCatalogInfo(catalogFilePath);
             }
             catch (Exception localXe)
             {
-                this.eh.LogMessage(localXe, Resources.UECatalogFilePath, string.Format(CultureInfo.InvariantCulture, Resources.UECouldnotFindTheCatalogFilePath, interpath), ErrorSeverity.Normal);
+                this.eh.LogMessage(localXe, Resources.UECatalogFilePath, string.Format(CultureInfo.InvariantCulture, Resources.UECouldnotFindTheCatalogFilePath, catalogFilePath), ErrorSeverity.Normal);
                 return null;
             }
         }
@@ -504,26 +504,26 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <returns>True if any file was copied</returns>
         private Boolean CopyConfigFilesInteral()
         {
-            Boolean CopyError = false;
+            Boolean isAnyFileCopied = false;
             try
             {
                 foreach (ConnPackUpdateFileInformation InfoFile2 in this.UpdateFilesConfig.ConnPackUpdateFiles)
                 {
                     //Full name for the local location
-                    string interpath = Path.Combine(localDirectory, InfoFile2.Name);
+                    string localFilePath = Path.Combine(localDirectory, InfoFile2.Name);
                     //If the file exists in the local location don't copy it
-                    if (File.Exists(interpath) == false)
+                    if (File.Exists(localFilePath) == false)
                     {
                         //This path is the offline location file path
-                        string interpath2 = Path.Combine(offlineDirectory, InfoFile2.Name);
+                        string offlineFilePath = Path.Combine(offlineDirectory, InfoFile2.Name);
 
-                        if (File.Exists(interpath2) == true)
+                        if (File.Exists(offlineFilePath) == true)
                         {
-                            File.Copy(interpath2, interpath);
+                            File.Copy(offlineFilePath, localFilePath);
                             // The flag is set on a successful copy, so the method returns true
                             // when at least one file was copied. A copy failure is logged, and the
                             // files copied before it still count.
-                            CopyError = true;
+                            isAnyFileCopied = true;
                         }
                     }
                 }
@@ -534,16 +534,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     UpdateFileInformation OtherFiles = updatedFiles[f];
                     //Full name for the local location
-                    string sharedName = Path.Combine(localDirectory, OtherFiles.Name);
+                    string localFilePath = Path.Combine(localDirectory, OtherFiles.Name);
 
-                    if (File.Exists(sharedName) == false)
+                    if (File.Exists(localFilePath) == false)
                     {
                         //File name for the offline location
-                        string localfilename = Path.Combine(offlineDirectory, OtherFiles.Name);
-                        if (File.Exists(localfilename) == true)
+                        string offlineFilePath = Path.Combine(offlineDirectory, OtherFiles.Name);
+                        if (File.Exists(offlineFilePath) == true)
                         {
-                            File.Copy(localfilename, sharedName);
-                            CopyError = true;
+                            File.Copy(offlineFilePath, localFilePath);
+                            isAnyFileCopied = true;
                         }
                     }
 
@@ -553,7 +553,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             {
                 this.eh.LogMessage(localEx, Resources.UEInternalUpdateFilesCopy, Resources.UEInternalUpdateFilesCopy, ErrorSeverity.ShowStopper);
             }
-            return CopyError;
+            return isAnyFileCopied;
         }
 
 
@@ -582,7 +582,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
         }
 
-        private void IsConection(bool isNewUpdate, string sourcePath, string destintionPath)
+        private void ApplyUpdateListAndReportOnline(bool isNewUpdate, string sourcePath, string destintionPath)
         {
             UpdateManagerOnlineStatus UpdateManagerOnlineStatus = UpdateManagerOnlineStatus.NoUpdateFilesInSource;
             if (isNewUpdate)
@@ -645,7 +645,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     bool deleteInvalidFiles = true;
                     // isLoaded reflects only whether the listed configuration files could be
                     // loaded. The list itself is moved into place either way.
-                    isLoaded = this.IsupdateConfigFile(localDirectory, UpdateFileConfigRoot, crptCatalog, deleteInvalidFiles);
+                    isLoaded = this.LoadConfigFilesAndMatrix(localDirectory, UpdateFileConfigRoot, crptCatalog, deleteInvalidFiles);
                     // The destination is deleted first because File.Move throws when the target
                     // exists. This swap happens only after the new list was read.
                     File.Delete(destFile);
@@ -686,8 +686,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         UpdateManagerUpdateFilesConfiguration_v2 offlineConfig = this.xmlSerializer.DeserializeUpdateFile_v2InformationConfig(offlineConfigFile, offlineCatalog);
                         bool deleteInvalidFiles = false;
                         this.UpdateFilesConfig = offlineConfig;
-                        this.IsupdateConfigFile(offlineSourceDirectory, offlineConfig, offlineCatalog, deleteInvalidFiles);
-                        this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Dyn_PCMUpdateManagerBL.XMLSerUpdateCompleteOffline);
+                        this.LoadConfigFilesAndMatrix(offlineSourceDirectory, offlineConfig, offlineCatalog, deleteInvalidFiles);
+                        this.ReportOfflineStatus(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Dyn_PCMUpdateManagerBL.XMLSerUpdateCompleteOffline);
                         return;
                     }
 
@@ -714,7 +714,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         UpdateManagerUpdateFilesConfiguration_v2 localConfig = this.xmlSerializer.DeserializeUpdateFile_v2InformationConfig(localConfigFile, localCatalog);
                         bool deleteInvalidFiles = false;
                         this.UpdateFilesConfig = localConfig;
-                        this.IsupdateConfigFile(localDirectory, localConfig, localCatalog, deleteInvalidFiles);
+                        this.LoadConfigFilesAndMatrix(localDirectory, localConfig, localCatalog, deleteInvalidFiles);
                     }
                     else
                     {
@@ -723,10 +723,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         UpdateManagerUpdateFilesConfiguration_v2 shippedConfig = this.xmlSerializer.DeserializeUpdateFile_v2InformationConfig(shippedConfigFile, shippedCatalog);
                         bool deleteInvalidFiles = false;
                         this.UpdateFilesConfig = shippedConfig;
-                        this.IsupdateConfigFile(offlineDirectory, shippedConfig, shippedCatalog, deleteInvalidFiles);
+                        this.LoadConfigFilesAndMatrix(offlineDirectory, shippedConfig, shippedCatalog, deleteInvalidFiles);
                     }
 
-                    this.IsWorkOffline(UpdateManagerOfflineStatus.InvalidOfflineSource, null, Dyn_PCMUpdateManagerBL.XMLSerInvalidOffline);
+                    this.ReportOfflineStatus(UpdateManagerOfflineStatus.InvalidOfflineSource, null, Dyn_PCMUpdateManagerBL.XMLSerInvalidOffline);
                     this.eh.NewMessage(null, Resources.UEUpdateXMLFileManagerOffSync, Resources.UEUpdateXMLFileManagerOffSyncNoOfflineFiles, ErrorSeverity.ShowStopper, false, true);
                 }
             }
@@ -843,16 +843,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             {
                 bool deleteInvalidFiles = false;
                 this.UpdateFilesConfig = offlineConfig;
-                this.IsupdateConfigFile(offlineSourceDirectory, offlineConfig, offlineCatalog, deleteInvalidFiles);
-                this.WorkInternalUpdateFiles(offlineSourceDirectory);
-                this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Dyn_PCMUpdateManagerBL.XMLSerUpdateCompleteOffline);
+                this.LoadConfigFilesAndMatrix(offlineSourceDirectory, offlineConfig, offlineCatalog, deleteInvalidFiles);
+                this.CopySourceFilesToLocal(offlineSourceDirectory);
+                this.ReportOfflineStatus(UpdateManagerOfflineStatus.WorkingLatestOfflineSource, this.currentConfigurationValue.OfflineServerPath, Dyn_PCMUpdateManagerBL.XMLSerUpdateCompleteOffline);
             }
             else
             {
                 bool deleteInvalidFiles = false;
                 this.UpdateFilesConfig = localConfig;
-                this.IsupdateConfigFile(localConfigDirectory, localConfig, localCatalog, deleteInvalidFiles);
-                this.IsWorkOffline(UpdateManagerOfflineStatus.WorkingOutDateOfflineSource, this.currentConfigurationValue.SparedFilesLocation, Dyn_PCMUpdateManagerBL.XMLSerOutdatedOfflineSource);
+                this.LoadConfigFilesAndMatrix(localConfigDirectory, localConfig, localCatalog, deleteInvalidFiles);
+                this.ReportOfflineStatus(UpdateManagerOfflineStatus.WorkingOutDateOfflineSource, this.currentConfigurationValue.SparedFilesLocation, Dyn_PCMUpdateManagerBL.XMLSerOutdatedOfflineSource);
             }
         }
 
@@ -901,30 +901,30 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// Copies the xml files and the catalog of the given directory to the local directory
         /// </summary>
         /// <param name="sourceDirectory"></param>
-        private void WorkInternalUpdateFiles(string sourceDirectory)
+        private void CopySourceFilesToLocal(string sourceDirectory)
         {
             try
             {
-                string[] catArray = Directory.GetFiles(sourceDirectory, sXMLExtension);
+                string[] xmlFiles = Directory.GetFiles(sourceDirectory, sXMLExtension);
 
                 // File name and Path for the catalog
-                string ClientInternalCatFile = Path.Combine(sourceDirectory, Resources.cat_UpdateFileName);
+                string sourceCatalogFile = Path.Combine(sourceDirectory, Resources.cat_UpdateFileName);
 
                 try
                 {
-                    for (int i = 0; i < catArray.Length; i++)
+                    for (int i = 0; i < xmlFiles.Length; i++)
                     {
-                        string filename = catArray[i];
-                        string onlineCatFile = Path.Combine(localDirectory, Path.GetFileName(filename));
+                        string filename = xmlFiles[i];
+                        string localXmlFile = Path.Combine(localDirectory, Path.GetFileName(filename));
                         // Existing xml files in localDirectory are overwritten with the ones from
                         // the source directory.
-                        File.Copy(filename, onlineCatFile, true);
+                        File.Copy(filename, localXmlFile, true);
                     }
 
-                    if (File.Exists(ClientInternalCatFile))
+                    if (File.Exists(sourceCatalogFile))
                     {
-                        string localCatFile = Path.Combine(localDirectory, Path.GetFileName(ClientInternalCatFile));
-                        File.Copy(ClientInternalCatFile, localCatFile, true);
+                        string localCatFile = Path.Combine(localDirectory, Path.GetFileName(sourceCatalogFile));
+                        File.Copy(sourceCatalogFile, localCatFile, true);
                     }
                 }
                 catch (Exception ex)
@@ -951,7 +951,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <param name="statusOfWork"></param>
         /// <param name="DisplayPath"></param>
         /// <param name="updateFileStatusReport"></param>
-        private void IsWorkOffline(UpdateManagerOfflineStatus statusOfWork, string DisplayPath, string updateFileStatusReport)
+        private void ReportOfflineStatus(UpdateManagerOfflineStatus statusOfWork, string DisplayPath, string updateFileStatusReport)
         {
             if (this.UpdateXMlFileStatusReportEvent != null)
             {
@@ -972,16 +972,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// <param name="localDirectory">directory of the configuration files</param>
         /// <param name="source">update files configuration</param>
         /// <param name="crptCatalog">catalog used for the signature checking</param>
-        /// <param name="updatestandards">True to delete the files that could not be loaded</param>
+        /// <param name="deleteInvalidFiles">True to delete the files that could not be loaded</param>
         /// <returns>True if all files were loaded</returns>
-        private Boolean IsupdateConfigFile(String localDirectory, UpdateManagerUpdateFilesConfiguration_v2 source, CryptCatalogInfo crptCatalog, Boolean updatestandards)
+        private Boolean LoadConfigFilesAndMatrix(String localDirectory, UpdateManagerUpdateFilesConfiguration_v2 source, CryptCatalogInfo crptCatalog, Boolean deleteInvalidFiles)
         {
             Boolean isLoaded = false;
-            isLoaded = this.LoadUpdateFileConfigurations(localDirectory, source, crptCatalog, updatestandards);
+            isLoaded = this.LoadUpdateFileConfigurations(localDirectory, source, crptCatalog, deleteInvalidFiles);
             // A single & is used instead of && so that the dependency matrix is always loaded,
             // even when some product files failed. The result is true only if both loads
             // succeeded.
-            isLoaded = this.LoadConnPackDependencyMatrix(localDirectory, source, crptCatalog, updatestandards) & isLoaded;
+            isLoaded = this.LoadConnPackDependencyMatrix(localDirectory, source, crptCatalog, deleteInvalidFiles) & isLoaded;
             return isLoaded;
         }
 
@@ -1088,8 +1088,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             try
             {
-                PCMConnPackDependencyMatrixConfiguration DependencyMatrixConfig = xmlSerializer.DeserializePCMConnPackDependencyMatrixConfig(PackStreamList.ToArray(), crptCatalog);
-                DependencyMatrixConfigValue = DependencyMatrixConfig;
+                DependencyMatrixConfigValue = xmlSerializer.DeserializePCMConnPackDependencyMatrixConfig(PackStreamList.ToArray(), crptCatalog);
             }
             catch (Exception ex)
             {
@@ -1117,13 +1116,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             // Everything here is read from the offline directory, so the shipped files are used.
             // Missing configuration files are skipped without changing any already loaded values.
-            String localupdateXMLPath = Path.Combine(offlineDirectory, sFileVersionXMLName);
-            String localCatalogPath = Path.Combine(offlineDirectory, Resources.cat_UpdateFileName);
+            String shippedListPath = Path.Combine(offlineDirectory, sFileVersionXMLName);
+            String shippedCatalogPath = Path.Combine(offlineDirectory, Resources.cat_UpdateFileName);
 
-            CryptCatalogInfo catLocalArg = GetCatalog(localCatalogPath);
-            if (File.Exists(localupdateXMLPath))
+            CryptCatalogInfo shippedCatalog = GetCatalog(shippedCatalogPath);
+            if (File.Exists(shippedListPath))
             {
-                UpdateManagerUpdateFilesConfiguration_v2 updateFileConfigRoot = xmlSerializer.DeserializeUpdateFile_v2InformationConfig(localupdateXMLPath, catLocalArg);
+                UpdateManagerUpdateFilesConfiguration_v2 updateFileConfigRoot = xmlSerializer.DeserializeUpdateFile_v2InformationConfig(shippedListPath, shippedCatalog);
                 this.UpdateFilesConfig = updateFileConfigRoot;
 
                 foreach (UpdateFileInformation updateInfo in updateFileConfigRoot.UpdateFiles)
@@ -1136,26 +1135,26 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             switch (updateInfo.ProductType)
                             {
                                 case UpdateManagerConfigurationType.GeneralProduct:
-                                    GeneralProductUpdatesConfiguration = xmlSerializer.DeserializeGeneralProductUpdatesConfig(configFilePath, catLocalArg);
+                                    GeneralProductUpdatesConfiguration = xmlSerializer.DeserializeGeneralProductUpdatesConfig(configFilePath, shippedCatalog);
                                     break;
                                 case UpdateManagerConfigurationType.PCMProduct:
-                                    PCMProductConfigValue = xmlSerializer.DeserializePCMProductConfig(configFilePath, catLocalArg);
+                                    PCMProductConfigValue = xmlSerializer.DeserializePCMProductConfig(configFilePath, shippedCatalog);
                                     break;
                                 case UpdateManagerConfigurationType.SABProduct:
-                                    SABProductConfigValue = xmlSerializer.DeserializeSABProductUpdatesConfig(configFilePath, catLocalArg);
+                                    SABProductConfigValue = xmlSerializer.DeserializeSABProductUpdatesConfig(configFilePath, shippedCatalog);
                                     break;
                                 case UpdateManagerConfigurationType.ConnPackGroupVersionMap:
-                                    ConnPackGroupVersionMapConfigValue = xmlSerializer.DeserializeConnPackGroupVersionMapConfig(configFilePath, catLocalArg);
+                                    ConnPackGroupVersionMapConfigValue = xmlSerializer.DeserializeConnPackGroupVersionMapConfig(configFilePath, shippedCatalog);
                                     break;
                                 case UpdateManagerConfigurationType.ConnPackGroupIEDMap:
-                                    ConnpackVerIEDTypeMappingValue = xmlSerializer.DeserializeConnpackVerIEDTypeMappingConfig(configFilePath, catLocalArg);
+                                    ConnpackVerIEDTypeMappingValue = xmlSerializer.DeserializeConnpackVerIEDTypeMappingConfig(configFilePath, shippedCatalog);
                                     break;
                                 case UpdateManagerConfigurationType.NewsUpdateFile:
-                                    NewsUpdateConfigValue = xmlSerializer.DeserializeNewsUpdatesConfiguration(configFilePath, catLocalArg);
+                                    NewsUpdateConfigValue = xmlSerializer.DeserializeNewsUpdatesConfiguration(configFilePath, shippedCatalog);
                                     this.NewsUpdateConfigFilePath = configFilePath;
                                     break;
                                 case UpdateManagerConfigurationType.UpdateManagerFile:
-                                    UpdateManagerUpdateConfig = xmlSerializer.DeserializeUMUpdatesConfig(configFilePath, catLocalArg);
+                                    UpdateManagerUpdateConfig = xmlSerializer.DeserializeUMUpdatesConfig(configFilePath, shippedCatalog);
                                     break;
                             }
                         }
@@ -1172,9 +1171,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 List<string> PackStreamList = new List<string>();
 
-                foreach (ConnPackUpdateFileInformation thisCUF in updateFileConfigRoot.ConnPackUpdateFiles)
+                foreach (ConnPackUpdateFileInformation connPackFile in updateFileConfigRoot.ConnPackUpdateFiles)
                 {
-                    string thisConfigPath = Path.Combine(offlineDirectory, thisCUF.Name);
+                    string thisConfigPath = Path.Combine(offlineDirectory, connPackFile.Name);
                     if (File.Exists(thisConfigPath))
                     {
                         PackStreamList.Add(thisConfigPath);
@@ -1182,8 +1181,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
                 try
                 {
-                    PCMConnPackDependencyMatrixConfiguration DependencyMatrixConfig = xmlSerializer.DeserializePCMConnPackDependencyMatrixConfig(PackStreamList.ToArray(), catLocalArg);
-                    DependencyMatrixConfigValue = DependencyMatrixConfig;
+                    DependencyMatrixConfigValue = xmlSerializer.DeserializePCMConnPackDependencyMatrixConfig(PackStreamList.ToArray(), shippedCatalog);
                 }
                 catch (Exception ex)
                 {
@@ -1430,12 +1428,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             return false;
         }
 
-        private void UpdateConfigFilesFromServer(UpdateManagerUpdateFilesConfiguration_v2 source, CryptCatalogInfo cat, Boolean stadards)
+        private void UpdateConfigFilesFromServer(UpdateManagerUpdateFilesConfiguration_v2 source, CryptCatalogInfo cat, Boolean downloadAll)
         {
             MultiFileDownloadCommand multiFileCommand;
             string absoluteFileName;
-            List<UpdateFileInformation> UMUpdateFilesLst = GetUMFilesToBeUpdated(source, stadards);
-            List<ConnPackUpdateFileInformation> UFsFilesList = GetUFsFilesToBeUpdated(source, stadards);
+            List<UpdateFileInformation> UMUpdateFilesLst = GetUMFilesToBeUpdated(source, downloadAll);
+            List<ConnPackUpdateFileInformation> UFsFilesList = GetUFsFilesToBeUpdated(source, downloadAll);
 
             // Handlers are attached and a wait is started only when something needs downloading.
             // Otherwise the loaded configuration is left as it is.
@@ -1450,10 +1448,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     //document path
                     absoluteFileName = Path.Combine(localDirectory, updateFile.Name);
 
-                    String name = updateFile.Name;
-                    String icon = absoluteFileName;
-
-                    multiFileCommand = GetFiletoDownload(name, icon);
+                    multiFileCommand = GetFiletoDownload(updateFile.Name, absoluteFileName);
 
                     // Each file becomes its own BITS job. The wait below ends when all of them
                     // have reported, whether they succeeded or not.
@@ -1465,10 +1460,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     //document path
                     absoluteFileName = Path.Combine(localDirectory, updateFile.Name);
 
-                    String name = updateFile.Name;
-                    String icon = absoluteFileName;
-
-                    multiFileCommand = GetFiletoDownload(name, icon);
+                    multiFileCommand = GetFiletoDownload(updateFile.Name, absoluteFileName);
 
                     jobMap.Add(multiFileCommand.UpdateItem.DownloadID, multiFileCommand);
                 }
@@ -1480,11 +1472,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 downloadManager.MutltiFileCompletedEvent -= new MultiFileDownloadManager.MutltiFileCompletedEventHandler(this.downloadManager_MutltiFileCompletedEvent);
                 jobMap.Clear();
                 interFaceJobMap.Clear();
-                Boolean checkupdatefiles = true;
+                Boolean deleteInvalidFiles = true;
                 // After the downloads, the configurations are reloaded from localDirectory with
                 // deletion on. A file that failed to download, or cannot be read, makes the load
                 // report false, and a file that cannot be read is removed.
-                IsupdateConfigFile(localDirectory, source, cat, checkupdatefiles);
+                LoadConfigFilesAndMatrix(localDirectory, source, cat, deleteInvalidFiles);
             }
         }
         #endregion
@@ -1494,9 +1486,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// Gets the update files that are missing locally or have to be updated; the outdated local files are deleted
         /// </summary>
         /// <param name="source"></param>
-        /// <param name="CryptValidationResult">True to update all the existing files</param>
+        /// <param name="downloadAll">True to update all the existing files</param>
         /// <returns></returns>
-        private List<UpdateFileInformation> GetUMFilesToBeUpdated(UpdateManagerUpdateFilesConfiguration_v2 source, Boolean CryptValidationResult)
+        private List<UpdateFileInformation> GetUMFilesToBeUpdated(UpdateManagerUpdateFilesConfiguration_v2 source, Boolean downloadAll)
         {
             UpdateFileInformation[] fileInfo = source.UpdateFiles;
             List<UpdateFileInformation> updateFilesList = new List<UpdateFileInformation>();
@@ -1512,7 +1504,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     // A true flag replaces every existing file no matter its version. Otherwise
                     // only files whose version differs from the loaded configuration are replaced.
-                    bool isUpdate2 = CryptValidationResult ? true : IsupdateVersionChecked(updateFile);
+                    bool isUpdate2 = downloadAll ? true : IsupdateVersionChecked(updateFile);
                     if (isUpdate2)
                     {
                         updateFilesList.Add(updateFile);
@@ -1531,7 +1523,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             return updateFilesList;
         }
 
-        private List<ConnPackUpdateFileInformation> GetUFsFilesToBeUpdated(UpdateManagerUpdateFilesConfiguration_v2 source, Boolean val)
+        private List<ConnPackUpdateFileInformation> GetUFsFilesToBeUpdated(UpdateManagerUpdateFilesConfiguration_v2 source, Boolean downloadAll)
         {
             ConnPackUpdateFileInformation[] fileInfo2 = source.ConnPackUpdateFiles;
             List<ConnPackUpdateFileInformation> UFsFilesLst = new List<ConnPackUpdateFileInformation>();
@@ -1545,18 +1537,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 if (File.Exists(absoluteFileName))
                 {
-                    bool isDependencyNULLable = false;
+                    bool canCompareWithMatrix = false;
                     // Connpack versions can only be checked against a loaded dependency matrix.
-                    // Without one, or with val true, every existing connpack file is deleted and
-                    // downloaded again.
-                    if (val == false)
+                    // Without one, or with downloadAll true, every existing connpack file is deleted
+                    // and downloaded again.
+                    if (downloadAll == false)
                     {
                         if (DependencyMatrixConfigValue != null)
                         {
-                            isDependencyNULLable = true;
+                            canCompareWithMatrix = true;
                         }
                     }
-                    if (isDependencyNULLable == true)
+                    if (canCompareWithMatrix == true)
                     {
                         // ValidateVersion adds and deletes the file only when its IEDType is in
                         // the matrix with a different FileVersion. A file whose IEDType is not in
