@@ -520,7 +520,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         private ConnPackList GetConnPackList(string toolName)
         {
             RegistryKey connpackParentKey = null;
-            string[] subKeyArray = null; string[] keyValueNames = null;
+            string[] subKeyArray = null; string[] versionKeyNames = null;
             Version currentVersion = null; RegistryKey connpackCurrentKey = null;
 
             ConnPackList connPacksList = new ConnPackList(toolName);
@@ -539,16 +539,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         }
 
                         RegistryKey subKeyRegKey = connpackParentKey.OpenSubKey(subKey);
-                        keyValueNames = subKeyRegKey.GetSubKeyNames();
+                        versionKeyNames = subKeyRegKey.GetSubKeyNames();
                         currentVersion = null;
 
-                        if (keyValueNames.Length != 0)
+                        if (versionKeyNames.Length != 0)
                         {
                             // Keeps the highest version among the subkeys; each name must parse as
                             // System.Version.
-                            foreach (string currKeyValNames in keyValueNames)
+                            foreach (string versionKeyName in versionKeyNames)
                             {
-                                Version keyVersion = new Version(currKeyValNames);
+                                Version keyVersion = new Version(versionKeyName);
                                 if (currentVersion != null && keyVersion <= currentVersion)
                                 {
                                     continue;
@@ -636,7 +636,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             Dictionary<string, Dictionary<string, string>> archVersionList = null;
             List<ConfigurationItem> ConfigurationItemList = null;
             RegistryKey installedToolRegKey;
-            bool bAutoActivate = false;
+            bool isHardActivationOverride = false;
             try
             {
                 iecVersionList = GetIEC61850Versions(Definitions.IEC_LIBRARY);
@@ -678,7 +678,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // The override counts only when its value, upper-cased, equals the yes value.
                 if (installedToolRegKey.GetValue(Definitions.toolHardActivationOverride, Definitions.nullValue).ToString().ToUpper(CultureInfo.InvariantCulture).Equals(Definitions.yesValue))
                 {
-                    bAutoActivate = true;
+                    isHardActivationOverride = true;
                 }
 
                 foreach (ConfigurationItem cpContents in ConfigurationItemList)
@@ -689,19 +689,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         connPack = new ConnPack(cpContents.Name, null);
                     }
 
-                    List<string> keyValueNames = new List<string>();
+                    List<string> versionKeyNames = new List<string>();
                     foreach (string connPackPath in Definitions.connPacksRegistryKeyPaths)
                     {
                         RegistryKey connPackParentKey = Registry.LocalMachine.OpenSubKey(Path.Combine(connPackPath, cpContents.Name));
                         if (connPackParentKey != null)
                         {
-                            keyValueNames.AddRange(connPackParentKey.GetSubKeyNames());
+                            versionKeyNames.AddRange(connPackParentKey.GetSubKeyNames());
 
                             // Iterates over a copy because matching entries are removed from
-                            // keyValueNames inside the loop. The list accumulates across registry
+                            // versionKeyNames inside the loop. The list accumulates across registry
                             // roots, so names from an earlier root are checked again against this
                             // root's key.
-                            foreach (string keyValue in new List<string>(keyValueNames))
+                            foreach (string keyValue in new List<string>(versionKeyNames))
                             {
                                 //It is also possible that non-IEC-61850 connpack will follow this Version number naming convention
                                 //Therefore to be specific we will filter the IEC61850 connpacks via the existence of the
@@ -711,7 +711,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 {
                                     if (currentVersionKey.GetValue(Definitions.connPackTypeValue) == null)
                                     {
-                                        keyValueNames.Remove(keyValue);
+                                        versionKeyNames.Remove(keyValue);
                                     }
                                 }
 
@@ -724,9 +724,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 {
                                     if (!Helper.CheckForOldVersions(toolName, cpContents.Name, cpMappingsOnOlderVersions[keyValue]))
                                     {
-                                        if (keyValueNames.Contains(keyValue))
+                                        if (versionKeyNames.Contains(keyValue))
                                         {
-                                            keyValueNames.Remove(keyValue);
+                                            versionKeyNames.Remove(keyValue);
                                             continue;
                                         }
                                     }
@@ -734,18 +734,18 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                                 if (!Helper.CheckForOldVersions(toolName, cpContents.Name, keyValue))
                                 {
-                                    if (keyValueNames.Contains(keyValue))
+                                    if (versionKeyNames.Contains(keyValue))
                                     {
-                                        keyValueNames.Remove(keyValue);
+                                        versionKeyNames.Remove(keyValue);
                                     }
                                 }
                             }
                             // Unless the tool's hard activation override is set to the yes value,
                             // versions flagged as 64-bit compatible are dropped from the
                             // candidates.
-                            if (bAutoActivate == false)
+                            if (isHardActivationOverride == false)
                             {
-                                List<string> arrayList = new List<string>(keyValueNames);
+                                List<string> arrayList = new List<string>(versionKeyNames);
                                 foreach (string keyValue in arrayList)
                                 {
                                     RegistryKey keyValueRegKey = connPackParentKey.OpenSubKey(keyValue, false);
@@ -753,16 +753,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     {
                                         if (keyValueRegKey.GetValue(Definitions.Is64BitComp, Definitions.nullValue).ToString().ToUpper(CultureInfo.InvariantCulture).Equals(Definitions.yesValue))
                                         {
-                                            keyValueNames.Remove(keyValue);
+                                            versionKeyNames.Remove(keyValue);
                                         }
                                     }
                                 }
                             }
                             // After sorting with VersionComparer the last entry is the highest
                             // version, which is the one picked below.
-                            keyValueNames.Sort(new VersionComparer());
+                            versionKeyNames.Sort(new VersionComparer());
 
-                            if (keyValueNames.Count == 0)
+                            if (versionKeyNames.Count == 0)
                             {
                                 connPack.Version = string.Empty;
                             }
@@ -775,11 +775,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 // force flag is cleared.
                                 if (connPack.Version == null || connPack.ForceOlderVersion == false && connPack.Version.Equals(string.Empty))
                                 {
-                                    connPack.Version = keyValueNames[keyValueNames.Count - 1].ToString();
+                                    connPack.Version = versionKeyNames[versionKeyNames.Count - 1];
                                 }
-                                else if (connPack.Version == null || connPack.ForceOlderVersion && connPack.Version.Equals(string.Empty) || keyValueNames.Contains(connPack.Version) == false)
+                                else if (connPack.Version == null || connPack.ForceOlderVersion && connPack.Version.Equals(string.Empty) || versionKeyNames.Contains(connPack.Version) == false)
                                 {
-                                    connPack.Version = keyValueNames[keyValueNames.Count - 1].ToString();
+                                    connPack.Version = versionKeyNames[versionKeyNames.Count - 1];
                                     connPack.ForceOlderVersion = false;
                                 }
                             }
@@ -905,12 +905,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
 
 
-                    List<string> connpacksList = GetConnpacksCount(toolName, connPack.Name);
-                    if (connpacksList.Count != 0)
+                    List<string> usableVersions = GetUsableConnpackVersions(toolName, connPack.Name);
+                    if (usableVersions.Count != 0)
                     {
                         // The last entry after the version sort becomes the active version, and
                         // clearing ForceOlderVersion lets later automatic runs replace it.
-                        connPack.Version = connpacksList[connpacksList.Count - 1].ToString();
+                        connPack.Version = usableVersions[usableVersions.Count - 1];
                         connPack.ForceOlderVersion = false;
                         // Every registry root is visited, and each one where the version key holds
                         // a 64-bit value sets the flag again, so the last such root wins.
@@ -931,9 +931,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             SaveData(mProductListPath, productList);
         }
 
-        private List<string> GetConnpacksCount(string toolName, string packageName)
+        private List<string> GetUsableConnpackVersions(string toolName, string packageName)
         {
-            List<string> keyValueNames = new List<string>();
+            List<string> versionKeyNames = new List<string>();
             try
             {
                 foreach (string connPackPath in Definitions.connPacksRegistryKeyPaths)
@@ -941,9 +941,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     RegistryKey connPackParentKey = Registry.LocalMachine.OpenSubKey(Path.Combine(connPackPath, packageName));
                     if (connPackParentKey != null)
                     {
-                        keyValueNames.AddRange(connPackParentKey.GetSubKeyNames());
+                        versionKeyNames.AddRange(connPackParentKey.GetSubKeyNames());
 
-                        foreach (string keyValue in new List<string>(keyValueNames))
+                        foreach (string keyValue in new List<string>(versionKeyNames))
                         {
                             RegistryKey currentVersionKey = connPackParentKey.OpenSubKey(keyValue);
                             if (currentVersionKey != null)
@@ -953,7 +953,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 //"ConnPackString" value
                                 if (currentVersionKey.GetValue(Definitions.connPackTypeValue) == null)
                                 {
-                                    keyValueNames.Remove(keyValue);
+                                    versionKeyNames.Remove(keyValue);
                                 }
                             }
 
@@ -962,9 +962,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             {
                                 if (!Helper.CheckForOldVersions(toolName, packageName, cpMappingsOnOlderVersions[keyValue]))
                                 {
-                                    if (keyValueNames.Contains(keyValue))
+                                    if (versionKeyNames.Contains(keyValue))
                                     {
-                                        keyValueNames.Remove(keyValue);
+                                        versionKeyNames.Remove(keyValue);
                                         continue;
                                     }
                                 }
@@ -972,22 +972,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                             if (!Helper.CheckForOldVersions(toolName, packageName, keyValue))
                             {
-                                if (keyValueNames.Contains(keyValue))
+                                if (versionKeyNames.Contains(keyValue))
                                 {
-                                    keyValueNames.Remove(keyValue);
+                                    versionKeyNames.Remove(keyValue);
                                 }
                             }
                         }
                     }
                 }
                 // After sorting with VersionComparer the last entry is the highest version.
-                keyValueNames.Sort(new VersionComparer());
+                versionKeyNames.Sort(new VersionComparer());
             }
             catch (Exception ex)
             {
                 exceptionHandler.NewMessage(ex, Definitions.UpdateManagerName, Dyn_PCMUpdateManagerBL.mErrorSettingLatestConnPacks, ErrorSeverity.INFORMATION, false, true);
             }
-            return keyValueNames;
+            return versionKeyNames;
         }
 
         #endregion ActivateLatestConnPacks
@@ -1082,12 +1082,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             {
                                                 // The first registry root that lists a version wins;
                                                 // later roots do not overwrite it.
-                                                if (versionList.ContainsKey(subkey.ToString()))
+                                                if (versionList.ContainsKey(subkey))
                                                 {
                                                     continue;
                                                 }
                                                 versionInfo = !(webToolVersionValue == null) ? new Dictionary<string, string>() { { iecVersion.ToString(), webToolVersionValue.ToString() } } : new Dictionary<string, string> { { iecVersion.ToString(), string.Empty } };
-                                                versionList.Add(subkey.ToString(), versionInfo);
+                                                versionList.Add(subkey, versionInfo);
                                                 continue;
                                             }
 
@@ -1097,13 +1097,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                                 // Without ConnPackString, the last space-separated
                                                 // word of ProductName serves as the version, for
                                                 // example "Arch 10.2" gives "10.2".
-                                                string productNameVersion = productNameValue.ToString().Split().Last().ToString();
-                                                if (!string.IsNullOrEmpty(productNameVersion) && !versionList.ContainsKey(subkey.ToString()))
+                                                string productNameVersion = productNameValue.ToString().Split().Last();
+                                                if (!string.IsNullOrEmpty(productNameVersion) && !versionList.ContainsKey(subkey))
                                                 {
                                                     string webToolVersion = webToolVersionValue != null ? webToolVersionValue.ToString() : string.Empty;
                                                     versionInfo = new Dictionary<string, string>();
                                                     versionInfo.Add(productNameVersion, webToolVersion);
-                                                    versionList.Add(subkey.ToString(), versionInfo);
+                                                    versionList.Add(subkey, versionInfo);
                                                 }
                                             }
                                         }
