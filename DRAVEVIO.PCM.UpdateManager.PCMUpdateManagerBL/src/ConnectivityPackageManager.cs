@@ -113,16 +113,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         ConnPackList cpList = new ConnPackList(productName);
                         List<string> AddedCPNames = new List<string>();
                         ConnPack[] connPacks = GetConnPackList(molActiveProducts, productName) ?? new ConnPack[0];
-                        Dictionary<string, ConnectivityPackageDetails> skippedConnPackVersions = activeProductList[productName];
+                        Dictionary<string, ConnectivityPackageDetails> editedConnPackVersions = activeProductList[productName];
                         for (int listIndex = 0; listIndex < connPacks.Length; listIndex++)
                         {
                             ConnPack cp = connPacks[listIndex];
-                            if (skippedConnPackVersions.ContainsKey(cp.Name))
+                            if (editedConnPackVersions.ContainsKey(cp.Name))
                             {
                                 // Choosing the localized "none" entry clears the package: empty
                                 // version, not 64-bit compatible, and object types emptied only if
                                 // some were set.
-                                if (string.Equals(skippedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion, localizedNone))
+                                if (string.Equals(editedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion, localizedNone))
                                 {
                                     cp.Version = string.Empty;
                                     cp.Is64BitCompatible = false;
@@ -136,8 +136,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     // 64-bit support is looked up with the chosen version before
                                     // cp.Version changes. CheckUMSupport maps the 7230 names
                                     // itself.
-                                    cp.Is64BitCompatible = CheckUMSupport(cp.Name, skippedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion);
-                                    cp.Version = skippedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion;
+                                    cp.Is64BitCompatible = CheckUMSupport(cp.Name, editedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion);
+                                    cp.Version = editedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion;
                                     cp.ObjectTypes = GetObjectTypes(cp.Name, cp.Version);
                                     // Reads cp.Version as the user-facing version. It must run
                                     // before the registry-name translation below, because the
@@ -149,7 +149,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     // then set again from the chosen value and translated to its
                                     // registry key name. Any blanking of cp.Version by that check
                                     // therefore does not carry into the saved list.
-                                    cp.Version = GetRegistryConnpackVersion(cp.Name, skippedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion);
+                                    cp.Version = GetRegistryConnpackVersion(cp.Name, editedConnPackVersions[cp.Name].ConnectivityPackageChangedVersion);
                                 }
                                 // Remembers packages already in the file. The loop below then only
                                 // appends the chosen packages the file did not list yet.
@@ -159,29 +159,29 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             // unchanged, so the rewrite keeps them.
                             cpList.Add(cp);
                         }
-                        foreach (string key in skippedConnPackVersions.Keys)
+                        foreach (string key in editedConnPackVersions.Keys)
                         {
                             if (!AddedCPNames.Contains(key))
                             {
                                 ConnPack validCp = new ConnPack();
-                                ConnectivityPackageDetails skippedCPVersion = skippedConnPackVersions[key];
+                                ConnectivityPackageDetails editedCPVersion = editedConnPackVersions[key];
                                 validCp.Name = key;
-                                if (string.Equals(skippedCPVersion.ConnectivityPackageChangedVersion, localizedNone))
+                                if (string.Equals(editedCPVersion.ConnectivityPackageChangedVersion, localizedNone))
                                 {
                                     validCp.Version = string.Empty;
                                     validCp.Is64BitCompatible = false;
                                 }
                                 else
                                 {
-                                    validCp.Version = skippedCPVersion.ConnectivityPackageChangedVersion;
+                                    validCp.Version = editedCPVersion.ConnectivityPackageChangedVersion;
                                     // As in the loop above, GetObjectTypes receives the chosen
                                     // display version, not the translated registry name.
                                     validCp.ForceOlderVersion = IsForceOlderVersionApplicable(productName, validCp);
-                                    validCp.Version = GetRegistryConnpackVersion(validCp.Name, skippedCPVersion.ConnectivityPackageChangedVersion);
-                                    validCp.ObjectTypes = GetObjectTypes(validCp.Name, skippedCPVersion.ConnectivityPackageChangedVersion);
-                                    validCp.Is64BitCompatible = CheckUMSupport(validCp.Name, skippedCPVersion.ConnectivityPackageChangedVersion);
+                                    validCp.Version = GetRegistryConnpackVersion(validCp.Name, editedCPVersion.ConnectivityPackageChangedVersion);
+                                    validCp.ObjectTypes = GetObjectTypes(validCp.Name, editedCPVersion.ConnectivityPackageChangedVersion);
+                                    validCp.Is64BitCompatible = CheckUMSupport(validCp.Name, editedCPVersion.ConnectivityPackageChangedVersion);
                                 }
-                                //Append skipped and not installed CPs also in the connpack list
+                                //Append edited and not installed CPs also in the connpack list
                                 cpList.Add(validCp);
                             }
                         }
@@ -233,7 +233,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             // entries.
                             if (iedTypes.Count() > 0 && iedTypes.ElementAt(0) != null)
                             {
-                                objectTypes = iedTypes.ElementAt(0).ToString();
+                                objectTypes = iedTypes.ElementAt(0);
                                 break;
                             }
                         }
@@ -312,14 +312,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     continue;
                                 }
 
-                                var version = ConnpackVerIEDTypeMapping.ConnpackIEDTypeMappingList
+                                var packageMappings = ConnpackVerIEDTypeMapping.ConnpackIEDTypeMappingList
                                   .Where(x => x.ConnpackName == iedSeriesNameInRegistry);
 
-                                if (version.Count() <= 0)
+                                if (packageMappings.Count() <= 0)
                                 {
                                     continue;
                                 }
-                                var connpackVersionAndIEDType = version.ElementAt(0).ConnpackVersionAndIEDTypes
+                                var connpackVersionAndIEDType = packageMappings.ElementAt(0).ConnpackVersionAndIEDTypes
                                                                  .Where(x => x.ConnPackVersion == activeVersion);
                                 if (connpackVersionAndIEDType.Count() <= 0)
                                 {
@@ -506,7 +506,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     groupedVersions.Add(connpackGroup.IEDGroupName, new Dictionary<string, List<string>>());
                 }
 
-                foreach (string version in filteredApps)
+                foreach (string packageName in filteredApps)
                 {
                     List<string> mappedVersions = null;
                     if (!connpackGroup.IsGrouped)
@@ -519,17 +519,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         // Groups that are not grouped record their display-version-to-key map in
                         // groupedVersionToInstalledApps. SetXGroupVersions reads it back later by
                         // group name.
-                        mappedVersions = this.GetMappedAvailableVersions(version, connpackGroup, groupedVersionToInstalledApps);
+                        mappedVersions = this.GetMappedAvailableVersions(packageName, connpackGroup, groupedVersionToInstalledApps);
                     }
                     else
                     {
-                        mappedVersions = this.GetAvailableVersions(version);
+                        mappedVersions = this.GetAvailableVersions(packageName);
                     }
 
-                    groupedVersions[connpackGroup.IEDGroupName].Add(version, mappedVersions);
+                    groupedVersions[connpackGroup.IEDGroupName].Add(packageName, mappedVersions);
                     // Whatever remains after all groups is treated as an ungrouped package and
                     // bucketed by GetNonGroupedVersions.
-                    tempInstalledChildApps.Remove(version);
+                    tempInstalledChildApps.Remove(packageName);
                 }
             }
 
@@ -848,7 +848,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             }
         }
 
-        private List<string> FilterInstalledApps(List<string> versions, ConnPackGroup connPackGroup)
+        private List<string> FilterInstalledApps(List<string> packageNames, ConnPackGroup connPackGroup)
         {
             List<string> filteredAppsVersion = new List<string>();
             string[] searchKeyWordList = connPackGroup.SearchKeyWord.Split(',');
@@ -861,12 +861,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     // name with "650" in it. Keywords are comma separated.
                     if (connPackGroup.IEDGroupName.Equals("UMP"))
                     {
-                        var filteredItems = versions.Where(iedgroup => iedgroup.Equals(keyWord));
+                        var filteredItems = packageNames.Where(iedgroup => iedgroup.Equals(keyWord));
                         filteredAppsVersion.AddRange(filteredItems);
                     }
                     else
                     {
-                        var filteredItems = versions.Where(iedgroup => iedgroup.Contains(keyWord));
+                        var filteredItems = packageNames.Where(iedgroup => iedgroup.Contains(keyWord));
                         if (filteredItems.Count() > 0)
                         {
                             foreach (string data in filteredItems)
@@ -1104,22 +1104,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             continue;
                         }
 
-                        string applicationDisplayName = application1Node.GetValue("ProductVersion").ToString();
-                        string applicationStatus = subKeys[index];
-                        if (applicationDisplayName == null)
+                        string productVersionValue = application1Node.GetValue("ProductVersion").ToString();
+                        string productKeyName = subKeys[index];
+                        if (productVersionValue == null)
                         {
                             continue;
                         }
 
                         // The ProductVersion value must equal the PCM registry name itself, not a
                         // numeric version.
-                        if (applicationDisplayName != Resources.strPCM600RegName)
+                        if (productVersionValue != Resources.strPCM600RegName)
                         {
                             continue;
                         }
 
                         knownProductKeys.Add(subKeys[index]);
-                        application = GetProductConfigurationItem(iedProductKeys, applicationStatus);
+                        application = GetProductConfigurationItem(iedProductKeys, productKeyName);
                         applications.Add(subKeys[index], application);
                         continue;
                     }
@@ -1178,7 +1178,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         }
 
                         string productVersion = application1Node.GetValue(Resources.strSABProductVersionRegName).ToString();
-                        string applicationStatus = subKeys[index];
+                        string productKeyName = subKeys[index];
                         if (productVersion == null)
                         {
                             continue;
@@ -1192,7 +1192,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         }
 
                         knownProductKeys.Add(subKeys[index]);
-                        application = GetProductConfigurationItem(iedProductKeys, applicationStatus);
+                        application = GetProductConfigurationItem(iedProductKeys, productKeyName);
                         applications.Add(subKeys[index], application);
                         continue;
                     }
@@ -1275,11 +1275,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
 
                     string productName = application1Node.GetValue(Resources.strCustomProductNameRegName).ToString();
-                    string applicationStatus = iedKeys[index];
+                    string productKeyName = iedKeys[index];
                     if (productName != null && !knownProductKeys.Contains(iedKeys[index]))
                     {
                         knownProductKeys.Add(iedKeys[index]);
-                        ConfigurationItem application = this.GetProductConfigurationItem(installedApplications, applicationStatus);
+                        ConfigurationItem application = this.GetProductConfigurationItem(installedApplications, productKeyName);
                         applications.Add(iedKeys[index], application);
                     }
                 }
@@ -1428,7 +1428,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             return knownApps;
         }
 
-        private Dictionary<string, Dictionary<string, List<string>>> GetNonGroupedVersions(List<string> versions)
+        private Dictionary<string, Dictionary<string, List<string>>> GetNonGroupedVersions(List<string> packageNames)
         {
             string regSubGrpName = null;
             List<string> versionDirs = null;
@@ -1447,32 +1447,31 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 return application.SubKeyCount > 0;
             }))
             {
-                foreach (string version in versions)
+                foreach (string packageName in packageNames)
                 {
                     // Names longer than five characters are grouped by the text after the fifth
                     // character, with leading spaces removed. For example, "ABCDE Foo" and "VWXYZ
                     // Foo" both give the key "Foo" and land in one group. Names of five characters
                     // or fewer key as themselves.
-                    if (version.Length > 5)
+                    if (packageName.Length > 5)
                     {
-                        regSubGrpName = version.Substring(5).TrimStart();
+                        regSubGrpName = packageName.Substring(5).TrimStart();
                     }
                     else
                     {
-                        regSubGrpName = version;
+                        regSubGrpName = packageName;
                     }
 
                     if (prefixToVersions.ContainsKey(regSubGrpName))
                     {
-                        versionDirs = this.GetAvailableVersions(version);
-                        prefixToVersions[regSubGrpName].Add(version, versionDirs);
+                        versionDirs = this.GetAvailableVersions(packageName);
+                        prefixToVersions[regSubGrpName].Add(packageName, versionDirs);
                     }
                     else
                     {
-                        var iedty = new Dictionary<string, List<string>>();
-                        List<string> versionDirs1 = this.GetAvailableVersions(version);
-                        iedty.Add(version, versionDirs1);
-                        prefixToVersions.Add(regSubGrpName, iedty);
+                        var variantVersions = new Dictionary<string, List<string>>();
+                        variantVersions.Add(packageName, this.GetAvailableVersions(packageName));
+                        prefixToVersions.Add(regSubGrpName, variantVersions);
                     }
                 }
             }
@@ -1481,32 +1480,32 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             {
                 // A prefix group with a single member is keyed by that member's full name instead
                 // of the shortened prefix.
-                string aName = this.GetGroupKey(unknownProductPrefix, prefixToVersions[unknownProductPrefix]);
-                groupedVersions.Add(aName, prefixToVersions[unknownProductPrefix]);
+                string groupKey = this.GetGroupKey(unknownProductPrefix, prefixToVersions[unknownProductPrefix]);
+                groupedVersions.Add(groupKey, prefixToVersions[unknownProductPrefix]);
             }
 
             return groupedVersions;
         }
 
-        private string GetGroupKey(string aName, Dictionary<string, List<string>> dictionary)
+        private string GetGroupKey(string groupPrefix, Dictionary<string, List<string>> dictionary)
         {
-            string prefix = aName;
+            string prefix = groupPrefix;
             // Only groups of exactly one entry are renamed. Groups of two or more keep the shared
             // suffix as their name.
             if (dictionary.Count == 1)
             {
-                prefix = dictionary.Keys.ElementAt(0).ToString();
+                prefix = dictionary.Keys.ElementAt(0);
             }
 
             return prefix;
         }
 
-        private List<string> GetAvailableVersions(string version)
+        private List<string> GetAvailableVersions(string packageName)
         {
             List<string> availableVersions = new List<string>();
             foreach (string registryPath in Definitions.connPacksRegistryKeyPaths)
             {
-                RegistryKey iedKeys = Registry.LocalMachine.OpenSubKey(registryPath + "\\" + version, false);
+                RegistryKey iedKeys = Registry.LocalMachine.OpenSubKey(registryPath + "\\" + packageName, false);
 
                 if (iedKeys != null)
                 {
@@ -1525,7 +1524,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 string tempVersion = variantRegKeys.GetValue(Definitions.IED_DISPLAY_NAME_REGKEY, variant).ToString();
                                 // For the 650 package, the variant with this one key name is
                                 // reported by its key name instead of its display name.
-                                if (version == Resources.strIED650RegName)
+                                if (packageName == Resources.strIED650RegName)
                                 {
                                     if (variant == Resources.strIED650RegName1)
                                     {
@@ -1548,12 +1547,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             return availableVersions;
         }
 
-        private List<string> GetMappedAvailableVersions(string version, ConnPackGroup connPackGroup, Dictionary<string, Dictionary<string, string>> iedgroupVersions)
+        private List<string> GetMappedAvailableVersions(string packageName, ConnPackGroup connPackGroup, Dictionary<string, Dictionary<string, string>> iedgroupVersions)
         {
             List<string> availableVersions = new List<string>();
             foreach (string registryPath in DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces.Definitions.connPacksRegistryKeyPaths)
             {
-                RegistryKey iedKeys = Registry.LocalMachine.OpenSubKey(registryPath + "\\" + version, false);
+                RegistryKey iedKeys = Registry.LocalMachine.OpenSubKey(registryPath + "\\" + packageName, false);
 
                 if (iedKeys != null)
                 {
@@ -1569,9 +1568,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             {
                                 // For the 650 names, the shown version is read from the key's
                                 // values. Keys that yield no version are skipped.
-                                if (version == Resources.strIED650RegName || version == Resources.strIED650RegName1)
+                                if (packageName == Resources.strIED650RegName || packageName == Resources.strIED650RegName1)
                                 {
-                                    tempVersion = GetConnpackVersionFromRegistry(version, key);
+                                    tempVersion = GetConnpackVersionFromRegistry(packageName, key);
                                 }
 
                                 if (string.IsNullOrEmpty(tempVersion))
@@ -1691,11 +1690,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             if (installedIEDProducts != null)
             {
 
-                var active64BitVer = installedIEDProducts.Where(x => x.Name == connPackRegName).Select(x => x.Version);
+                var activeVersions = installedIEDProducts.Where(x => x.Name == connPackRegName).Select(x => x.Version);
 
-                if (active64BitVer.Count() > 0)
+                if (activeVersions.Count() > 0)
                 {
-                    activeVersion = active64BitVer.ElementAt(0).ToString();
+                    activeVersion = activeVersions.ElementAt(0).ToString();
                     if (string.IsNullOrEmpty(activeVersion))
                     {
                         return activeVersion;
@@ -1768,7 +1767,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     // Split() with no arguments splits on whitespace, so "Package
                                     // 2.1.5" gives "2.1.5". The result is empty if neither value
                                     // exists under any root.
-                                    connpackVersion = connpackVersionValue.ToString().Split().Last().ToString();
+                                    connpackVersion = connpackVersionValue.ToString().Split().Last();
                                     break;
                                 }
                             }
@@ -1792,7 +1791,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     {
                         if (appvalue.Key == appVersion)
                         {
-                            connpackVersion = appvalue.Value.ToString();
+                            connpackVersion = appvalue.Value;
                             break;
                         }
                     }
@@ -1855,7 +1854,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         // kept.
                                         if (!appFrameWorkVersionKeys.ContainsKey(value.ToString()))
                                         {
-                                            appFrameWorkVersionKeys.Add(value.ToString(), appVersion.ToString());
+                                            appFrameWorkVersionKeys.Add(value.ToString(), appVersion);
                                         }
                                     }
                                     else
@@ -1866,12 +1865,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             // Uses the last whitespace-separated word of the
                                             // consolidated value, for example "Pack 1.3" gives
                                             // "1.3".
-                                            string consolidatedKey = consolidatedConnpackVersion.ToString().Split().Last().ToString();
+                                            string consolidatedKey = consolidatedConnpackVersion.ToString().Split().Last();
                                             if (!string.IsNullOrEmpty(consolidatedKey))
                                             {
                                                 if (!appFrameWorkVersionKeys.ContainsKey(consolidatedKey))
                                                 {
-                                                    appFrameWorkVersionKeys.Add(consolidatedKey, appVersion.ToString());
+                                                    appFrameWorkVersionKeys.Add(consolidatedKey, appVersion);
                                                 }
                                             }
                                         }
