@@ -166,7 +166,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                                         try
                                         {
-                                            char CMZeroSeperator = '0';
+                                            char ZeroCharDivisor = '0';
                                             // Converting Conpack verson number to single value
                                             TempConpackversion = conpackversion.Split('.');
                                             // Integer division yields zero here, so the minor part
@@ -177,7 +177,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             // IndexOutOfRange, and a minor part that isn't numeric
                                             // throws FormatException; the catch below skips this
                                             // node and the scan continues.
-                                            NewConpackversion = float.Parse(TempConpackversion[0]) + (float.Parse(TempConpackversion[1]) / CMZeroSeperator);
+                                            NewConpackversion = float.Parse(TempConpackversion[0]) + (float.Parse(TempConpackversion[1]) / ZeroCharDivisor);
 
                                             // An installed value may be a range such as "1.2-1.5".
                                             // tempStr[0] is the lower bound and tempStr[1], if
@@ -198,12 +198,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                             {
                                                 // Converting Older conpack version to single value
                                                 string[] oldVersionParts = tempStr[0].Split('.');
-                                                OldConpackVersion = float.Parse(oldVersionParts[0]) + (float.Parse(oldVersionParts[1]) / CMZeroSeperator);
+                                                OldConpackVersion = float.Parse(oldVersionParts[0]) + (float.Parse(oldVersionParts[1]) / ZeroCharDivisor);
 
                                                 if ((tempStr.Length > 1))
                                                 {
                                                     mainTempStr = tempStr[1].Split('.');
-                                                    OldConpackVersion2 = float.Parse(mainTempStr[0]) + (float.Parse(mainTempStr[1]) / CMZeroSeperator);
+                                                    OldConpackVersion2 = float.Parse(mainTempStr[0]) + (float.Parse(mainTempStr[1]) / ZeroCharDivisor);
 
                                                     if (String.Compare(conpacknode.Attributes["conpackname"].Value, conpackname, true, CultureInfo.InvariantCulture) == 0)
                                                     {
@@ -300,10 +300,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                                         bool isStandardKeyLocation = true;
 
-                                        var type = innerKey.Attributes["keyLocation"];
-                                        string value = type?.Value;
+                                        var keyLocationAttribute = innerKey.Attributes["keyLocation"];
+                                        string keyLocation = keyLocationAttribute?.Value;
 
-                                        if (String.Compare(value, "standaloneGPGPrivateKey", true, CultureInfo.InvariantCulture) == 0)
+                                        if (String.Compare(keyLocation, "standaloneGPGPrivateKey", true, CultureInfo.InvariantCulture) == 0)
                                         {
                                             isStandardKeyLocation = false;
                                         }
@@ -484,7 +484,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                             }
                             else if (ver != null)
                             {
-                                connpackversion = ver.ToString().Split().Last().ToString();
+                                connpackversion = ver.ToString().Split().Last();
                                 break;
                             }
                         }
@@ -519,12 +519,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 RegistryKey IED_FolderKey = Registry.LocalMachine.OpenSubKey(connPacksRegistryKeyPath + @"\" + regEntryName + @"\" + folderName, false);
                                 if (IED_FolderKey != null)
                                 {
-                                    object ied_Name = IED_FolderKey.GetValue("ConfigurationID");
-                                    if (ied_Name != null)
+                                    object configurationId = IED_FolderKey.GetValue("ConfigurationID");
+                                    if (configurationId != null)
                                     {
-                                        if (!mappings.ContainsKey(ied_Name.ToString()))
+                                        if (!mappings.ContainsKey(configurationId.ToString()))
                                         {
-                                            mappings.Add(ied_Name.ToString(), folderName.ToString());
+                                            mappings.Add(configurationId.ToString(), folderName);
                                         }
                                     }
                                     else
@@ -533,12 +533,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                         if (displayNameValue != null)
                                         {
                                             string[] displayNames = displayNameValue.ToString().Split();
-                                            string ied_Version = displayNames[displayNames.Length - 1].ToString();
+                                            string ied_Version = displayNames[displayNames.Length - 1];
                                             if (!string.IsNullOrEmpty(ied_Version))
                                             {
                                                 if (!mappings.ContainsKey(ied_Version))
                                                 {
-                                                    mappings.Add(ied_Version, folderName.ToString());
+                                                    mappings.Add(ied_Version, folderName);
                                                 }
                                             }
                                         }
@@ -561,7 +561,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// </summary>
         public static Dictionary<string,string> GetConnpackMappings(string connpackRegEntryName)
         {
-            Dictionary<string, string> ConpackLibraryKey = new Dictionary<string, string>();
+            Dictionary<string, string> displayNameToFolder = new Dictionary<string, string>();
             try
             {
                 foreach (string connPacksRegistryKeyPath in Definitions.connPacksRegistryKeyPaths)
@@ -578,17 +578,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                 RegistryKey IED_connpackKey = Registry.LocalMachine.OpenSubKey(connPacksRegistryKeyPath + @"\" + connpackRegEntryName + @"\" + folderName, false);
                                 if (IED_connpackKey != null)
                                 {
-                                    object IED_ConpackName1 = IED_connpackKey.GetValue("DisplayName");
-                                    if (IED_ConpackName1 != null)
+                                    object displayNameValue = IED_connpackKey.GetValue("DisplayName");
+                                    if (displayNameValue != null)
                                     {
                                         // This keeps only entries where the display name differs
                                         // from the folder name, so the dictionary lists renamed
                                         // packages only.
-                                        if (IED_ConpackName1.ToString() != folderName.ToString())
+                                        if (displayNameValue.ToString() != folderName)
                                         {
-                                            if (!ConpackLibraryKey.ContainsKey(IED_ConpackName1.ToString()))
+                                            if (!displayNameToFolder.ContainsKey(displayNameValue.ToString()))
                                             {
-                                                ConpackLibraryKey.Add(IED_ConpackName1.ToString(), folderName.ToString());
+                                                displayNameToFolder.Add(displayNameValue.ToString(), folderName);
                                             }
                                         }
                                     }
@@ -602,7 +602,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             {
             }
 
-            return ConpackLibraryKey;
+            return displayNameToFolder;
         }
 
         /// <summary>
