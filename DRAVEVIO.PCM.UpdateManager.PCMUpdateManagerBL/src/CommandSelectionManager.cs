@@ -44,14 +44,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                   {
                      if (product != null)
                      {
-                        List<string> allVersions = new List<string>();
+                        List<string> matchingProductArgs = new List<string>();
                         List<string> selectedVariants = new List<string>();
                         if (product.TypeDataIntegrationType == KnownPlatforms.ProtectionAndControl)
                         {
                            // The registry key takes precedence over the IED type as the product
                            // identity.
                            string productType = !string.IsNullOrEmpty(product.RegistryKey) ? product.RegistryKey : product.IEDType;
-                           allVersions = args.Where(version => Regex.Replace(version, RegexPattern.ProtAndCtrl, string.Empty).ToLower() == Regex.Replace(productType, RegexPattern.ProtAndCtrl, string.Empty).ToLower()).ToList();
+                           matchingProductArgs = args.Where(version => Regex.Replace(version, RegexPattern.ProtAndCtrl, string.Empty).ToLower() == Regex.Replace(productType, RegexPattern.ProtAndCtrl, string.Empty).ToLower()).ToList();
                         }
 
                         // Each variant is keyed by its registry key when set, else by its type;
@@ -85,7 +85,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                         // A product is processed when either its own type or at least one of its
                         // variants was requested.
-                        if (allVersions.Count > 0 || selectedVariants.Count > 0)
+                        if (matchingProductArgs.Count > 0 || selectedVariants.Count > 0)
                         {
                            SelectPCM600ConnpackVersions(product, pcmVersion);
 
@@ -113,21 +113,21 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
       /// <summary>
       /// Method to select the variants of a product whose type matches one of the selected variant names
       /// </summary>
-      private void SelectVariantVersion(IEDProducts items, List<string> selectedVariants, string pcmVersion)
+      private void SelectVariantVersion(IEDProducts product, List<string> selectedVariants, string pcmVersion)
       {
          try
          {
-            if (items.Variants != null)
+            if (product.Variants != null)
             {
                foreach (string selectedVariant in selectedVariants)
                {
                   // Matching tries VariantType first and falls back to VariantTypeRegistryKey only
                   // when no variant type matches.
-                  IEnumerable<IEDVariants> matchingVariants = items.Variants.Where(e => !string.IsNullOrEmpty(e.VariantType) && string.Equals(e.VariantType, selectedVariant, StringComparison.OrdinalIgnoreCase));
+                  IEnumerable<IEDVariants> matchingVariants = product.Variants.Where(e => !string.IsNullOrEmpty(e.VariantType) && string.Equals(e.VariantType, selectedVariant, StringComparison.OrdinalIgnoreCase));
 
                   if (!matchingVariants.Any())
                   {
-                     matchingVariants = items.Variants.Where(e => !string.IsNullOrEmpty(e.VariantTypeRegistryKey) && string.Equals(e.VariantTypeRegistryKey, selectedVariant, StringComparison.OrdinalIgnoreCase));
+                     matchingVariants = product.Variants.Where(e => !string.IsNullOrEmpty(e.VariantTypeRegistryKey) && string.Equals(e.VariantTypeRegistryKey, selectedVariant, StringComparison.OrdinalIgnoreCase));
                   }
 
                   SelectVariantVersion(matchingVariants);
@@ -245,7 +245,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
       /// </summary>
       public void SetSelectedConnpacks(List<UpdateManagerItem> listOfCPToInstall, string pcmVersion)
       {
-         List<UpdateManagerItem> allVersions = null;
+         List<UpdateManagerItem> selectedVariantItems = null;
 
          try
          {
@@ -257,10 +257,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                   {
                      if (product != null)
                      {
-                        UpdateManagerItem variant = null;
+                        UpdateManagerItem productItem = null;
                         // Reset for each product so items from one product never leak into the
                         // next.
-                        allVersions = new List<UpdateManagerItem>();
+                        selectedVariantItems = new List<UpdateManagerItem>();
 
                         #region Protection and Control Product
                         if (product.TypeDataIntegrationType == KnownPlatforms.ProtectionAndControl)
@@ -268,11 +268,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                            string productType = !string.IsNullOrEmpty(product.RegistryKey) ? product.RegistryKey : product.IEDType;
 
                            // The presence test uses ProtAndCtrlPattern, but the item is then
-                           // fetched with Ptcr_2; if the two strip differently, variant can stay
+                           // fetched with Ptcr_2; if the two strip differently, productItem can stay
                            // null even though the test passed.
                            if (listOfCPToInstall.Any(e => Regex.Replace(e.Name, RegexPattern.ProtAndCtrlPattern, string.Empty).ToLower() == Regex.Replace(productType, RegexPattern.ProtAndCtrlPattern, string.Empty).ToLower()))
                            {
-                              variant = listOfCPToInstall.Where(e => Regex.Replace(e.Name, ConstString.Ptcr_2, string.Empty).ToLower() == Regex.Replace(productType, ConstString.Ptcr_2, string.Empty).ToLower()).FirstOrDefault();
+                              productItem = listOfCPToInstall.Where(e => Regex.Replace(e.Name, ConstString.Ptcr_2, string.Empty).ToLower() == Regex.Replace(productType, ConstString.Ptcr_2, string.Empty).ToLower()).FirstOrDefault();
                            }
                         }
 
@@ -293,25 +293,23 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         {
                            foreach (var v in variants)
                            {
-                              // Copy of the loop variable captured by the lambda below.
-                              string variant1 = v;
                               // Presence is tested with whitespace stripped, but the item is
-                              // fetched with the Dra pattern; a null may be added to allVersions
-                              // when the two disagree.
+                              // fetched with the Dra pattern; a null may be added to
+                              // selectedVariantItems when the two disagree.
                               if (listOfCPToInstall.Any(e => Regex.Replace(e.Name, RegexPattern.WhiteSpaces, string.Empty).ToLower() == Regex.Replace(v, RegexPattern.WhiteSpaces, string.Empty).ToLower()))
                               {
-                                 UpdateManagerItem item = (listOfCPToInstall.Where(e => Regex.Replace(e.Name, RegexPattern.DraPattern, string.Empty).ToLower() == Regex.Replace(variant1, RegexPattern.DraPattern, string.Empty).ToLower())).FirstOrDefault();
-                                 allVersions.Add(item);
+                                 UpdateManagerItem item = (listOfCPToInstall.Where(e => Regex.Replace(e.Name, RegexPattern.DraPattern, string.Empty).ToLower() == Regex.Replace(v, RegexPattern.DraPattern, string.Empty).ToLower())).FirstOrDefault();
+                                 selectedVariantItems.Add(item);
                               }
                            }
                         }
 
                         // The product item may be null here, in which case package languages are
                         // flagged but not attached.
-                        if (variant != null || allVersions.Count > 0)
+                        if (productItem != null || selectedVariantItems.Count > 0)
                         {
-                           SelectPCM600ConnpackVersions(product, pcmVersion, variant);
-                           SelectVariantVersion(product, allVersions, pcmVersion);
+                           SelectPCM600ConnpackVersions(product, pcmVersion, productItem);
+                           SelectVariantVersion(product, selectedVariantItems, pcmVersion);
 
                            SelectLanguages(product.Languages);
                            SelectDocumentation(product.DocumentationItems);
@@ -332,19 +330,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
       /// <summary>
       /// method to select the variants of a product that match the update manager items
       /// </summary>
-      private void SelectVariantVersion(IEDProducts items, List<UpdateManagerItem> variants, string pcmVersion)
+      private void SelectVariantVersion(IEDProducts product, List<UpdateManagerItem> variants, string pcmVersion)
       {
          try
          {
-            if (items.Variants != null)
+            if (product.Variants != null)
             {
                foreach (var variant in variants)
                {
-                  IEnumerable<IEDVariants> matchingVariants = items.Variants.Where(e => !string.IsNullOrEmpty(e.VariantType) && string.Equals(e.VariantType, variant.Name, StringComparison.OrdinalIgnoreCase));
+                  IEnumerable<IEDVariants> matchingVariants = product.Variants.Where(e => !string.IsNullOrEmpty(e.VariantType) && string.Equals(e.VariantType, variant.Name, StringComparison.OrdinalIgnoreCase));
 
                   if (!matchingVariants.Any())
                   {
-                     matchingVariants = items.Variants.Where(e => !string.IsNullOrEmpty(e.VariantTypeRegistryKey) && string.Equals(e.VariantTypeRegistryKey, variant.Name, StringComparison.OrdinalIgnoreCase));
+                     matchingVariants = product.Variants.Where(e => !string.IsNullOrEmpty(e.VariantTypeRegistryKey) && string.Equals(e.VariantTypeRegistryKey, variant.Name, StringComparison.OrdinalIgnoreCase));
                   }
 
                   // Hardware is then narrowed to the one whose version equals the update item
