@@ -86,7 +86,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             var multiFileInstallCommands = new Dictionary<Guid, MultiFileInstallManagerCommand>();
 
-            var updateCommand = new Utility.DownloadInstallCommandUtility(currentConfiguration);
+            var commandUtility = new Utility.DownloadInstallCommandUtility(currentConfiguration);
             // This is stored for the whole run; a second call made before completion overwrites
             // it.
             this.isDownloadOnly = isDownloadOnly;
@@ -95,19 +95,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             // product configurations may yield no commands, and an empty dictionary ends the call
             // without any further action. The connectivity package items are those selected in
             // the recommended (software) updates.
-            updateCommand.GetDownloadInstallCommands(isDownloadOnly, true, pcmProducts,
+            commandUtility.GetDownloadInstallCommands(isDownloadOnly, true, pcmProducts,
                 sabProducts, iedProducts, generalUpdates, umUpdates, multiFileInstallCommands);
 
             if (multiFileInstallCommands.Count > 0)
             {
                 // Order commands by install order for ensuring that applications are installed in correct order
-                var enumerable =
+                var orderedCommands =
                     multiFileInstallCommands.OrderBy(e => e.Value.InstallOrder).ToDictionary(e => e.Key, e => e.Value);
 
-                var changeType = !isDownloadOnly;
+                var freeze = !isDownloadOnly;
                 // The main UI is frozen only for a run that also installs. A download-only run
                 // sends false and leaves the UI usable.
-                RecommendedUpdatesManagerFreezeMainUIEvent?.Invoke(changeType);
+                RecommendedUpdatesManagerFreezeMainUIEvent?.Invoke(freeze);
 
                 // Handlers are attached only when there is at least one command, so an empty run
                 // leaves the install manager untouched and never raises the completed event. The
@@ -117,7 +117,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 multiFileInstallManager.MultiFileProgressEvent += this.HandleRecommendedUpdatesDownloadProgress;
                 multiFileInstallManager.MultiFileJobProgressEvent += this.HandleUpdateManagerUpdatesDownloadInstallJobProgress;
 
-                multiFileInstallManager.MultiDownloadInstallItems(isDownloadOnly, enumerable);
+                multiFileInstallManager.MultiDownloadInstallItems(isDownloadOnly, orderedCommands);
             }
         }
 
@@ -132,11 +132,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             try
             {
-                var changeType = false;
+                var freeze = false;
 
                 // Completion always unfreezes the UI, whatever the status, because a failed run
                 // must not leave the main window frozen.
-                RecommendedUpdatesManagerFreezeMainUIEvent?.Invoke(changeType);
+                RecommendedUpdatesManagerFreezeMainUIEvent?.Invoke(freeze);
 
                 // Success is reported as true only for MultiFileInstallStatus.Success. Every other
                 // status, including any partial result, reaches subscribers as a failure, with the
