@@ -17,7 +17,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
     /// </summary>
     public class OnlineConnectivityPackageManager
     {
-        private const string DEFAULT_PFW_REGION = "PCMFrame";
+        private const string DownloadFolderName = "PCMFrame";
         private MultiFileInstallManager installManager;
         private IUpdateManagerConfiguration updateManagerConfiguration;
         private string filesDownloadLocation;
@@ -43,7 +43,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             this.updateManagerConfiguration = currentConfiguration;
 
             // All files are kept in the fixed "PCMFrame" folder under SparedFilesLocation.
-            filesDownloadLocation = Path.Combine(updateManagerConfiguration.SparedFilesLocation, OnlineConnectivityPackageManager.DEFAULT_PFW_REGION);
+            filesDownloadLocation = Path.Combine(updateManagerConfiguration.SparedFilesLocation, OnlineConnectivityPackageManager.DownloadFolderName);
 
             // The folder is created up front so later downloads have a place to write.
             if (!Directory.Exists(filesDownloadLocation))
