@@ -268,11 +268,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                            string productType = !string.IsNullOrEmpty(product.RegistryKey) ? product.RegistryKey : product.IEDType;
 
                            // The presence test uses ProtAndCtrlPattern, but the item is then
-                           // fetched with Ptcr_2; if the two strip differently, productItem can stay
-                           // null even though the test passed.
+                           // fetched with ProductItemNamePattern; if the two strip differently,
+                           // productItem can stay null even though the test passed.
                            if (listOfCPToInstall.Any(e => Regex.Replace(e.Name, RegexPattern.ProtAndCtrlPattern, string.Empty).ToLower() == Regex.Replace(productType, RegexPattern.ProtAndCtrlPattern, string.Empty).ToLower()))
                            {
-                              productItem = listOfCPToInstall.Where(e => Regex.Replace(e.Name, ConstString.Ptcr_2, string.Empty).ToLower() == Regex.Replace(productType, ConstString.Ptcr_2, string.Empty).ToLower()).FirstOrDefault();
+                              productItem = listOfCPToInstall.Where(e => Regex.Replace(e.Name, ConstString.ProductItemNamePattern, string.Empty).ToLower() == Regex.Replace(productType, ConstString.ProductItemNamePattern, string.Empty).ToLower()).FirstOrDefault();
                            }
                         }
 

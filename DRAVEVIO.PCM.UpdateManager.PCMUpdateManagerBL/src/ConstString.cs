@@ -11,6 +11,6 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// Stripped from product names before they are compared; the same as
         /// RegexPattern.ProtAndCtrlPattern, so the item found is the one tested for.
         /// </summary>
-        public const string Ptcr_2 = RegexPattern.ProtAndCtrlPattern;
+        public const string ProductItemNamePattern = RegexPattern.ProtAndCtrlPattern;
     }
 }
