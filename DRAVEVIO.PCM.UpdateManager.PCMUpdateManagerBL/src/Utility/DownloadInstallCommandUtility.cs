@@ -57,22 +57,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         {
             
             string[] downloadLocations = GetDownloadLocations(currentConfiguration);
-            string Pcmdownloadlocation = downloadLocations[0];
-            string Swddownloadlocation = downloadLocations[1];
-            string UMDownloadlocation = downloadLocations[2];
-            string GeneralDownloadlocation = downloadLocations[3];
+            string pcmDownloadLocation = downloadLocations[0];
+            string sabDownloadLocation = downloadLocations[1];
+            string generalDownloadLocation = downloadLocations[2];
+            string umDownloadLocation = downloadLocations[3];
             try
             {
-                CreatePCMCommand(pcmProducts, Pcmdownloadlocation,
+                CreatePCMCommand(pcmProducts, pcmDownloadLocation,
                     allCommands, isDownloadOnly);
-                CreateSABCommand(sabProducts, Swddownloadlocation,
+                CreateSABCommand(sabProducts, sabDownloadLocation,
                     allCommands, isDownloadOnly);
-                GetOtherProductsCommands(generalUpdates, UMDownloadlocation,
+                GetOtherProductsCommands(generalUpdates, generalDownloadLocation,
                     allCommands, isDownloadOnly);
                 // Connectivity packages take no folder argument here; they work out their own
                 // per-IEDType location under PCM_IEDTempDwnld.
                 GetConnPackDownloadInstallCommands(iedProducts, isRecommededInstallationMode, isDownloadOnly, allCommands);
-                GetUMCommands(umUpdates, GeneralDownloadlocation,
+                GetUMCommands(umUpdates, umDownloadLocation,
                     allCommands, isDownloadOnly);
             }
             catch (Exception)
@@ -107,14 +107,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 // Each device type gets its own subfolder, e.g. PCM_IEDTempDwnld\<IEDType>.
                 string downloadlocation = Path.Combine(tempDwnldLocation, iedProduct.IEDType);
-                bool isjavaDisplayVariantSelected = iedProduct.Variants.Where(e => e.IsUninstallVariantSelected).Any();
+                bool isAnyVariantSelectedForUninstall = iedProduct.Variants.Where(e => e.IsUninstallVariantSelected).Any();
                 bool isResourcesSelected = getAllResourcesSelected(iedProduct);
                 bool isIedConnPacksSelected = false;
                 if (iedProduct.IEDConnPack != null)
                     isIedConnPacksSelected = iedProduct.IEDConnPack.Where(e => e.IsSelectedInUninstall).Any();
                 // Variant and language uninstall commands are built only when something in the
                 // variant tree or a connectivity pack is marked for removal.
-                if (isjavaDisplayVariantSelected || isResourcesSelected || isIedConnPacksSelected)
+                if (isAnyVariantSelectedForUninstall || isResourcesSelected || isIedConnPacksSelected)
                 {
                     UpdateCommandIDListIEDVariant(iedProduct,downloadlocation, allCommands);
                     GetIFMCommandForIED(iedProduct, downloadlocation, allCommands);
@@ -147,22 +147,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             tempDwnldLocation = Path.Combine(currentConfiguration.SparedFilesLocation, "PCM_IEDTempDwnld");
             foreach (var iedProduct in iedProducts.Products)
             {
-                bool isModelSelected = iedProduct.Variants.Where(e => e.IsCPVariantSelected).Count() > 0;
-                bool isVariantSelected = iedProduct.Variants.Where(e => e.IsRecommendedVariantSelected).Count() > 0;
+                bool isCPVariantSelected = iedProduct.Variants.Where(e => e.IsCPVariantSelected).Count() > 0;
+                bool isRecommendedVariantSelected = iedProduct.Variants.Where(e => e.IsRecommendedVariantSelected).Count() > 0;
                 bool isIedConnPacksSelected = false;
                 if (iedProduct.IEDConnPack != null)
                     isIedConnPacksSelected = iedProduct.IEDConnPack.Where(e => e.IsSelectedInConnPack).Count() > 0;
                 bool isResourcesSelected = isItemSelected(iedProduct, isRecommededInstallationMode);
                 // Passing true or false picks the recommended or the custom selection check,
                 // whatever the current mode is.
-                bool isLangaugeSelected = isItemSelected(iedProduct, true);
-                bool isDocumentSelected = isItemSelected(iedProduct, false);
+                bool isRecommendedItemChosen = isItemSelected(iedProduct, true);
+                bool isCustomItemChosen = isItemSelected(iedProduct, false);
                 // Worked example: in recommended mode, one selected language or recommended
                 // variant sets this to true. In custom mode, a selected CP variant or a
                 // custom-selected item is needed instead.
-                var langaugeAndDocumentSelected = isRecommededInstallationMode
-                    ? isLangaugeSelected || isVariantSelected
-                    : isModelSelected || isDocumentSelected;
+                var isMandatoryDownload = isRecommededInstallationMode
+                    ? isRecommendedItemChosen || isRecommendedVariantSelected
+                    : isCPVariantSelected || isCustomItemChosen;
                 var downloadlocation = Path.Combine(tempDwnldLocation, iedProduct.IEDType);
                 if(currentConfiguration.IsOfflineInstalltionMode)
                 {
@@ -170,12 +170,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 }
                 // Recommended mode and download-only bypass the selection checks, so every product
                 // gets variant and language commands in those modes.
-                if (isModelSelected || isIedConnPacksSelected || isResourcesSelected || isRecommededInstallationMode || isdownloadOnly)
+                if (isCPVariantSelected || isIedConnPacksSelected || isResourcesSelected || isRecommededInstallationMode || isdownloadOnly)
                 {
                     // Only Type1 and Type2 produce variant commands. Any other integration type
                     // still gets its language commands in the next step.
                     if(iedProduct.TypeDataIntegrationType == Integration.Type1)
-                        GetIFMCommandForIEDInTD(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, langaugeAndDocumentSelected, allCommands);
+                        GetIFMCommandForIEDInTD(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, isMandatoryDownload, allCommands);
                     else if(iedProduct.TypeDataIntegrationType == Integration.Type2)
                         UpdateCommandIDListIEDProduct(iedProduct, downloadlocation, isRecommededInstallationMode, isdownloadOnly, allCommands);
 
