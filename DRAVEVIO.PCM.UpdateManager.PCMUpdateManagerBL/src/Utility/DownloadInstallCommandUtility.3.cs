@@ -108,8 +108,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// </summary>
         /// <param name="e"></param>
         /// <param name="directory"></param>
-        /// <param name="isUninstallSelectedCount"></param>
-        private void GetIFMCommandForIED(IEDProducts e, string directory, Dictionary<Guid, MultiFileInstallManagerCommand> isUninstallSelectedCount)
+        /// <param name="commands"></param>
+        private void GetIFMCommandForIED(IEDProducts e, string directory, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             if (e.IEDConnPack != null)
             {
@@ -125,12 +125,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             MultiFileInstallManagerCommand ifmCommand = GetInstallCommand(pack.ConnPack, localInstallDirectory);
                             // Only installed packs flagged as latest produce an uninstall command;
                             // the key check keeps one command per CommandID across all IEDs.
-                            if (!isUninstallSelectedCount.ContainsKey(ifmCommand.CommandID)) isUninstallSelectedCount.Add(ifmCommand.CommandID, ifmCommand);
+                            if (!commands.ContainsKey(ifmCommand.CommandID)) commands.Add(ifmCommand.CommandID, ifmCommand);
                         }
                     }
                     // Languages are scanned whether or not the pack itself is selected for
                     // uninstall, so a language can be removed on its own.
-                    if (pack.Languages != null) UpdateCommandIDLanguage(pack.Languages, directory, isUninstallSelectedCount);
+                    if (pack.Languages != null) UpdateCommandIDLanguage(pack.Languages, directory, commands);
                 }
             }
         }
@@ -167,14 +167,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         string localInstallDirectory = Path.Combine(directory, pack.Version);
                         // The first connpack gets false for the third argument and later ones
                         // true, so the first selected pack is prepared differently from the rest.
-                        MultiFileInstallManagerCommand manager = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
+                        MultiFileInstallManagerCommand command = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
                         // Mandatory only when the caller asks for it and the TD is not limited to
                         // one download; with isTdOnlyOneDownload set, every connpack download
                         // stays optional.
-                        manager.DownloadCommand.IsMandatoryDownload = isMandatoryDownload ? (isTdOnlyOneDownload ? false : true) : false;
+                        command.DownloadCommand.IsMandatoryDownload = isMandatoryDownload ? (isTdOnlyOneDownload ? false : true) : false;
                         // The dictionary is keyed by CommandID, so a command already added by an
                         // earlier IED or pack is kept and the new one is discarded.
-                        if (!ifmCommand.ContainsKey(manager.CommandID)) ifmCommand.Add(manager.CommandID, manager);
+                        if (!ifmCommand.ContainsKey(command.CommandID)) ifmCommand.Add(command.CommandID, command);
                         if (isFirstConnPack)
                         {
                             // When only one download is allowed the flag stays true, so every pack
@@ -236,8 +236,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                 if ((isUpdatePersonalised && pack.IsSelectedInRecommended && !pack.IsInstalled) || (!isUpdatePersonalised && pack.IsSelectedInConnPack && !pack.IsInstalled))
                                 {
                                     string localInstallDirectory = Path.Combine(directory, pack.Version);
-                                    MultiFileInstallManagerCommand manager = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
-                                    if (!ifmCommand.ContainsKey(manager.CommandID)) ifmCommand.Add(manager.CommandID, manager);
+                                    MultiFileInstallManagerCommand command = GetInstallCommand(pack.ConnPack, localInstallDirectory, isFirstConnPack == false);
+                                    if (!ifmCommand.ContainsKey(command.CommandID)) ifmCommand.Add(command.CommandID, command);
                                     if (isFirstConnPack)
                                     {
                                         if (!isConnPackOnlyOneDownload) isFirstConnPack = false;
