@@ -9,7 +9,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 {
     public partial class DownloadInstallCommandUtility
     {
-        private void SetIEDProductSelectedStatus(IEDConnPack[] connpacks, IEDProducts iedProduct, ref bool isAdvancedUpdate, bool busingRecommedVariant)
+        private void SetIEDProductSelectedStatus(IEDConnPack[] connpacks, IEDProducts iedProduct, ref bool isOnlyOneDownload, bool isRecommendedSelection)
         {
             bool isHardware = false;
             bool isLanguage = false;
@@ -26,7 +26,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         // Outside recommended-variant mode, that first package is marked
                         // for the connectivity-pack selection unconditionally, without checking
                         // hardware, language or documentation choices.
-                        if ((busingRecommedVariant == false) && (connpacks.Where(i => i.ConnPack != null).Count() > 0))
+                        if ((isRecommendedSelection == false) && (connpacks.Where(i => i.ConnPack != null).Count() > 0))
                         {
                             connpacks.Where(i => i.ConnPack != null).ElementAt(0).IsSelectedInConnPack = true;
                         }
@@ -39,8 +39,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             {
                                 isHardware = true;
                             }
-                            isLanguage = CheckIfLanguageIsSelected(iedProduct, busingRecommedVariant);
-                            isDocumentation = CheckIfDocumentationIsSelected(iedProduct, busingRecommedVariant);
+                            isLanguage = CheckIfLanguageIsSelected(iedProduct, isRecommendedSelection);
+                            isDocumentation = CheckIfDocumentationIsSelected(iedProduct, isRecommendedSelection);
                             // The package is marked as recommended only when at least one of
                             // hardware, language or documentation is chosen. Otherwise it stays
                             // unmarked and yields no install command later.
@@ -53,7 +53,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 }
             }
         }
-        private void SetIEDProductHWSelectedStatus(IEDConnPack[] connpack, IEDVariants iedvariant, ref bool isAdvancedUpdate, bool busingRecommedVariant)
+        private void SetIEDProductHWSelectedStatus(IEDConnPack[] connpack, IEDVariants iedvariant, ref bool isOnlyOneDownload, bool isRecommendedSelection)
         {
             if (connpack != null)
             {
@@ -61,7 +61,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 // ElementAt(0) below therefore always marks the array's first element, whatever
                 // its ConnPack value.
                 var conpacks = connpack.Where(i => true);
-                if (busingRecommedVariant == true)
+                if (isRecommendedSelection == true)
                 {
                     // The non-short-circuit & evaluates both operands, so HardwareVersion is
                     // enumerated even when the array is empty and must not be null.
@@ -84,17 +84,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             }
         }
 
-        private void UpdateCommandIDListIEDVariant(IEDProducts connpacks, string basePathNotUsed, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        private void UpdateCommandIDListIEDVariant(IEDProducts iedProduct, string productPath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             string variantPath, hardwarePath;
-            if (connpacks.Variants != null)
+            if (iedProduct.Variants != null)
             {
-                foreach (var variant in connpacks.Variants)
+                foreach (var variant in iedProduct.Variants)
                 {
                     // Every occurrence of "Variant" becomes "_", so a VariantType of "BaseVariant"
                     // maps to the folder "Base_".
                     variantPath = variant.VariantType.Replace("Variant", "_");
-                    string IEDProductPath = Path.Combine(basePathNotUsed, variantPath);
+                    string IEDProductPath = Path.Combine(productPath, variantPath);
 
                     if (variant.HardwareVersion != null)
                     {
@@ -132,17 +132,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 }
             }
         }
-        private void UpdateCommandIDListIEDProduct(IEDProducts connpacks, string basePathNotUsed, bool IsAdvancedUpdate, bool isSimpleMode, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        private void UpdateCommandIDListIEDProduct(IEDProducts iedProduct, string productPath, bool IsAdvancedUpdate, bool isSimpleMode, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             string variantPath;
             string basePath;
-            if (connpacks.Variants != null)
+            if (iedProduct.Variants != null)
             {
-                foreach (var variant in connpacks.Variants)
+                foreach (var variant in iedProduct.Variants)
                 {
                     // The shared constants give the same folder the removal path builds.
                     variantPath = variant.VariantType.Replace(Constants.ApplicationPathSeparator, Constants.OverallPathSeparator);
-                    basePath = Path.Combine(basePathNotUsed, variantPath);
+                    basePath = Path.Combine(productPath, variantPath);
 
                     if (variant.HardwareVersion != null)
                     {
@@ -154,8 +154,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             {
                                 // The hardware selection is computed once per hardware version and
                                 // shared by all its variant versions. The last argument is true
-                                // only when the integration type's numeric value is 1.
-                                bool isHardwareSelected = CheckIfHardwareIsSelected(hardware, IsAdvancedUpdate, (int)connpacks.TypeDataIntegrationType == 1);
+                                // only for integration type Type1.
+                                bool isHardwareSelected = CheckIfHardwareIsSelected(hardware, IsAdvancedUpdate, iedProduct.TypeDataIntegrationType == IEDTypeDataIntegrationType.Type1);
 
                                 foreach (var variantV in hardware.VariantVersions)
                                 {
@@ -183,16 +183,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             }
         }
 
-        private void UpdateCommandIDInstallerTypeVariant(IEDVariantsVersion connpack, string basePathNotUSed, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        private void UpdateCommandIDInstallerTypeVariant(IEDVariantsVersion variantVersion, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             // A command is queued only for a variant version that is installed and marked for
             // uninstall. Its languages, preconfigurations and templates are still checked on their
             // own flags even when the variant itself is kept.
-            if (connpack.IsInstalled == true)
+            if (variantVersion.IsInstalled == true)
             {
-                if (connpack.IsUninstallVariantSelected == true)
+                if (variantVersion.IsUninstallVariantSelected == true)
                 {
-                    MultiFileInstallManagerCommand multicommandVariant = GetInstallCommand(connpack.IEDModule, basePathNotUSed);
+                    MultiFileInstallManagerCommand multicommandVariant = GetInstallCommand(variantVersion.IEDModule, basePath);
 
                     // A command without a download command is dropped silently.
                     if (multicommandVariant.DownloadCommand != null)
@@ -204,19 +204,19 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     }
                 }
             }
-            if (connpack.Languages != null)
+            if (variantVersion.Languages != null)
             {
-                UpdateCommandIDLanguage(connpack.Languages, basePathNotUSed, commands);
+                UpdateCommandIDLanguage(variantVersion.Languages, basePath, commands);
             }
 
-            if (connpack.PreConfigurationItems != null)
+            if (variantVersion.PreConfigurationItems != null)
             {
-                GetIEDPreConfigurationUnInstallAllCommands(connpack.PreConfigurationItems, basePathNotUSed, commands);
+                GetIEDPreConfigurationUnInstallAllCommands(variantVersion.PreConfigurationItems, basePath, commands);
             }
 
-            if (connpack.ACTTemplateItems != null)
+            if (variantVersion.ACTTemplateItems != null)
             {
-                GetIEDPreConfigurationUnInstallAllCommands(connpack.ACTTemplateItems, basePathNotUSed, commands);
+                GetIEDPreConfigurationUnInstallAllCommands(variantVersion.ACTTemplateItems, basePath, commands);
             }
         }
 
@@ -284,8 +284,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     string langPath = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(lang.Language));
                     // Passing the flag check is not enough. The language must also appear in
                     // currentConfiguration.SelectedLanguages, or no command is built.
-                    bool checkInSellectedLang = Helper.CheckIfIEDVersionLanguageIsSelected(currentConfiguration.SelectedLanguages, lang);
-                    if (checkInSellectedLang == true)
+                    if (Helper.CheckIfIEDVersionLanguageIsSelected(currentConfiguration.SelectedLanguages, lang))
                     {
                         MultiFileInstallManagerCommand multicommand = GetInstallCommand(lang.LanguageAddOn, langPath, isSimpleMode);
 
