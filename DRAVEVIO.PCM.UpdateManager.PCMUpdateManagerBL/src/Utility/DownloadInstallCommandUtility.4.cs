@@ -125,7 +125,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
                             if (hardware.ACTTemplateItems != null)
                             {
-                                GetIEDPreConfigurationUnInstallAllCommands(hardware.ACTTemplateItems, hardwarePath, commands);
+                                GetIEDACTTemplateUnInstallAllCommands(hardware.ACTTemplateItems, hardwarePath, commands);
                             }
                         }
                     }
@@ -216,7 +216,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             if (variantVersion.ACTTemplateItems != null)
             {
-                GetIEDPreConfigurationUnInstallAllCommands(variantVersion.ACTTemplateItems, basePath, commands);
+                GetIEDACTTemplateUnInstallAllCommands(variantVersion.ACTTemplateItems, basePath, commands);
             }
         }
 

@@ -13,12 +13,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// </summary>
         /// <param name="iedDocuments">IED Documents</param>
         /// <param name="basePath">basepath</param>
-        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
-        /// <param name="isCopyFileRequired">whether the downloaded file is to be copied</param>
+        /// <param name="isRecommendedMode">true for the recommended updates selection, false for the connectivity package selection</param>
+        /// <param name="isDownloadOnly">true to download without installing</param>
         /// <param name="commands">Queue of Join BITS Commands</param>
         private void GetIEDDocumentationDownloadCommands(IEDDocumentation[]
-            iedDocuments, string basePath, bool isDownloadUpdatesOnly, bool
-            isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand>
+            iedDocuments, string basePath, bool isRecommendedMode, bool
+            isDownloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand>
             commands)
         {
             string path = null;
@@ -36,7 +36,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         document))
 
                         if ((!document.IsInstalled))
-                            if ((isDownloadUpdatesOnly == true && document.IsSelectedInRecommendedUpdates) || (isDownloadUpdatesOnly == false && document.IsSelectedInConnPack))
+                            if ((isRecommendedMode == true && document.IsSelectedInRecommendedUpdates) || (isRecommendedMode == false && document.IsSelectedInConnPack))
                             {
                                 // This download path has no hardware-version folder, unlike the
                                 // uninstall path built below. For example, if basePath is
@@ -44,9 +44,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                 // "C:\Data\en".
                                 path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                // isCopyFileRequired is passed through unchanged and decides
-                                // whether the downloaded file is also copied.
-                                cmd = GetInstallCommand(document.Documentation, path, isCopyFileRequired);
+                                // isDownloadOnly is passed through unchanged; when true the
+                                // command only downloads and does not install.
+                                cmd = GetInstallCommand(document.Documentation, path, isDownloadOnly);
 
                                 // Keys are the command's CommandID, so an item whose command ID is
                                 // already queued is skipped and the first command added for that
@@ -94,12 +94,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// </summary>
         /// <param name="iedDocuments">IED Documents</param>
         /// <param name="basePath">basepath</param>
-        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
-        /// <param name="isCopyFileRequired">true for downloads/false for no downloads</param>
+        /// <param name="isRecommendedMode">true for the recommended updates selection, false for the connectivity package selection</param>
+        /// <param name="isDownloadOnly">true to download without installing</param>
         /// <param name="commands">Queue of commands to join</param>
         private void GetThirdPartyAddOnDocumentationDownloadCommands(IEDDocumentation[]
-            iedDocuments, string basePath, bool isDownloadUpdatesOnly, bool
-            isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand>
+            iedDocuments, string basePath, bool isRecommendedMode, bool
+            isDownloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand>
             commands)
         {
             string path = null;
@@ -112,15 +112,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         (currentConfiguration.SelectedDocumentationLanguages,
                         document))
                         if ((!document.IsInstalled))
-                            if ((isDownloadUpdatesOnly == true && document.IsSelectedInRecommendedUpdates) ||
-                                (isDownloadUpdatesOnly == false && document.IsSelectedInConnPack))
+                            if ((isRecommendedMode == true && document.IsSelectedInRecommendedUpdates) ||
+                                (isRecommendedMode == false && document.IsSelectedInConnPack))
                             {
                                 // Same filters as the IED documentation download, but the target
                                 // folder also includes the hardware version, giving
                                 // basePath\HardwareVersion\languageFolder.
                                 path = Path.Combine(basePath, document.HardwareVersion, Helper.GetDirectoryNameForAddOn(document.Language));
 
-                                cmd = GetInstallCommand(document.Documentation, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(document.Documentation, path, isDownloadOnly);
 
                                 if (!commands.ContainsKey(cmd.CommandID))
                                     commands.Add(cmd.CommandID, cmd);
@@ -134,10 +134,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// </summary>
         /// <param name="iedPreconfigurations">IED Preconfigurations</param>
         /// <param name="basePath">basepath</param>
-        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
-        /// <param name="isCopyFileRequired">true for downloads/false for no downloads</param>
+        /// <param name="isRecommendedMode">true for the recommended updates selection, false for the connectivity package selection</param>
+        /// <param name="isDownloadOnly">true to download without installing</param>
         /// <param name="commands">Queue of commands to join</param>
-        private void GetIEDPreConfigurationDownloadAllCommands(IEDPreConfiguration[] iedPreconfigurations, string basePath, bool isDownloadUpdatesOnly, bool isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        private void GetIEDPreConfigurationDownloadAllCommands(IEDPreConfiguration[] iedPreconfigurations, string basePath, bool isRecommendedMode, bool isDownloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             string path = null;
             MultiFileInstallManagerCommand cmd;
@@ -148,12 +148,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 if (currentConfiguration.SelectedPreConfigurations != null)
                     if (Helper.CheckIfPreConfigLanguageIsSelected(currentConfiguration.SelectedPreConfigurations, config))
                         if ((!config.IsInstalled))
-                            if ((isDownloadUpdatesOnly == true && config.IsSelectedInRecommendedUpdates) ||
-                                (isDownloadUpdatesOnly == false && config.IsSelectedInConnPack))
+                            if ((isRecommendedMode == true && config.IsSelectedInRecommendedUpdates) ||
+                                (isRecommendedMode == false && config.IsSelectedInConnPack))
                             {
                                 path = Path.Combine(basePath, Helper.GetDirectoryNameForAddOn(config.Language));
 
-                                cmd = GetInstallCommand(config.PreConfiguration, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(config.PreConfiguration, path, isDownloadOnly);
 
                                 if (!commands.ContainsKey(cmd.CommandID))
                                     commands.Add(cmd.CommandID, cmd);
@@ -168,8 +168,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         private void GetIEDPreConfigurationDownloadCommands
             (IEDPreConfiguration[]
             iedPreconfigurations, string
-            basePath, bool isDownloadUpdatesOnly, bool
-            isCopyFileRequired, Dictionary<Guid,
+            basePath, bool isRecommendedMode, bool
+            isDownloadOnly, Dictionary<Guid,
             MultiFileInstallManagerCommand>
             commands)
         {
@@ -186,11 +186,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         SelectedPreConfigurations,
                         config))
                         if ((!config.IsInstalled))
-                            if ((isDownloadUpdatesOnly == true && config.IsSelectedInRecommendedUpdates) || (isDownloadUpdatesOnly == false && config.IsSelectedInConnPack))
+                            if ((isRecommendedMode == true && config.IsSelectedInRecommendedUpdates) || (isRecommendedMode == false && config.IsSelectedInConnPack))
                             {
                                 path = Path.Combine(basePath, config.HardwareVersion, Helper.GetDirectoryNameForAddOn(config.Language));
 
-                                cmd = GetInstallCommand(config.PreConfiguration, path, isCopyFileRequired);
+                                cmd = GetInstallCommand(config.PreConfiguration, path, isDownloadOnly);
 
                                 if (!commands.ContainsKey(cmd.CommandID))
                                     commands.Add(cmd.CommandID, cmd);
@@ -253,10 +253,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// </summary>
         /// <param name="iedACTTemplates">IED ACT Templates</param>
         /// <param name="basePath">basepath</param>
-        /// <param name="isDownloadUpdatesOnly">all downloads or only updates</param>
-        /// <param name="isCopyFileRequired">true for downloads/false for no downloads</param>
+        /// <param name="isRecommendedMode">true for the recommended updates selection, false for the connectivity package selection</param>
+        /// <param name="isDownloadOnly">true to download without installing</param>
         /// <param name="commands">Queue of commands to join</param>
-        private void GetIEDACTTemplateDownloadCommands(IEDACTTemplate[] iedACTTemplates, string basePath, bool isDownloadUpdatesOnly, bool isCopyFileRequired, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        private void GetIEDACTTemplateDownloadCommands(IEDACTTemplate[] iedACTTemplates, string basePath, bool isRecommendedMode, bool isDownloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             string path = null;
             MultiFileInstallManagerCommand cmd;
@@ -269,7 +269,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 foreach (IEDACTTemplate iedACTTemplate in iedACTTemplates)
                 {
                     if (!(iedACTTemplate.IsInstalled))
-                        if ((isDownloadUpdatesOnly && iedACTTemplate.IsSelectedInRecommendedUpdates) || (!(isDownloadUpdatesOnly) && iedACTTemplate.IsSelectedInConnPack))
+                        if ((isRecommendedMode && iedACTTemplate.IsSelectedInRecommendedUpdates) || (!(isRecommendedMode) && iedACTTemplate.IsSelectedInConnPack))
                         {
                             // Language is combined as-is rather than mapped through
                             // GetDirectoryNameForAddOn, so the folder is named after the raw
@@ -277,7 +277,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // paths the same way.
                             path = Path.Combine(basePath, iedACTTemplate.Language);
 
-                            cmd = GetInstallCommand(iedACTTemplate.ACTTemplate, path, isCopyFileRequired);
+                            cmd = GetInstallCommand(iedACTTemplate.ACTTemplate, path, isDownloadOnly);
 
                             if (!commands.ContainsKey(cmd.CommandID))
                                 commands.Add(cmd.CommandID, cmd);
@@ -288,22 +288,22 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <summary>
         /// Get the IED ACT Template UnInstall Commands
         /// </summary>
-        /// <param name="iedPreconfigurations">IED ACT Templates</param>
+        /// <param name="iedACTTemplates">IED ACT Templates</param>
         /// <param name="basePath">basepath</param>
         /// <param name="commands">Queue of commands to join</param>
-        private void GetIEDPreConfigurationUnInstallAllCommands(IEDACTTemplate[] iedPreconfigurations, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
+        private void GetIEDACTTemplateUnInstallAllCommands(IEDACTTemplate[] iedACTTemplates, string basePath, Dictionary<Guid, MultiFileInstallManagerCommand> commands)
         {
             string path = null;
             MultiFileInstallManagerCommand cmd;
 
-            foreach (IEDACTTemplate config in iedPreconfigurations)
+            foreach (IEDACTTemplate template in iedACTTemplates)
             {
-                if ((config.IsInstalled))
-                    if (config.IsSelectedInUnInstall)
+                if ((template.IsInstalled))
+                    if (template.IsSelectedInUnInstall)
                     {
-                        path = Path.Combine(basePath, config.Language);
+                        path = Path.Combine(basePath, template.Language);
 
-                        cmd = GetInstallCommand(config.ACTTemplate, path);
+                        cmd = GetInstallCommand(template.ACTTemplate, path);
 
                         if (!commands.ContainsKey(cmd.CommandID))
                             commands.Add(cmd.CommandID, cmd);

@@ -132,7 +132,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     GetIEDPreConfigurationUnInstallAllCommands(iedProduct.PreConfigurationItems, downloadlocation, allCommands);
 
                 if (iedProduct.ACTTemplateItems != null)
-                    GetIEDPreConfigurationUnInstallAllCommands(iedProduct.ACTTemplateItems, downloadlocation, allCommands);
+                    GetIEDACTTemplateUnInstallAllCommands(iedProduct.ACTTemplateItems, downloadlocation, allCommands);
 
             }
         }
