@@ -12,7 +12,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         #region IEDACTTemplates
 
         private void CreateIEDACTTemplateCommand(IEDACTTemplate[] iedacttemplates, string parentpath, bool iscustomizedUpdate,
-            bool isConnectivity, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry)
+            bool isDownloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry)
         {
             string path;
             MultiFileInstallManagerCommand command;
@@ -38,7 +38,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // two templates that differ only in language get separate folders.
                             path = Path.Combine(parentpath, item.HardwareVersion, item.Language);
 
-                            command = GetInstallCommand(item.ACTTemplate, path, isConnectivity);
+                            command = GetInstallCommand(item.ACTTemplate, path, isDownloadOnly);
 
                             // Device template commands are skipped when their command id is
                             // already collected, so a duplicate id here is ignored rather than
@@ -59,7 +59,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="products"></param>
         /// <param name="parrentpath"></param>
         /// <param name="disctioanry"></param>
-        private void CreatePCMCommand(PCMProductConfiguration products, string parrentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreatePCMCommand(PCMProductConfiguration products, string parrentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             foreach (var product in products.Products)
             {
@@ -69,17 +69,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     // language add-ons and add-ons are placed below it.
                     var path = Path.Combine(parrentpath, product.Version);
                     //---PCM Hotfix Installation
-                    CreatePCMProductHotFixCommand(product, path, disctioanry, isConnectivity);
+                    CreatePCMProductHotFixCommand(product, path, disctioanry, isDownloadOnly);
                     // ---------PCM Language Addons installation
-                    CreatePCMLanguageAddonCommand(product, path, disctioanry, isConnectivity);
+                    CreatePCMLanguageAddonCommand(product, path, disctioanry, isDownloadOnly);
                     // ---------PCM Language Addon Hotfixes installation
-                    CreatePCMLanguageAddonHotFixCommand(product, path, disctioanry, isConnectivity);
+                    CreatePCMLanguageAddonHotFixCommand(product, path, disctioanry, isDownloadOnly);
                     // ---------PCM CCAE Addons installation
-                    CreatePCMAddonCommand(product, path, disctioanry, isConnectivity);
+                    CreatePCMAddonCommand(product, path, disctioanry, isDownloadOnly);
                 }
             }
         }
-        private void CreatePCMProductHotFixCommand(PCMProducts pcmProduct, string path, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreatePCMProductHotFixCommand(PCMProducts pcmProduct, string path, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             MultiFileInstallManagerCommand command = null;
             if (pcmProduct.PCMProductHotFixes != null)
@@ -93,7 +93,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if (hotfix.IsSelected)
                         {
                             var hotfixpath = Path.Combine(path, hotfix.PCMProductHotFix);
-                            command = GetInstallCommand(hotfix.PCMHotFix, hotfixpath, isConnectivity);
+                            command = GetInstallCommand(hotfix.PCMHotFix, hotfixpath, isDownloadOnly);
                             command.IsRollUp = hotfix.IsRollUp;
                             command.ContainsUMUpdate = hotfix.ContainsUMUpdate;
                             // A hotfix that carries an update-manager update takes the product's
@@ -119,7 +119,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="pcmProduct"></param>
         /// <param name="parentpath"></param>
         /// <param name="disctioanry"></param>
-        private void CreatePCMLanguageAddonHotFixCommand(PCMProducts pcmProduct, string parentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreatePCMLanguageAddonHotFixCommand(PCMProducts pcmProduct, string parentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             if (pcmProduct.PCMProductHotFixes != null)
             {
@@ -153,7 +153,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                     {
                                         if (item.IsSelected)
                                         {
-                                            var command = GetInstallCommand(item.LanguageAddOnHotFixItem, path1, isConnectivity);
+                                            var command = GetInstallCommand(item.LanguageAddOnHotFixItem, path1, isDownloadOnly);
                                             command.IsRollUp = item.IsRollUp;
                                             command.RollUpHotFixIDs = item.RollUpHotFixIDs;
                                             command.HotFixID = item.HotFixID;
@@ -178,7 +178,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="pcmproducts"></param>
         /// <param name="parentpath"></param>
         /// <param name="disctioanry"></param>
-        private void CreatePCMLanguageAddonCommand(PCMProducts pcmproducts, string parentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreatePCMLanguageAddonCommand(PCMProducts pcmproducts, string parentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             if (pcmproducts.PCMProductLanguageAddOns != null)
             {
@@ -195,7 +195,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                 var path = Path.Combine(parentpath, pcmaddon.PCMProductLanguageAddOn);
                                 var commandAddOnLanguage = GetInstallCommand(
                                     pcmaddon.LanguageAddOn,
-                                    path, isConnectivity);
+                                    path, isDownloadOnly);
                                 disctioanry.Add(
                                     commandAddOnLanguage.CommandID,
                                     commandAddOnLanguage);
@@ -211,7 +211,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="pcmproducts"></param>
         /// <param name="parentpath"></param>
         /// <param name="disctioanry"></param>
-        private void CreatePCMAddonCommand(PCMProducts pcmproducts, string parentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreatePCMAddonCommand(PCMProducts pcmproducts, string parentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             if (pcmproducts.PCMProductAddOns != null)
             {
@@ -225,7 +225,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                             // same product name share one folder.
                             var path = Path.Combine(parentpath, pcmaddon.ProductName);
                             var commandAddOn = GetInstallCommand(pcmaddon.AddOn,
-                                path, isConnectivity);
+                                path, isDownloadOnly);
                             // A repeated command id here throws, just as for hotfixes and language
                             // add-ons.
                             disctioanry.Add(commandAddOn.CommandID, commandAddOn);
@@ -241,16 +241,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="products"></param>
         /// <param name="parrentpath"></param>
         /// <param name="disctioanry"></param>
-        private void CreateSABCommand(SABProductConfiguration products, string parrentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreateSABCommand(SABProductConfiguration products, string parrentpath, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             foreach (var product in products.Products)
             {
                 if (product.IsInstalled)
                 {
                     var path = Path.Combine(parrentpath, product.Version);
-                    CreateSABProductHotFixCommand(product, path, disctioanry, isConnectivity);
-                    GetProdLangAddOnsCommands(product, path, disctioanry, isConnectivity);
-                    GetOKTProductCommands(product, path, disctioanry, isConnectivity);
+                    CreateSABProductHotFixCommand(product, path, disctioanry, isDownloadOnly);
+                    GetProdLangAddOnsCommands(product, path, disctioanry, isDownloadOnly);
+                    CreateSABLanguageAddonHotFixCommand(product, path, disctioanry, isDownloadOnly);
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="sabProduct"></param>
         /// <param name="path"></param>
         /// <param name="disctioanry"></param>
-        private void CreateSABProductHotFixCommand(SABProducts sabProduct, string path, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isConnectivity)
+        private void CreateSABProductHotFixCommand(SABProducts sabProduct, string path, Dictionary<Guid, MultiFileInstallManagerCommand> disctioanry, bool isDownloadOnly)
         {
             MultiFileInstallManagerCommand command = new MultiFileInstallManagerCommand();
             if (sabProduct.SABProductHotFixes != null)
@@ -274,7 +274,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if (hotfix.IsSelected)
                         {
                             var hotfixpath = Path.Combine(path, hotfix.ProductHotFix);
-                            command = GetInstallCommand(hotfix.SABHotFix, hotfixpath, isConnectivity);
+                            command = GetInstallCommand(hotfix.SABHotFix, hotfixpath, isDownloadOnly);
                             command.HotFixRegistryPath = sabProduct.HotFixRegistryPath;
                             command.HotFixID = hotfix.HotFixID;
                             command.IsRollUp = hotfix.RollUpHotFixIDs != null;

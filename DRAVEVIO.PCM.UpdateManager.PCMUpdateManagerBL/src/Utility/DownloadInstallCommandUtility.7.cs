@@ -13,7 +13,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// Builds install commands only for language add-ons of the product's hotfixes, for each
         /// selected language. The hotfixes themselves get no command in this method.
         /// </summary>
-        private void GetOKTProductCommands(SABProducts product, string productInstallDir, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isComplete)
+        private void CreateSABLanguageAddonHotFixCommand(SABProducts product, string productInstallDir, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isDownloadOnly)
         {
 
             if(product.SABProductHotFixes!=null)
@@ -46,7 +46,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                                     // by the user.
                                     if (!languageHotFixItem.IsInstalled && languageHotFixItem.IsSelected)
                                     {
-                                        MultiFileInstallManagerCommand languageAddOnHotFixCommand = this.GetInstallCommand(languageHotFixItem.LanguageAddOnHotFixItem, languageAddOnHotFixDir, isComplete);
+                                        MultiFileInstallManagerCommand languageAddOnHotFixCommand = this.GetInstallCommand(languageHotFixItem.LanguageAddOnHotFixItem, languageAddOnHotFixDir, isDownloadOnly);
                                         // Carry the rollup and registry details over, since
                                         // GetInstallCommand only fills in download and install
                                         // data.
@@ -73,20 +73,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// whose name is one of the selected languages. The add-on name is used both as the
         /// language key and as the subfolder name.
         /// </summary>
-        private void GetProdLangAddOnsCommands(SABProducts e, string productInstallDir, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isComplete)
+        private void GetProdLangAddOnsCommands(SABProducts sabProduct, string productInstallDir, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isDownloadOnly)
         {
-            if (e.SABProductLanguageAddOns != null)
+            if (sabProduct.SABProductLanguageAddOns != null)
             {
-                foreach (SABProductLanguageAddOn prodLanguageAddOn in e.SABProductLanguageAddOns)
+                foreach (SABProductLanguageAddOn prodLanguageAddOn in sabProduct.SABProductLanguageAddOns)
                 {
                     if (!prodLanguageAddOn.IsInstalled && prodLanguageAddOn.IsSelected)
                     {
                         // The add-on name must match a selected language exactly, using the
                         // default string comparison.
-                        if (this.currentConfiguration.SelectedLanguages.Contains((String)prodLanguageAddOn.ProductLanguageAddOn))
+                        if (this.currentConfiguration.SelectedLanguages.Contains(prodLanguageAddOn.ProductLanguageAddOn))
                         {
-                            string hotFixDir = Path.Combine(productInstallDir, prodLanguageAddOn.ProductLanguageAddOn);
-                            MultiFileInstallManagerCommand languageAddOnCommand = this.GetInstallCommand(prodLanguageAddOn.LanguageAddOn, hotFixDir, isComplete);
+                            string languageAddOnDir = Path.Combine(productInstallDir, prodLanguageAddOn.ProductLanguageAddOn);
+                            MultiFileInstallManagerCommand languageAddOnCommand = this.GetInstallCommand(prodLanguageAddOn.LanguageAddOn, languageAddOnDir, isDownloadOnly);
                             // A DownloadID already in the dictionary makes Add throw here.
                             downloadInstallCommands.Add(languageAddOnCommand.CommandID, languageAddOnCommand);
                         }
@@ -99,7 +99,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// One command per selected other product, placed in a folder named after its
         /// ProductTypeName.
         /// </summary>
-        private void GetOtherProductsCommands(GeneralProductUpdatesConfiguration generalProductUpdatesConfig, string productDirPath, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isComplete)
+        private void GetOtherProductsCommands(GeneralProductUpdatesConfiguration generalProductUpdatesConfig, string productDirPath, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isDownloadOnly)
         {
             if (generalProductUpdatesConfig.Products != null)
             {
@@ -109,7 +109,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     {
                         string otherProductDir = Path.Combine(productDirPath, otherProduct.ProductTypeName);
 
-                        MultiFileInstallManagerCommand otherProductCommand = this.GetInstallCommand(otherProduct.Product, otherProductDir, isComplete);
+                        MultiFileInstallManagerCommand otherProductCommand = this.GetInstallCommand(otherProduct.Product, otherProductDir, isDownloadOnly);
                         downloadInstallCommands.Add(otherProductCommand.CommandID, otherProductCommand);
                     }
                 }
@@ -120,7 +120,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// Update tool packages are handled only when selected under software updates. A null
         /// configuration or product list adds nothing.
         /// </summary>
-        private void GetUMCommands(UpdateManagerUpdatesConfiguration updateManagerUpdatesConfig, string productDirPath, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isComplete)
+        private void GetUMCommands(UpdateManagerUpdatesConfiguration updateManagerUpdatesConfig, string productDirPath, Dictionary<Guid, MultiFileInstallManagerCommand> downloadInstallCommands, Boolean isDownloadOnly)
         {
 
             if (updateManagerUpdatesConfig != null)
@@ -132,7 +132,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if (umproduct.IsSelectedInSoftwareUpdates == true)
                         {
                             string otherProductDir = Path.Combine(productDirPath, umproduct.ProductTypeName);
-                            MultiFileInstallManagerCommand umUpdateCommand = this.GetInstallCommand(umproduct.Product, otherProductDir, isComplete);
+                            MultiFileInstallManagerCommand umUpdateCommand = this.GetInstallCommand(umproduct.Product, otherProductDir, isDownloadOnly);
                             // Update tool packages are always downloaded, whatever the normal
                             // download rules would decide.
                             umUpdateCommand.DownloadCommand.IsMandatoryDownload = true;
@@ -147,7 +147,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             }
         }
 
-        private MultiFileInstallManagerCommand GetInstallCommand(UpdateManagerDownloadItem product, string otherProductDir, Boolean isComplete)
+        private MultiFileInstallManagerCommand GetInstallCommand(UpdateManagerDownloadItem product, string productDir, Boolean isDownloadOnly)
         {
             MultiFileInstallManagerCommand multiFileInstallManagerCommand = new MultiFileInstallManagerCommand();
             MultiFileDownloadCommand multiFileDownloadCommand = new MultiFileDownloadCommand();
@@ -157,16 +157,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 multiFileDownloadCommand.UpdateItem = product;
 
                 string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(product.InstallableFileName);
-                string otherProductDownloadDir = Path.Combine(otherProductDir, fileNameWithoutExtension);
+                string productDownloadDir = Path.Combine(productDir, fileNameWithoutExtension);
                 string downloadSourcePath = Path.Combine(product.RemoteFilePath, product.InstallableFileName);
                 downloadSourcePath = downloadSourcePath.Replace(("" + (char)(59)), ("" + (char)(57)));
-                string downloadDestinationPath = Path.Combine(otherProductDownloadDir, product.InstallableFileName);
+                string downloadDestinationPath = Path.Combine(productDownloadDir, product.InstallableFileName);
 
                 //To download multiple files
                 multiFileDownloadCommand.DownloadFilesMap = new Dictionary<string, string>();
                 multiFileDownloadCommand.DownloadFilesMap.Add(downloadSourcePath, downloadDestinationPath);
 
-                multiFileDownloadCommand.DownloadDirectory = otherProductDownloadDir;
+                multiFileDownloadCommand.DownloadDirectory = productDownloadDir;
 
                 multiFileInstallManagerCommand.CommandID = product.DownloadID;
 
@@ -179,7 +179,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         if ((additionalFile != null) && (additionalFile.Length > 0))
                         {
                             downloadSourcePath = Path.Combine(product.RemoteFilePath, additionalFile);
-                            downloadDestinationPath = Path.Combine(otherProductDownloadDir, additionalFile);
+                            downloadDestinationPath = Path.Combine(productDownloadDir, additionalFile);
                             downloadSourcePath = downloadSourcePath.Replace(("" + (char)(59)), ("" + (char)(57)));
                             // A repeated additional file name, or one equal to the installer name,
                             // makes Add throw.
@@ -193,7 +193,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 // The type is read through DownloadCommand.UpdateItem, so DownloadCommand must be
                 // set before this line.
                 UpdateType type = multiFileInstallManagerCommand.DownloadCommand.UpdateItem.Type;
-                multiFileInstallManagerCommand.MsiFilePath = Path.Combine(otherProductDownloadDir, product.InstallableFileName);
+                multiFileInstallManagerCommand.MsiFilePath = Path.Combine(productDownloadDir, product.InstallableFileName);
                 switch (type)
                 {
                     case UpdateType.Msi:
@@ -218,10 +218,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         multiFileInstallManagerCommand.InstallCommand = InstallCommands.NoInstall;
                         break;
                 }
-                // When isComplete is true, the install is always suppressed after the type is
+                // When isDownloadOnly is true, the install is always suppressed after the type is
                 // chosen. Only the download is kept, while MsiProductCode is still set for MSI
                 // packages.
-                if (isComplete == true)
+                if (isDownloadOnly == true)
                 {
                     multiFileInstallManagerCommand.InstallCommand = InstallCommands.NoInstall;
                 }
