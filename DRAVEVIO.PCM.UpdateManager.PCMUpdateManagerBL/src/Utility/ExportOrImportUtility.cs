@@ -15,7 +15,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
     /// </summary>
     public class ExportOrImportUtility
     {
-        private const string ImagesDirNature = @"NewsUpdates\Images";
+        private const string NewsImagesRelativeDir = @"NewsUpdates\Images";
 
         #region Private Variables
 
@@ -30,10 +30,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         private List<string> updateFilesList;
         private long sizeOfSelectedFilesToExportOrImport;
         private int numberOfItemsToBeImportedOrExported = 0;
-        private string destinationUmCommandsDir;
+        private string generalCommandsDir;
         private string destinationImagesDir;
-        private string destinationUmPackageDir;
-        private string destinationCreateCommandsDir;
+        private string sabCommandsDir;
+        private string umUpdateCommandsDir;
         private ExceptionHandler.ExceptionHandler exceptionHandler;
         private string sourceFolderPath;
         private SelectedScreen selectedScreenInUM;
@@ -95,7 +95,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             set { numberOfItemsToBeImportedOrExported = value; }
         }
 
-        private string downloadCacheFile = string.Empty;
+        private string pcmCommandsDir = string.Empty;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ExportOrImportUtility"/> class.
@@ -105,21 +105,21 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         {
             updateManagerConfiguration = currentConfiguration;
 
-            destinationImagesDir = Path.Combine(currentConfiguration.SparedFilesLocation, ImagesDirNature);
-            destinationUmPackageDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.UMPackageFolder);
-            destinationUmCommandsDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.UMCommandsFolder);
-            destinationCreateCommandsDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.ExportPackageCacheFolder);
-            downloadCacheFile = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.ExportPackageCacheFile);
+            destinationImagesDir = Path.Combine(currentConfiguration.SparedFilesLocation, NewsImagesRelativeDir);
+            sabCommandsDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.UMPackageFolder);
+            generalCommandsDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.UMCommandsFolder);
+            umUpdateCommandsDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.ExportPackageCacheFolder);
+            pcmCommandsDir = Path.Combine(currentConfiguration.SparedFilesLocation, Constants.ExportPackageCacheFile);
 
             exceptionHandler = new ExceptionHandler.ExceptionHandler();
             exceptionHandler.LogFolder = updateManagerConfiguration.LogFilesLocation;
 
-            // downloadCacheFile is created as a directory and is later used as the folder for PCM
+            // pcmCommandsDir is created as a directory and is later used as the folder for PCM
             // commands.
-            if (!Directory.Exists(downloadCacheFile)) Directory.CreateDirectory(downloadCacheFile);
-            if (!Directory.Exists(destinationUmPackageDir)) Directory.CreateDirectory(destinationUmPackageDir);
-            if (!Directory.Exists(destinationUmCommandsDir)) Directory.CreateDirectory(destinationUmCommandsDir);
-            if (!Directory.Exists(destinationCreateCommandsDir)) Directory.CreateDirectory(destinationCreateCommandsDir);
+            if (!Directory.Exists(pcmCommandsDir)) Directory.CreateDirectory(pcmCommandsDir);
+            if (!Directory.Exists(sabCommandsDir)) Directory.CreateDirectory(sabCommandsDir);
+            if (!Directory.Exists(generalCommandsDir)) Directory.CreateDirectory(generalCommandsDir);
+            if (!Directory.Exists(umUpdateCommandsDir)) Directory.CreateDirectory(umUpdateCommandsDir);
             if (!Directory.Exists(currentConfiguration.SparedFilesLocation + @"\ExportPackage")) Directory.CreateDirectory(currentConfiguration.SparedFilesLocation + @"\ExportPackage");
         }
 
@@ -259,7 +259,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         internal bool ValidateExportAndImportPath(string destinationPath, string downloadSourcePath)
         {
             string downloadFile;
-            UpdateManagerUpdateFilesConfiguration_v2 updatesInformation = null;
+            UpdateManagerUpdateFilesConfiguration_v2 updateFilesInformation = null;
             UpdateManagerXMLSerializer xmlSerializar = null;
             CryptCatalogInfo catalogHandler = null;
             bool result = false;
@@ -283,11 +283,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                     // integrity failure message is shown below.
                     if (File.Exists(downloadFile))
                     {
-                        updatesInformation = xmlSerializar.DeserializeUpdateFile_v2InformationConfig(downloadFile, catalogHandler);
+                        updateFilesInformation = xmlSerializar.DeserializeUpdateFile_v2InformationConfig(downloadFile, catalogHandler);
                         // Both lists must pass: every conn pack file and every update file named
                         // in the update file must exist in ExportPackage and be valid against the
                         // catalog.
-                        if (!IsDownloadSourceContainsMatchingConnPackUpdateFilesNames(updatesInformation, catalogHandler, downloadSourcePath) || !IsDownloadSourceContainsMatchingUpdateFilesNames(updatesInformation, catalogHandler, downloadSourcePath))
+                        if (!IsDownloadSourceContainsMatchingConnPackUpdateFilesNames(updateFilesInformation, catalogHandler, downloadSourcePath) || !IsDownloadSourceContainsMatchingUpdateFilesNames(updateFilesInformation, catalogHandler, downloadSourcePath))
                         {
                             result = false;
                         }
@@ -513,11 +513,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         private void GetSelectedSABAddOnItemsToExport(SABProducts sabProductItem)
         {
             if (sabProductItem.SABProductAddOns == null) return;
-            foreach (SABProductAddOn pcmAddOnItem in sabProductItem.SABProductAddOns)
+            foreach (SABProductAddOn sabAddOnItem in sabProductItem.SABProductAddOns)
             {
-                if (((selectedScreenInUM == SelectedScreen.Expert) && pcmAddOnItem.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && pcmAddOnItem.IsSelected))
+                if (((selectedScreenInUM == SelectedScreen.Expert) && sabAddOnItem.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && sabAddOnItem.IsSelected))
                 {
-                    AddFilesToExportFilesList(pcmAddOnItem.DownloadPath, pcmAddOnItem.IsDownloaded);
+                    AddFilesToExportFilesList(sabAddOnItem.DownloadPath, sabAddOnItem.IsDownloaded);
                 }
             }
         }
@@ -529,13 +529,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         private void GetSelectedSABProductLanguageItemsToExport(SABProducts sabProductItem)
         {
             if (sabProductItem.SABProductLanguageAddOns == null) return;
-            foreach (SABProductLanguageAddOn pcmLanguage in sabProductItem.SABProductLanguageAddOns)
+            foreach (SABProductLanguageAddOn sabLanguage in sabProductItem.SABProductLanguageAddOns)
             {
-                if (!updateManagerConfiguration.SelectedLanguages.Contains(pcmLanguage.ProductLanguageAddOn))
+                if (!updateManagerConfiguration.SelectedLanguages.Contains(sabLanguage.ProductLanguageAddOn))
                     continue;
-                if (((selectedScreenInUM == SelectedScreen.Expert) && pcmLanguage.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && pcmLanguage.IsSelected))
+                if (((selectedScreenInUM == SelectedScreen.Expert) && sabLanguage.IsSelectedInExportUpdates) || ((selectedScreenInUM == SelectedScreen.Recommended) && sabLanguage.IsSelected))
                 {
-                    AddFilesToExportFilesList(pcmLanguage.DownloadPath, pcmLanguage.IsDownloaded);
+                    AddFilesToExportFilesList(sabLanguage.DownloadPath, sabLanguage.IsDownloaded);
                 }
             }
         }
@@ -678,8 +678,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <summary>
         /// Adds the ied conn pack files to export files list.
         /// </summary>
-        /// <param name="intVersion">The ied product.</param>
-        private void AddIedConnPackFilesToExportFilesList(IEDProducts intVersion)
+        /// <param name="iedProduct">The ied product.</param>
+        private void AddIedConnPackFilesToExportFilesList(IEDProducts iedProduct)
         {
             // Gathers the selected conn pack files for the current screen, plus their languages.
             // On Expert it also makes a second pass for language files ticked for export.
@@ -687,17 +687,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
 
             try
             {
-                if (intVersion.IEDConnPack == null) return;
+                if (iedProduct.IEDConnPack == null) return;
                 // This default applies on the Expert screen. For any screen not handled in the
                 // switch, it matches nothing, because the lambda reads the current screen.
-                IEnumerable<IEDConnPack> iedConnPackItems = intVersion.IEDConnPack.Where(e => (selectedScreenInUM == SelectedScreen.Expert) && e.IsSelectedInExportUpdates);
+                IEnumerable<IEDConnPack> iedConnPackItems = iedProduct.IEDConnPack.Where(e => (selectedScreenInUM == SelectedScreen.Expert) && e.IsSelectedInExportUpdates);
                 switch (filterCondition)
                 {
                     case SelectedScreen.Recommended:
-                        iedConnPackItems = intVersion.IEDConnPack.Where(e => e.IsSelectedInRecommended);
+                        iedConnPackItems = iedProduct.IEDConnPack.Where(e => e.IsSelectedInRecommended);
                         break;
                     case SelectedScreen.CP:
-                        iedConnPackItems = intVersion.IEDConnPack.Where(e => e.IsSelectedInConnPack);
+                        iedConnPackItems = iedProduct.IEDConnPack.Where(e => e.IsSelectedInConnPack);
                         break;
                 }
                 // The lambda runs when the collection is enumerated, so it sees selectedScreenInUM
@@ -724,7 +724,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 // AddFilesToExportFilesList.
                 if (selectedScreenInUM == SelectedScreen.Expert)
                 {
-                    foreach (IEDConnPack iedConnPackItem in intVersion.IEDConnPack)
+                    foreach (IEDConnPack iedConnPackItem in iedProduct.IEDConnPack)
                     {
                         if (iedConnPackItem.Languages != null)
                         {
@@ -777,16 +777,16 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             {
                 if (packageData.Products_V2 != null)
                 {
-                    UMUpdate_V2[] umaUpdates = packageData.Products_V2;
-                    for (int counter = 0; counter < umaUpdates.Length; counter++)
+                    UMUpdate_V2[] umUpdates = packageData.Products_V2;
+                    for (int counter = 0; counter < umUpdates.Length; counter++)
                     {
-                        UMUpdate_V2 otherProductItem = umaUpdates[counter];
-                        if (otherProductItem.IsSelectedInExportUpdates)
+                        UMUpdate_V2 umUpdate = umUpdates[counter];
+                        if (umUpdate.IsSelectedInExportUpdates)
                         {
-                            string productUpdatePath = Path.Combine(packagePath, otherProductItem.ProductTypeName);
+                            string productUpdatePath = Path.Combine(packagePath, umUpdate.ProductTypeName);
 
-                            MultiFileInstallManagerCommand command = GetInstallManagerCommand(otherProductItem.Product, productUpdatePath);
-                            command.InstallOrder = otherProductItem.InstallOrder;
+                            MultiFileInstallManagerCommand command = GetInstallManagerCommand(umUpdate.Product, productUpdatePath);
+                            command.InstallOrder = umUpdate.InstallOrder;
                             commandList.Add(command.CommandID, command);
                         }
                     }
@@ -805,27 +805,27 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             MultiFileDownloadCommand downloadCommand = new MultiFileDownloadCommand();
             downloadCommand.UpdateItem = updateItem;
             downloadCommand.DownloadFilesMap = new Dictionary<string, string>();
-            string destinationFolderPath = Path.Combine(InstallDirectory, Path.GetFileNameWithoutExtension(updateItem.InstallableFileName));
-            downloadCommand.DownloadDirectory = destinationFolderPath;
-            string sparedPath = Path.Combine(updateItem.RemoteFilePath, updateItem.InstallableFileName);
-            string installablePath = Path.Combine(destinationFolderPath, updateItem.InstallableFileName);
+            string downloadDirectory = Path.Combine(InstallDirectory, Path.GetFileNameWithoutExtension(updateItem.InstallableFileName));
+            downloadCommand.DownloadDirectory = downloadDirectory;
+            string downloadSourcePath = Path.Combine(updateItem.RemoteFilePath, updateItem.InstallableFileName);
+            string installablePath = Path.Combine(downloadDirectory, updateItem.InstallableFileName);
             // Forward slashes in the remote path are turned into backslashes, so the map keys use
             // one form of separator.
-            sparedPath = sparedPath.Replace(Constants.ForewardSlash, Constants.BackwardSlash);
+            downloadSourcePath = downloadSourcePath.Replace(Constants.ForewardSlash, Constants.BackwardSlash);
 
-            downloadCommand.DownloadFilesMap.Add(sparedPath, installablePath);
+            downloadCommand.DownloadFilesMap.Add(downloadSourcePath, installablePath);
             if (updateItem.AdditionalFiles != null)
             {
                 foreach (string additionalFile in updateItem.AdditionalFiles)
                 {
                     if (additionalFile != null && additionalFile.Length > 0)
                     {
-                        sparedPath = Path.Combine(updateItem.RemoteFilePath, additionalFile);
-                        installablePath = Path.Combine(destinationFolderPath, additionalFile);
-                        sparedPath = sparedPath.Replace(Constants.ForewardSlash, Constants.BackwardSlash);
+                        downloadSourcePath = Path.Combine(updateItem.RemoteFilePath, additionalFile);
+                        installablePath = Path.Combine(downloadDirectory, additionalFile);
+                        downloadSourcePath = downloadSourcePath.Replace(Constants.ForewardSlash, Constants.BackwardSlash);
                         // Two additional files with the same name produce the same key, and
                         // Dictionary.Add throws on that duplicate.
-                        downloadCommand.DownloadFilesMap.Add(sparedPath, installablePath);
+                        downloadCommand.DownloadFilesMap.Add(downloadSourcePath, installablePath);
                     }
                 }
             }
@@ -834,7 +834,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             // DownloadID clash at the Add calls.
             command.CommandID = updateItem.DownloadID;
             command.DownloadCommand = downloadCommand;
-            command.MsiFilePath = Path.Combine(destinationFolderPath, updateItem.InstallableFileName);
+            command.MsiFilePath = Path.Combine(downloadDirectory, updateItem.InstallableFileName);
             command.Parameters = updateItem.InstallOptionalParameters;
             // No install action is attached, so the command only downloads the files.
             command.InstallCommand = InstallCommands.None;
@@ -957,13 +957,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         }
         private void GetSelectedPCMProductLanguageItem(PCMProducts pcmProductItems, string packagePath, Dictionary<Guid, MultiFileInstallManagerCommand> commandList, bool isCommandPackage, List<string> availableAddOnHotFixes)
         {
-            ProductLanguageAddOn[] hotFixes = null;
+            ProductLanguageAddOn[] languageAddOns = null;
             try
             {
                 if (pcmProductItems.PCMProductLanguageAddOns != null)
                 {
-                    hotFixes = pcmProductItems.PCMProductLanguageAddOns;
-                    foreach (ProductLanguageAddOn language in hotFixes)
+                    languageAddOns = pcmProductItems.PCMProductLanguageAddOns;
+                    foreach (ProductLanguageAddOn language in languageAddOns)
                     {
                         // A language add-on is included when it is ticked and its language is
                         // selected, or when it is not ticked but a selected language hotfix for
@@ -1022,12 +1022,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
             string productPath = string.Empty;
             try
             {
-                foreach (SABProducts pcmProductItems in packageData.Products)
+                foreach (SABProducts sabProduct in packageData.Products)
                 {
-                    productPath = Path.Combine(packagePath, pcmProductItems.Version);
-                    GetSelectedSABProductHotFixItem(pcmProductItems, productPath, commandList, isCommandPackage);
-                    GetSelectedSABProductHotFixLanguageItem(pcmProductItems, productPath, commandList, isCommandPackage);
-                    GetSelectedSABProductLanguageItem(pcmProductItems, productPath, commandList, isCommandPackage);
+                    productPath = Path.Combine(packagePath, sabProduct.Version);
+                    GetSelectedSABProductHotFixItem(sabProduct, productPath, commandList, isCommandPackage);
+                    GetSelectedSABProductHotFixLanguageItem(sabProduct, productPath, commandList, isCommandPackage);
+                    GetSelectedSABProductLanguageItem(sabProduct, productPath, commandList, isCommandPackage);
                 }
             }
             catch
@@ -1035,11 +1035,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 throw;
             }
         }
-        private void GetSelectedSABProductHotFixItem(SABProducts pcmProductItems, string packagePath, Dictionary<Guid, MultiFileInstallManagerCommand> commandList, bool isCommandPackage)
+        private void GetSelectedSABProductHotFixItem(SABProducts sabProduct, string packagePath, Dictionary<Guid, MultiFileInstallManagerCommand> commandList, bool isCommandPackage)
         {
-            if ((pcmProductItems.SABProductHotFixes != null))
+            if ((sabProduct.SABProductHotFixes != null))
             {
-                foreach (SABProductHotFix productHotFix in (from e in pcmProductItems.SABProductHotFixes orderby e.InstallOrder select e))
+                foreach (SABProductHotFix productHotFix in (from e in sabProduct.SABProductHotFixes orderby e.InstallOrder select e))
                 {
                     if (productHotFix.IsSelectedInExportUpdates)
                     {
@@ -1048,7 +1048,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                         // SAB hotfixes are always marked as not being roll-ups.
                         command.IsRollUp = false;
                         command.HotFixID = productHotFix.HotFixID;
-                        command.HotFixRegistryPath = pcmProductItems.HotFixRegistryPath;
+                        command.HotFixRegistryPath = sabProduct.HotFixRegistryPath;
                         // No duplicate check is made here, so a CommandID already added throws.
                         commandList.Add(command.CommandID, command);
                     }
@@ -1095,15 +1095,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
                 throw;
             }
         }
-        private void GetSelectedSABProductLanguageItem(SABProducts pcmProductItems, string packagePath, Dictionary<Guid, MultiFileInstallManagerCommand> commandList, bool isCommandPackage)
+        private void GetSelectedSABProductLanguageItem(SABProducts sabProduct, string packagePath, Dictionary<Guid, MultiFileInstallManagerCommand> commandList, bool isCommandPackage)
         {
-            SABProductLanguageAddOn[] hotFixes = null;
+            SABProductLanguageAddOn[] languageAddOns = null;
             try
             {
-                if (pcmProductItems.SABProductLanguageAddOns != null)
+                if (sabProduct.SABProductLanguageAddOns != null)
                 {
-                    hotFixes = pcmProductItems.SABProductLanguageAddOns;
-                    foreach (SABProductLanguageAddOn language in hotFixes)
+                    languageAddOns = sabProduct.SABProductLanguageAddOns;
+                    foreach (SABProductLanguageAddOn language in languageAddOns)
                     {
                         if (language.IsSelectedInExportUpdates)
                         {
@@ -1505,15 +1505,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <summary>
         /// Gets the selected connectivity package and variant items to export.
         /// </summary>
-        /// <param name="iedVariantItem">The ied product.</param>
-        private void GetSelectedIEDTypeItemsToExport(IEDProducts iedVariantItem)
+        /// <param name="iedProduct">The ied product.</param>
+        private void GetSelectedIEDTypeItemsToExport(IEDProducts iedProduct)
         {
             try
             {
-                AddIedConnPackFilesToExportFilesList(iedVariantItem);
-                if (iedVariantItem.Variants != null)
+                AddIedConnPackFilesToExportFilesList(iedProduct);
+                if (iedProduct.Variants != null)
                 {
-                    foreach (IEDVariants variantItem in iedVariantItem.Variants.Where(e => e != null))
+                    foreach (IEDVariants variantItem in iedProduct.Variants.Where(e => e != null))
                     {
                         if (variantItem.HardwareVersion != null)
                         {
@@ -1756,10 +1756,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         {
             try
             {
-                GetSelectedPCMProductItems(pcmProducts, downloadCacheFile, allCommands, true);
-                GetSelectedSABProductItems(sabProducts, destinationUmPackageDir, allCommands, true);
-                GetSelectedProductUpdatItems(generalUpdates, destinationUmCommandsDir, allCommands, true);
-                GetSelectedUmUpdate_v2Items(umUpdates, destinationCreateCommandsDir, allCommands, true);
+                GetSelectedPCMProductItems(pcmProducts, pcmCommandsDir, allCommands, true);
+                GetSelectedSABProductItems(sabProducts, sabCommandsDir, allCommands, true);
+                GetSelectedProductUpdatItems(generalUpdates, generalCommandsDir, allCommands, true);
+                GetSelectedUmUpdate_v2Items(umUpdates, umUpdateCommandsDir, allCommands, true);
                 GetConnPackDownloadInstallCommands(iedProducts, false, true, allCommands);
             }
             catch (Exception ex)
@@ -1777,22 +1777,20 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Utility
         /// <param name="allCommands">All commands.</param>
         public void GetConnPackDownloadInstallCommands(PCMConnPackDependencyMatrixConfiguration iedProducts, bool isRecommededInstallationMode, bool isdownloadOnly, Dictionary<Guid, MultiFileInstallManagerCommand> allCommands)
         {
-            string destinationFolderPath = string.Empty;
-            foreach (IEDProducts ConnPackData in iedProducts.Products)
+            string productCommandsDir = string.Empty;
+            foreach (IEDProducts iedProduct in iedProducts.Products)
             {
-                // The local destinationFolderPath hides the field of the same name, so the stored
-                // export destination is not changed here.
-                destinationFolderPath = Path.Combine(destinationImagesDir, ConnPackData.IEDType);
-                if (ConnPackData.TypeDataIntegrationType == IEDTypeDataIntegrationType.ConnectivityPackge)
+                productCommandsDir = Path.Combine(destinationImagesDir, iedProduct.IEDType);
+                if (iedProduct.TypeDataIntegrationType == IEDTypeDataIntegrationType.ConnectivityPackge)
                 {
-                    GetIEDConnectivityPackageCommand(ConnPackData, destinationFolderPath, allCommands);
+                    GetIEDConnectivityPackageCommand(iedProduct, productCommandsDir, allCommands);
                 }
-                GetVariantsItemForCommand(ConnPackData, destinationFolderPath, allCommands);
+                GetVariantsItemForCommand(iedProduct, productCommandsDir, allCommands);
 
-                if (ConnPackData.Languages != null) GetLanguagesForCommand(ConnPackData.Languages, destinationFolderPath, allCommands);
-                if (ConnPackData.DocumentationItems != null) GetProductDocumentationForCommand(ConnPackData.DocumentationItems, destinationFolderPath, allCommands);
-                if (ConnPackData.PreConfigurationItems != null) GetProductPreConfigurationForCommand(ConnPackData.PreConfigurationItems, destinationFolderPath, allCommands);
-                if (ConnPackData.ACTTemplateItems != null) GetProductActTemplateForCommand(ConnPackData.ACTTemplateItems, destinationFolderPath, allCommands);
+                if (iedProduct.Languages != null) GetLanguagesForCommand(iedProduct.Languages, productCommandsDir, allCommands);
+                if (iedProduct.DocumentationItems != null) GetProductDocumentationForCommand(iedProduct.DocumentationItems, productCommandsDir, allCommands);
+                if (iedProduct.PreConfigurationItems != null) GetProductPreConfigurationForCommand(iedProduct.PreConfigurationItems, productCommandsDir, allCommands);
+                if (iedProduct.ACTTemplateItems != null) GetProductActTemplateForCommand(iedProduct.ACTTemplateItems, productCommandsDir, allCommands);
             }
         }
 
