@@ -31,9 +31,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
             var updateMgrEntries = System.Xml.Linq.XDocument.Load(filePath).Descendants("UpdateManagerFiles")
                 .Select(e => new UpdateManagerUpdateFilesConfiguration_v2
                 {
-                    ProductType = ConvertStringToStudioProductConfigure(e.Element("ProductType").Value),
+                    ProductType = ParseConfigurationType(e.Element("ProductType").Value),
                     FileVersion = (string)e.Element("FileVersion") ?? string.Empty,
-                    UpdateFiles = e.Element("UpdateFiles").Elements("UpdateFile").Select(cp => new UpdateFileInformation { Name = cp.Attribute("Name").Value ?? string.Empty, Version = cp.Attribute("Version").Value ?? string.Empty, ProductType = ConvertStringToStudioProductConfigure(cp.Attribute("ProductType").Value) }).ToArray(),
+                    UpdateFiles = e.Element("UpdateFiles").Elements("UpdateFile").Select(cp => new UpdateFileInformation { Name = cp.Attribute("Name").Value ?? string.Empty, Version = cp.Attribute("Version").Value ?? string.Empty, ProductType = ParseConfigurationType(cp.Attribute("ProductType").Value) }).ToArray(),
                     ConnPackUpdateFiles = e.Element("ConnPackUpdateFiles").Elements("ConnpackVersionMapping").Select(cp => new ConnPackUpdateFileInformation { Name = cp.Attribute("Name").Value ?? string.Empty, Version = cp.Attribute("Version").Value ?? string.Empty, IEDType = cp.Attribute("IEDType").Value ?? string.Empty }).ToArray(),
                     SupportedLanguages = e.Element("SupportedLanguages").Elements("Language").Select(n => n.Value).ToArray(),
                     SupportedDocumentationLanguages = e.Element("SupportedDocumentationLanguages").Elements("Language").Select(n => n.Value).ToArray(),
@@ -73,7 +73,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
                 doc.Add(root);
 
                 // Casting to the nullable enum makes XElement write the member name, which
-                // ConvertStringToStudioProductConfigure parses back on read.
+                // ParseConfigurationType parses back on read.
                 root.Add(new XElement("ProductType", (UpdateManagerConfigurationType?)updateConfig.ProductType));
 
                 root.Add(new XElement("FileVersion", updateConfig.FileVersion));
@@ -119,9 +119,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
         /// sets the out value to the zero member, so the preset on the line below is never what
         /// gets returned.
         /// </summary>
-        private static UpdateManagerConfigurationType ConvertStringToStudioProductConfigure(string value)
+        private static UpdateManagerConfigurationType ParseConfigurationType(string value)
         {
-            UpdateManagerConfigurationType retValue = (UpdateManagerConfigurationType)Enum.ToObject(typeof(UpdateManagerConfigurationType), 0);
+            UpdateManagerConfigurationType retValue = UpdateManagerConfigurationType.None;
 
             Enum.TryParse(value, out retValue);
             return retValue;
@@ -726,81 +726,81 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Configurations
 
             // Sixty-three slots are allocated and eleven are filled, at indices 0 to 10.
             hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes = new ConnpackVersionAndIEDType[63];
-            int connPackVerAndIEDTypeIdxIED_Names = 0;
+            int connPackVerAndIEDTypeIdxExclusive_IED_Names = 0;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "NCC_6_3_0_7";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "NCC_6_3_0_7";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_2_1r2";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
-
-
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_2_1r3";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
-
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_4_0";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_2_1r2";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_4_0SP2";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_2_1r3";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_5_0";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_4_0";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_5_0SP1";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
-            connPackVerAndIEDTypeIdxIED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC650_2_0r2";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "RedIRIS";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_4_0SP2";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC650_2_0r3";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "RedIRIS";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_5_0";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC650_2_0r4";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "RedIRIS";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_5_0SP1";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC650_2_0r5";
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = true;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "RedIRIS";
-            connPackVerAndIEDTypeIdxIED_Names++;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC650_2_0r2";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "RedIRIS";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
 
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names] = new ConnpackVersionAndIEDType();
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].ConnPackVersion = "weC670_1_2.3";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC650_2_0r3";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "RedIRIS";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
+
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC650_2_0r4";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "RedIRIS";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
+
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC650_2_0r5";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = true;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "RedIRIS";
+            connPackVerAndIEDTypeIdxExclusive_IED_Names++;
+
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names] = new ConnpackVersionAndIEDType();
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].ConnPackVersion = "weC670_1_2.3";
             // This entry alone in slot 1 is marked as not digitally signed.
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].IsDigitallySigned = false;
-            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxIED_Names].SupportedIEDTypesList = "670 Series";
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].IsDigitallySigned = false;
+            hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx].ConnpackVersionAndIEDTypes[connPackVerAndIEDTypeIdxExclusive_IED_Names].SupportedIEDTypesList = "670 Series";
 
             idx++;
             hardCodedCpVerToIEDTypeMappingConfig.ConnpackIEDTypeMappingList[idx] = new ConnpackIEDTypeMapping();
