@@ -105,7 +105,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
             GetMediaItemCollection(newsElement, mediaItemCollection, downloadsDirectory);
             // An unparsable date is shown exactly as it came. A parsed one is reformatted to the
             // UI culture's short date pattern.
-            bool getDate = DateTime.TryParse(newsElement.ReleaseDate, out DateTime releaseDate);
+            bool isDateParsed = DateTime.TryParse(newsElement.ReleaseDate, out DateTime releaseDate);
             NewsFeedModel newsItem = new NewsFeedModel 
             { 
                 IsRead = lastReadNews < newsElement.NewsCounter ? false : true,
@@ -113,7 +113,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL.Model
                 NewsCounter = newsElement.NewsCounter,               
                 MediaItem = mediaItemCollection,
                 CurrentMedia = mediaItemCollection.FirstOrDefault(),
-                NewsDate = getDate ? releaseDate.ToString(this.dateFormat, CultureInfo.CurrentUICulture) : newsElement.ReleaseDate                
+                NewsDate = isDateParsed ? releaseDate.ToString(this.dateFormat, CultureInfo.CurrentUICulture) : newsElement.ReleaseDate                
             };
 
             if (helpLinks.Count > 0)
