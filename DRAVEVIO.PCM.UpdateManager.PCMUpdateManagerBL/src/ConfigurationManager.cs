@@ -136,7 +136,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         {
             List<string> lstFolderName = null;
             Dictionary<string, string> toolNamesAndDisplayName = new Dictionary<string, string>();
-            using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(Definitions.serialRegistryKeyPath))
+            using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(Definitions.toolsRegistryKeyPath))
             {
                 if (regKey != null)
                 {
@@ -503,12 +503,12 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             ProductList productList = new ProductList();
             foreach (string toolName in GetInstalledToolNames().Keys.ToList())
             {
-                RegistryKey toolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.serialRegistryKeyPath, toolName));
+                RegistryKey toolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.toolsRegistryKeyPath, toolName));
                 // Only tools that are activated and have auto-activation on, which defaults to on
                 // when missing, get a computed package list.
-                if (toolRegKey.GetValue(Definitions.isActivated, "0").ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
+                if (toolRegKey.GetValue(Definitions.activatedValueName, "0").ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
                 {
-                    if (toolRegKey.GetValue(Definitions.isAutoActivation, Definitions.setLatestConnectivityPackagesValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
+                    if (toolRegKey.GetValue(Definitions.autoActivationValueName, Definitions.setLatestConnectivityPackagesValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
                     {
                         productList.Add(GetConnPackList(toolName));
                     }
@@ -649,14 +649,14 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 {
                     throw new ArgumentNullException(Resources.mInvalidToolName);
                 }
-                installedToolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.serialRegistryKeyPath, toolName));
+                installedToolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.toolsRegistryKeyPath, toolName));
                 if (installedToolRegKey == null)
                 {
                     throw new ArgumentException(toolName, Resources.mInvalidToolName);
                 }
                 // When the tool is no longer activated, its stored list is removed and saved so
                 // stale versions do not remain.
-                if (!installedToolRegKey.GetValue(Definitions.isActivated, Definitions.nullValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
+                if (!installedToolRegKey.GetValue(Definitions.activatedValueName, Definitions.nullValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
                 {
                     if (productList.GetItemByName(toolName) != null)
                     {
@@ -665,7 +665,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     }
                     return;
                 }
-                if (installedToolRegKey.GetValue(Definitions.isAutoActivation, Definitions.setLatestConnectivityPackagesValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase) == false)
+                if (installedToolRegKey.GetValue(Definitions.autoActivationValueName, Definitions.setLatestConnectivityPackagesValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase) == false)
                 {
                     return;
                 }
@@ -858,13 +858,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
             ProductList productList = GetActivatedConnPacks();
 
-            RegistryKey installedToolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.serialRegistryKeyPath, toolName));
+            RegistryKey installedToolRegKey = Registry.LocalMachine.OpenSubKey(Path.Combine(Definitions.toolsRegistryKeyPath, toolName));
             if (installedToolRegKey == null)
             {
                 throw new ArgumentException(toolName, Resources.mInvalidToolName);
             }
 
-            if (!installedToolRegKey.GetValue(Definitions.isActivated, Definitions.nullValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
+            if (!installedToolRegKey.GetValue(Definitions.activatedValueName, Definitions.nullValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
             {
                 if (productList.GetItemByName(toolName) != null)
                 {
@@ -874,7 +874,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 return;
             }
 
-            if (!installedToolRegKey.GetValue(Definitions.isAutoActivation, Definitions.setLatestConnectivityPackagesValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
+            if (!installedToolRegKey.GetValue(Definitions.autoActivationValueName, Definitions.setLatestConnectivityPackagesValue).ToString().Equals(Definitions.setLatestConnectivityPackagesValue, StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }

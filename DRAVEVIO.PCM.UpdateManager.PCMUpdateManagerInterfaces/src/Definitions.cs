@@ -101,15 +101,15 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerInterfaces
         /// Installed tools are the subkeys of this key that hold an Installed value of "1"; web
         /// tools sit one level deeper, under webConfigurationToolReg.
         /// </summary>
-        public const string serialRegistryKeyPath = Definitions.ProductsPath;
+        public const string toolsRegistryKeyPath = Definitions.ProductsPath;
         public const string webConfigurationToolReg = "WebConfigurationTools";
         public const string CimToolUpdateDirectory = @"DRAVEVIO\Power_Systems\ConnectivityPackages\CIMTool";
         public const string backSlash = Definitions.PathDelimiter;
         public const string UpdateManagerName = Definitions.ApplicationName;
 
         /// <summary> Value names of a tool key. </summary>
-        public const string isActivated = "Activated";
-        public const string isAutoActivation = "SetLatestConnectivityPackages";
+        public const string activatedValueName = "Activated";
+        public const string autoActivationValueName = "SetLatestConnectivityPackages";
         public const string toolHardActivationOverride = "HardActivationOverride";
 
         /// <summary> Key and value names under a connectivity package version key. </summary>
