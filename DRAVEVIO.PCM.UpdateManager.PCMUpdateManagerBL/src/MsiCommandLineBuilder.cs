@@ -498,8 +498,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             // "/q" is always written. Display options that have no case add no letter after it.
             commandLine.Append("/q");
 
-            MsiDisplayOptions option = DisplayOptions;
-            switch (option)
+            switch (DisplayOptions)
             {
                 case MsiDisplayOptions.NoUI:
                     commandLine.Append('n');
@@ -598,9 +597,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
         private void PopulateRestartOption(StringBuilder commandLine)
         {
-            MsiRestartOptions option = RestartOptions;
             // Options without a case, including the None default, add no restart switch.
-            switch (option)
+            switch (RestartOptions)
             {
                 case MsiRestartOptions.Force:
                     commandLine.Append("/forcerestart ");
