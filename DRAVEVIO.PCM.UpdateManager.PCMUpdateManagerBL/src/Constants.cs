@@ -5,10 +5,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
     /// </summary>
     public static class Constants
     {
-        #region Silent install (005 ArgumentsManager, InstallConnpacksFromPCM)
+        #region Silent install (PCMUpdateManagerUI's ArgumentsManager, InstallConnpacksFromPCM)
         /// <summary>
-        /// The markers 006 routes a silent install by: both are removed from the argument list,
-        /// and the token after FromPcm600 is the tool's registry version ("-e PCM600 REF615").
+        /// The markers UpdateManager.exe routes a silent install by: both are removed from the
+        /// argument list, and the token after FromPcm600 is the tool's registry version
+        /// ("-e PCM600 REF615").
         /// </summary>
         public const string ConnpackManifestParameter = "-e";
         public const string ConnpackManifestArgument = "-Silent";

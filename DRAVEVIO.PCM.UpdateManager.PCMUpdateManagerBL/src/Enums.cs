@@ -242,7 +242,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
         /// counts them done) and never queues them for the installer: the download-only kind.
         /// </summary>
         uninstall = DownloadOnly,
-        // Names 002's (SolleLix) MultiFileInstallManager uses.
+        // Names SolleLix's MultiFileInstallManager uses.
         InstallMsi = Install,
         InstallHotfix = InstallHotFix,
         InstallExe = InstallEXE
