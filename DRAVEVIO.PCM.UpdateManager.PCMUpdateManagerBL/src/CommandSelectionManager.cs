@@ -293,9 +293,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                         {
                            foreach (var v in variants)
                            {
-                              // Presence is tested with whitespace stripped, but the item is
-                              // fetched with the Dra pattern; a null may be added to
-                              // selectedVariantItems when the two disagree.
+                              // Presence is tested with whitespace stripped, and the item is
+                              // fetched with the Dra pattern, which also strips underscores; so an
+                              // item is always found, though it may be an earlier one whose name
+                              // differs only in underscores.
                               if (listOfCPToInstall.Any(e => Regex.Replace(e.Name, RegexPattern.WhiteSpaces, string.Empty).ToLower() == Regex.Replace(v, RegexPattern.WhiteSpaces, string.Empty).ToLower()))
                               {
                                  UpdateManagerItem item = (listOfCPToInstall.Where(e => Regex.Replace(e.Name, RegexPattern.DraPattern, string.Empty).ToLower() == Regex.Replace(v, RegexPattern.DraPattern, string.Empty).ToLower())).FirstOrDefault();
