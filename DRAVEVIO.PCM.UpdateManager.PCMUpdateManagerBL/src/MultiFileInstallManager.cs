@@ -381,9 +381,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // reported through the same completion handling as the background thread.
                 if (this.m_iInstallCompletedCount == this.m_dicAllCommands.Count)
                 {
-                    this.RegisterEvents(false);
                     if (this.m_dicAllCommands.Count != 0)
                     {
+                        this.RegisterEvents(false);
                         NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
@@ -458,9 +458,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 
                 if (this.m_iInstallCompletedCount == this.m_dicAllCommands.Count)//install completed or failed
                 {
-                    this.RegisterEvents(false);
                     if (this.m_dicAllCommands.Count != 0)
                     {
+                        this.RegisterEvents(false);
                         NotifyProgress(Dyn_PCMUpdateManagerBL.MulFCompleted);
                         if (this.MultiFileCompleteEvent != null)
                         {
