@@ -346,9 +346,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 commandLine.Append('"');
             }
 
-            // No space is written between the patch code (or quoted file) and "/update", so the
-            // two switches end up joined in the output.
-            commandLine.Append("/update ");
+            commandLine.Append(" /update ");
 
             if (ProductCode != null)
             {
