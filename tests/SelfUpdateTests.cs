@@ -15,7 +15,8 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
     /// <summary>
     /// SolleLix.exe's engine without its window: installers matched with the update manager updates
     /// file in tests/data/SelfUpdate (its catalog in the wintrust stand-in format; it lists the
-    /// sample packages PackageA/B.msi, signed with the test certificate, and Unsigned.msi) and
+    /// sample packages PackageA/B.msi, signed with the test certificate, Unsigned.msi and a
+    /// download-only ReleaseNotes.pdf) and
     /// installed through the msiexec stand-in; and the update manager's hand-off of its own
     /// updates to SolleLix.exe, with the update server stand-in.
     /// </summary>
@@ -112,6 +113,21 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
                 Assert.False(File.Exists(Path.Combine(packages, "Unlisted.log")));
                 string log = File.ReadAllText(Directory.GetFiles(Path.Combine(machine.Folder, "log"), "PCMUMCM_*.log").Single());
                 Assert.Contains("No entry in the update manager updates file for " + Path.Combine(packages, "Unlisted.msi"), log);
+            }
+        }
+
+        [Fact]
+        public void ADownloadOnlyPackageCountsAsInstalledAndAFailingInstallerAsFailed()
+        {
+            using (var machine = new TestMachine())
+            {
+                // The msiexec stand-in can't write PackageA's log where a folder stands, and fails.
+                Directory.CreateDirectory(Path.Combine(machine.Folder, "packages", "PackageA.log"));
+
+                UMUpdateProgressVM progress = Install(machine, "ReleaseNotes.pdf", "PackageA.msi");
+
+                Assert.Equal(Texts.GetString("UMInstalled"), progress.UpdateManagerUpdates.Single(row => row.Name == "ReleaseNotes").Status);
+                Assert.Equal(SolleLix.Constants.INSTALLEXCEPTIONMESSAGE, progress.UpdateManagerUpdates.Single(row => row.Name == "PackageA").Status);
             }
         }
 

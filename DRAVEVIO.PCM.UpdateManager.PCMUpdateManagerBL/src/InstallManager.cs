@@ -300,13 +300,17 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
 							}
 							break;
 
-						// No builder is created here, so an empty ProcessStartInfo is started
-						// below. That fails and the command is reported as Failure.
+						// No builder is created here: there is nothing to run, and the command
+						// is reported as Success below without starting a process.
 						case InstallCommands.DownloadOnly:
 							break;
 					}
 
-					if (!VerifyFileSignature || isSigningVerified)
+					if (installCommand == InstallCommands.DownloadOnly)
+					{
+						msiCommand.InstallStatus = InstallResult.Success;
+					}
+					else if (!VerifyFileSignature || isSigningVerified)
 					{
 						System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo();
 						if (msiCommandLineBuilder != null)

@@ -13,7 +13,7 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix
         public const int INSTALLATIONINITERVAL = 1000;
 
         /// <summary>
-        /// Status shown for a package whose installation ended with an exception.
+        /// Status shown for a package whose installation failed: an exception or an installer error.
         /// </summary>
         public const string INSTALLEXCEPTIONMESSAGE = "The installation failed with an error; see the log file.";
         #endregion

@@ -325,9 +325,15 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                                 break;
                         }
                         
-                        // A process is started whenever verification passes. If no builder was
-                        // created (DownloadOnly), it starts with an empty ProcessStartInfo.
-                        if(VerifyResult)
+                        // A process is started whenever verification passes. A download-only
+                        // package has no builder and nothing to run: it counts as installed.
+                        if (currentInstall.InstallCommandType == InstallCommands.DownloadOnly)
+                        {
+                            currentInstall.InstallStatus = InstallResult.Successful;
+                            ReportInstallStatus?.Invoke(currentInstall, Dyn_UMEngineResource.UMInstalled);
+                            this.InstallCompleted?.Invoke(currentInstall);
+                        }
+                        else if(VerifyResult)
                         {
                             ProcessStartInfo procStartInfo = new ProcessStartInfo();
                             if (mcb != null)
@@ -378,8 +384,10 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                             }
                             else
                             {
-                               currentInstall.InstallStatus = InstallResult.Successful;
-                               ReportInstallStatus?.Invoke(currentInstall, Dyn_UMEngineResource.UMInstalled);
+                               // Only a zero exit code is a successful installation.
+                               bool isInstalled = p.ExitCode == 0;
+                               currentInstall.InstallStatus = isInstalled ? InstallResult.Successful : InstallResult.Failure;
+                               ReportInstallStatus?.Invoke(currentInstall, isInstalled ? Dyn_UMEngineResource.UMInstalled : Constants.INSTALLEXCEPTIONMESSAGE);
 
                                this.InstallCompleted?.Invoke(currentInstall);
                             }

@@ -216,10 +216,12 @@ namespace DRAVEVIO.PCM.UpdateManager.SolleLix.InstallEngine
                                 continue;
                             }
                             installCommands.Add(command);
+                            // The row is there before its command is queued, so a command that
+                            // ends at once still finds it for its status.
+                            progressViewModel.UpdateManagerUpdates.Add(PrepareUpdatItem(command));
                             // Each command is queued on the install manager in argument order, so
                             // packages install in the order given.
                             installManager.AddForInstalltion(command);
-                            progressViewModel.UpdateManagerUpdates.Add(PrepareUpdatItem(command));
                         }
 
                         // Set only after the loop, so the total counts every command queued for
