@@ -153,8 +153,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 }
 
                 // Blocks until the download thread has seen isAllCancelDownload and set
-                // isAbortDownload. If the download thread was never started, this loop never ends.
-                while (!isAbortDownload)
+                // isAbortDownload. Without BITS the download thread was never started and there is
+                // nothing to wait for.
+                while (IsBitsAccessible && !isAbortDownload)
                 {
                     lock (downloadingQueue)
                     {
@@ -216,7 +217,11 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             // wait timeout.
             continueProcessingDownloadQueue = false;
             // This to ensure that the download thread is completely finished and all resources and locks are release so that we can perform the installation in a safe way
-            downloadThread.Join();
+            // It was started only when BITS was accessible.
+            if (IsBitsAccessible)
+            {
+                downloadThread.Join();
+            }
             GC.SuppressFinalize(this);
         }
 
@@ -337,6 +342,13 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                                     downloadCommand.DownloadJob.Resume();
                                 }
                             }
+
+                    // A dequeued command that got no job (cancelled or skipped) leaves the active
+                    // map, so it holds no slot under the cap and an abort finds no job-less entry.
+                    if (downloadCommand != null && downloadCommand.DownloadJob == null)
+                    {
+                        RemoveSItemFromMaps(downloadCommand.UpdateItem.DownloadID);
+                    }
                 }
                 catch (Exception currentException)
                 {
