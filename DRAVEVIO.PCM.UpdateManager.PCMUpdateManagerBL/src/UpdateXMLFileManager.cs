@@ -1307,8 +1307,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 // jobMap must hold every job of the batch before MultiDownloadItems runs, since
                 // ProcessRequest compares the number of completions against jobMap.Count.
                 jobMap.Add(multiFileCommand.UpdateItem.DownloadID, multiFileCommand);
-                downloadManager.MultiDownloadItems(jobMap);
+                // The event is reset before the jobs start, so a batch that completes at once is not
+                // missed.
                 ResetEvent.Reset();
+                downloadManager.MultiDownloadItems(jobMap);
                 // This wait has no timeout. It returns only after ProcessRequest has received a
                 // completion for every job in jobMap, which is one job here.
                 ResetEvent.WaitOne();
@@ -1383,8 +1385,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                 multiFileCommand = GetFiletoDownload(remoteNames, localNames);
                 jobMap.Add(multiFileCommand.UpdateItem.DownloadID, multiFileCommand);
 
-                downloadManager.MultiDownloadItems(jobMap);
                 ResetEvent.Reset();
+                downloadManager.MultiDownloadItems(jobMap);
 
                 // The reachability probe waits at most iBITSTimeout (60000 ms, one minute). On
                 // timeout the job is cancelled and the server is reported as not reachable.
@@ -1465,8 +1467,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
                     jobMap.Add(multiFileCommand.UpdateItem.DownloadID, multiFileCommand);
                 }
 
-                downloadManager.MultiDownloadItems(jobMap);
                 ResetEvent.Reset();
+                downloadManager.MultiDownloadItems(jobMap);
                 ResetEvent.WaitOne();
 
                 downloadManager.MutltiFileCompletedEvent -= new MultiFileDownloadManager.MutltiFileCompletedEventHandler(this.downloadManager_MutltiFileCompletedEvent);
