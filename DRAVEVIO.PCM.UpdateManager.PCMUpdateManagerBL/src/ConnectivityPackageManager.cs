@@ -1010,9 +1010,9 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerBL
             List<string> versionList = new List<string>();
             foreach (string version in onlyVersions)
             {
-                // Only the checksum calculator and easy-engineering registry names pass this
-                // check. For any other package the result is always empty.
-                if (iedRegistryName != Resources.strChecksumCalculatorRegName && iedRegistryName != Resources.strEasyEngineeringRegName)
+                // The checksum calculator and easy-engineering registry names are skipped; every
+                // other package of the group is checked.
+                if (iedRegistryName == Resources.strChecksumCalculatorRegName || iedRegistryName == Resources.strEasyEngineeringRegName)
                 {
                     continue;
                 }
