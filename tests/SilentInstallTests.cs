@@ -22,10 +22,10 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         private static readonly string Server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServer");
 
         /// <summary>
-        /// Seeds the machine and the settings; the given connpacks get the SA Connectivity Packages
-        /// entry (version 1.0) that their installers leave.
+        /// Seeds the machine and the settings, which point at the server folder; the given connpacks
+        /// get the SA Connectivity Packages entry (version 1.0) that their installers leave.
         /// </summary>
-        private static void Prepare(TestMachine machine, params string[] installed)
+        private static void Prepare(TestMachine machine, string server, params string[] installed)
         {
             UpdateServer.UseMsiexecStandIn();
 
@@ -45,7 +45,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
 
             var settings = new UpdateManagerSettingConfiguration
             {
-                ServerAddress = new Uri(Server).AbsoluteUri,
+                ServerAddress = new Uri(server).AbsoluteUri,
                 SparedFilesLocation = Path.Combine(machine.Folder, "spared"),
                 LogFilesLocation = Path.Combine(machine.Folder, "log")
             };
@@ -80,7 +80,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         {
             using (var machine = new TestMachine())
             {
-                Prepare(machine, "IEDA_ConnPack", "IEDB_ConnPack");
+                Prepare(machine, Server, "IEDA_ConnPack", "IEDB_ConnPack");
                 string request = Request(machine, "IEDA_ConnPack", "IEDB_ConnPack");
 
                 int exitCode = SilentJob.Run(false, request);
@@ -101,7 +101,7 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         {
             using (var machine = new TestMachine())
             {
-                Prepare(machine, "IEDA_ConnPack");
+                Prepare(machine, Server, "IEDA_ConnPack");
 
                 // The job ends with the "Activated" message, closed as a user would.
                 int exitCode = SilentJob.Run(false, "-e", "PCM600", "IEDA_ConnPack", "IEDB_ConnPack");
@@ -113,11 +113,44 @@ namespace DRAVEVIO.PCM.UpdateManager.Tests
         }
 
         [Fact]
+        public void ArgumentListOnlyActivatesAConnPackWhoseNewestInstalledVersionIsPastTheToolsVersion()
+        {
+            using (var machine = new TestMachine())
+            {
+                // A copy of the server whose update file gives the tool IEDA_ConnPack 9.5 and names
+                // its key as Mono's registry lists it (in lower case); 9.0 and 10.0 are installed.
+                string server = Path.Combine(machine.Folder, "server");
+                Directory.CreateDirectory(server);
+                foreach (string file in Directory.GetFiles(Server))
+                {
+                    File.Copy(file, Path.Combine(server, Path.GetFileName(file)));
+                }
+                string matrix = Path.Combine(server, "ConnPack_IEDA.xml");
+                File.WriteAllText(matrix, File.ReadAllText(matrix).Replace("<RegistryKey>IEDA_ConnPack<", "<RegistryKey>ieda_connpack<").Replace("<DedicatedConnPack>1.0<", "<DedicatedConnPack>9.5<"));
+                string catalog = Path.Combine(server, "UpdateManagerXML.cat");
+                File.WriteAllLines(catalog, File.ReadAllLines(catalog).Select(line => line.EndsWith(" ConnPack_IEDA.xml") ? "SHA256 " + UpdateServer.Sha256(matrix) + " ConnPack_IEDA.xml" : line));
+                Prepare(machine, server);
+                foreach (string version in new[] { "9.0", "10.0" })
+                {
+                    machine.Seed(Products + @"SA Connectivity Packages\IEDA_ConnPack\" + version, "ConnPackString", "IEDA_ConnPack " + version);
+                }
+
+                // Nothing is installed, so no progress window opens; the activation message is
+                // closed as a user would.
+                int exitCode = SilentJob.Run(true, "-e", "PCM600", "IEDA_ConnPack");
+
+                Assert.Equal(0, exitCode);
+                string log = string.Concat(Directory.GetFiles(Path.Combine(machine.Folder, "log"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+                Assert.DoesNotContain("Selected connpacks for installation", log);
+            }
+        }
+
+        [Fact]
         public void RequestFileNamingAnUnknownConnPackReportsItNotInstalled()
         {
             using (var machine = new TestMachine())
             {
-                Prepare(machine, "IEDA_ConnPack", "IEDB_ConnPack");
+                Prepare(machine, Server, "IEDA_ConnPack", "IEDB_ConnPack");
                 string request = Request(machine, "IEDX_ConnPack");
 
                 // The window tells that there is nothing to install; it is closed as a user would.

@@ -337,7 +337,7 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
                                     // The outer catch then logs it, and the remaining names are
                                     // not processed.
                                     versionToBeActivated = new Version(item);
-                                    latestInstalledVersion = new Version(installedConnpackInfo.InstalledCPVersions.Max().ToString());
+                                    latestInstalledVersion = installedConnpackInfo.InstalledCPVersions.Select(v => Version.TryParse(v, out Version installed) ? installed : null).Max();
                                     // When the exact target version is already installed, nothing
                                     // is installed and the name is only activated.
                                     if (installedConnpackInfo.InstalledCPVersions.Contains(item))
