@@ -154,10 +154,10 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             }
             catch (Exception ex)
             {
-                // Any failure during setup is only logged, so the object can be left half built.
-                // For example, objUMBL may be set while onlineConnectivityPackageManager is still
-                // null.
+                // A failure during setup is logged and passed on, so no half-built object is used
+                // and the caller reports the run as failed.
                 this.objExceptionHandler.LogMessage(ex, ex.Message, "Error while initializing connpack installation", ErrorSeverity.High);
+                throw;
             }
         }
 
@@ -512,8 +512,8 @@ namespace DRAVEVIO.PCM.UpdateManager.PCMUpdateManagerUI
             }
             catch
             {
-                // Errors are rethrown to the constructor, which logs them and abandons the rest of
-                // its setup.
+                // Errors are rethrown to the constructor, which logs them and passes them on to its
+                // caller.
                 throw;
             }
         }
